@@ -1,0 +1,11 @@
+namespace Common.DbPropertyLayer
+{
+    public class TransactionMethod
+    {
+
+        public virtual int Id { get; set; }
+    
+        public virtual string Describtion { get; set; }
+    
+    }
+}

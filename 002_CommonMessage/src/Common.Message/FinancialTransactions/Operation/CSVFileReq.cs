@@ -1,0 +1,26 @@
+using Common.Constants;
+using Common.Message.CubeMessages.PayLink;
+using System.Runtime.Serialization;
+
+namespace Common.Message.FinancialTransactions.Operation
+{
+    public class CSVFileReq : PayLinkRequestBase
+    {
+        [DataMember]
+        public string OrderId { get; set; }
+        [DataMember]
+        public string MerchantName { get; set; }
+        [DataMember]
+        public string MerchantMobileNumber { get; set; }
+        [DataMember]
+        public string TransactionType { get; set; }
+        [DataMember]
+        public string Platform { get; set; }
+        [DataMember]
+        public string DateFrom { get; set; }
+        [DataMember]
+        public string DateTo { get; set; }
+        [DataMember]
+        public long BankId { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Message.IntegrationMessages.MOMOPay
+{
+    public class CheckIfUserRegisteredAndActiveRes: SharedRes
+    {
+        public string result { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Message.IntegrationMessages.MOMOPay
+{
+    public class CreateApiUserReq : SharedReq
+    {
+        public string providerCallbackHost { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Message.IntegrationMessages.MOMOPay
+{
+    public class GetR2PStatusReq : SharedReq
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Message.IntegrationMessages.MOMOPay
+{
+    public class MomoPayRefundStatusRes : SharedRes
+    {
+        public string Status { get; set; }
+    }
+}

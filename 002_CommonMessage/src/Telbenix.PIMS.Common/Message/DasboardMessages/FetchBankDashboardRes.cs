@@ -1,0 +1,9 @@
+using Framework.Definitions.Transform;
+
+namespace Common.Message.DasboardMessages
+{
+    public class FetchBankDashboardRes : TransformResponseBase
+    {
+        public BankDashboard Dashboard { get; set; }
+    }
+}

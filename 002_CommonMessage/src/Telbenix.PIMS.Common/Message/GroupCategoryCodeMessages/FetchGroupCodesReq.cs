@@ -1,0 +1,10 @@
+using Framework.Definitions.Transform;
+
+namespace Common.Message.GroupCategoryCodeMessages
+{
+    public class FetchGroupCodesReq : TransformRequestBase
+    {
+        public long GroupId { get; set; }
+        public long BankId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using Framework.Definitions.Transform;
+
+namespace Common.Message.GroupCategoryCodeMessages
+{
+    public class FetchGroupDataReq : TransformRequestBase
+    {
+        public long BankId { get; set; }
+        public long GroupId { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using Framework.Definitions.Transform;
+using System.Collections.Generic;
+
+namespace Common.Message.GroupCategoryCodeMessages
+{
+    public class SaveGroupCodesReq : TransformRequestBase
+    {
+        public long GroupId { get; set; }
+        public List<int> GroupCodesIds { get; set; }
+        public long BankId { get; set; }
+
+    }
+}

@@ -1,0 +1,13 @@
+using Common.Message.CubeMessages.PayLink;
+using Framework.Definitions.Transform;
+using System.Runtime.Serialization;
+
+namespace Common.Message.MoMoPayManagement
+{
+    [DataContract]
+  public  class CheckCardOptionRes : PayLinkResponseBase
+    {
+        [DataMember]
+        public bool IsCardEnabled { get; set; }
+    }
+}

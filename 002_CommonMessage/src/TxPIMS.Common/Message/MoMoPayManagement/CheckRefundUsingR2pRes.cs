@@ -1,0 +1,12 @@
+using Common.Message.CubeMessages.PayLink;
+using Framework.Definitions.Transform;
+using System.Runtime.Serialization;
+
+namespace Common.Message.MoMoPayManagement
+{
+    [DataContract]
+   public class CheckRefundUsingR2pRes : TransformResponseBase
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using Common.Message.CubeMessages.PayLink;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.MoMoPayManagement
+{
+   public class CheckTransferAutoSettlementCommissionStatusRes : TransformResponseBase
+    {
+                
+    }
+}

@@ -1,0 +1,38 @@
+using Common.Message.CubeMessages.PayLink;
+using Framework.Definitions.Transform;
+using System;
+using System.Runtime.Serialization;
+
+namespace Common.Message.MoMoPayManagement
+{
+    [DataContract]
+    public class ChkTransferFromOVAToMerchantReq : TransformRequestBase
+    {
+        [DataMember]
+        public Guid ReferenceId { get; set; }
+
+        [DataMember]
+        public int MerchantRefId { get; set; }
+
+        [DataMember]
+        public int TerminalNodeId { get; set; }
+
+        [DataMember]
+        public string MobileNumber { get; set; }
+
+        [DataMember]
+        public long TransactionId { get; set; }
+
+        [DataMember]
+        public long HostId { get; set; }
+
+        [DataMember]
+        public long TransactionAmount { get; set; }
+
+        [DataMember]
+        public long MasterTransactionId { get; set; }
+
+        [DataMember]
+        public string MerchantReference { get; set; }
+    }
+}

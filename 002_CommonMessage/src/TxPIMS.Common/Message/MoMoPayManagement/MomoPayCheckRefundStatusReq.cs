@@ -1,0 +1,52 @@
+using Framework.Definitions;
+using System;
+using System.Runtime.Serialization;
+
+namespace Common.Message.MoMoPayManagement
+{
+    [DataContract]
+    public class MomoPayCheckRefundStatusReq : RequestBase
+    {
+        [DataMember]
+        public Guid ReferenceId { get; set; }
+
+        [DataMember]
+        public long TransactionId { get; set; }
+
+        [DataMember]
+        public int MerchantRefId { get; set; }
+
+        [DataMember]
+        public long TerminalNodeId { get; set; }
+
+        [DataMember]
+        public int HostId { get; set; }
+
+        [DataMember]
+        public long TransactionAmount { get; set; }
+
+        [DataMember]
+        public bool IsMomo { get; set; }
+
+        [DataMember]
+        public long? MasterTransactionId { get; set; }
+
+        [DataMember]
+        public bool IsMaster { get; set; }
+
+        [DataMember]
+        public long? TransactionDeliveryAmount { get; set; }
+
+        [DataMember]
+        public string BaseURL { get; set; }
+
+        [DataMember]
+        public long? TransactionLogisticFees { get; set; }
+
+        [DataMember]
+        public long? TransactionCommissionAmount { get; set; }
+
+        [DataMember]
+        public long? TransactionDiscountAmount { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+using System.Linq;
+using SOLRANEX.DBHelper;
+using Common.Message.MerchantMessages;
+using Framework.Core;
+
+namespace SOLRANEX.MerchantManagement
+{
+    public class SearchBulkMerchantDetails<T, R> : TransformOperationBase<T, R>
+        where T : SearchBulkMerchantDetailsReq, new()
+        where R : SearchBulkMerchantDetailsRes, new()
+    {
+        protected override void Execute(T requestParameter, R responseParameter)
+        {
+            int totalCount = 0;
+            responseParameter.BulkMerchantDetails = BulkMerchantDetailsDBHelper.SearchBulkMerchantDetails(requestParameter);
+            responseParameter.BulkMerchantMaster = BulkMerchantMasterDBHelper.GetBulkMerchantMaster(requestParameter.BulkMerchantMasterId);
+            if (responseParameter.BulkMerchantDetails.Count > 0)
+            {
+                totalCount = responseParameter.BulkMerchantDetails.First().TotalCount;
+            }
+            responseParameter.TotalCount = totalCount;
+            responseParameter.Success = Framework.Definitions.SuccessEnum.Success;
+        }
+    }
+
+}

@@ -1,0 +1,9 @@
+using Common.Message.InstallmentBinMessages;
+
+namespace SOLRANEX.BankManagement
+{
+    public class DeleteInstallmentBin: DeleteransactionRoute<DeleteInstallmentBinReq, DeleteInstallmentBinRes>
+    {
+       
+    }
+}

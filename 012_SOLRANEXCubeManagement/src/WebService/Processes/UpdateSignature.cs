@@ -1,0 +1,6 @@
+namespace SOLRANEX.CubeManagement
+{
+    public class UpdateSignature : UpdateSignature<Common.Message.CubeMessages.TransactionSignature, Common.Message.CubeMessages.SignatureResponseModel>
+    {
+    }
+}

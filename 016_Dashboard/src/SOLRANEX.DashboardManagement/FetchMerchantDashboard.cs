@@ -1,0 +1,9 @@
+using Common.Message.DasboardMessages;
+
+
+namespace DashboardModule
+{
+    public class FetchMerchantDashboard : FetchMerchantDashboard<FetchMerchantDashboardReq, FetchMerchantDashboardRes>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Message.MoMoPayManagement;
+
+namespace Framework.Core
+{
+    public class CheckRefundCustomerByTransferService : CheckRefundCustomerByTransferService<CheckRefundCustomerByTransferReq, CheckRefundCustomerByTransferRes>
+    {
+
+    }
+}

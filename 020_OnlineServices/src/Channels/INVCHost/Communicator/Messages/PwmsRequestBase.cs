@@ -1,0 +1,6 @@
+namespace INVCHost.Communicator.Messages
+{
+    public class PwmsRequestBase
+    {
+    }
+}

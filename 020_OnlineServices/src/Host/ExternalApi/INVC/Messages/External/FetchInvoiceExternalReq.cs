@@ -1,0 +1,25 @@
+using System.Runtime.Serialization;
+
+namespace INVCHost.Messages.External
+{
+
+    public class FetchInvoiceExternalReq
+    {
+        [DataMember]
+        public string PS_InvoiceNo { get; set; }
+        [DataMember]
+        public long PS_ServiceId { get; set; }
+        [DataMember]
+        public long PS_BillerId { get; set; }
+        [DataMember]
+        public decimal PS_TerminalId { get; set; }
+        [DataMember]
+        public string PS_AccountNo { get; set; }
+        [DataMember]
+        public string PS_TxnDateTime { get; set; }
+        [DataMember]
+        public string PS_hmac { get; set; }
+
+
+    }
+}

@@ -1,0 +1,9 @@
+using System.Web;
+
+namespace INVCHost.Messages
+{
+    public class SendOTPServiceInqRes : ServiceBaseResponse
+    {
+        public long Id;
+    }
+}

@@ -1,0 +1,34 @@
+namespace INVCHost.Enums
+{
+    public enum BillerLocalEnum
+    {
+        Amount,
+        Fee,
+        Current,
+        Balance,
+        PremiumReceiptNumber,
+        DueDate,
+        AgentNumber,
+        PolicyNumber,
+        PensionPolicy,
+        ProtectionPolicy,
+        ReceiptTemplate,
+        MaxAllowedAmount,
+        ClientName,
+        ClientNumber,
+        PolicyCurrency,
+        MaxPaymentLimit,
+        PaidBalance,
+        ForeignCurrencyErr,
+        OverdueInstallmentsErr,
+        UnitSinglePremium,
+        AccountName,
+        AccountNumber,
+        BillNumber,
+        TotalAmount,
+        BusinessCaseNo,
+        ProposalAmount,
+        LumpsumAmount,
+        MonthlyAnnuity
+    }
+}

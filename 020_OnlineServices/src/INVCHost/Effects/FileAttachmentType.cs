@@ -1,0 +1,9 @@
+namespace INVCHost.Enums
+{
+    public enum AttachmentType
+    {
+        None,
+        Attachment,
+        LinkedResource
+    }
+}

@@ -1,0 +1,8 @@
+namespace INVCHost.Enums
+{
+    public enum NotificationType
+    {
+        ConfirmPaymentOrder,
+        InitiateOrder
+    }
+}

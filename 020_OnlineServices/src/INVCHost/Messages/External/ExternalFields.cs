@@ -1,0 +1,8 @@
+namespace INVCHost.Messages
+{
+    public enum ExternalFieldsEnum
+    {
+        PS_InvoiceNo,
+        PS_AccountNo
+    }
+}

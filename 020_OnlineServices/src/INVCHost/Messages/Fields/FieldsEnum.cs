@@ -1,0 +1,14 @@
+namespace INVCHost.Messages
+{
+    public enum FieldsEnum
+    {
+        InvoiceNumber,
+        Amount,
+        MobileNumber,
+        ReferenceNumber1,
+        Month,
+        PolicyNumber,
+        BusinessCaseNo,
+        AccountName
+    }
+}

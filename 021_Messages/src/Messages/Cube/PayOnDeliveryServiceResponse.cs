@@ -1,0 +1,6 @@
+namespace PayInterface.Messages.Cube
+{
+    public class PayOnDeliveryServiceResponse : PayLinkResponseBase
+    {
+    }
+}

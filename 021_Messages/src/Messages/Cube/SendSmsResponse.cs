@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+
+namespace PayInterface.Messages.Cube
+{
+    [DataContract]
+    public class SendSmsResponse : PayLinkResponseBase
+    {
+
+    }
+}

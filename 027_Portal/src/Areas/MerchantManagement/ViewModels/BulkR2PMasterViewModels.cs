@@ -1,0 +1,16 @@
+using Common.Message.MerchantMessages;
+using Portal.Areas.ViewModels;
+using System.Collections.Generic;
+using System.Web.Mvc;
+namespace Portal.Areas.MerchantManagement.ViewModels
+{
+    public class BulkR2PMasterSearchModel : SearchViewModelBase
+    {
+        public List<BulkR2PMasterModel> BulkR2PMasters { get; set; }
+        public long? Id { get; set; }
+        public int? Status { get; set; }
+        public List<SelectListItem> StatusList { get; set; }
+        public int? CurrentPageIndex { get; set; }
+
+    }
+}

@@ -1,0 +1,8 @@
+using Portal.Base;
+
+namespace Portal.Areas.MerchantManagement.Controllers
+{
+    public partial class MerchantsController : BaseController
+    {
+    }
+}

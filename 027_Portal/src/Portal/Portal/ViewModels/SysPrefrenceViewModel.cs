@@ -1,0 +1,10 @@
+using Common.DbPropertyLayer;
+using System.Web;
+
+namespace Portal.ViewModels
+{
+    public class SysPrefrenceViewModel
+    {
+        public SystemPrefrence Prefrence { get; set; }        
+    }
+}

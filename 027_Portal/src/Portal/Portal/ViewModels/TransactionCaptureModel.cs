@@ -1,0 +1,13 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Portal.ViewModels
+{
+    public class TransactionCaptureModel
+    {
+        public string UserPassword { get; set; }
+        public string Amount { get; set; }
+        public decimal OriginalTransactionAmount { get; set; }
+        public int TxnId { get; set; }
+        public int TxnType { get; set; }
+    }
+}
