@@ -2,7 +2,6 @@ using Common.Constants;
 using Common.DbPropertyLayer;
 using System.Linq;
 using Dapper;
-using Common.Message.FrameworkMessages;
 using SOLRANEX.Data;
 
 namespace SOLRANEX.DBHelper

@@ -34,7 +34,7 @@ namespace SOLRANEX.DBHelper
 			DynamicParameters p = new DynamicParameters();
 			p.Add("@MerchantRefID",merchantRefID);
 						
-			return DA.SelectList<MerchantDocuments>(readOnly: true, storedProcedure: Procedures.solranex_MerchantDocumentsSelectByMerchantRefID.ToString(),parameters: p);
+			return DA.SelectList<MerchantDocuments>(true, Procedures.solranex_MerchantDocumentsSelectByMerchantRefID.ToString(),p);
 		}
 		
 		
@@ -47,12 +47,12 @@ namespace SOLRANEX.DBHelper
 				if (entity.DocumentId > 0)
 				{
 					DynamicParameters p = WrapeObjectUpdate(entity);
-					ID = Convert.ToInt64(DA.ExecuteScalar(readOnly: false,storedProcedure: Procedures.solranex_MerchantDocumentsUpdate.ToString(),parameters: p));
+					ID = Convert.ToInt64(DA.ExecuteScalar(false,Procedures.solranex_MerchantDocumentsUpdate.ToString(),p));
 				}
 				else
 				{
 					DynamicParameters p = WrapeObjectInsert(entity);
-					ID = Convert.ToInt64(DA.ExecuteScalar(readOnly: false,storedProcedure:Procedures.solranex_MerchantDocumentsInsert.ToString(),parameters:  p));
+					ID = Convert.ToInt64(DA.ExecuteScalar(false,Procedures.solranex_MerchantDocumentsInsert.ToString(),p));
 				}
 			}
 			return ID;			

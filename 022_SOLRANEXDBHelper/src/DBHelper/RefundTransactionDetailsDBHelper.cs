@@ -31,7 +31,7 @@ namespace SOLRANEX.DBHelper
 			DynamicParameters p = new DynamicParameters();
 			p.Add("@TransactionId",transactionId);
 						
-			return DA.SelectSingleObject<RefundTransactionDetails>(readOnly: true, storedProcedure: Procedures.solranex_RefundTransactionDetailsByTransactionId.ToString(),parameters: p);
+			return DA.SelectSingleObject<RefundTransactionDetails>(true, Procedures.solranex_RefundTransactionDetailsByTransactionId.ToString(),p);
 		}
 		
 		
@@ -43,12 +43,12 @@ namespace SOLRANEX.DBHelper
 				if (entity.Id > 0)
 				{
 					DynamicParameters p = WrapeObjectUpdate(entity);
-					ID = Convert.ToInt64(DA.ExecuteScalar(readOnly: false,storedProcedure: Procedures.solranex_RefundTransactionDetailsUpdate.ToString(),parameters: p));
+					ID = Convert.ToInt64(DA.ExecuteScalar(false,Procedures.solranex_RefundTransactionDetailsUpdate.ToString(),p));
 				}
 				else
 				{
 					DynamicParameters p = WrapeObjectInsert(entity);
-					ID = Convert.ToInt64(DA.ExecuteScalar(readOnly: false,storedProcedure:Procedures.solranex_RefundTransactionDetailsInsert.ToString(),parameters:  p));
+					ID = Convert.ToInt64(DA.ExecuteScalar(false,Procedures.solranex_RefundTransactionDetailsInsert.ToString(),p));
 				}
 			}
 			return ID;			

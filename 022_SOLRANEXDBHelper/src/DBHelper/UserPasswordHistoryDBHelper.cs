@@ -31,7 +31,7 @@ namespace SOLRANEX.DBHelper
 			p.Add("@Id",id);
 			p.Add("@UserId",userId);
 						
-			return DA.SelectList<UserPasswordHistory>(readOnly: true, storedProcedure: Procedures.solranex_UserPasswordHistorySelect.ToString(),parameters: p);
+			return DA.SelectList<UserPasswordHistory>(true, Procedures.solranex_UserPasswordHistorySelect.ToString(),p);
 		}
 		
 		/// <summary>
@@ -43,7 +43,7 @@ namespace SOLRANEX.DBHelper
 			DynamicParameters p = new DynamicParameters();
 			p.Add("@userId",userId);
 						
-			return (DateTime?)DA.ExecuteScalar(readOnly: true, storedProcedure: Procedures.solranex_ChangeDateForLastPasswordHistory.ToString(),parameters: p);
+			return (DateTime?)DA.ExecuteScalar(true, Procedures.solranex_ChangeDateForLastPasswordHistory.ToString(),p);
 		}
 		
 		
@@ -56,12 +56,12 @@ namespace SOLRANEX.DBHelper
 				if (entity.Id > 0)
 				{
 					DynamicParameters p = WrapeObjectUpdate(entity);
-					ID = Convert.ToInt32(DA.ExecuteScalar(readOnly: false,storedProcedure: Procedures.solranex_UserPasswordHistoryUpdate.ToString(),parameters: p));
+					ID = Convert.ToInt32(DA.ExecuteScalar(false,Procedures.solranex_UserPasswordHistoryUpdate.ToString(),p));
 				}
 				else
 				{
 					DynamicParameters p = WrapeObjectInsert(entity);
-					ID = Convert.ToInt32(DA.ExecuteScalar(readOnly: false,storedProcedure:Procedures.solranex_UserPasswordHistoryInsert.ToString(),parameters:  p));
+					ID = Convert.ToInt32(DA.ExecuteScalar(false,Procedures.solranex_UserPasswordHistoryInsert.ToString(),p));
 				}
 			}
 			return ID;			

@@ -2,7 +2,7 @@ using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message;
-using static Common.Message.CommnuicationLogMessages;
+using Common.Message.CommnuicationLogMessages;
 using Dapper;
 using SOLRANEX.Data;
 using System;

@@ -31,7 +31,7 @@ namespace SOLRANEX.DBHelper
             DynamicParameters _params = new DynamicParameters();
             _params.Add("@Id", Id);
             return DataAccessDapper.SelectSingleObject<ForgetPasswordTrialsAccounts>(
-                isExtranet: true,
+                true,
                  Common.Constants.Procedures.solranex_ForgetPasswordTrialsSelect.ToString(),
                  _params);
         }
@@ -41,7 +41,7 @@ namespace SOLRANEX.DBHelper
             DynamicParameters _params = new DynamicParameters();
             _params.Add("@Id", null);
             return DataAccessDapper.SelectList<ForgetPasswordTrialsAccounts>(
-            isExtranet: true,
+            true,
             Common.Constants.Procedures.solranex_ForgetPasswordTrialsSelect.ToString(),
                  _params);
         }
@@ -77,7 +77,7 @@ namespace SOLRANEX.DBHelper
             DynamicParameters _params = new DynamicParameters();
             _params.Add("@UserName", UserName);
             return DataAccessDapper.SelectSingleObject<ForgetPasswordTrialsAccounts>(
-                isExtranet: true,
+                true,
 
                 Common.Constants.Procedures.solranex_CheckForgetPasswordOtpDateCreatedByUserName.ToString() , _params);
         }
@@ -88,7 +88,7 @@ namespace SOLRANEX.DBHelper
             _params.Add("@UserName", UserName);
             _params.Add("@OtpCode", code);
             return DataAccessDapper.SelectSingleObject<ForgetPasswordTrialsAccounts>(
-                isExtranet: true,
+                true,
                 Common.Constants.Procedures.solranex_CheckForgetPasswordOtp.ToString(), _params);
         }
     }

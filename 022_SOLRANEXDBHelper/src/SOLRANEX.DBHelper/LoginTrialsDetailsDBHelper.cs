@@ -34,7 +34,7 @@ namespace SOLRANEX.DBHelper
 			p.Add("@UserId",id);
             p.Add("@LastMinutes", usersLoginTrialForLastMinutes);
 
-            return DA.SelectList<LoginTrialsDetails>(readOnly: true, storedProcedure: Procedures.solranex_LoginTrialsDetailsSelectByUserId.ToString(),parameters: p);
+            return DA.SelectList<LoginTrialsDetails>(true, Procedures.solranex_LoginTrialsDetailsSelectByUserId.ToString(),p);
 		}
 
 
@@ -43,7 +43,7 @@ namespace SOLRANEX.DBHelper
 
             DynamicParameters p = new DynamicParameters();
             p.Add("@UserId", id);
-            return DA.ExecuteNoneQuery(readOnly: false, storedProcedure: Procedures.solranex_RestUserLoginTrialDetailsByUserId.ToString(), parameters: p);
+            return DA.ExecuteNoneQuery(false, Procedures.solranex_RestUserLoginTrialDetailsByUserId.ToString(), p);
         }
 
 
@@ -52,7 +52,7 @@ namespace SOLRANEX.DBHelper
 			
 			DynamicParameters p = WrapeObjectInsert(entity);
 			
-			return Convert.ToInt64(DA.ExecuteScalar(readOnly: false,storedProcedure:Procedures.solranex_LoginTrialsDetailsInsert.ToString(),parameters:  p));
+			return Convert.ToInt64(DA.ExecuteScalar(false,Procedures.solranex_LoginTrialsDetailsInsert.ToString(),p));
 						
 		}
 		#endregion

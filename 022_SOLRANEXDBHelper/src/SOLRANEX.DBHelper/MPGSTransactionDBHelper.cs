@@ -32,7 +32,7 @@ namespace SOLRANEX.DBHelper
 			DynamicParameters p = new DynamicParameters();
 			p.Add("@Id",id);
 						
-			return DA.SelectSingleObject<MPGSTransaction>(readOnly: true, storedProcedure: Procedures.solranex_MPGSTransactionSelectByOriginalTrxnId.ToString(),parameters: p);
+			return DA.SelectSingleObject<MPGSTransaction>(true, Procedures.solranex_MPGSTransactionSelectByOriginalTrxnId.ToString(),p);
 		}
 
 		
@@ -44,12 +44,12 @@ namespace SOLRANEX.DBHelper
 				if (entity.Id > 0)
 				{
 					DynamicParameters p = WrapeObjectUpdate(entity);
-					ID = Convert.ToInt64(DA.ExecuteScalar(readOnly: false,storedProcedure: Procedures.solranex_MPGSTransactionUpdate.ToString(),parameters: p));
+					ID = Convert.ToInt64(DA.ExecuteScalar(false,Procedures.solranex_MPGSTransactionUpdate.ToString(),p));
 				}
 				else
 				{
 					DynamicParameters p = WrapeObjectInsert(entity);
-					ID = Convert.ToInt64(DA.ExecuteScalar(readOnly: false,storedProcedure:Procedures.solranex_MPGSTransactionInsert.ToString(),parameters:  p));
+					ID = Convert.ToInt64(DA.ExecuteScalar(false,Procedures.solranex_MPGSTransactionInsert.ToString(),p));
 				}
 			}
 			return ID;			

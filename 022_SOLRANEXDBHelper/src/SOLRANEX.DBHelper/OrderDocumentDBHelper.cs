@@ -30,7 +30,7 @@ namespace SOLRANEX.DBHelper
 			DynamicParameters p = new DynamicParameters();
 			p.Add("@OrderId",orderId);
 						
-			return DA.SelectSingleObject<OrderDocuments>(readOnly: true, storedProcedure: Procedures.solranex_OrderDocumentSelect.ToString(),parameters: p);
+			return DA.SelectSingleObject<OrderDocuments>(true, Procedures.solranex_OrderDocumentSelect.ToString(),p);
 		}
 		
 		
@@ -39,7 +39,7 @@ namespace SOLRANEX.DBHelper
 			
 			DynamicParameters p = WrapeObjectInsert(entity);
 			
-			return Convert.ToInt64(DA.ExecuteScalar(readOnly: false,storedProcedure:Procedures.solranex_OrderDocumentInsert.ToString(),parameters:  p));
+			return Convert.ToInt64(DA.ExecuteScalar(false,Procedures.solranex_OrderDocumentInsert.ToString(),p));
 						
 		}
 		#endregion

@@ -2,7 +2,6 @@ using Common.Constants;
 using Common.DbPropertyLayer;
 using Dapper;
 using SOLRANEX.Data;
-using SOLRANEX.Utilities.Utilities;
 using System;
 using System.Data;
 

@@ -41,7 +41,7 @@ namespace SOLRANEX.DBHelper
             p.Add("@MethodId", request.MethodId);
             p.Add("@TransactionTypeId", request.TransactionTypeId);
 
-            return DA.SelectList<SearchBalanceAudit>(readOnly: true, storedProcedure: Procedures.solranex_GetShadowBalanceAudit.ToString(), parameters: p);
+            return DA.SelectList<SearchBalanceAudit>(true, Procedures.solranex_GetShadowBalanceAudit.ToString(), p);
 
 		}
 
@@ -49,7 +49,7 @@ namespace SOLRANEX.DBHelper
         public static long ShadowBalanceAuditInsert(ShadowBalanceAudit audit)
         {
            
-            return Convert.ToInt64(DA.ExecuteScalar(readOnly: false, storedProcedure: Procedures.solranex_ShadowBalanceAuditInsert.ToString(), parameters: WrapeObject(audit)));
+            return Convert.ToInt64(DA.ExecuteScalar(false, Procedures.solranex_ShadowBalanceAuditInsert.ToString(), WrapeObject(audit)));
 
         }	
 		

@@ -6,7 +6,6 @@ using SOLRANEX.Data;
 using Dapper;
 using Common.Message.SurveyMessages;
 using Common.Constants;
-using Common.Definitions;
 using Common.Message;
 
 namespace SOLRANEX.DBHelper

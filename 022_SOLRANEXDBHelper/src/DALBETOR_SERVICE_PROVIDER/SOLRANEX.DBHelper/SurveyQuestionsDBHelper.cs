@@ -7,7 +7,6 @@ using Common.Exceptions;
 using SOLRANEX.Data;
 using Dapper;
 using Common.Constants;
-using Common.Definitions;
 #endregion
 namespace SOLRANEX.DBHelper
 {

@@ -8,7 +8,6 @@ using Dapper;
 
 
 using Common.Constants;
-using Common.Definitions;
 #endregion
 
 

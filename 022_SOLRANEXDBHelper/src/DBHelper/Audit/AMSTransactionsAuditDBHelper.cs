@@ -1,7 +1,6 @@
 using System;
 using Dapper;
 using Common.Constants;
-using Common.Utilities;
 using Common.DbPropertyLayer;
 using SOLRANEX.Data;
 
@@ -20,7 +19,7 @@ namespace SOLRANEX.DBHelper
             if (entity != null)
             {
                 var p = WrapeObjectInsert(entity);
-                result = Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(readOnlyDB: false, sprocName: Procedures.solranex_AMSTransactionAuditInsert.ToString(), param: p));
+                result = Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(false, Procedures.solranex_AMSTransactionAuditInsert.ToString(), p));
             }
 
             return result;

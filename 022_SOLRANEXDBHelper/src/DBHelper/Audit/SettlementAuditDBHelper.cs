@@ -1,7 +1,6 @@
 using Dapper;
 using Common.Constants;
 using Common.DbPropertyLayer;
-using Common.Utilities;
 using SOLRANEX.Data;
 using System;
 
@@ -47,7 +46,7 @@ namespace SOLRANEX.DBHelper
             if (entity != null)
             {
                 var p = WrapeObjectInsert(entity);
-                result = Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(readOnlyDB: false, sprocName: Procedures.solranex_SettlementAuditInsert.ToString(), param: p));
+                result = Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(false, Procedures.solranex_SettlementAuditInsert.ToString(), p));
             }
 
             return result;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Dapper;
 using Common.Constants;
-using Common.Utilities;
 using Common.DbPropertyLayer;
 using SOLRANEX.Data;
 
@@ -51,12 +50,12 @@ namespace SOLRANEX.DBHelper
                 {
                     entity.Balance = 0;
                     var p = WrapeObjectUpdate(entity, trxnNetAmount);
-                    result = Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(readOnlyDB: false, sprocName: Procedures.solranex_AMSBalanceUpdate.ToString(), param: p));
+                    result = Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(false, Procedures.solranex_AMSBalanceUpdate.ToString(), p));
                 }
                 else
                 {
                     var p = WrapeObjectInsert(entity);
-                    result = Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(readOnlyDB: false, sprocName: Procedures.solranex_AMSBalanceInsert.ToString(), param: p));
+                    result = Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(false, Procedures.solranex_AMSBalanceInsert.ToString(), p));
                 }
             }
 
@@ -71,7 +70,7 @@ namespace SOLRANEX.DBHelper
         public static long UpdateBalance(AMSBalance entity)
         {
             var p = WrapeObjectUpdate(entity, 0, true);
-            return Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(readOnlyDB: false, sprocName: Procedures.solranex_AMSBalanceUpdate.ToString(), param: p));
+            return Convert.ToInt64(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(false, Procedures.solranex_AMSBalanceUpdate.ToString(), p));
         }
 
         public static List<AMSBalance> UpdateAMSBalanceListByBatchId(long BatchID)

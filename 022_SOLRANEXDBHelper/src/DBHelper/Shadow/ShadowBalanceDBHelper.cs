@@ -54,7 +54,7 @@ namespace SOLRANEX.DBHelper
         {
             var p = new DynamicParameters();
             p.Add("@BankId", bankId);
-            return System.Convert.ToBoolean(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(readOnlyDB: true, sprocName: Procedures.solranex_ShadowBalanceCheckRunningTrxn.ToString(), param: p));
+            return System.Convert.ToBoolean(SOLRANEX.Data.DataAccessDapper.ExecuteScalar(true, Procedures.solranex_ShadowBalanceCheckRunningTrxn.ToString(), p));
         }
 
         public static ShadowBalance GetShadowBalance(int merchantRefId)

@@ -25,8 +25,8 @@ namespace SOLRANEX.DBHelper
             param.Add(ID, null, null, null, null, null, null);
             param.Add(TableParamterId, paramterId, null, null, null, null, null);
 
-            return DataAccessDapper.SelectList<DefinedTable>(isFrameworkSecuirty: true, storedProcedureName: Procedures.solranex_DefinedTableSelect.ToString(),
-              param: param);
+            return DataAccessDapper.SelectList<DefinedTable>(true, Procedures.solranex_DefinedTableSelect.ToString(),
+              param);
         }
 
         public static long SaveDefinedTable(DefinedTable entity)
@@ -37,15 +37,15 @@ namespace SOLRANEX.DBHelper
                 if (entity.Id > 0)
                 {
                     DynamicParameters parUpdate = WrapeObjectUpdate(entity);
-                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_DefinedTableUpdate.ToString(),
-                     param: parUpdate));
+                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_DefinedTableUpdate.ToString(),
+                     parUpdate));
                 }
                 else
                 {
                     DynamicParameters parInsert = WrapeObjectInsert(entity);
 
-                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_DefinedTableInsert.ToString(),
-                      param: parInsert));
+                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_DefinedTableInsert.ToString(),
+                      parInsert));
                 }
             }
             return retId;

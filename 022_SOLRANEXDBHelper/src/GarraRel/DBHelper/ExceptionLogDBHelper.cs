@@ -27,8 +27,8 @@ namespace SOLRANEX.DBHelper
             DynamicParameters param = new DynamicParameters();
             param.Add(Id, id, null, null, null, null, null);
 
-            return DataAccessDapper.SelectSingleObject<ExceptionLog>(isFrameworkSecuirty: true, storedProcedureName: Procedures.solranex_ExceptionLogSelect.ToString(),
-              param: param);
+            return DataAccessDapper.SelectSingleObject<ExceptionLog>(true, Procedures.solranex_ExceptionLogSelect.ToString(),
+              param);
         }
 
         /// <summary>
@@ -40,8 +40,8 @@ namespace SOLRANEX.DBHelper
             long? id = null;
             param.Add(Id, id, null, null, null, null, null);
 
-            return DataAccessDapper.SelectList<ExceptionLog>(isFrameworkSecuirty: true, storedProcedureName: Procedures.solranex_ExceptionLogSelect.ToString(),
-              param: param);
+            return DataAccessDapper.SelectList<ExceptionLog>(true, Procedures.solranex_ExceptionLogSelect.ToString(),
+              param);
         }
 
         /// <summary>
@@ -52,8 +52,8 @@ namespace SOLRANEX.DBHelper
             DynamicParameters param = new DynamicParameters();
             param.Add("@LogId", CommunicationMessageId, null, null, null, null, null);
 
-            return DataAccessDapper.SelectList<ExceptionLog>(isFrameworkSecuirty: true, storedProcedureName: Procedures.solranex_ExceptionLogSelectByCommunicationLog.ToString(),
-              param: param);
+            return DataAccessDapper.SelectList<ExceptionLog>(true, Procedures.solranex_ExceptionLogSelectByCommunicationLog.ToString(),
+              param);
         }
 
         public static long SaveExceptionLog(ExceptionLog entity)
@@ -64,15 +64,15 @@ namespace SOLRANEX.DBHelper
                 if (entity.Id > 0)
                 {
                     DynamicParameters parUpdate = WrapeObjectUpdate(entity);
-                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_ExceptionLogUpdate.ToString(),
-                     param: parUpdate));
+                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_ExceptionLogUpdate.ToString(),
+                     parUpdate));
                 }
                 else
                 {
                     DynamicParameters parInsert = WrapeObjectInsert(entity);
 
-                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_ExceptionLogInsert.ToString(),
-                      param: parInsert));
+                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_ExceptionLogInsert.ToString(),
+                      parInsert));
                 }
             }
             return retId;
@@ -117,9 +117,9 @@ namespace SOLRANEX.DBHelper
             param.Add("@ticketNo", request.TicketNo, null, null, null, null, null);
             param.Add("@TotalCountParam", request.TotalCountParam, null, null, null, null, null);
 
-            return DataAccessDapper.SelectList<ExceptionLog>(isFrameworkSecuirty: true,
-              storedProcedureName: Procedures.solranex_ExceptionLogSearch.ToString(),
-              param: param);
+            return DataAccessDapper.SelectList<ExceptionLog>(true,
+              Procedures.solranex_ExceptionLogSearch.ToString(),
+              param);
         }
 
         #endregion

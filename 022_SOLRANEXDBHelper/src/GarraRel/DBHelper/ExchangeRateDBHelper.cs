@@ -26,8 +26,8 @@ namespace SOLRANEX.DBHelper
             DynamicParameters param = new DynamicParameters();
             param.Add(Id, id, null, null, null, null, null);
            
-            return DataAccessDapper.SelectSingleObject<ExchangeRate>(isFrameworkSecuirty: true, storedProcedureName: Procedures.solranex_ExchangeRateSelect.ToString(),
-              param: param);
+            return DataAccessDapper.SelectSingleObject<ExchangeRate>(true, Procedures.solranex_ExchangeRateSelect.ToString(),
+              param);
         }
 
         /// <summary>
@@ -40,8 +40,8 @@ namespace SOLRANEX.DBHelper
             DynamicParameters param = new DynamicParameters();
             param.Add("@CurrencyCode", exchangeRateByCurrCode, null, null, null, null, null);
 
-            return DataAccessDapper.SelectSingleObject<ExchangeRate>(isFrameworkSecuirty: true, storedProcedureName: Procedures.solranex_ExchangeRateSelectByCurrencyCode.ToString(),
-              param: param);
+            return DataAccessDapper.SelectSingleObject<ExchangeRate>(true, Procedures.solranex_ExchangeRateSelectByCurrencyCode.ToString(),
+              param);
         }
 
         /// <summary>
@@ -54,8 +54,8 @@ namespace SOLRANEX.DBHelper
             long? id = null;
             param.Add(Id, id, null, null, null, null, null);
            
-            return DataAccessDapper.SelectList<ExchangeRate>(isFrameworkSecuirty: true, storedProcedureName: Procedures.solranex_ExchangeRateSelect.ToString(),
-              param: param);
+            return DataAccessDapper.SelectList<ExchangeRate>(true, Procedures.solranex_ExchangeRateSelect.ToString(),
+              param);
         }
 
         /// <summary>
@@ -68,8 +68,8 @@ namespace SOLRANEX.DBHelper
             DynamicParameters param = new DynamicParameters();
             param.Add(Id, id, null, null, null, null, null);
       
-            return DataAccessDapper.ExecuteNoneQuery(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_ExchangeRateDelete.ToString(),
-              param: param);
+            return DataAccessDapper.ExecuteNoneQuery(false, Procedures.solranex_ExchangeRateDelete.ToString(),
+              param);
         }
 
         public static long SaveExchangeRate(ExchangeRate entity)
@@ -80,15 +80,15 @@ namespace SOLRANEX.DBHelper
                 if (entity.Id > 0)
                 {
                     DynamicParameters parUpdate = WrapeObjectUpdate(entity);
-                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_ExchangeRateUpdate.ToString(),
-                     param: parUpdate));
+                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_ExchangeRateUpdate.ToString(),
+                     parUpdate));
                 }
                 else
                 {
                     DynamicParameters parInsert = WrapeObjectInsert(entity);
 
-                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_ExchangeRateInsert.ToString(),
-                      param: parInsert));
+                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_ExchangeRateInsert.ToString(),
+                      parInsert));
                 }
             }
             return retId;
@@ -108,9 +108,9 @@ namespace SOLRANEX.DBHelper
             param.Add("@CurrencyCode", request.CurrencyCode, null, null, null, null, null);
             param.Add("@CurrencyName", request.CurrencyName, null, null, null, null, null);
 
-            return DataAccessDapper.SelectList<SearchExchangeRate>(isFrameworkSecuirty: true,
-              storedProcedureName: Procedures.solranex_ExchangeRateSearch.ToString(),
-              param: param);
+            return DataAccessDapper.SelectList<SearchExchangeRate>(true,
+              Procedures.solranex_ExchangeRateSearch.ToString(),
+              param);
         }
 
         #endregion

@@ -22,8 +22,8 @@ namespace SOLRANEX.DBHelper
             int? id = null;
             param.Add(Id, id, null, null, null, null, null);
 
-            return DataAccessDapper.SelectList<FileCategory>(isFrameworkSecuirty: true, storedProcedureName: Procedures.solranex_FileCategoriesSelect.ToString(),
-              param: param);
+            return DataAccessDapper.SelectList<FileCategory>(true, Procedures.solranex_FileCategoriesSelect.ToString(),
+              param);
         }
 
         public static long SaveFileCategories(FileCategory entity)
@@ -34,15 +34,15 @@ namespace SOLRANEX.DBHelper
                 if (entity.Id > 0)
                 {
                     DynamicParameters parUpdate = WrapeObjectUpdate(entity);
-                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_FileCategoriesUpdate.ToString(),
-                     param: parUpdate));
+                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_FileCategoriesUpdate.ToString(),
+                     parUpdate));
                 }
                 else
                 {
                     DynamicParameters parInsert = WrapeObjectInsert(entity);
 
-                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(isFrameworkSecuirty: false, storedProcedureName: Procedures.solranex_FileCategoriesInsert.ToString(),
-                      param: parInsert));
+                    retId = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_FileCategoriesInsert.ToString(),
+                      parInsert));
                 }
             }
             return retId;

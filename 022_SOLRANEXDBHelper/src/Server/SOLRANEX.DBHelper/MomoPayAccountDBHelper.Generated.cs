@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Dapper;
 using SOLRANEX.Data;
-using Common.Messages;
 using Common.Constants;
 using Common.DbPropertyLayer;
 

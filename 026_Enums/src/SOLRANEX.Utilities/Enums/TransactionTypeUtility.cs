@@ -916,7 +916,7 @@ namespace SOLRANEX.Utilities
                 case 12:
                     return RefundP2M;
                 case 3:
-                    return Void;
+                    return BankNotificationManagementConstants.Void;
                 case 4:
                     return VoidRefund;
                 default:

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using Common.DbPropertyLayer;
 using Common.Constants;
-using Common.ExceptionMessages;
 
 namespace SOLRANEX.DBHelper
 {

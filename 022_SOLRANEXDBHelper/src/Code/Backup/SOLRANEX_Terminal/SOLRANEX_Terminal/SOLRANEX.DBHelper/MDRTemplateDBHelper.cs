@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Common.Constants;
 using Common.DbPropertyLayer;
-using Common.ExceptionMessages;
-using Common.Message.MDRMessages;
 using Dapper;
 using SOLRANEX.Data;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Common.Constants;
 using Common.DbPropertyLayer;
-using Common.ExceptionMessages;
 using Common.Message.MerchantMessages;
 using Dapper;
 using SOLRANEX.Data;

@@ -1,0 +1,13 @@
+namespace Common.Constants
+{
+    /// <summary>
+    /// Messages of the exceptions the management operations raise.
+    /// </summary>
+    public static class BusinessExceptionConstants
+    {
+        public const string InvalidRequest = "Invalid Request";
+        public const string AppVersionNotExist = "Application version does not exist";
+        public const string SeletedTerminalsCount = "No terminals selected";
+        public const string DeleteObjectError = "The item could not be deleted";
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace Common.DbPropertyLayer
+{
+    public class AuditactionLog
+    {
+        public virtual int Id { get; set; }
+
+        public virtual int AuditId { get; set; }
+
+        public virtual DateTime? ActionDate { get; set; }
+
+        public virtual string ActionName { get; set; }
+
+        public virtual string ActionValue { get; set; }
+
+        public virtual string OldDataUpdateSerialized { get; set; }
+
+        public virtual int? ActionType { get; set; }
+
+        public virtual int? OperationType { get; set; }
+
+        public virtual long? BankId { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+
+namespace Common.DbPropertyLayer
+{
+    public class BankSVANodeReport
+    {
+        public virtual long BankId { get; set; }
+
+        public virtual decimal OpeningBalance { get; set; }
+
+        public virtual decimal FundMovement { get; set; }
+
+        public virtual decimal ClosingBalance { get; set; }
+
+        public virtual DateTime SVADate { get; set; }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace Common.DbPropertyLayer
+{
+    public class BulkMerchantMaster
+    {
+        public virtual long Id { get; set; }
+
+        public virtual string FileName { get; set; }
+
+        public virtual string FilePath { get; set; }
+
+        public virtual int Status { get; set; }
+
+        public virtual DateTime CreateDate { get; set; }
+
+        public virtual DateTime? UpdateDate { get; set; }
+
+        public virtual long UserId { get; set; }
+
+        public virtual long? BankId { get; set; }
+
+        public virtual int MerchantCount { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class BulkOrdersUploadFileSearch : BulkOrderFile
+    {
+        public virtual int TotalCount { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.DbPropertyLayer
+{
+    public class Channel
+    {
+        public virtual long Id { get; set; }
+
+        public virtual string Name { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Common.DbPropertyLayer
+{
+    public class Currency
+    {
+        public virtual long Id { get; set; }
+
+        public virtual string Describtion { get; set; }
+
+        public virtual int DecimalPlace { get; set; }
+    }
+}

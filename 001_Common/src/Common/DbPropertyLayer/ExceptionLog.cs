@@ -1,0 +1,19 @@
+using System;
+
+namespace Common.DbPropertyLayer
+{
+    public class ExceptionLog
+    {
+        public virtual long Id { get; set; }
+
+        public virtual string Data { get; set; }
+
+        public virtual long? CommunicationLogId { get; set; }
+
+        public virtual DateTime DateTime { get; set; }
+
+        public virtual int? FileIndex { get; set; }
+
+        public virtual string FilePrefix { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Common.DbPropertyLayer
+{
+    public class FileCategory
+    {
+        public virtual int Id { get; set; }
+
+        public virtual string Name { get; set; }
+    }
+}

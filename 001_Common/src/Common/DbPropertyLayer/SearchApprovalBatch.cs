@@ -1,0 +1,10 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchApprovalBatch : ApprovalBatch
+    {
+        public virtual string MakerName { get; set; }
+        public virtual string CheckerName { get; set; }
+        public virtual string MessageError { get; set; }
+        public virtual int TotalCount { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchApprovalBatchId
+    {
+        public virtual int Id { get; set; }
+    }
+}

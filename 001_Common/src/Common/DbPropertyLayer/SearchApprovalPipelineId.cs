@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchApprovalPipelineId
+    {
+        public virtual long Id { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchExchangeRate : ExchangeRate
+    {
+        public virtual int TotalCount { get; set; }
+    }
+}

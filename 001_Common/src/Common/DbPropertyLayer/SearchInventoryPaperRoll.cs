@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchInventoryPaperRoll : InventoryItemsPaperRoll
+    {
+        public virtual int TotalCount { get; set; }
+    }
+}

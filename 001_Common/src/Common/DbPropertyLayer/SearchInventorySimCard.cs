@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchInventorySimCard : InventorySimCard
+    {
+        public virtual int TotalCount { get; set; }
+    }
+}

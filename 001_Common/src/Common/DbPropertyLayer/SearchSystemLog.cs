@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchSystemLog : SystemEventLog
+    {
+        public virtual int TotalCount { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchTerminal : Terminal
+    {
+        public virtual int TotalCount { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchTerminalTemplate : TerminalTemplate
+    {
+        public virtual int TerminalsCount { get; set; }
+        public virtual int TotalCount { get; set; }
+    }
+}

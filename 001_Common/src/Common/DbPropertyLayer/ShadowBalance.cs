@@ -1,0 +1,11 @@
+namespace Common.DbPropertyLayer
+{
+    public class ShadowBalance
+    {
+        public virtual int MerchantRefId { get; set; }
+        public virtual int AccType { get; set; }
+        public virtual decimal BalanceLimit { get; set; }
+        public virtual decimal CurrentBalance { get; set; }
+        public virtual decimal BookedBalance { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Common.Message.IntegrationMessages.MPGS
+{
+    public class mAuthTransaction
+    {
+        public string source { get; set; }
+    }
+}

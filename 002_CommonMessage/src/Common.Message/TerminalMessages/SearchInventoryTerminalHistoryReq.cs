@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+
+namespace Common.Message.TerminalMessages
+{
+    [DataContract]
+    public class SearchInventoryTerminalHistoryReq : SearchRequestBase
+    {
+        [DataMember]
+        public long InventoryId { get; set; }
+    }
+}

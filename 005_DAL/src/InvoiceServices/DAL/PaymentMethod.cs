@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace DAL
+{
+    public class PaymentMethod
+    {
+        public PaymentMethod()
+        {
+            BillerPayments = new HashSet<BillerPayment>();
+        }
+
+        public int Id { get; set; }
+        public string Name { get; set; }
+
+        public virtual ICollection<BillerPayment> BillerPayments { get; set; }
+    }
+}

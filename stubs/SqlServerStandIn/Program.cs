@@ -1,0 +1,23 @@
+// Stand-in for SQL Server (not the product): listens on 127.0.0.1 and speaks enough TDS for SqlClient,
+// running each stored-procedure call as the PostgreSQL function of the same name.
+// Usage: SqlServerStandIn <port> "<Npgsql connection string>"
+using System.Net;
+using System.Net.Sockets;
+using SqlServerStandIn;
+
+var port = args.Length > 0 ? int.Parse(args[0]) : 14330;
+var pg = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("STANDIN_PG")
+    ?? "Host=127.0.0.1;Port=5432;Username=solranex;Password=solranex;Database=solranex";
+var listener = new TcpListener(IPAddress.Loopback, port);
+listener.Start();
+Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{port}");
+while (true)
+{
+    var client = await listener.AcceptTcpClientAsync();
+    _ = Task.Run(async () =>
+    {
+        try { await new TdsSession(client, pg).RunAsync(); }
+        catch (Exception e) { Console.Error.WriteLine($"session ended: {e.Message}"); }
+        finally { client.Dispose(); }
+    });
+}
