@@ -3,7 +3,7 @@
 set -uo pipefail
 cd "$(dirname "$0")"
 runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
-mono "$runner" tests/SOLRANEX.Tests/bin/Release/net48/SOLRANEX.Tests.dll -nologo -noappdomain -xml /tmp/solranex-tests.xml
+mono "$runner" tests/SOLRANEX.Tests/bin/Release/net48/SOLRANEX.Tests.dll -nologo -xml /tmp/solranex-tests.xml
 status=$?
 python3 - <<'PY'
 import xml.etree.ElementTree as ET

@@ -344,7 +344,8 @@ namespace CTMS.Constants
 		SendEmail,
 		UpdatePassword,
 		ForgotPasswordTrialsService,
-		CheckForgotPasswordOtpService
+		CheckForgotPasswordOtpService,
+		SessionKeepAlive
 
 	}
 

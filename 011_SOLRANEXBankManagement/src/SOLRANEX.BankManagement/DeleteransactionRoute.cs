@@ -1,6 +1,5 @@
 using Common.Constants;
 using Common.Message.InstallmentBinMessages;
-using Common.Message.Transactions;
 using Framework.Definitions;
 using Framework.Definitions.Transform;
 using SOLRANEX.DBHelper;

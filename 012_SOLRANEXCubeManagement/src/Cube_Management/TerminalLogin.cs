@@ -7,7 +7,6 @@ using Framework.Core;
 using Framework.Manager;
 using Newtonsoft.Json;
 using SOLRANEX.DBHelper;
-using SOLRANEX.HostsCommunicatorEngine.Message.Response;
 using SOLRANEX.Security;
 using System.Web.Handlers;
 

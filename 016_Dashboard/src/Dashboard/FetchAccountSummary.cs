@@ -1,5 +1,4 @@
 using Common.DbPropertyLayer;
-using Common.Log;
 using Common.Message;
 using Common.Message.DasboardMessages;
 using Common.Message.TransactionMessages;

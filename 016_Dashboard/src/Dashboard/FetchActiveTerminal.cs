@@ -4,7 +4,6 @@ using Common.Exceptions;
 using Common.Message;
 using Common.Message.DasboardMessages;
 using Common.Message.DasboardMessages.Dashboard;
-using Common.ModuleName;
 using SOLRANEX.DBHelper;
 using Framework.Core;
 using Framework.Definitions;

@@ -1,16 +1,12 @@
-using Common.ModuleName;
 using Common.DbPropertyLayer;
-using Common.DbPropertyLayer.Criteria;
 using Common.Exceptions;
 using Common.Message;
-using Common.Message.ConstantsMessages;
 using Common.Message.TransactionMessages;
 using Framework.Core;
 using Framework.Definitions;
 using Framework.Manager;
 using SOLRANEX.DBHelper;
 using SOLRANEX.Utilities;
-using Common.Log;
 using Common.Message.DasboardMessages.Dashboard;
 using Common.Message.DasboardMessages;
 using DashboardModule;

@@ -26,6 +26,7 @@ namespace SOLRANEX.Adapters
 					return new RENMETECTouchPointsAdapter();
 				case Common.Constants.MessageFormat.ApplePay:
 					return new ApplePayAdapter();
+				case Common.Constants.MessageFormat.BankNotificationJSON:
 				case Common.Constants.MessageFormat.BankNotificationmanagement:
 					return new BankNotificationmanagementAdapter();
 				case Common.Constants.MessageFormat.Benefit:

@@ -92,19 +92,19 @@ namespace SOLRANEX.Adapters
             }
         }
 
-        public abstract ExternalRequestBase ConvertToExternalRequest(ExecuteTransactionReq internalRequest, MessageFormat format);
+        public virtual ExternalRequestBase ConvertToExternalRequest(ExecuteTransactionReq internalRequest, MessageFormat format) { throw new NotSupportedException(); }
 
-        public abstract ExternalCYDARELRequestBase ConvertToExternalRequest(Common.Message.IntegrationMessages.CYDAREL.CYDARELReq internalRequest, MessageFormat format);
+        public virtual ExternalCYDARELRequestBase ConvertToExternalRequest(Common.Message.IntegrationMessages.CYDAREL.CYDARELReq internalRequest, MessageFormat format) { throw new NotSupportedException(); }
 
-        public abstract void ConvertFromExternalResponse(ExternalResponseBase externalResponse, ExecuteTransactionRes internalResponse);
+        public virtual void ConvertFromExternalResponse(ExternalResponseBase externalResponse, ExecuteTransactionRes internalResponse) { throw new NotSupportedException(); }
 
-        public abstract void ConvertFromExternalResponse(Common.Message.CubeMessages.ExecuteCYDARELTransactionRes externalResponse, Common.Message.IntegrationMessages.CYDAREL.CYDARELRes internalResponse);
+        public virtual void ConvertFromExternalResponse(Common.Message.CubeMessages.ExecuteCYDARELTransactionRes externalResponse, Common.Message.IntegrationMessages.CYDAREL.CYDARELRes internalResponse) { throw new NotSupportedException(); }
 
-        public abstract bool CheckTerminalWithMerchant(ExecuteTransactionReq request);
+        public virtual bool CheckTerminalWithMerchant(ExecuteTransactionReq request) { return true; }
 
-        public abstract SMSModel GenerateSMSTemplate(ExecuteTransactionReq inRequest, ExecuteTransactionRes inResponse, ExternalRequestBase exRequest, ExternalResponseBase exResponse, long? bankId);
+        public virtual SMSModel GenerateSMSTemplate(ExecuteTransactionReq inRequest, ExecuteTransactionRes inResponse, ExternalRequestBase exRequest, ExternalResponseBase exResponse, long? bankId) { return null; }
 
-        public abstract ExternalRequestBase ConvertToDCRequest(ExecuteTransactionReq internalRequest, ExternalRequestBase request);
+        public virtual ExternalRequestBase ConvertToDCRequest(ExecuteTransactionReq internalRequest, ExternalRequestBase request) { throw new NotSupportedException(); }
 
         public void LogException(Exception ex)
         {

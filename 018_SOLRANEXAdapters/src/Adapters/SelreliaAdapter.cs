@@ -18,7 +18,6 @@ using Common.Message.IntegrationMessages.CYDAREL;
 using Common.Exceptions;
 using SOLRANEX.DUKPKey;
 using System.Globalization;
-using Common.Constants.SMS;
 using System.Net.Sockets;
 using System.Timers;
 

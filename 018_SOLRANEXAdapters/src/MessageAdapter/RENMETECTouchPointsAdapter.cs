@@ -7,7 +7,6 @@ using Common.Constants;
 using Common.Message.CubeMessages;
 using Common.Message.IntegrationMessages;
 using Common.Message.IntegrationMessages.RENMETECTouchPoints;
-using Common.Message.IntegrationMessages.MiGS;
 using Framework.Manager;
 using Newtonsoft.Json;
 using SOLRANEX.Security;
@@ -38,7 +37,7 @@ namespace SOLRANEX.Adapters
                             internalResponse.TxnResponseCode = MiGSConstants.SuccessActionCode;
                             internalResponse.ActionCode = MiGSConstants.SuccessActionCode;
                             internalResponse.ApprovalCode = result.response.approvalCode;
-                            TransactionResponseCode respCode = Framework.Manager.CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == 0);
+                            Common.DbPropertyLayer.TransactionResponseCode respCode = Framework.Manager.CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == 0);
                             if (respCode != null)
                             {
                                 internalResponse.Message = respCode.Description;
@@ -64,7 +63,7 @@ namespace SOLRANEX.Adapters
                             internalResponse.TxnResponseCode = MiGSConstants.SuccessActionCode;
                             internalResponse.ActionCode = MiGSConstants.SuccessActionCode;
                             internalResponse.ApprovalCode = result.response.approvalCode;
-                            TransactionResponseCode respCode = Framework.Manager.CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == 0);
+                            Common.DbPropertyLayer.TransactionResponseCode respCode = Framework.Manager.CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == 0);
                             if (respCode != null)
                             {
                                 internalResponse.Message = respCode.Code != 0 ? "Response code " + respCode.Description : respCode.Description;

@@ -5,7 +5,6 @@ using Common.Exceptions;
 using Common.Message.CubeMessages;
 using Common.Message.IntegrationMessages;
 using Common.Message.IntegrationMessages.CYDAREL;
-using Common.Message.IntegrationMessages.CashIn;
 using SOLRANEX.DBHelper;
 using SOLRANEX.Security;
 using Framework.Manager;

@@ -92,9 +92,9 @@ namespace SOLRANEX.Adapters
             throw new NotSupportedException();
         }
 
-        public abstract IsoMessage ConvertSettlementModelToISO(SettlementModel settlement, MessageFormat format);
-        public abstract BatchResponseModel SendBatchData(BatchUploadModel batchModel);
-        public abstract IsoMessage SendBatch(ExecuteTransactionReq transaction, MessageFormat format);
+        public virtual IsoMessage ConvertSettlementModelToISO(SettlementModel settlement, MessageFormat format) { throw new NotSupportedException(); }
+        public virtual BatchResponseModel SendBatchData(BatchUploadModel batchModel) { throw new NotSupportedException(); }
+        public virtual IsoMessage SendBatch(ExecuteTransactionReq transaction, MessageFormat format) { throw new NotSupportedException(); }
 
         public override void ConvertFromExternalResponse(ExternalResponseBase externalResponse, ExecuteTransactionRes internalResponse)
         {

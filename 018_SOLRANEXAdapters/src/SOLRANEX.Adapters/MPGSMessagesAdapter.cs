@@ -762,7 +762,7 @@ namespace SOLRANEX.Adapters
             {
 
                 apiOperation = MPGSConstants.OperationAUTHORIZE,
-                transaction = new Transaction()
+                transaction = new Common.Message.IntegrationMessages.MPGS.Transaction()
                 {
                     source = MPGSConstants.TransactionSource
                 },
@@ -870,7 +870,7 @@ namespace SOLRANEX.Adapters
             MPGSMagneticAuthReq MPGSMReq = new MPGSMagneticAuthReq
             {
                 apiOperation = MPGSConstants.OperationAUTHORIZE,
-                transaction = new Transaction()
+                transaction = new Common.Message.IntegrationMessages.MPGS.Transaction()
                 {
                     source = MPGSConstants.TransactionSource
                 },

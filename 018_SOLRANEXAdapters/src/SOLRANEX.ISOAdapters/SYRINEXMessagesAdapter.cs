@@ -1,5 +1,4 @@
 using Common.Constants;
-using Common.DataEntities;
 using Common.Exceptions;
 using Common.Message.CubeMessages;
 using Common.Message.IntegrationMessages;
@@ -16,7 +15,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using tlv;
 
 namespace SOLRANEX.Adapters
 {

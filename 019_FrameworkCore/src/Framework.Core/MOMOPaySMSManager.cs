@@ -16,6 +16,7 @@ using Common.Message.IntegrationMessages.MOMOPay;
 using System.Net;
 using Common.Message.BankNotificationManagement;
 using Common.Message.IntegrationMessages.BankNotificationManagement;
+using SharedReq = Common.Message.IntegrationMessages.BankNotificationManagement.SharedReq;
 
 namespace Framework.Core.SMS
 {

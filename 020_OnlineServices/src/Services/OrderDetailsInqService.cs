@@ -51,7 +51,7 @@ namespace INVCHost.Services
             }
             else
             {
-                switch (request.PaymentMethodFromLightBox.Value)
+                switch ((InvoiceHostPaymentMethod)request.PaymentMethodFromLightBox.Value)
                 {
                     case InvoiceHostPaymentMethod.Card:
                         if ((order.PaymentMethod == (int)InvoiceHostPaymentMethod.Card || order.PaymentMethod == (int)InvoiceHostPaymentMethod.Both))

@@ -11,7 +11,7 @@ namespace SOLRANEX.DBHelper
         private static string DESCRIBTION = "@DESCRIBTION";
 
 
-        private static DynamicParameters WrapeObjectUpdate(TransactionType objectModel)
+        private static DynamicParameters WrapeObjectUpdate(Common.DbPropertyLayer.TransactionType objectModel)
         {
             var parm = new DynamicParameters();
             parm.Add(ID, objectModel.Id);
@@ -19,7 +19,7 @@ namespace SOLRANEX.DBHelper
             return parm;
         }
 
-        private static DynamicParameters WrapeObjectInsert(TransactionType objectModel)
+        private static DynamicParameters WrapeObjectInsert(Common.DbPropertyLayer.TransactionType objectModel)
         {
             var parm = new DynamicParameters();
             parm.Add(DESCRIBTION, objectModel.Description);

@@ -14,10 +14,21 @@ namespace SOLRANEX.Utilities
             return amount / Factor(decimalFraction);
         }
 
+        /// <summary>Minor units to the amount in currency units; no amount gives 0.</summary>
+        public static decimal ConvertFromPiaster(decimal? amount, int decimalFraction)
+        {
+            return ConvertFromPiaster(amount ?? 0, decimalFraction);
+        }
+
         /// <summary>Amount in currency units to minor units (rounded to a whole number).</summary>
         public static decimal ConvertToPiaster(decimal amount, int decimalFraction)
         {
             return Math.Round(amount * Factor(decimalFraction), 0, MidpointRounding.AwayFromZero);
+        }
+
+        public static decimal? ConvertToPiaster(decimal? amount, int decimalFraction)
+        {
+            return amount.HasValue ? ConvertToPiaster(amount.Value, decimalFraction) : (decimal?)null;
         }
 
         public static long ConvertToLongPiaster(decimal? amount, int decimalFraction)

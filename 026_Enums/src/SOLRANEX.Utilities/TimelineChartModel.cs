@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace SOLRANEX.Utilities
 {
@@ -21,6 +22,17 @@ namespace SOLRANEX.Utilities
                 foreach (var aData in timeLineData)
                 {
                     ChartData += "[Date.UTC(" + aData.Key.Year + "," + (aData.Key.Month - 1) + "," + aData.Key.Day + ")," + aData.Value + "],";
+                }
+                ChartData = ChartData.TrimEnd(',') + "]";
+            }
+
+            /// <summary>Writes the points (amounts) as a JavaScript array of [Date.UTC(y,m,d), value].</summary>
+            public void BuildChartData(SortedList<DateTime, decimal> timeLineData)
+            {
+                ChartData = "[";
+                foreach (var aData in timeLineData)
+                {
+                    ChartData += "[Date.UTC(" + aData.Key.Year + "," + (aData.Key.Month - 1) + "," + aData.Key.Day + ")," + aData.Value.ToString(CultureInfo.InvariantCulture) + "],";
                 }
                 ChartData = ChartData.TrimEnd(',') + "]";
             }

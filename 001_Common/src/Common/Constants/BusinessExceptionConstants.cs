@@ -9,5 +9,7 @@ namespace Common.Constants
         public const string AppVersionNotExist = "Application version does not exist";
         public const string SeletedTerminalsCount = "No terminals selected";
         public const string DeleteObjectError = "The item could not be deleted";
+        public const string MaintenanceMode = "The system is under maintenance, please try again later";
+        public const string UnexpectedError = "An unexpected error occurred, please try again later";
     }
 }

@@ -17,6 +17,28 @@ namespace Common.Constants
         public const string PC300000 = "300000";
         public const string PC970000 = "970000";
 
+        /// <summary>Processing codes of the EBS host's messages (by operation).</summary>
+        public const string Purchase = PC000000;
+        public const string CashOut = "010000";
+        public const string Void = PC020000;
+        public const string PurchaseWithCashBack = "090000";
+        public const string Refund = PC200000;
+        public const string MoneyDeposit = "210000";
+        public const string BillInquiry = "370000";
+        public const string MiniStatement = "380000";
+        public const string AccountTransfer = "400000";
+        public const string CardTransfer = "400020";
+        public const string CardLessTransfer = "480000";
+        public const string CardLessReceive = "490000";
+        public const string BillPayment = "500000";
+        public const string PinChange = "900000";
+        /// <summary>Network management (0800): echo test and working key exchange.</summary>
+        public const string Echo = "990000";
+        public const string WorkingKey = "920000";
+        /// <summary>Settlement (0500): batch totals, and totals after a batch upload.</summary>
+        public const string Batch = "920000";
+        public const string BatchAfterUpload = "960000";
+
         /// <summary>Meeza digital receive (P).</summary>
         public const int PC0 = 0;
         /// <summary>Cash out.</summary>

@@ -14,6 +14,8 @@ namespace Common.DbPropertyLayer
 
         public virtual byte[] MonoLogo { get; set; }
 
+        public virtual bool IsActive { get; set; }
+
         public virtual DateTime? InsertionDate { get; set; }
 
         public virtual DateTime? UpdateDate { get; set; }

@@ -12,7 +12,7 @@ namespace Common.DbPropertyLayer
 
         public virtual DateTime? UpdateDate { get; set; }
 
-        public virtual long UserId { get; set; }
+        public virtual int UserId { get; set; }
 
         public virtual int ApprovalsCount { get; set; }
 

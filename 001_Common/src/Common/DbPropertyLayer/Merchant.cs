@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Common.DbPropertyLayer
 {
@@ -126,6 +127,8 @@ namespace Common.DbPropertyLayer
 
         public virtual long? TouchPointAccountId { get; set; }
 
+        public virtual long? TokenizationAccountId { get; set; }
+
         public virtual bool IsCYDAREL { get; set; }
 
         public virtual long? CYDARELAccountId { get; set; }
@@ -190,5 +193,9 @@ namespace Common.DbPropertyLayer
         public virtual bool IsLBAnonymousSecureHashVersionTwo { get; set; }
 
         public virtual bool IsTerminalsActive { get; set; }
+
+        public virtual bool QRLink { get; set; }
+
+        public virtual List<Terminal> Terminals { get; set; }
     }
 }

@@ -8,9 +8,9 @@ namespace Common.DbPropertyLayer
 
         public virtual long? TransactionId { get; set; }
 
-        public virtual long? MasterTransactionId { get; set; }
+        public virtual long MasterTransactionId { get; set; }
 
-        public virtual long MerchantRefId { get; set; }
+        public virtual int MerchantRefId { get; set; }
 
         public virtual long TerminalNodeId { get; set; }
 

@@ -1,3 +1,5 @@
+using Common.Constants;
+
 namespace Common.Message.IntegrationMessages
 {
     /// <summary>
@@ -5,5 +7,7 @@ namespace Common.Message.IntegrationMessages
     /// </summary>
     public class ExternalResponseBase
     {
+        /// <summary>Whether the host was reached (Failure: the Cube may route the transaction to the next host).</summary>
+        public RoutingResult RoutingResult { get; set; }
     }
 }

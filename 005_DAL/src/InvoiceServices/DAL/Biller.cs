@@ -8,6 +8,8 @@ namespace DAL
         {
             Invoices = new HashSet<Invoice>();
             BillerPayments = new HashSet<BillerPayment>();
+            BillerConfigurations = new HashSet<BillerConfiguration>();
+            Services = new HashSet<Service>();
         }
 
         public int Id { get; set; }
@@ -16,8 +18,13 @@ namespace DAL
         public long MerchantId { get; set; }
         public int? TenantId { get; set; }
         public long? CreatorUserId { get; set; }
+        public int? BillerCategoryId { get; set; }
+
+        public virtual BillerCategory BillerCategory { get; set; }
 
         public virtual ICollection<Invoice> Invoices { get; set; }
         public virtual ICollection<BillerPayment> BillerPayments { get; set; }
+        public virtual ICollection<BillerConfiguration> BillerConfigurations { get; set; }
+        public virtual ICollection<Service> Services { get; set; }
     }
 }

@@ -38,5 +38,11 @@ namespace DAL
         public virtual Biller Biller { get; set; }
         public virtual Currency Currency { get; set; }
         public virtual ICollection<Payment> Payments { get; set; }
+
+        /// <summary>What is left to pay: the amount and its fees less what was paid.</summary>
+        public decimal TotalAmount()
+        {
+            return Amount + AdditionalFees - AmountPaid;
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace DAL
 {
@@ -31,6 +32,10 @@ namespace DAL
         public DateTime? PaidDate { get; set; }
         public string MerchantName { get; set; }
         public string PaySkyTxnSource { get; set; }
+
+        /// <summary>The channel that paid the order (a BraroNiaSource name); the PaySkyTxnSource column.</summary>
+        [NotMapped]
+        public string BraroNiaTxnSource { get => PaySkyTxnSource; set => PaySkyTxnSource = value; }
         public int OrderStatus { get; set; }
         public int? TenantId { get; set; }
         public bool IsDeleted { get; set; }

@@ -16,7 +16,7 @@ namespace DAL
         public string TerminalId { get; set; }
         public string ExtraInformation { get; set; }
         public string ExtraInformationAr { get; set; }
-        public int TenantId { get; set; }
+        public int? TenantId { get; set; }
         public bool IsDeleted { get; set; }
         public DateTime CreationTime { get; set; }
         public long? CreatorUserId { get; set; }

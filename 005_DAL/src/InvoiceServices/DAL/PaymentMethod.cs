@@ -11,6 +11,8 @@ namespace DAL
 
         public int Id { get; set; }
         public string Name { get; set; }
+        public int Type { get; set; }
+        public int? TenantId { get; set; }
 
         public virtual ICollection<BillerPayment> BillerPayments { get; set; }
     }

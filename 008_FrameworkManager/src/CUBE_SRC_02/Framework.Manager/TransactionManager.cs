@@ -169,7 +169,7 @@ namespace Framework.Manager
             decimal? acqFees = 0;
             decimal? prcntAcqFees = 0;
 
-            var objFees = FeesDBHelper.GetFeesByBankIdTransactionType(bankId, (int)Enums.AcquisitionProcessorEnum.Acquirer, transactionType);
+            var objFees = FeesDBHelper.GetFeesByBankIdTransactionType(bankId, (int)Enums.AcquisitionProcessorEnum.Acquirer, transactionType, false);
             if (objFees != null)
             {
                 if (objFees.FlatFee > 0)

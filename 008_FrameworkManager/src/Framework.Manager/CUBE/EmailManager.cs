@@ -2,7 +2,7 @@ using Common.DbPropertyLayer;
 using Common.Message;
 using Framework.Definitions;
 using Framework.Manager.UPGSMSServiceReference;
-using Shared;
+using static Framework.Manager.Shared;
 using System;
 using System.IO;
 using System.Messaging;

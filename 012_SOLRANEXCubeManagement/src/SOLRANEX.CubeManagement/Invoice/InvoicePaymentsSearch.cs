@@ -50,7 +50,7 @@ namespace SOLRANEX.CubeManagement.Invoice
             if (this.requestMerchant == null)
                 throw new SOLRANEXBusinessException(MwServerConstants.MerchantNotExistsError);
 
-            this.requestTerminal = TerminalDBHelper.GetTerminalByTerminalId(terminalVirtualId: trmId);
+            this.requestTerminal = TerminalDBHelper.GetTerminalByTerminalId(trmId);
             if (this.requestTerminal == null)
                 throw new SOLRANEXBusinessException(MwServerConstants.TerminalNotExistsError);
 
@@ -182,15 +182,7 @@ namespace SOLRANEX.CubeManagement.Invoice
                             encryptedResponse,
                             null,
                             null,
-                            responseInputQueue: 0,
-                            requestReceiverNodeId: null,
-                            requestSenderNodeId: null,
-                            responseReceiverNodeId: null,
-                            responseSenderNodeId: null,
-                            messageDirection: (int)MessageDirectionEnum.Outgoing,
-                            mixedSecureHash: null,
-                            parentLogId: currCommunicationLog,
-                            messageType: null);
+                            communicationLogId: currCommunicationLog);
                     }
                 }
             }

@@ -23,7 +23,6 @@ using SOLRANEX.Utilities;
 
 using SOLRANEX.Security;
 
-using Common.Message.CubeMessages.Transfer;
 
 using Newtonsoft.Json;
 

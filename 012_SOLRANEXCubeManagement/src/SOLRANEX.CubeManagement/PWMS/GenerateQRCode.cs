@@ -6,7 +6,6 @@ using SOLRANEX.DBHelper;
 
 using Common.Message.CubeMessages.PWMS;
 
-using Common.Message.CubeMessages.Receive;
 
 using Framework.Core;
 

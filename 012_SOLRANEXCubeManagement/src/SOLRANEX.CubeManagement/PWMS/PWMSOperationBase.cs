@@ -16,7 +16,6 @@ using Common.Message.IntegrationMessages.PWMS;
 
 using System;
 
-using Common.Message.CubeMessages.Operations;
 
 using Newtonsoft.Json;
 

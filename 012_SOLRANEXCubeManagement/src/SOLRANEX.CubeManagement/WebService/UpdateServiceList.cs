@@ -205,7 +205,7 @@ namespace SOLRANEX.CubeManagement
                     {
                         string encryptedData = RC5DataEncryption.EncryptData(JsonConvert.SerializeObject(response));
 
-                        LogManager.LogCommunicationMessageAsync(messageDirection: MessageDirectionEnum.Outgoing, parameter: encryptedData, mnemonicId: 0, communicationLogId: communicationLogId);
+                        LogManager.LogCommunicationMessageAsync(null, encryptedData, communicationLogId: communicationLogId);
                     }
                 }
             }
@@ -300,6 +300,10 @@ namespace SOLRANEX.CubeManagement
                 {
                     ListExceptionDetails.Add(new ExceptionDetails(ex));
                     throw new SOLRANEXSystemException(MwServerConstants.SecureHashError);
+                }
+                if (transaction.SecureHash != generatedSecureHash)
+                {
+                    throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
                 }
 
                 return true;

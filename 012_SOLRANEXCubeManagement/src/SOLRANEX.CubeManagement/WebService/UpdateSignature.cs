@@ -197,7 +197,7 @@ namespace SOLRANEX.CubeManagement
                     {
                         string encryptedData = RC5DataEncryption.EncryptData(JsonConvert.SerializeObject(response));
 
-                        LogManager.LogCommunicationMessageAsync(messageDirection: MessageDirectionEnum.Outgoing, parameter: encryptedData, mnemonicId: 0, communicationLogId: currCommunicationLog);
+                        LogManager.LogCommunicationMessageAsync(null, encryptedData, communicationLogId: currCommunicationLog);
                     }
                 }
             }

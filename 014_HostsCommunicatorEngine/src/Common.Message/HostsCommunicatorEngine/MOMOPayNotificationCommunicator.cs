@@ -2,7 +2,6 @@ using Common.Constants;
 using Common.Message.IntegrationMessages;
 using Common.Message.IntegrationMessages.MOMOPay;
 using Common.Message.IntegrationMessages.MOMOPayNotification;
-using Common.Message.ServerMessages;
 using Framework.Manager;
 using Newtonsoft.Json;
 using SOLRANEX.HostsCommunicatorEngine;
@@ -77,7 +76,7 @@ namespace SOLRANEX.HostsCommunicatorEngine
 
                 LogManager.LogMessage("Response Code " + result, SeverityLevel.Info, LogCategory.HostCommunication);
 
-                return new SharedRes() { ResponseStr = result, ResponseCode = response.StatusCode };
+                return new Common.Message.IntegrationMessages.MOMOPayNotification.SharedRes() { ResponseStr = result, ResponseCode = response.StatusCode };
             }
 
             return null;

@@ -121,7 +121,7 @@ namespace SOLRANEX.ApprovalPipelineManagement
                                                 SessionId = requestParameter.SessionId,
                                                 AuditLogSessionId = requestParameter.AuditLogSessionId,
                                             };
-                                            req.Pipeline = DBHelper.ApprovalPipelineDBHelper.GetApprovalPipeline(bulkItem.ApprovalId, requestParameter.CurrentUserBankId.Value);
+                                            req.Pipeline = DBHelper.ApprovalPipelineDBHelper.GetApprovalPipeline((long)bulkItem.ApprovalId, requestParameter.CurrentUserBankId.Value);
 
                                             req.Pipeline.Status = requestParameter.BulkStatus;
 

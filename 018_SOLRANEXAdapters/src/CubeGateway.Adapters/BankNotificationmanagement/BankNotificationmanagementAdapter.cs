@@ -1,24 +1,16 @@
 using Common.Constants;
-using Common.Helpers;
 using Common.Message.BankMessages;
 using Common.Message.CubeMessages;
 using Common.Message.IntegrationMessages;
-using Common.Message.IntegrationMessages.AcquirerConfiguration;
 using Common.Message.IntegrationMessages.BankNotificationManagement;
 using Common.Message.IntegrationMessages.MOMOPayNotification;
 using Common.Message.IntegrationMessages.CYDAREL;
-using Common.Message.ISOMessage;
 using Framework.Manager;
-using Framework.ManagerLayer;
 using SOLRANEX.Adapters;
-using SOLRANEX.Configurations;
-using SOLRANEX.Constants;
 using SOLRANEX.DBHelper;
 using SOLRANEX.Security;
-using SOLRANEXCore.Utinlities;
 using System;
 using System.IO.Ports;
-using System.Windows;
 
 namespace SOLRANEX.Adapters
 {

@@ -1,5 +1,3 @@
-using SOLRANEX.Configurations;
-using SOLRANEX.Constants;
 using SOLRANEX.Security;
 using Common.Message.BankMessages;
 using Common.Message.CubeMessages;
@@ -7,14 +5,8 @@ using Common.Constants;
 using Common.Message.IntegrationMessages;
 using Common.Message.IntegrationMessages.Benefit;
 using Common.Message.IntegrationMessages.CYDAREL;
-using Common.Message.ISOMessage;
-using Common.ServiceLibrary;
 using SOLRANEX.Adapters;
-using Common.Exceptions.IntegrationExceptions;
 using Framework.Manager;
-using Framework.ManagerLayer;
-using Common.Message.IntegrationMessages.AcquirerConfiguration;
-using Common.Message.IntegrationMessages.ClearingAndSettlement;
 
 namespace SOLRANEX.Adapters
 {

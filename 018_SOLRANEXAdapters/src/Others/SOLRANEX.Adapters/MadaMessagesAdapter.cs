@@ -31,7 +31,7 @@ namespace SOLRANEX.Adapters
             {
                 message = Sale(internalRequest, format);
             }
-            else if (Int32.Parse(internalRequest.MessageTypeID) == MessageTypeConstants.MT1220)
+            else if (Int32.Parse(internalRequest.MessageTypeID) == Int32.Parse(MessageTypeConstants.MT1220))
             {
                 message = VoidSale(internalRequest, format);
             }

@@ -6,7 +6,6 @@ using Common.Message.IntegrationMessages;
 using Framework.Manager;
 using SOLRANEX.DUKPKey;
 using SOLRANEX.ISOEngine;
-using SOLRANEX.Security.Helpers;
 using SOLRANEX.TLVParser;
 using SOLRANEX.Utilities;
 using System;

@@ -19,6 +19,7 @@ using Common.DbPropertyLayer;
 using Framework.Core;
 using Common.Message.MoMoPayManagement;
 using Transaction = Common.DbPropertyLayer.Transaction;
+using TransactionType = Common.Constants.TransactionType;
 
 namespace Framework.Core
 {

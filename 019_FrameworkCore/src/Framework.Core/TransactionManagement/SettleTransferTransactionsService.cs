@@ -6,6 +6,7 @@ using Hangfire;
 using Newtonsoft.Json;
 using SOLRANEX.DBHelper;
 using SOLRANEX.EntityDBHelper;
+using CommunicationLog = Common.DbPropertyLayer.CommunicationLog;
 using System; 
 using System.Linq;
 

@@ -1,4 +1,4 @@
-using Common.Constants.MOMOPayConstants;
+using static Common.Constants.MOMOPayConstants;
 using Common.DbPropertyLayer;
 using Common.Message.IntegrationMessages;
 using Common.Message.IntegrationMessages.MOMOPay;

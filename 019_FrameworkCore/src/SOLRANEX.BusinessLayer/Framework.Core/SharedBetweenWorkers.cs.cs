@@ -18,6 +18,7 @@ using System.Net;
 using Framework.Manager;
 using SOLRANEX.Utilities;
 using Common.Constants.Resources;
+using Transaction = Common.DbPropertyLayer.Transaction;
 
 namespace Framework.Core
 
@@ -338,9 +339,8 @@ namespace Framework.Core
 
             var terminalNoneId = childMerchantReq.TerminalNodeId;
             int merchantRefId = childMerchantReq.MerchantRefId;
-            LogManager.LogCommunicationMessage(internalRequest: encryptedInternalReq, internalResponse: encryptedInternalRes, externalRequest: encryptedExternalReq, externalResponse: encryptedExternalRes, messageType: msgType,
-                terminalNodeId: int.Parse(terminalNoneId.ToString()), merchantRefId: merchantRefId, terminalRefId: null, sessionValue: null, trxnType: 0,
-                systemInformation: null, totalProcessingTime: currCommunicationLogId, serviceName: "ServiceName");
+            LogManager.LogCommunicationMessage(internalRequest: encryptedInternalReq, internalResponse: encryptedInternalRes, externalRequest: encryptedExternalReq, externalResponse: encryptedExternalRes, messageTypeId: msgType,
+                terminalNodeId: int.Parse(terminalNoneId.ToString()), merchantRefId: merchantRefId, communicationLogId: currCommunicationLogId, serviceName: "ServiceName");
         }
 
 
@@ -530,7 +530,7 @@ namespace Framework.Core
 
             int hour = 0;
 
-            if (int.TryParse(value: SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.DefaultAddedHourToTimezoneUTC, bankId),
+            if (int.TryParse(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.DefaultAddedHourToTimezoneUTC, bankId),
                               out hour))
                 return DateTime.UtcNow.AddHours(hour);
 

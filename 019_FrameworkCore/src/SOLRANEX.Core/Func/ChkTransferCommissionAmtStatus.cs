@@ -26,7 +26,7 @@ namespace Framework.Core
                 var callBackRequest = MomoPayCallBackRequestDBHelper.GetMomoPayCallBackRequest(requestParameter.ReferenceId);
                 if (callBackRequest != null
                     && callBackRequest.CallBackType == MomoPayCallBackTypes.GetTransferCommissionStatus
-                    && callBackRequest.CallBackStatus == MomoPayCallBackStatus.ReadyToRun)
+                    && callBackRequest.CallBackStatus == (int)MomoPayCallBackStatus.ReadyToRun)
                 {
                     var host = MWServer.Instance.HostsFactory.HostsList.FirstOrDefault(x => x.HostRefId == callBackRequest.HostRefId);
                     if (host != null)
@@ -125,7 +125,7 @@ namespace Framework.Core
                                 }
                             }
                             callBackRequest.IsProcessing = false;
-                            callBackRequest.CallBackStatus = MomoPayCallBackStatus.RanSuccessfully;
+                            callBackRequest.CallBackStatus = (int)MomoPayCallBackStatus.RanSuccessfully;
                             callBackRequest.ResponseStr = extRes2.ResponseStr;
                             callBackRequest.TransactionId = requestParameter.TransactionId;
                             MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
@@ -140,13 +140,13 @@ namespace Framework.Core
                                  || extRes2.ResponseCode == HttpStatusCode.BadRequest
                                  || extRes2.ResponseCode == HttpStatusCode.NotFound))
                             {
-                                callBackRequest.CallBackStatus = MomoPayCallBackStatus.NonRecoverableErrors;
+                                callBackRequest.CallBackStatus = (int)MomoPayCallBackStatus.NonRecoverableErrors;
                                 MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
                                 MoMoPayCallBackManager.PendingRequests.TryRemove(requestParameter.ReferenceId, out _);
                             }
                             else
                             {
-                                callBackRequest.CallBackStatus = MomoPayCallBackStatus.ReadyToRun;
+                                callBackRequest.CallBackStatus = (int)MomoPayCallBackStatus.ReadyToRun;
                                 MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
                                 MoMoPayCallBackManager.ToReRunAgain(requestParameter.ReferenceId, (int)MomoPayCallBackTypes.GetTransferCommissionStatus);
                             }

@@ -3,7 +3,7 @@ using INVCHost.Common;
 using INVCHost.Manager;
 using INVCHost.Messages;
 using INVCHost.Messages.External;
-using INVCHost.Resources;
+using Resources;
 using Newtonsoft.Json;
 using SOLRANEX.Security;
 using System;

@@ -29,6 +29,7 @@ namespace INVCHost.Enums
         BusinessCaseNo,
         ProposalAmount,
         LumpsumAmount,
-        MonthlyAnnuity
+        MonthlyAnnuity,
+        ResponseMessage
     }
 }

@@ -7,7 +7,7 @@ using Common.DbPropertyLayer;
 
 namespace SOLRANEX.DBHelper
 {
-    public class TransactionTypeLookupDBHelper
+    public partial class TransactionTypeLookupDBHelper
     {
        
       

@@ -1,5 +1,4 @@
 using Common.Message.GroupCategoryCodeMessages;
-using Common.Message.WithDrawalMessages;
 using Framework.Core;
 using SOLRANEX.DBHelper;
 

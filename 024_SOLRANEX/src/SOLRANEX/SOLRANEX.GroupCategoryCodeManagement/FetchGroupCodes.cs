@@ -1,6 +1,5 @@
 using Common.DbPropertyLayer;
 using Common.Message.GroupCategoryCodeMessages;
-using Common.Message.TerminalManagementMessages;
 using Framework.Core;
 using Framework.Manager;
 using SOLRANEX.DBHelper;

@@ -2,7 +2,6 @@ using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message.GroupCategoryCodeMessages;
-using Common.Message.TerminalManagementMessages;
 using Framework.Core;
 using SOLRANEX.DBHelper;
 

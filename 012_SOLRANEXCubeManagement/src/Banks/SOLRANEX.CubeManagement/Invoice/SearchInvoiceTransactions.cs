@@ -20,7 +20,7 @@ namespace SOLRANEX.CubeManagement.Invoice
     {
     }
 
-    public class SearchInvoiceTransactions<T, R> : CubeOperationBase<T, R>
+    public partial class SearchInvoiceTransactions<T, R> : CubeOperationBase<T, R>
         where T : SearchInvoiceTransactionsReq, new()
         where R : SearchInvoiceTransactionsRes, new()
     {

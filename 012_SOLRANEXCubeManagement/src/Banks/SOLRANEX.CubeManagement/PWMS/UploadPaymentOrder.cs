@@ -6,7 +6,6 @@ using Common.Message.CubeMessages.PWMS;
 using Common.Message.IntegrationMessages.Invoice;
 using Common.Message.IntegrationMessages.PWMS;
 using Framework.Core;
-using Framework.Core.DataManager;
 using Framework.Manager;
 using HtmlAgilityPack;
 using Newtonsoft.Json;

@@ -226,7 +226,7 @@ namespace SOLRANEX.CubeManagement.Invoice
                     if (currCommunicationLog > 0)
                     {
                         string jsonResponse = RC5DataEncryption.EncryptData(Newtonsoft.Json.JsonConvert.SerializeObject(responseParameter));
-                        LogManager.LogCommunicationMessageAsync(null, jsonResponse, null, null, 0, destinationSwitchId: currCommunicationLog);
+                        LogManager.LogCommunicationMessageAsync(null, jsonResponse, null, null, 0, communicationLogId: currCommunicationLog);
                     }
                 }
             }

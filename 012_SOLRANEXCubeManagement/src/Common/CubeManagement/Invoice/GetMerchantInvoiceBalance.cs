@@ -187,7 +187,7 @@ namespace SOLRANEX.CubeManagement.Invoice
                     if (currCommunicationLog > 0)
                     {
                         string cipheredResponse = RC5DataEncryption.EncryptData(Newtonsoft.Json.JsonConvert.SerializeObject(responseParameter));
-                        LogManager.LogCommunicationMessageAsync(null, cipheredResponse, null, null, ReferenceID: currCommunicationLog);
+                        LogManager.LogCommunicationMessageAsync(null, cipheredResponse, null, null, communicationLogId: currCommunicationLog);
                     }
                 }
             }

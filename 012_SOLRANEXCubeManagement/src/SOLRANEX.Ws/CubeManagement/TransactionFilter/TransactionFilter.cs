@@ -13,13 +13,9 @@ using Common.Message.TransactionMessages;
 using Framework.Core;
 using Framework.Manager;
 using SOLRANEX.DBHelper;
-using Framework.Core.IntegrationLayer;
-using Framework.Core.IntegrationLayer.Thales;
 using SOLRANEX.Security;
-using SOLRANEX.HostsCommunicatorEngine.Header;
 using SOLRANEX.Adapters;
 using System.Reflection;
-using Common.Message.SmartPosMessages;
 using SOLRANEX.Utilities;
 
 #endregion
@@ -84,6 +80,7 @@ namespace SOLRANEX.CubeManagement
         {
             if (isRequestValid)
             {
+                isRequestValid = ValidateRequestReplay(requestParameter.CardAcceptorTerminalID.ToString(), requestParameter.DateTimeLocalTrxn, 0);
                 if (isRequestValid)
                 {
                     base.FillInternalRequest(requestParameter);
@@ -254,7 +251,7 @@ namespace SOLRANEX.CubeManagement
                     if (currCommunicationLog > 0)
                     {
                         string encResponse = RC5DataEncryption.EncryptData(Newtonsoft.Json.JsonConvert.SerializeObject(responseParameter));
-                        LogManager.LogCommunicationMessageAsync(null, encResponse, logId: currCommunicationLog);
+                        LogManager.LogCommunicationMessageAsync(null, encResponse, communicationLogId: currCommunicationLog);
                     }
                 }
             }

@@ -34,7 +34,7 @@ namespace SOLRANEX.AppVersionManagement
                 if (responseParameter.AppVersion.TerminalType_Id.HasValue)
                 {
                     TerminalType terminalType =
-                        TerminalTypeDBHelper.GetTerminalType(responseParameter.AppVersion.TerminalType_Id.Value);
+                        TerminalTypeDBHelper.GetTerminalType(responseParameter.AppVersion.TerminalType_Id.Value, null);
 
                     if (terminalType != null)
                     {

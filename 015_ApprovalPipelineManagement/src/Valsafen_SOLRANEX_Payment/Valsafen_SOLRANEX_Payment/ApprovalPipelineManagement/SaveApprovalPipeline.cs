@@ -160,7 +160,7 @@ namespace SOLRANEX.ApprovalPipelineManagement
 
                                 var logoAudit =
                                     dataForAudit.FirstOrDefault(
-                                        s => s.FieldName == Resources.DataAuditFields.Merchant_Logo.ToString());
+                                        s => s.FieldName == Common.Constants.Resources.DataAuditFields.Merchant_Logo.ToString());
                                 if (logoAudit != null)
                                 {
 

@@ -3,7 +3,6 @@ using Common.DbPropertyLayer;
 using Common.Message.BalanceManagement;
 using Common.Message.IntegrationMessages.MOMOPay;
 using Framework.Manager;
-using Framework.Core.UniqueIdGeneration;
 using Newtonsoft.Json;
 using SOLRANEX.DBHelper;
 using System;
@@ -15,9 +14,7 @@ using SOLRANEX.HostsCommunicatorEngine;
 using Common.Message.IntegrationMessages;
 using SOLRANEX.Utilities;
 using SOLRANEX.Security;
-using Common.Message.MWSRequestMessages;
-using Framework.Definitions.MPIQRGenerator;
-using SOLRANEX.HostsCommunicatorEngine.MPIQRGenerator;
+using TransactionType = Common.Constants.TransactionType;
 
 namespace Framework.Core
 {

@@ -32,7 +32,7 @@ namespace Framework.Core
                 InternalRequest = JsonConvert.SerializeObject(requestParameter);
 
                 var callBackRequest = MomoPayCallBackRequestDBHelper.GetMomoPayCallBackRequest(requestParameter.ReferenceId);
-                if (callBackRequest == null || callBackRequest.CallBackType != MomoPayCallBackType.TransferAfterDelivery || callBackRequest.CallBackStatus != MomoPayCallBackStatus.Initiated)
+                if (callBackRequest == null || callBackRequest.CallBackType != (int)MomoPayCallBackType.TransferAfterDelivery || callBackRequest.CallBackStatus != (int)MomoPayCallBackStatus.Initiated)
                 {
                     throw new SOLRANEXBusinessException(MwServerConstants.InvalidRequest);
                 }
@@ -104,7 +104,7 @@ namespace Framework.Core
                     }
                     else
                     {
-                        callBackRequest.CallBackStatus = MomoPayCallBackStatus.Initiated;
+                        callBackRequest.CallBackStatus = (int)MomoPayCallBackStatus.Initiated;
                         callBackRequest.ResponseStr = ExternalRes?.ResponseStr;
                         MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
                         MoMoPayCallBackManager.ToReRunAgain(requestParameter.ReferenceId, (Host.ManualCheckStatus) ? MOMOPayRerunTypeEnum.ManualCheckStatus : MOMOPayRerunTypeEnum.IncompleteTransactionStatus);
@@ -113,7 +113,7 @@ namespace Framework.Core
                 }
 
                 callBackRequest.IsProcessing = false;
-                callBackRequest.CallBackStatus = MomoPayCallBackStatus.Completed;
+                callBackRequest.CallBackStatus = (int)MomoPayCallBackStatus.Completed;
                 callBackRequest.ResponseStr = ExternalRes.ResponseStr;
                 MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
                 MoMoPayCallBackManager.PendingRequests.TryRemove(requestParameter.ReferenceId, out var _);
@@ -314,8 +314,8 @@ namespace Framework.Core
                 var callBackRequest = new MomoPayCallBackRequest
                 {
                     IdGuid = requestReferenceId,
-                    CallBackType = MomoPayCallBackType.TransferDiscount,
-                    CallBackStatus = MomoPayCallBackStatus.Initiated,
+                    CallBackType = (int)MomoPayCallBackType.TransferDiscount,
+                    CallBackStatus = (int)MomoPayCallBackStatus.Initiated,
                     TerminalNodeId = discountTransaction.TerminalNodeId,
                     MerchantRefId = momoPaySettelmentAfterDelivery.MerchantRefId,
                     RequestStr = ExternalRequest,//request is sent so we stringify it as we can.
@@ -331,8 +331,8 @@ namespace Framework.Core
                     new PendingRequest
                     {
                         RunTime = DateTime.Now.AddMinutes(5),
-                        CallBackType = MomoPayCallBackType.TransferDiscount,
-                        CallBackStatus = MomoPayCallBackStatus.Initiated,
+                        CallBackType = (int)MomoPayCallBackType.TransferDiscount,
+                        CallBackStatus = (int)MomoPayCallBackStatus.Initiated,
                         MobileNumber = masterMerchantMOMOPayAccount.MomoPayMobileNumber,
                         HostId = discountHost.HostID,
                         TransactionId = discountTransaction.ID,
@@ -409,8 +409,8 @@ namespace Framework.Core
                             var callBackRequest = new MomoPayCallBackRequest
                             {
                                 IdGuid = requestReferenceId,
-                                CallBackType = MomoPayCallBackType.TransferLogisticFees,
-                                CallBackStatus = MomoPayCallBackStatus.Initiated,
+                                CallBackType = (int)MomoPayCallBackType.TransferLogisticFees,
+                                CallBackStatus = (int)MomoPayCallBackStatus.Initiated,
                                 TerminalNodeId = logisticFeesTransaction.TerminalNodeId,
                                 MerchantRefId = momoPaySettelmentAfterDelivery.MerchantRefId,
                                 RequestStr = ExternalRequest,//request is sent so we stringify it as we can.
@@ -426,8 +426,8 @@ namespace Framework.Core
                                 new PendingRequest
                                 {
                                     RunTime = DateTime.Now.AddMinutes(5),
-                                    CallBackType = MomoPayCallBackType.TransferLogisticFees,
-                                    CallBackStatus = MomoPayCallBackStatus.Initiated,
+                                    CallBackType = (int)MomoPayCallBackType.TransferLogisticFees,
+                                    CallBackStatus = (int)MomoPayCallBackStatus.Initiated,
                                     MobileNumber = WalletMOMOAccount.MomoPayMobileNumber,
                                     HostId = host.HostID,
                                     TransactionId = logisticFeesTransaction.ID,//it could be set via itemns!!
@@ -563,8 +563,8 @@ namespace Framework.Core
                                         var callBackRequest = new MomoPayCallBackRequest
                                         {
                                             IdGuid = requestReferenceId,
-                                            CallBackType = MomoPayCallBackType.TransferDelivery,
-                                            CallBackStatus = MomoPayCallBackStatus.Initiated,
+                                            CallBackType = (int)MomoPayCallBackType.TransferDelivery,
+                                            CallBackStatus = (int)MomoPayCallBackStatus.Initiated,
                                             TerminalNodeId = deliveryTransaction.TerminalNodeId,
                                             MerchantRefId = deliveryMerchantReq.MerchantRefId,
                                             RequestStr = ExternalRequest,//request is sent so we stringify it as we can.
@@ -580,8 +580,8 @@ namespace Framework.Core
                                             new PendingRequest
                                             {
                                                 RunTime = DateTime.Now.AddMinutes(5),
-                                                CallBackType = MomoPayCallBackType.TransferDelivery,
-                                                CallBackStatus = MomoPayCallBackStatus.Initiated,
+                                                CallBackType = (int)MomoPayCallBackType.TransferDelivery,
+                                                CallBackStatus = (int)MomoPayCallBackStatus.Initiated,
                                                 MobileNumber = WalletMOMOAccount.MomoPayMobileNumber,
                                                 HostId = host.HostID,
                                                 TransactionId = deliveryTransaction.ID,
@@ -672,8 +672,8 @@ namespace Framework.Core
                                 var callBackRequest = new MomoPayCallBackRequest
                                 {
                                     IdGuid = requestReferenceId,
-                                    CallBackType = MomoPayCallBackType.TransferCommission,
-                                    CallBackStatus = MomoPayCallBackStatus.Initiated,
+                                    CallBackType = (int)MomoPayCallBackType.TransferCommission,
+                                    CallBackStatus = (int)MomoPayCallBackStatus.Initiated,
                                     TerminalNodeId = commissionTransaction.TerminalNodeId,
                                     MerchantRefId = momoPaySettelmentAfterDelivery.MerchantRefId,
                                     RequestStr = ExternalRequest,//request is sent so we stringify it as we can.
@@ -689,8 +689,8 @@ namespace Framework.Core
                                     new PendingRequest
                                     {
                                         RunTime = DateTime.Now.AddMinutes(5),
-                                        CallBackType = MomoPayCallBackType.TransferCommission,
-                                        CallBackStatus = MomoPayCallBackStatus.Initiated,
+                                        CallBackType = (int)MomoPayCallBackType.TransferCommission,
+                                        CallBackStatus = (int)MomoPayCallBackStatus.Initiated,
                                         MobileNumber = WalletMOMOAccount.MomoPayMobileNumber,
                                         HostId = host.HostID,
                                         TransactionId = commissionTransaction.ID,

@@ -4,7 +4,6 @@ using INVCHost.Communicator;
 using INVCHost.Communicator.Messages;
 using INVCHost.Enums;
 using INVCHost.Messages;
-using INVCHost.Security;
 using System;
 using System.Globalization;
 using System.Linq;

@@ -5,7 +5,6 @@ using INVCHost.Communicator.Messages;
 using INVCHost.Enums;
 using INVCHost.Manager;
 using INVCHost.Messages;
-using INVCHost.Security;
 using System;
 using System.Data.Entity.Core.Objects;
 using System.IO;

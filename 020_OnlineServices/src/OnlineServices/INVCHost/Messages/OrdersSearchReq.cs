@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Common.Constants;
 namespace INVCHost.Messages
 {
-    public class OrdersSearchReq : InvoiceSearchBase
+    public partial class OrdersSearchReq : InvoiceSearchBase
     {
         public long? TerminalId { get; set; }
         public decimal MerchantId { get; set; }
@@ -25,7 +25,7 @@ namespace INVCHost.Messages
 
     }
 
-    public class PaymentOrderSearchModel
+    public partial class PaymentOrderSearchModel
     {
         public int Id { get; set; }
         public DateTime InsertionDateTime { get; set; }

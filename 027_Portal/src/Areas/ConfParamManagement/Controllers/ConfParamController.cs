@@ -1,6 +1,7 @@
 using Common.DbPropertyLayer;
 using Common.Message;
 using Common.Message.ConfParamaterMessages;
+using ConfParamaterMessages = Common.Message.ConfParamaterMessages;
 using CommunicationHelper;
 using Portal.Areas.ConfParamManagement.ViewModels;
 using Portal.Base;

@@ -32,28 +32,28 @@ using System.Web.Routing;
 namespace Portal.Areas.MerchantManagement.Controllers
 {
     [AuthorizeRoles(
-        Constants.PortalRoles.Admin,
-        Constants.PortalRoles.BankAdmin,
-        Constants.PortalRoles.BankFinancial,
-        Constants.PortalRoles.BankMerchantsAdministrator,
-        Constants.PortalRoles.AccountingAdmin,
-        Constants.PortalRoles.Merchant,
-        Constants.PortalRoles.AggregatorAccountAdmin,
-        Constants.PortalRoles.AggregatorMerchantAdmin,
-        Constants.PortalRoles.BankMerchantReviewer,
-        Constants.PortalRoles.Bank
+        PortalRoles.Admin,
+        PortalRoles.BankAdmin,
+        PortalRoles.BankFinancial,
+        PortalRoles.BankMerchantsAdministrator,
+        PortalRoles.AccountingAdmin,
+        PortalRoles.Merchant,
+        PortalRoles.AggregatorAccountAdmin,
+        PortalRoles.AggregatorMerchantAdmin,
+        PortalRoles.BankMerchantReviewer,
+        PortalRoles.Bank
         )]
-    public class MerchantsController : BaseController
+    public partial class MerchantsController : BaseController
     {
         #region Edit Operation
         [Audit(AuditingLevel = 2, OperationType = (int)AdvancedAuditing.Enums.AuditingOperationType.Read)]
         [AuthorizeRoles(
-            Constants.PortalRoles.Admin,
-            Constants.PortalRoles.BankAdmin,
-            Constants.PortalRoles.BankMerchantsAdministrator,
-            Constants.PortalRoles.AccountingAdmin,
-            Constants.PortalRoles.AggregatorMerchantAdmin,
-            Constants.PortalRoles.AggregatorAccountAdmin
+            PortalRoles.Admin,
+            PortalRoles.BankAdmin,
+            PortalRoles.BankMerchantsAdministrator,
+            PortalRoles.AccountingAdmin,
+            PortalRoles.AggregatorMerchantAdmin,
+            PortalRoles.AggregatorAccountAdmin
         )]
         public ActionResult EditRecord(int editID)
         {

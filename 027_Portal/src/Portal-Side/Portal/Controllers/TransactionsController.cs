@@ -39,7 +39,6 @@ using Portal.UserConfigurations;
 using Portal.Utility;
 using Portal.ViewModels;
 using PWMS.QRParser;
-using Employee = Common.DbPropertyLayer.Employee;
 using SOLRANEX.Utilities;
 
 using AntiVirus;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web.Mvc;
 using Portal.Areas.ViewModels;
 using Common.DbPropertyLayer;
+using Common.Constants;
 using Portal.Models;
 using System.ComponentModel.DataAnnotations;
 

@@ -87,27 +87,27 @@ namespace SOLRANEX.BankManagement
                     requestParameter.BankHostsEnabled = BankHostsDBHelper.GetBankHostByBankId(requestParameter.Bank.Id);
                     if (requestParameter.BankConfiguration.Ecommerce_ICS_IsMiGS || requestParameter.BankConfiguration.Pos_ICS_IsMiGS)
                     {
-                        var hostConfiguration = HostsDBHelper.GetHostMasterByMessageFormat((int)Common.Constants.CommunicationMessageFormat.MIGSV2);
+                        var hostConfiguration = HostsDBHelper.GetHostMasterByMessageFormat((int)Common.Constants.MessageFormat.MIGSV2);
                         if (hostConfiguration != null)
                         {
                             requestParameter.BankHostsEnabled.Add(new BankHostVM
                             {
                                 BankId = (int)requestParameter.Bank.Id,
                                 IsEnabled = true,
-                                CommunicationMessageFormatId = (int)Common.Constants.CommunicationMessageFormat.MIGSV2,
+                                CommunicationMessageFormatId = (int)Common.Constants.MessageFormat.MIGSV2,
                                 CreateDate = DateTime.Now,
                                 HostName = hostConfiguration.HostName,
                                 HostRefId = hostConfiguration.HostRefId
                             });
                         }
-                        var migsHostConfiguration = HostsDBHelper.GetHostMasterByMessageFormat((int)Common.Constants.CommunicationMessageFormat.ICSMIGSEData);
+                        var migsHostConfiguration = HostsDBHelper.GetHostMasterByMessageFormat((int)Common.Constants.MessageFormat.ICSMIGSEData);
                         if (migsHostConfiguration != null)
                         {
                             requestParameter.BankHostsEnabled.Add(new BankHostVM
                             {
                                 BankId = (int)requestParameter.Bank.Id,
                                 IsEnabled = true,
-                                CommunicationMessageFormatId = (int)Common.Constants.CommunicationMessageFormat.ICSMIGSEData,
+                                CommunicationMessageFormatId = (int)Common.Constants.MessageFormat.ICSMIGSEData,
                                 CreateDate = DateTime.Now,
                                 HostName = migsHostConfiguration.HostName,
                                 HostRefId = migsHostConfiguration.HostRefId

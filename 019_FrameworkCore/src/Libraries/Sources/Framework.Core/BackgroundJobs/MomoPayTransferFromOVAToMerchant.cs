@@ -14,6 +14,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using static Common.Constants.MOMOPayConstants;
 
 namespace Framework.Core.BackgroundJobs
 {

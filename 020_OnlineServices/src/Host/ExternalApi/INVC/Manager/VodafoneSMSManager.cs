@@ -60,7 +60,7 @@ namespace INVCHost.Manager
             {
                 bool result = false;
                 logSMSId = LogManager.LogSMS(
-                    Common.Constants.SMSAPIType.VODAFONE,
+                    global::Common.Constants.SMSAPIType.VODAFONE,
                     toMobileNumber,
                     SMS,
                     null,
@@ -84,7 +84,7 @@ namespace INVCHost.Manager
                 request.AddHeader(INVConstants.ContentType, INVConstants.ApplicationXml);
 
 
-                var messaageTemplate = string.Format(Common.Constants.AppCofigurationsConstants.VodafoneMessaageTemplate,
+                var messaageTemplate = string.Format(global::Common.Constants.AppCofigurationsConstants.VodafoneMessaageTemplate,
                     sendSmsRequest.AccountId,
                     sendSmsRequest.Password,
                     sendSmsRequest.SecureHash,
@@ -103,15 +103,15 @@ namespace INVCHost.Manager
                 if (result)
                 {
                     LogManager.LogSMS(
-                        Common.Constants.SMSAPIType.VODAFONE,
+                        global::Common.Constants.SMSAPIType.VODAFONE,
                         null, null,
                         result_1.ResultStatus,
                         logSMSId,
                         null
                         );
-                    if (result_1.ResultStatus != Common.Constants.MwServerConstants.SUCCESS)
+                    if (result_1.ResultStatus != global::Common.Constants.MwServerConstants.SUCCESS)
                     {
-                        throw new Exception(string.Format(Common.Constants.MwServerConstants.VodafoneSMSErrorFormat,
+                        throw new Exception(string.Format(global::Common.Constants.MwServerConstants.VodafoneSMSErrorFormat,
                             result_1.ResultStatus,
                             result_1.SMSStatus
                             )
@@ -125,9 +125,9 @@ namespace INVCHost.Manager
             catch (Exception ex)
             {
                 LogManager.LogSMS(
-                        Common.Constants.SMSAPIType.VODAFONE,
+                        global::Common.Constants.SMSAPIType.VODAFONE,
                         null, null,
-                        Common.Constants.SMSAPIStatus.FAILED_TO_SUBMIT.ToString(),
+                        global::Common.Constants.SMSAPIStatus.FAILED_TO_SUBMIT.ToString(),
                         logSMSId,
                         null
                         );

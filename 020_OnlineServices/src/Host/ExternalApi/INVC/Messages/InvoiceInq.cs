@@ -7,6 +7,6 @@ namespace INVCHost.Messages
         public long MerchantId { get; set; }
         public long ServiceId { get; set; }
         public long BillerId { get; set; }
-        public List<Lanlavex.Common.Model.FieldRecBase> Fields { get; set; }
+        public List<FieldRecBase> Fields { get; set; }
     }
 }

@@ -6,10 +6,7 @@ using System.Web.Mvc;
 using PayInterface.Communicators;
 using PayInterface.Messages;
 using PayInterface.Messages.Cube;
-using PayInterface.Data.Models;
 using PayInterface.Helpers;
-using SOLRANEXSecurity.Attribute;
-using SOLRANEXSecurity;
 
 namespace PayInterface.Controllers
 {

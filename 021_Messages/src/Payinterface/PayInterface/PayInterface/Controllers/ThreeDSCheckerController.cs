@@ -228,7 +228,7 @@ namespace PayInterface.Controllers
         {
             var ticketId = Guid.NewGuid().ToString();
 
-            File.AppendAllText(Server.MapPath(string.Format(LogFilePath, DateTime.Now.ToString("yyyyMMdd"))), string.Format("At: {0}, TicketId:{1}, Details: {2}{3}",
+            System.IO.File.AppendAllText(Server.MapPath(string.Format(LogFilePath, DateTime.Now.ToString("yyyyMMdd"))), string.Format("At: {0}, TicketId:{1}, Details: {2}{3}",
                     DateTime.Now, ticketId, filterContext.Exception.ToString(), Environment.NewLine));
 
             filterContext.ExceptionHandled = true;

@@ -1,4 +1,5 @@
 using Common.Message.ApprovalPipelineMessages;
+using Common.DbPropertyLayer;
 using System.Collections.Generic;
 
 namespace Portal.Areas.LogManagement.ViewModels

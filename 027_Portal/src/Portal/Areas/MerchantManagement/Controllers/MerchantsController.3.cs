@@ -29,7 +29,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 {
     [AuthorizeRoles(Roles = "Admin,BankAdmin,BankFinancial,BankMerchantsAdministrator,AccountingAdmin,Merchant,AggregatorAccountAdmin,AggregatorMerchantAdmin,BankMerchantReviewer,Bank")]
 
-    public class MerchantsController : BaseController
+    public partial class MerchantsController : BaseController
     {
 
         [HttpPost]

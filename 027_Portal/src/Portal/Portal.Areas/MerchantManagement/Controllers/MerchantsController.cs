@@ -26,7 +26,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
     [AuthorizeRoles(nameof(SystemUserType.Admin), nameof(SystemUserType.BankAdmin), nameof(SystemUserType.BankFinancial),
        nameof(SystemUserType.BankMerchantsAdministrator), nameof(SystemUserType.AccountingAdmin), nameof(SystemUserType.Merchant), nameof(SystemUserType.AggregatorAccountAdmin), nameof(SystemUserType.AggregatorMerchantAdmin)
         , nameof(SystemUserType.BankMerchantReviewer), nameof(SystemUserType.Bank))]
-    public class MerchantsController : BaseController
+    public partial class MerchantsController : BaseController
     {
         #region Fetch Functions
         [Audit(AuditingLevel = AuditingLevel.Advanced, OperationType = AuditOperationType.Search)]

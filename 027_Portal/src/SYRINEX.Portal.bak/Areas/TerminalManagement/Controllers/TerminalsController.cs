@@ -4,6 +4,7 @@ using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message;
+using TerminalMessages = Common.Message.TerminalMessages;
 using Framework.Definitions;
 using Portal.Areas.TerminalManagement.ViewModels;
 using Portal.Base;

@@ -5,6 +5,7 @@ using System.Web.Mvc;
 using Portal.Base;
 using CommunicationHelper;
 using Common.Message.MerchantMessages;
+using MerchantMessages = Common.Message.MerchantMessages;
 using Framework.Definitions;
 using Common.Message;
 using Common.DbPropertyLayer;

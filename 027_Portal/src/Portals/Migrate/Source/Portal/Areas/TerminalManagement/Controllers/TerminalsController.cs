@@ -33,7 +33,7 @@ using Framework.Definitions.Tables;
 namespace Portal.Areas.TerminalManagement.Controllers
 {
     [AuthorizeRoles("Admin", "BankAdmin", "BankMerchantsAdministrator", "Merchant", "AggregatorMerchantAdmin", "AggregatorAccountAdmin", "Bank")]
-    public class TerminalsController : BaseController
+    public partial class TerminalsController : BaseController
 
     {
          

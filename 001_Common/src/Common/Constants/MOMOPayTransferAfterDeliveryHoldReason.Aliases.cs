@@ -1,0 +1,10 @@
+namespace Common.Constants
+{
+    /// <summary>
+    /// Why a transfer after delivery is held (values of MomoPayTransferAfterDeliveryHoldReason).
+    /// </summary>
+    public enum MOMOPayTransferAfterDeliveryHoldReason
+    {
+        ReqStatusTimeOut = MomoPayTransferAfterDeliveryHoldReason.ReqStatusTimeOut
+    }
+}

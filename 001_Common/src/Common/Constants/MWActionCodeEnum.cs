@@ -1,0 +1,11 @@
+namespace Common.Constants
+{
+    /// <summary>
+    /// MWActionCode of a POS response: whether the Cube served the request (0) or failed it (1).
+    /// </summary>
+    public enum MWActionCodeEnum
+    {
+        Success = 0,
+        Failure = 1
+    }
+}

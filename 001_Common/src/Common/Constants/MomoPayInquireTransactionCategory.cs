@@ -1,0 +1,10 @@
+namespace Common.Constants
+{
+    /// <summary>
+    /// Kinds of MoMo inquiries (values of MomoPayCallBackType).
+    /// </summary>
+    public enum MomoPayInquireTransactionCategory
+    {
+        RefundBalanceToCustomers = MomoPayCallBackType.RefundBalanceToCustomers
+    }
+}

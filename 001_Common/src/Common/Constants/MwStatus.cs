@@ -1,0 +1,11 @@
+namespace Common.Constants
+{
+    /// <summary>
+    /// Result of a middleware step.
+    /// </summary>
+    public enum MwStatus
+    {
+        Success = 1,
+        Fail = 2
+    }
+}

@@ -1,0 +1,12 @@
+namespace Common.Constants
+{
+    public enum SupportChannel
+    {
+        All,
+        ECOMM,
+        MVISA,
+        NA,
+        NONE,
+        Tahweel
+    }
+}

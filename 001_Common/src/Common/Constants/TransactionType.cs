@@ -1,0 +1,34 @@
+namespace Common.Constants
+{
+    /// <summary>
+    /// Kinds of card transaction a Cube request is (compared with Transaction.TxnTypeId and an adapter's TransactionTypeId);
+    /// where a kind is a row of the transaction type lookup it has that row's id (see TransactionTypeLookup).
+    /// </summary>
+    public enum TransactionType
+    {
+        PURCHASE = 1,
+        Sale = PURCHASE,
+        REFUND = 2,
+        Refund = REFUND,
+        RefundTransaction = REFUND,
+        VOID_SALE = 3,
+        REV = 11,
+        AUTHORIZATION = 23,
+        SALE_COMPLETION_ONLINE = 24,
+        REDEM = 37,
+
+        PURCHASE_WITH_CASHBACK = 101,
+        CASH_ADVANCE = 102,
+        VOID_CASH_ADVANCE = 103,
+        VERIFICATION = 104,
+        BALANCE_ENQ = 105,
+        INITIAL_PAY = 106,
+        PREPAID_ACTIVATION = 107,
+        PREPAID_RELOAD = 108,
+        PREPAID_PARTIAL_REDEMPTION = 109,
+        PREPAID_FULL_REDEMPTION = 110,
+        PREPAID_BALANCE_ENQUIRY_REQUEST = 111,
+        FAWRY = 112,
+        DORRENO_QR = 113
+    }
+}

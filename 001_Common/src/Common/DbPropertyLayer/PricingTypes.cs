@@ -1,0 +1,6 @@
+namespace Common.DbPropertyLayer
+{
+    public enum PricingTypes
+    {
+    }
+}

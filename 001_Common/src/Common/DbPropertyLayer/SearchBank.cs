@@ -1,0 +1,7 @@
+namespace Common.DbPropertyLayer
+{
+    public class SearchBank : Bank
+    {
+        public virtual int TotalCount { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace Common.DbPropertyLayer
+{
+    public class Survey
+    {
+        public virtual DateTime CreateDate { get; set; }
+        public virtual long Id { get; set; }
+        public virtual string Title { get; set; }
+    }
+}

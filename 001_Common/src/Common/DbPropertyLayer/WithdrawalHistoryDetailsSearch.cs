@@ -1,0 +1,6 @@
+namespace Common.DbPropertyLayer
+{
+    public class WithdrawalHistoryDetailsSearch
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using Framework.Definitions.Transform;
+using System.Runtime.Serialization;
+
+namespace Common.Message.BankMessages
+{
+    [DataContract]
+    public class FetchAllBankReq : TransformRequestBase
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Framework.Definitions.Transform;
+using System.Runtime.Serialization;
+
+namespace Common.Message.BankMessages
+{
+    [DataContract]
+    public class FetchEmailTemplateReq : TransformRequestBase
+    {
+        [DataMember]
+        public long BankId { get; set; }
+    }
+}

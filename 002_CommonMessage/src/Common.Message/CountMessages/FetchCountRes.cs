@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.CountMessages
+{
+    [DataContract]
+    public class FetchCountRes : TransformResponseBase
+    {
+        [DataMember]
+        public int EntityCount { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.ExchangeRatesMessages
+{
+    [DataContract]
+    public class FetchExchangeRateRes : TransformResponseBase
+    {
+        [DataMember]
+        public ExchangeRate ExRate { get; set; }
+    }
+}

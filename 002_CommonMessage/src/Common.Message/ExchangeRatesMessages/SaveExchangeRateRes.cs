@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.ExchangeRatesMessages
+{
+    [DataContract]
+    public class SaveExchangeRateRes : TransformResponseBase
+    {
+        [DataMember]
+        public long ExRateId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.HostMessages
+{
+    [DataContract]
+    public class GetNewHostIdRes : TransformResponseBase
+    {
+        [DataMember]
+        public int HostId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.HostMessages
+{
+    [DataContract]
+    public class ValidateHostWithMerchantRes : TransformResponseBase
+    {
+        [DataMember]
+        public string isAttachedToMerchant { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using Framework.Definitions.Transform;
+using System.Runtime.Serialization;
+
+namespace Common.Message.InstallmentBinMessages
+{
+    [DataContract]
+    public class FetchInstallmentBinReq : TransformRequestBase
+    {
+        [DataMember]
+        public long Id { get; set; }
+    }
+}

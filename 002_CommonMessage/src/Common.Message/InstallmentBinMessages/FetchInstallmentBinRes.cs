@@ -1,0 +1,13 @@
+using Common.DbPropertyLayer;
+using Framework.Definitions.Transform;
+using System.Runtime.Serialization;
+
+namespace Common.Message.InstallmentBinMessages
+{
+    [DataContract]
+    public class FetchInstallmentBinRes : TransformResponseBase
+    {
+        [DataMember]
+        public InstallmentBin InstallmentBin { get; set; }
+    }
+}

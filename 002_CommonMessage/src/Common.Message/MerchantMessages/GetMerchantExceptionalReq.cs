@@ -1,0 +1,58 @@
+using System;
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.MerchantMessages
+{
+    [DataContract]
+    public class GetMerchantExceptionalReq : TransformRequestBase
+    {
+        [DataMember]
+        public long? AggregatorId { get; set; }
+
+        [DataMember]
+        public int BankId { get; set; }
+
+        [DataMember]
+        public long? BulkMerchantMasterId { get; set; }
+
+        [DataMember]
+        public int? CategoryCodeId { get; set; }
+
+        [DataMember]
+        public DateTime? CreationDateFrom { get; set; }
+
+        [DataMember]
+        public DateTime? CreationDateTo { get; set; }
+
+        [DataMember]
+        public bool IsActive { get; set; }
+
+        [DataMember]
+        public bool IsDocumentsReceived { get; set; }
+
+        [DataMember]
+        public string MerchantId { get; set; }
+
+        [DataMember]
+        public int? MerchantParentId { get; set; }
+
+        [DataMember]
+        public long MerchantRefId { get; set; }
+
+        [DataMember]
+        public int MerchantStatus { get; set; }
+
+        [DataMember]
+        public string Name { get; set; }
+
+        [DataMember]
+        public int? TerminalNodeId { get; set; }
+
+        [DataMember]
+        public DateTime? UpdatedDateFrom { get; set; }
+
+        [DataMember]
+        public DateTime? UpdatedDateTo { get; set; }
+    }
+}

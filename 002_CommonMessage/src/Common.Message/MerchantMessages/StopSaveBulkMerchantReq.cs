@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.MerchantMessages
+{
+    [DataContract]
+    public class StopSaveBulkMerchantReq : TransformRequestBase
+    {
+        [DataMember]
+        public long? BulkMerchantMasterId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.MerchantMessages
+{
+    [DataContract]
+    public class StopSaveBulkR2PRes : TransformResponseBase
+    {
+    }
+}

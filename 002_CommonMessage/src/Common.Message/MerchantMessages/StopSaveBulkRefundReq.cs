@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.MerchantMessages
+{
+    [DataContract]
+    public class StopSaveBulkRefundReq : TransformRequestBase
+    {
+        [DataMember]
+        public long BulkRefundMasterId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.SupportTicketMessages
+{
+    [DataContract]
+    public class SaveTicketMessageReq : TransformRequestBase
+    {
+        [DataMember]
+        public string MerchantRequestMessage { get; set; }
+    }
+}

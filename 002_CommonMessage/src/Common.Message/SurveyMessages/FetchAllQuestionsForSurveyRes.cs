@@ -1,0 +1,13 @@
+using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.SurveyMessages
+{
+    [DataContract]
+    public class FetchAllQuestionsForSurveyRes : TransformResponseBase
+    {
+        [DataMember]
+        public QuestionForSurvey QuestionForSurvey { get; set; }
+    }
+}

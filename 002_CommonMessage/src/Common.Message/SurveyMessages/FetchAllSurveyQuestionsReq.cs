@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.SurveyMessages
+{
+    [DataContract]
+    public class FetchAllSurveyQuestionsReq : TransformRequestBase
+    {
+        [DataMember]
+        public long SurveyId { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Message.SysPrefrencesMessages
+{
+    public class BankMode
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TerminalMessages
+{
+    [DataContract]
+    public class AssignTerminalsToTemplateRes : TransformResponseBase
+    {
+        [DataMember]
+        public string UpdatedTerminals { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Message.TerminalMessages
+{
+    public class ConfTabModel
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TerminalMessages
+{
+    [DataContract]
+    public class FetchInventorySimCardReq : TransformRequestBase
+    {
+        [DataMember]
+        public long InventoryId { get; set; }
+    }
+}

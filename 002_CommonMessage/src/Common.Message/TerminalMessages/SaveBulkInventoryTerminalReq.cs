@@ -1,0 +1,15 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TerminalMessages
+{
+    [DataContract]
+    public class SaveBulkInventoryTerminalReq : TransformRequestBase
+    {
+        [DataMember]
+        public long BankId { get; set; }
+
+        [DataMember]
+        public byte[] FileContent { get; set; }
+    }
+}

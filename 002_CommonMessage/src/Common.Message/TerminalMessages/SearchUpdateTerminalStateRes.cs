@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using System.Runtime.Serialization;
+using System.Web.Mvc;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TerminalMessages
+{
+    [DataContract]
+    public class SearchUpdateTerminalStateRes : TransformResponseBase
+    {
+        [DataMember]
+        public int NotUpdatedCount { get; set; }
+
+        [DataMember]
+        public List<SelectListItem> Terminals { get; set; }
+
+        [DataMember]
+        public int UpdatedCount { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TransactionMessages
+{
+    [DataContract]
+    public class FetchMerchantSettlementRes : TransformResponseBase
+    {
+        [DataMember]
+        public string GenerateFilePath { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Runtime.Serialization;
+using Common.Constants;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TransactionMessages
+{
+    [DataContract]
+    public class FetchTransactionReceiptRes : TransformResponseBase
+    {
+        [DataMember]
+        public int DecimalFraction { get; set; }
+
+        [DataMember]
+        public MessageFormat MessageFormat { get; set; }
+
+        [DataMember]
+        public string Receipt { get; set; }
+
+        [DataMember]
+        public int RefundButton { get; set; }
+
+        [DataMember]
+        public decimal? RemainingRefundAmount { get; set; }
+
+        [DataMember]
+        public string TransactionTypeName { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Common.Message.TransactionMessages
+{
+    public class MomoPayRefundTransactionDetailsViewModel
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TransactionMessages
+{
+    [DataContract]
+    public class SaveBulkDisputeReq : TransformRequestBase
+    {
+        [DataMember]
+        public long BulkDisputeMasterId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TransactionMessages
+{
+    [DataContract]
+    public class SearchTransferAfterDeliveryTransactionRes : TransformResponseBase
+    {
+        [DataMember]
+        public string TransferAfterDeliveryList { get; set; }
+    }
+}

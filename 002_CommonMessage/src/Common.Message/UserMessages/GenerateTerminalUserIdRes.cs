@@ -1,0 +1,12 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.UserMessages
+{
+    [DataContract]
+    public class GenerateTerminalUserIdRes : TransformResponseBase
+    {
+        [DataMember]
+        public long? GenratedId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace SOLRANEX.Adapters
+{
+    /// <summary>
+    /// Adapter of the BEE host, which the adapter factory names but whose message mapping is not part of this
+    /// program: every conversion answers NotSupportedException from the base, so a transaction routed to BEE fails cleanly.
+    /// </summary>
+    public class BEEMessagesAdapter : HTTPMessagesAdapter
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Portal.Areas.MerchantManagement.ViewModels
+{
+    public class BulkRefundUploadViewModel
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.Web.Mvc;
+using Portal.Areas.ViewModels;
+
+namespace Portal.Areas.HostManagement.ViewModels
+{
+    public class HostListViewModel : SearchViewModelBase
+    {
+        public long BankId { get; set; }
+        public List<SelectListItem> BankList { get; set; }
+        public string HostType { get; set; }
+        public string HostTypeList { get; set; }
+        public string Hosts { get; set; }
+        public string VersionList { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using System.Web.Mvc;
+using Common.DbPropertyLayer;
+
+namespace Portal.Areas.HostManagement.ViewModels
+{
+    public class HostViewModel
+    {
+        public string BINsListData { get; set; }
+        public List<SelectListItem> Banks { get; set; }
+        public Host Host { get; set; }
+        public string Versions { get; set; }
+    }
+}

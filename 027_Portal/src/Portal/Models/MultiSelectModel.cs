@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Web.Mvc;
+
+namespace Portal.Models
+{
+    public class MultiSelectModel
+    {
+        public string Description { get; set; }
+        public bool IsMultiSelect { get; set; }
+        public List<System.Web.Mvc.SelectListItem> Items { get; set; }
+        public string Label { get; set; }
+        public string Name { get; set; }
+        public int RefrenceId { get; set; }
+    }
+}

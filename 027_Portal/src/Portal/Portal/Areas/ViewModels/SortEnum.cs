@@ -1,0 +1,8 @@
+namespace Portal.Areas.ViewModels
+{
+    public enum SortEnum
+    {
+        asc,
+        desc
+    }
+}

@@ -1,0 +1,6 @@
+namespace Portal.ViewModels
+{
+    public class AdditionalDataFieldTemplate
+    {
+    }
+}

@@ -1,0 +1,1 @@
+<%@ Application Inherits="CubeServer.Global" Language="C#" %>

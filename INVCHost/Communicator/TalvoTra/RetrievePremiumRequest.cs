@@ -1,0 +1,8 @@
+namespace INVCHost.Communicator.Messages.TalvoTra
+{
+    /// <summary>The insurer's proposal (business case) premium enquiry.</summary>
+    public class RetrievePremiumRequest
+    {
+        public string CaseNo { get; set; }
+    }
+}

@@ -1,0 +1,1 @@
+<%@ Application Inherits="INVCHost.Global" Language="C#" %>

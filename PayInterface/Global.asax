@@ -1,0 +1,1 @@
+<%@ Application Inherits="PayInterface.MvcApplication" Language="C#" %>

@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace PayInterface.Messages
+{
+    [DataContract]
+    public class CheckStatusRes
+    {
+    }
+}

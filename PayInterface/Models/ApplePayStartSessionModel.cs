@@ -1,0 +1,8 @@
+namespace PayInterface.Models
+{
+    public class ApplePayStartSessionModel
+    {
+        public string MID { get; set; }
+        public string TID { get; set; }
+    }
+}

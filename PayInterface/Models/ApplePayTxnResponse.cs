@@ -1,0 +1,7 @@
+namespace PayInterface.Models
+{
+    public class ApplePayTxnResponse
+    {
+        public ReceiptModel receiptModel { get; set; }
+    }
+}

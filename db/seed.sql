@@ -1,0 +1,1 @@
+-- The least a fresh SOLRANEX needs: lookups, configuration parameters, one admin user (added as their jobs come).
