@@ -1,14 +1,22 @@
 #!/usr/bin/env bash
-# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied and the SQL Server stand-in.
-# Ports come from settings.env. Installs PostgreSQL from Debian when it is missing.
+# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, and the web apps
+# (CubeServer, and as they come PayInterface, INVCHost, Portal) under fastcgi-mono-server4 behind nginx.
+# Ports come from settings.env. Installs PostgreSQL, Mono's FastCGI server and nginx from Debian when missing.
+# `bash start.sh db` brings up only PostgreSQL and the stand-in (what the tests need).
 set -euo pipefail
 cd "$(dirname "$0")"
 source settings.env
 
-if ! command -v pg_ctlcluster >/dev/null 2>&1; then
+need=""
+command -v pg_ctlcluster >/dev/null 2>&1 || need="$need postgresql"
+if [ "${1:-}" != db ]; then
+  command -v fastcgi-mono-server4 >/dev/null 2>&1 || need="$need mono-fastcgi-server4"
+  command -v nginx >/dev/null 2>&1 || need="$need nginx-light"
+fi
+if [ -n "$need" ]; then
   export DEBIAN_FRONTEND=noninteractive
   apt-get update -qq
-  apt-get install -y -qq postgresql >/dev/null
+  apt-get install -y -qq $need >/dev/null
 fi
 
 # PostgreSQL: the Debian cluster on PG_PORT, with the product's role and database.
@@ -39,3 +47,50 @@ if ! (exec 3<>"/dev/tcp/127.0.0.1/$STANDIN_PORT") 2>/dev/null; then
   for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$STANDIN_PORT") 2>/dev/null && break; sleep 0.2; done
 fi
 echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT"
+[ "${1:-}" = db ] && exit 0
+
+# The web apps.
+dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly >/dev/null
+mkdir -p "$RUN_DIR"
+servers=""
+serve() { # app folder, HTTP port, FastCGI port
+  local app=$1 port=$2 fcgi=$3
+  [ -f "$app/bin/$app.dll" ] || return 0
+  pkill -f "fastcgi-mono-server4.*tcp:127.0.0.1:$fcgi" || true
+  (cd "$app" && nohup fastcgi-mono-server4 "/applications=/:$PWD/" "/socket=tcp:127.0.0.1:$fcgi" \
+    > "$RUN_DIR/$app.log" 2>&1 &)
+  servers="$servers
+  server {
+    listen 127.0.0.1:$port;
+    root $PWD/$app;
+    location / {
+      fastcgi_pass 127.0.0.1:$fcgi;
+      include /etc/nginx/fastcgi_params;
+      fastcgi_param PATH_INFO \"\";
+      fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
+    }
+  }"
+  echo "$app on http://127.0.0.1:$port"
+}
+serve CubeServer "$CUBE_PORT" "$CUBE_FCGI_PORT"
+serve PayInterface "$PAY_PORT" "$PAY_FCGI_PORT"
+serve INVCHost "$INVC_PORT" "$INVC_FCGI_PORT"
+serve Portal "$PORTAL_PORT" "$PORTAL_FCGI_PORT"
+cat > "$RUN_DIR/nginx.conf" <<NGINX
+worker_processes 1;
+pid $RUN_DIR/nginx.pid;
+error_log $RUN_DIR/nginx-error.log;
+events { worker_connections 256; }
+http {
+  access_log $RUN_DIR/nginx-access.log;
+  client_body_temp_path $RUN_DIR/body; fastcgi_temp_path $RUN_DIR/fastcgi;
+  proxy_temp_path $RUN_DIR/proxy; uwsgi_temp_path $RUN_DIR/uwsgi; scgi_temp_path $RUN_DIR/scgi;
+  include /etc/nginx/mime.types;
+  $servers
+}
+NGINX
+if [ -f "$RUN_DIR/nginx.pid" ] && kill -0 "$(cat "$RUN_DIR/nginx.pid")" 2>/dev/null; then
+  nginx -c "$RUN_DIR/nginx.conf" -s reload </dev/null >/dev/null 2>&1
+else
+  nginx -c "$RUN_DIR/nginx.conf" </dev/null >/dev/null 2>&1
+fi

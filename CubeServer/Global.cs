@@ -11,6 +11,7 @@ namespace CubeServer
     /// <summary>
     /// Starts the middleware: the Cube server's caches and hosts, Hangfire's background jobs on in-memory storage,
     /// the bulk workers and the MoMo callback poller.
+    /// MonoTransactionScope lets the TransactionScope blocks of the operations end cleanly on Mono.
     /// </summary>
     public class Global : HttpApplication
     {
@@ -18,7 +19,9 @@ namespace CubeServer
 
         protected void Application_Start(object sender, EventArgs e)
         {
+            SOLRANEX.Data.MonoTransactionScope.Enable();
             MWServer.Instance.InitMWServer(HostingEnvironment.ApplicationPhysicalPath);
+            MoMoPayCallBackManager.Start();
             GlobalConfiguration.Configuration.UseInMemoryStorage();
             backgroundJobServer = new BackgroundJobServer();
             BulkWorkerProcess.Init();

@@ -7,6 +7,7 @@ CREATE TABLE Bank (
     Name          varchar(200) NOT NULL,
     Logo          bytea,
     MonoLogo      bytea,
+    IsActive      boolean NOT NULL DEFAULT true,
     InsertionDate timestamp DEFAULT now(),
     UpdateDate    timestamp
 );
@@ -29,3 +30,325 @@ CREATE TABLE ConfParameter (
     Description text
 );
 CREATE UNIQUE INDEX ConfParameter_Key ON ConfParameter (coalesce(BankId, 0), ParamKey);
+
+CREATE TABLE Terminal (
+    NodeId                  serial PRIMARY KEY,
+    TerminalId              numeric(18, 0) NOT NULL UNIQUE,
+    Name                    varchar(200),
+    BankId                  bigint REFERENCES Bank (Id),
+    TerminalTypeId          int,
+    TerminalTemplateId      int,
+    ConfigurationProfile_Id int,
+    ApplicationVersionId    bigint,
+    IsUpdated               boolean NOT NULL DEFAULT false,
+    LastUpdate              timestamp,
+    IsUpdateNow             boolean,
+    UpdateStartDate         timestamp,
+    UpdateTimeFrom          time,
+    UpdateTimeTo            time,
+    Status                  int NOT NULL DEFAULT 0,
+    TerminalEmail           varchar(200),
+    WalletAccountId         bigint,
+    DeployDate              timestamp,
+    WT_Domain               varchar(500),
+    WT_PublicKey            text,
+    WT_HostRefId            int,
+    IsDeleted               boolean NOT NULL DEFAULT false,
+    DigQRNodeId             int,
+    IsCard                  boolean NOT NULL DEFAULT false,
+    IsTahweel               boolean NOT NULL DEFAULT false,
+    IsMVisa                 boolean NOT NULL DEFAULT false,
+    IsPayOnDelivery         boolean NOT NULL DEFAULT false,
+    mVisaAccountId          bigint,
+    SuspendmVisa            boolean NOT NULL DEFAULT false,
+    SuspendTahweel          boolean NOT NULL DEFAULT false,
+    AcquirerTerminalId      varchar(50),
+    Token                   varchar(500),
+    SID                     varchar(200),
+    AllowRefund             boolean NOT NULL DEFAULT false,
+    Lang                    varchar(10),
+    Lat                     double precision,
+    IsDefaultTerminal       boolean NOT NULL DEFAULT false,
+    BulkTerminalMasterId    bigint,
+    YallaPay                boolean NOT NULL DEFAULT false,
+    TerminalGroup           int,
+    EnableMoto              boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE CommunicationLog (
+    Id               bigserial PRIMARY KEY,
+    TransactionLogId bigint,
+    MessageTypeId    int,
+    MessageFormatId  int,
+    BatchId          int,
+    InsertionDate    timestamp DEFAULT now(),
+    LastUpdateDate   timestamp,
+    RequestDateTime  varchar(50),
+    ServiceName      varchar(200),
+    MerchantRefId    int,
+    TerminalNodeId   int,
+    FileIndex        int,
+    FilePrefix       varchar(100)
+);
+CREATE INDEX CommunicationLog_Replay ON CommunicationLog (TerminalNodeId, RequestDateTime);
+
+-- The invoice cloud's payment orders (DAL.InvoiceOrder, read and written by Entity Framework as InvoiceOrders).
+CREATE TABLE InvoiceOrders (
+    Id                   serial PRIMARY KEY,
+    TerminalId           bigint,
+    MerchantId           numeric(18, 0),
+    BillerRefNumber      varchar(200),
+    Amount               numeric(18, 2) NOT NULL,
+    Currency             int NOT NULL,
+    ExpiryDateTime       timestamp,
+    PaymentMethod        int NOT NULL,
+    NotificationMethod   int NOT NULL,
+    NotificationValue    varchar(200),
+    OrderKey             varchar(100),
+    PaymentRefNumber     varchar(100),
+    OpenedOn             timestamp,
+    TerminalPublicKey    text,
+    PayerName            varchar(200),
+    RedirectUrl          varchar(1000),
+    PaidDate             timestamp,
+    MerchantName         varchar(200),
+    PaySkyTxnSource      varchar(50),
+    OrderStatus          int NOT NULL,
+    TenantId             int,
+    IsDeleted            boolean NOT NULL DEFAULT false,
+    DeleterUserId        bigint,
+    DeletionTime         timestamp,
+    LastModificationTime timestamp,
+    LastModifierUserId   bigint,
+    CreationTime         timestamp NOT NULL DEFAULT now(),
+    CreatorUserId        bigint,
+    NumberOfPayment      int NOT NULL DEFAULT 0,
+    MaxNumberOfPayment   int NOT NULL DEFAULT 0,
+    PreferredDate        timestamp NOT NULL DEFAULT now(),
+    PayerAddress         varchar(500),
+    Notes                text,
+    Description          text,
+    YallaCode            varchar(50)
+);
+CREATE INDEX InvoiceOrders_Merchant ON InvoiceOrders (MerchantId);
+
+-- Users: profiles, membership accounts (hashed passwords), roles, sign-in trials and verification codes.
+CREATE TABLE UserProfile (
+    UserId              serial PRIMARY KEY,
+    UserName            varchar(100) NOT NULL,
+    FullName            varchar(200),
+    Email               varchar(200),
+    Phone               varchar(50),
+    LastActivityDate    timestamp,
+    IsOnline            boolean,
+    IsDeleted           boolean NOT NULL DEFAULT false,
+    BankId              bigint REFERENCES Bank (Id),
+    TerminalNodeId      int,
+    Status              int NOT NULL DEFAULT 0,
+    UserType            varchar(100),
+    MerchantBranchId    bigint,
+    MerchantRefId       int,
+    NotificationMethod  int,
+    ForceChangePassword boolean,
+    ExpirationDate      timestamp,
+    FBToken             text,
+    CurrentSessionId    varchar(100),
+    Lang                varchar(10),
+    CreatedByUserId     int
+);
+CREATE UNIQUE INDEX UserProfile_UserName ON UserProfile (lower(UserName));
+
+CREATE TABLE webpages_Membership (
+    UserId                                  int PRIMARY KEY REFERENCES UserProfile (UserId),
+    CreateDate                              timestamp,
+    ConfirmationToken                       varchar(128),
+    IsConfirmed                             boolean DEFAULT false,
+    LastPasswordFailureDate                 timestamp,
+    PasswordFailuresSinceLastSuccess        int NOT NULL DEFAULT 0,
+    Password                                varchar(128) NOT NULL,
+    PasswordChangedDate                     timestamp,
+    PasswordSalt                            varchar(128) NOT NULL DEFAULT '',
+    PasswordVerificationToken               varchar(128),
+    PasswordVerificationTokenExpirationDate timestamp
+);
+
+CREATE TABLE webpages_Roles (
+    RoleId   int PRIMARY KEY,
+    RoleName varchar(256) NOT NULL UNIQUE
+);
+
+CREATE TABLE webpages_UsersInRoles (
+    UserId int NOT NULL REFERENCES UserProfile (UserId),
+    RoleId int NOT NULL REFERENCES webpages_Roles (RoleId),
+    PRIMARY KEY (UserId, RoleId)
+);
+
+CREATE TABLE LoginTrialsDetails (
+    Id        bigserial PRIMARY KEY,
+    UserId    bigint NOT NULL,
+    DateTime  timestamp NOT NULL DEFAULT now(),
+    IpAddress varchar(100),
+    Notes     text
+);
+CREATE INDEX LoginTrialsDetails_User ON LoginTrialsDetails (UserId, DateTime);
+
+CREATE TABLE LoginVerification (
+    Id              bigserial PRIMARY KEY,
+    UserId          int NOT NULL,
+    Message         text,
+    VerifactionCode varchar(20) NOT NULL,
+    Date            timestamp,
+    Time            interval,
+    ExpiryTime      timestamp NOT NULL
+);
+
+-- Banks: their configuration, hosts, on-us BINs, data transfer files and fees.
+CREATE TABLE BankConfiguration (
+    Id                        bigserial PRIMARY KEY,
+    BankId                    bigint NOT NULL UNIQUE REFERENCES Bank (Id),
+    POS_HostOrder             varchar(500),
+    Ecommerce_HostOrder       varchar(500),
+    mVisaBin                  varchar(8),
+    EncryptTo                 varchar(200),
+    DomainNames               text,
+    USSD                      varchar(50),
+    LightBoxLogo              text,
+    LightBoxTopBarColor       varchar(20),
+    LightBoxButtonPayColor    varchar(20),
+    PartnerMerchantName       varchar(200),
+    NPSPOSAcquirerCode        varchar(50),
+    NPSECommerceAcquirerCode  varchar(50),
+    NPGECommerceAcquirerCode  varchar(50),
+    IsEcommerce               boolean NOT NULL DEFAULT false,
+    IsPos                     boolean NOT NULL DEFAULT false,
+    IsEcommerce_ICS           boolean NOT NULL DEFAULT false,
+    IsPos_ICS                 boolean NOT NULL DEFAULT false,
+    Ecommerce_ICS_IsMiGS      boolean NOT NULL DEFAULT false,
+    Pos_ICS_IsMiGS            boolean NOT NULL DEFAULT false,
+    IsEcommerce_NPS           boolean NOT NULL DEFAULT false,
+    IsPos_NPS                 boolean NOT NULL DEFAULT false,
+    IsEcommerce_DRAVOLIN      boolean NOT NULL DEFAULT false,
+    IsDigQR                   boolean NOT NULL DEFAULT false,
+    DigQR_IsmVisa             boolean NOT NULL DEFAULT false,
+    DigQR_IsTahweel           boolean NOT NULL DEFAULT false,
+    DigQR_IsMasterPath        boolean NOT NULL DEFAULT false,
+    IsMerchantApp             boolean NOT NULL DEFAULT false,
+    IsApplePay                boolean NOT NULL DEFAULT false,
+    ISBinOnus                 boolean NOT NULL DEFAULT false,
+    VPOSEnabled               boolean NOT NULL DEFAULT false,
+    IsMobileSDK               boolean NOT NULL DEFAULT false,
+    DomesticRoute             boolean NOT NULL DEFAULT false,
+    YallaPay                  boolean NOT NULL DEFAULT false,
+    IsPayShield               boolean NOT NULL DEFAULT false,
+    IsDisputeEnabled          boolean NOT NULL DEFAULT false,
+    IsBenefit                 boolean NOT NULL DEFAULT false,
+    EnableMomoQRGenerator     boolean NOT NULL DEFAULT false,
+    HostRefIdForNotification  int,
+    HostRefIdForPoints        int
+);
+
+CREATE TABLE Host (
+    HostId                          bigserial PRIMARY KEY,
+    HostRefId                       int NOT NULL UNIQUE,
+    HostName                        varchar(200) NOT NULL,
+    BankId                          bigint REFERENCES Bank (Id),
+    CommunicationMessageFormatId    int,
+    CommunicationMessageFormatName  varchar(100),
+    CommuncationMessageTypeId       int,
+    ServerIP                        varchar(200),
+    ServerPort                      int NOT NULL DEFAULT 0,
+    IsSSLEnabled                    boolean NOT NULL DEFAULT false,
+    IsEnabled                       boolean NOT NULL DEFAULT true,
+    IsMiGSEnabled                   boolean NOT NULL DEFAULT false,
+    ManualCheckStatus               boolean NOT NULL DEFAULT false,
+    MomoPaySMSVersion               int NOT NULL DEFAULT 0,
+    MoMoPayTargetEnvironment        varchar(100),
+    CorrelationId                   varchar(100),
+    MessageLengthHeaderSize         int,
+    ConnectionTimeout               int,
+    ReadTimeout                     int,
+    WriteTimeout                    int,
+    APIUserId                       varchar(200),
+    APIUserPassword                 varchar(500),
+    ClientId                        varchar(200),
+    ClientSecret                    varchar(500),
+    CountryCode                     varchar(10),
+    SubscriptionKey                 varchar(500)
+);
+
+CREATE TABLE BankHost (
+    Id         bigserial PRIMARY KEY,
+    BankId     bigint NOT NULL REFERENCES Bank (Id),
+    HostRefId  int NOT NULL,
+    IsEnabled  boolean NOT NULL DEFAULT true,
+    CreateDate timestamp DEFAULT now()
+);
+
+CREATE TABLE BankOnusBin (
+    Id            bigserial PRIMARY KEY,
+    BankId        bigint NOT NULL REFERENCES Bank (Id),
+    Bin           int NOT NULL,
+    IsDeleted     boolean NOT NULL DEFAULT false,
+    InsertionDate timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE DataTransferFile (
+    Id                         serial PRIMARY KEY,
+    BankId                     bigint NOT NULL UNIQUE REFERENCES Bank (Id),
+    AutoGeneratedEnabled       boolean NOT NULL DEFAULT false,
+    SftpUserName               varchar(200),
+    SftpPassword               text,
+    SftpUrl                    varchar(500),
+    PortNumber                 int,
+    BankCutOffDateTime         timestamp,
+    FilePath                   varchar(500),
+    SettlementType             int,
+    SVAFilePath                varchar(500),
+    DTFCutOffDateTime          timestamp,
+    DTFFilePath                varchar(500),
+    ClearingFileCutOffDateTime timestamp,
+    ClearingFilePath           varchar(500),
+    FraudReportFilePath        varchar(500)
+);
+
+CREATE TABLE Fees (
+    Id         bigserial PRIMARY KEY,
+    Type       int NOT NULL,
+    TypeValue  int NOT NULL,
+    Percentage numeric(18, 6),
+    PercentMax numeric(18, 6),
+    FlatFee    numeric(18, 6),
+    PercentMin numeric(18, 6),
+    BankId     bigint REFERENCES Bank (Id),
+    IsSystem   boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE TahweelScheme (
+    Id                bigserial PRIMARY KEY,
+    CubeBankId        bigint NOT NULL REFERENCES Bank (Id),
+    SchemeClientId    varchar(200),
+    TahweelBankId     varchar(200),
+    TahweelSchemeId   varchar(200),
+    TahweelSchemeName varchar(200),
+    ZMKKey            varchar(200)
+);
+
+-- Logs: the database part of the exception and system event logs (their text goes to files under PathToSaveLogs).
+CREATE TABLE ExceptionLog (
+    Id                 bigserial PRIMARY KEY,
+    Data               text,
+    CommunicationLogId bigint,
+    DateTime           timestamp NOT NULL DEFAULT now(),
+    FileIndex          int,
+    FilePrefix         varchar(100)
+);
+
+CREATE TABLE SystemEventLog (
+    ID               serial PRIMARY KEY,
+    DateTime         timestamp,
+    EventData        text,
+    EventType        int NOT NULL,
+    ParentEventLogId int,
+    EventSubType     int,
+    FileIndex        int
+);

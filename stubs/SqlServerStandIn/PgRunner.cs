@@ -140,6 +140,9 @@ public static class SqlRewriter
         sql = Regex.Replace(sql, @"\[dbo\]\.|\bdbo\.", "", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\[([^\]]+)\]", m => "\"" + m.Groups[1].Value.ToLowerInvariant() + "\"");
         sql = Regex.Replace(sql, @"\bN'", "'");
+        // T-SQL COUNT is int (PostgreSQL's is bigint), COUNT_BIG is bigint
+        sql = Regex.Replace(sql, @"\bCOUNT\s*\(([^()]*)\)(?!\s*OVER\b)", "CAST(COUNT($1) AS int)", RegexOptions.IgnoreCase);
+        sql = Regex.Replace(sql, @"\bCOUNT_BIG\s*\(", "COUNT(", RegexOptions.IgnoreCase);
         var top = Regex.Match(sql, @"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
         if (top.Success)
             sql = "SELECT " + sql.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[1].Value;

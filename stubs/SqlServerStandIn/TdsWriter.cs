@@ -72,9 +72,10 @@ public sealed class TdsWriter
         t.BVarChar("SOLRANEX"); t.BVarChar(""); t.Int32(1);
     });
 
-    public void Done(byte token, ushort status, long count, ResultSet result)
+    // command: SqlClient adds the count to the rows affected only when it is not 0xC1 (SELECT).
+    public void Done(byte token, ushort status, long count, ResultSet result, ushort command = 0xC1)
     {
-        Byte(token); UInt16(status); UInt16(0xC1); Int64(count);
+        Byte(token); UInt16(status); UInt16(command); Int64(count);
     }
 
     public void ReturnStatus(int value) { Byte(0x79); Int32(value); }
@@ -98,7 +99,8 @@ public sealed class TdsWriter
             }
         }
         var count = result.Columns.Count > 0 ? result.Rows.Count : result.RecordsAffected;
-        Done(doneToken, 0x11, count, result);
+        // a procedure's rows and a statement's changes are rows affected; a batch query's rows are not
+        Done(doneToken, 0x11, count, result, batch && result.Columns.Count > 0 ? (ushort)0xC1 : (ushort)0xC5);
     }
 
     public void ReturnValue(ushort ordinal, RpcParameter p, object value)

@@ -30,7 +30,7 @@ namespace SOLRANEX.Adapters
 
             DateTime requestDate = transaction.OrgTranDate.HasValue ? transaction.OrgTranDate.Value : DateTime.Now;
             var date = requestDate.ToString("MMddHHmmss");
-            var time = requestDate.ToString("yyMMddhhmmss");
+            var time = requestDate.ToString("yyMMddHHmmss");
 
             if (!String.IsNullOrWhiteSpace(transaction.SystemTraceNr) && transaction.SystemTraceNr.Length != 6)
             {

@@ -99,5 +99,9 @@ namespace Common.Constants
         public const string PayMobServiceUrl = "PayMobServiceUrl";
         public const string PayMobApiKey = "PayMobApiKey";
         public const string AutoBatch = "AutoBatch";
+        public const string UsersLoginTrialForLastMinutes = "UsersLoginTrialForLastMinutes";
+        public const string UsersMaxLoginTrials = "UsersMaxLoginTrials";
+        public const string EnableLoginOtp = "EnableLoginOtp";
+        public const string LoginOtpExpiryMinutes = "LoginOtpExpiryMinutes";
     }
 }

@@ -47,7 +47,7 @@ namespace Common.Constants
         public const string InvalidRequest = "Invalid request";
         public const string InvalidTerminal = "Invalid terminal";
         public const string InvalidTerminalChannel = "Invalid terminal channel";
-        public const string InvalidUpdateSystemMode = "Invalid update system mode";
+        public const string InvalidUpdateSystemMode = "Invalid update system mode: {0}";
         public const string InvoiceId = "InvoiceId";
         public const string IssuerInoperative = "Issuer or switch inoperative";
         public const string ManualEntryMode = "012";

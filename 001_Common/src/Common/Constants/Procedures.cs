@@ -612,5 +612,8 @@ namespace Common.Constants
         public const string solranex_UserProfileSelectByTerminalNodeId = "solranex_UserProfileSelectByTerminalNodeId";
         public const string solranex_UserProfileSelectByUserName = "solranex_UserProfileSelectByUserName";
         public const string solranex_UserProfileUpdate = "solranex_UserProfileUpdate";
+        public const string solranex_WebPagesMembershipInsert = "solranex_WebPagesMembershipInsert";
+        public const string solranex_WebPagesMembershipSelectByUserName = "solranex_WebPagesMembershipSelectByUserName";
+        public const string solranex_WebPagesMembershipUpdate = "solranex_WebPagesMembershipUpdate";
     }
 }

@@ -8,10 +8,10 @@ namespace Common.Message.AuditLogMessagess
     public class FetchAuditLogReq : TransformRequestBase
     {
         [DataMember]
-        public string AuditLogId { get; set; }
+        public int AuditLogId { get; set; }
 
         [DataMember]
-        public long? AuditSessionId { get; set; }
+        public string AuditSessionId { get; set; }
 
         [DataMember]
         public DateTime? MaxActionDate { get; set; }

@@ -38,7 +38,7 @@ namespace Common.Message.AuditLogMessagess
         public string RequestFromUserType { get; set; }
 
         [DataMember]
-        public string SessionAuditId { get; set; }
+        public int SessionAuditId { get; set; }
 
         [DataMember]
         public DateTime? StartDate { get; set; }

@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Common.DbPropertyLayer;
+using Framework.Definitions;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.CountMessages
@@ -11,7 +11,7 @@ namespace Common.Message.CountMessages
         public long BankId { get; set; }
 
         [DataMember]
-        public Terminal Entity { get; set; }
+        public CountEntities Entity { get; set; }
 
         [DataMember]
         public int TerminalTypeId { get; set; }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
@@ -11,6 +12,6 @@ namespace Common.Message.HostMessages
         public Host Host { get; set; }
 
         [DataMember]
-        public string HostBINsList { get; set; }
+        public List<HostBINs> HostBINsList { get; set; }
     }
 }

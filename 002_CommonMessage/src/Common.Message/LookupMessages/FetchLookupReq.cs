@@ -1,6 +1,5 @@
-using System.Collections.Generic;
 using System.Runtime.Serialization;
-using Common.DbPropertyLayer;
+using Framework.Definitions;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.LookupMessages
@@ -9,7 +8,7 @@ namespace Common.Message.LookupMessages
     public class FetchLookupReq : TransformRequestBase
     {
         [DataMember]
-        public long BankId { get; set; }
+        public long? BankId { get; set; }
 
         [DataMember]
         public long CountryId { get; set; }
@@ -18,10 +17,10 @@ namespace Common.Message.LookupMessages
         public bool? Enabled { get; set; }
 
         [DataMember]
-        public List<SearchBank> Entity { get; set; }
+        public LookupEntities Entity { get; set; }
 
         [DataMember]
-        public string EntityWithSearch { get; set; }
+        public LookupEntitiesWithSearch EntityWithSearch { get; set; }
 
         [DataMember]
         public int GovernorateId { get; set; }
@@ -30,10 +29,10 @@ namespace Common.Message.LookupMessages
         public bool? IncludeInConfig { get; set; }
 
         [DataMember]
-        public bool IsAggregator { get; set; }
+        public bool? IsAggregator { get; set; }
 
         [DataMember]
-        public bool IsPayOnDelivery { get; set; }
+        public bool? IsPayOnDelivery { get; set; }
 
         [DataMember]
         public bool? IsSuspend { get; set; }
@@ -42,7 +41,7 @@ namespace Common.Message.LookupMessages
         public long? MerchantBranchId { get; set; }
 
         [DataMember]
-        public long MerchantRefId { get; set; }
+        public int? MerchantRefId { get; set; }
 
         [DataMember]
         public long? Parent1Id { get; set; }
@@ -54,7 +53,7 @@ namespace Common.Message.LookupMessages
         public string SearchTxt { get; set; }
 
         [DataMember]
-        public int SupportChannel { get; set; }
+        public int? SupportChannel { get; set; }
 
         [DataMember]
         public int? TerminalTypeId { get; set; }

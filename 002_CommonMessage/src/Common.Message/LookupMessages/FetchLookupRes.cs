@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.LookupMessages
@@ -7,6 +9,6 @@ namespace Common.Message.LookupMessages
     public class FetchLookupRes : TransformResponseBase
     {
         [DataMember]
-        public string Lookup { get; set; }
+        public List<Lookup> Lookup { get; set; }
     }
 }

@@ -7,7 +7,7 @@ namespace Common.Message.MerchantMessages
     public class FetchAllMerchantReq : TransformRequestBase
     {
         [DataMember]
-        public string BankId { get; set; }
+        public long BankId { get; set; }
 
         [DataMember]
         public bool? IsForDeploy { get; set; }

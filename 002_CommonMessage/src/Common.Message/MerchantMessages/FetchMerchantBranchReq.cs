@@ -20,6 +20,6 @@ namespace Common.Message.MerchantMessages
         public string MerchantBranchName { get; set; }
 
         [DataMember]
-        public string MerchantRefId { get; set; }
+        public long MerchantRefId { get; set; }
     }
 }

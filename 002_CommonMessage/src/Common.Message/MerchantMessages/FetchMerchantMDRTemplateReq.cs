@@ -7,7 +7,7 @@ namespace Common.Message.MerchantMessages
     public class FetchMerchantMDRTemplateReq : TransformRequestBase
     {
         [DataMember]
-        public long BankMDRTemplateId { get; set; }
+        public long? BankMDRTemplateId { get; set; }
 
         [DataMember]
         public long? MerchantSettlementId { get; set; }

@@ -10,6 +10,9 @@ namespace Common.Message.MerchantMessages
         public bool AggregatorServices { get; set; }
 
         [DataMember]
+        public long BankId { get; set; }
+
+        [DataMember]
         public bool? IncludeDeleted { get; set; }
 
         [DataMember]

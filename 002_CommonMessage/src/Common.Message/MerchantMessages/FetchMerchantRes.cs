@@ -18,19 +18,28 @@ namespace Common.Message.MerchantMessages
         public bool IsBankDomesticRoute { get; set; }
 
         [DataMember]
+        public bool? IsBankMDRExp { get; set; }
+
+        [DataMember]
+        public bool IsBankYallaPay { get; set; }
+
+        [DataMember]
         public bool IsLockForPipelineApproval { get; set; }
 
         [DataMember]
         public decimal? MaxBalanceLimit { get; set; }
 
         [DataMember]
-        public string Merchant { get; set; }
+        public Merchant Merchant { get; set; }
 
         [DataMember]
         public AggregatorAccount MerchantAggregatorAccount { get; set; }
 
         [DataMember]
         public BenefitAccount MerchantBenefitAccount { get; set; }
+
+        [DataMember]
+        public List<CyberSourceAccountVM> MerchantCyberSourceAccount { get; set; }
 
         [DataMember]
         public List<MerchantDocuments> MerchantDocuments { get; set; }
@@ -42,7 +51,13 @@ namespace Common.Message.MerchantMessages
         public List<MerchantMDR> MerchantMDRListData { get; set; }
 
         [DataMember]
+        public List<MPGSAccountVM> MerchantMPGSAccount { get; set; }
+
+        [DataMember]
         public MasterVisaAccount MerchantMasterPathAccount { get; set; }
+
+        [DataMember]
+        public List<MiGSAccountVM> MerchantMiGSAccount { get; set; }
 
         [DataMember]
         public MerchantSettlement MerchantSettlementAccount { get; set; }
@@ -64,6 +79,9 @@ namespace Common.Message.MerchantMessages
 
         [DataMember]
         public string QRLinkURL { get; set; }
+
+        [DataMember]
+        public string[] SubMerchantIds { get; set; }
 
         [DataMember]
         public TokenizationAccount TokenizationAccount { get; set; }

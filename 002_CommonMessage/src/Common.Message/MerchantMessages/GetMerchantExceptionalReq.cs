@@ -32,13 +32,13 @@ namespace Common.Message.MerchantMessages
         public bool IsDocumentsReceived { get; set; }
 
         [DataMember]
-        public string MerchantId { get; set; }
+        public decimal MerchantId { get; set; }
 
         [DataMember]
         public int? MerchantParentId { get; set; }
 
         [DataMember]
-        public long MerchantRefId { get; set; }
+        public int? MerchantRefId { get; set; }
 
         [DataMember]
         public int MerchantStatus { get; set; }

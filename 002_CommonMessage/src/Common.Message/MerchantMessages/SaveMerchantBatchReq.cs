@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.MerchantMessages
@@ -7,6 +8,6 @@ namespace Common.Message.MerchantMessages
     public class SaveMerchantBatchReq : TransformRequestBase
     {
         [DataMember]
-        public string MerchantBatch { get; set; }
+        public TerminalMerchantBatch MerchantBatch { get; set; }
     }
 }

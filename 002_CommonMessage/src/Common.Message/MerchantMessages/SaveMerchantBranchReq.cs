@@ -8,13 +8,13 @@ namespace Common.Message.MerchantMessages
     public class SaveMerchantBranchReq : TransformRequestBase
     {
         [DataMember]
-        public SearchMerchantBranch MerchantBranch { get; set; }
+        public MerchantBranch MerchantBranch { get; set; }
 
         [DataMember]
         public string MerchantBranchFullName { get; set; }
 
         [DataMember]
-        public int MerchantBranchNotificationMethod { get; set; }
+        public int? MerchantBranchNotificationMethod { get; set; }
 
         [DataMember]
         public string MerchantBranchUserEmail { get; set; }

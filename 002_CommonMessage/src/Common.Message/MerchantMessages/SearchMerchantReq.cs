@@ -29,7 +29,7 @@ namespace Common.Message.MerchantMessages
         public DateTime? CreationDateTo { get; set; }
 
         [DataMember]
-        public bool CyberSourceMID { get; set; }
+        public string CyberSourceMID { get; set; }
 
         [DataMember]
         public bool IsActive { get; set; }
@@ -41,7 +41,7 @@ namespace Common.Message.MerchantMessages
         public bool IsDocumentsReceived { get; set; }
 
         [DataMember]
-        public string MerchantId { get; set; }
+        public decimal MerchantId { get; set; }
 
         [DataMember]
         public int? MerchantParentId { get; set; }
@@ -53,7 +53,7 @@ namespace Common.Message.MerchantMessages
         public string Name { get; set; }
 
         [DataMember]
-        public bool NationalId { get; set; }
+        public string NationalId { get; set; }
 
         [DataMember]
         public int? TerminalNodeId { get; set; }

@@ -8,6 +8,6 @@ namespace Common.Message.SupportTicketMessages
     public class SaveSupportTicketReq : TransformRequestBase
     {
         [DataMember]
-        public SearchSupportTicket MerchantRequest { get; set; }
+        public MerchantRequest MerchantRequest { get; set; }
     }
 }

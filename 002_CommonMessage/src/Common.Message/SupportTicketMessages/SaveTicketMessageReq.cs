@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.SupportTicketMessages
@@ -7,6 +8,6 @@ namespace Common.Message.SupportTicketMessages
     public class SaveTicketMessageReq : TransformRequestBase
     {
         [DataMember]
-        public string MerchantRequestMessage { get; set; }
+        public MerchantRequestMessage MerchantRequestMessage { get; set; }
     }
 }

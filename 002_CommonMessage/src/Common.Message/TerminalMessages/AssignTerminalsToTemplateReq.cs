@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Framework.Definitions.Transform;
 
@@ -8,7 +9,7 @@ namespace Common.Message.TerminalMessages
     public class AssignTerminalsToTemplateReq : TransformRequestBase
     {
         [DataMember]
-        public string AssignedTerminals { get; set; }
+        public List<int> AssignedTerminals { get; set; }
 
         [DataMember]
         public string IPAddress { get; set; }
@@ -23,10 +24,10 @@ namespace Common.Message.TerminalMessages
         public long TemplateId { get; set; }
 
         [DataMember]
-        public DateTime TimeFrom { get; set; }
+        public DateTime? TimeFrom { get; set; }
 
         [DataMember]
-        public DateTime TimeTo { get; set; }
+        public DateTime? TimeTo { get; set; }
 
         [DataMember]
         public DateTime? UpdateStartDate { get; set; }

@@ -7,7 +7,7 @@ namespace Common.Message.TerminalMessages
     public class BuildConfigurationProfileReq : TransformRequestBase
     {
         [DataMember]
-        public long BankId { get; set; }
+        public long? BankId { get; set; }
 
         [DataMember]
         public long? ConfigProfileId { get; set; }

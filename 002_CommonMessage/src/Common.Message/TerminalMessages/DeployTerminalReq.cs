@@ -32,7 +32,7 @@ namespace Common.Message.TerminalMessages
         public int PrimaryMerchantRefId { get; set; }
 
         [DataMember]
-        public string RegisterUserByMobile { get; set; }
+        public bool RegisterUserByMobile { get; set; }
 
         [DataMember]
         public Terminal Terminal { get; set; }

@@ -7,6 +7,9 @@ namespace Common.Message.TerminalMessages
     public class FetchAllTerminalReq : TransformRequestBase
     {
         [DataMember]
+        public int AppVersionId { get; set; }
+
+        [DataMember]
         public long BankId { get; set; }
 
         [DataMember]

@@ -33,7 +33,7 @@ namespace Common.Message.TerminalMessages
         public string PrimaryMerchantName { get; set; }
 
         [DataMember]
-        public string Terminal { get; set; }
+        public Terminal Terminal { get; set; }
 
         [DataMember]
         public string TerminalEmail { get; set; }

@@ -7,6 +7,6 @@ namespace Common.Message.TerminalMessages
     public class NewTerminalIdRes : TransformResponseBase
     {
         [DataMember]
-        public string Maxvalue { get; set; }
+        public decimal Maxvalue { get; set; }
     }
 }

@@ -10,6 +10,6 @@ namespace Common.Message.TerminalMessages
         public long BankId { get; set; }
 
         [DataMember]
-        public byte[] FileContent { get; set; }
+        public string FileContent { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.TerminalMessages
@@ -7,6 +8,6 @@ namespace Common.Message.TerminalMessages
     public class SaveInventorySimCardReq : TransformRequestBase
     {
         [DataMember]
-        public string InventSimCard { get; set; }
+        public Common.DbPropertyLayer.InventorySimCard InventSimCard { get; set; }
     }
 }

@@ -9,6 +9,6 @@ namespace Common.Message.TerminalMessages
     public class SearchTerminalRes : TransformResponseBase
     {
         [DataMember]
-        public List<Terminal> TerminalsGrid { get; set; }
+        public List<SearchTerminalGrid> TerminalsGrid { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.Serialization;
-using System.Web.Mvc;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.TerminalMessages
@@ -12,7 +12,7 @@ namespace Common.Message.TerminalMessages
         public int NotUpdatedCount { get; set; }
 
         [DataMember]
-        public List<SelectListItem> Terminals { get; set; }
+        public List<SearchUpdateTerminalState> Terminals { get; set; }
 
         [DataMember]
         public int UpdatedCount { get; set; }

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
+using Common.Message.TransactionMessages.TransactionModels;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.TransactionMessages
@@ -16,10 +19,10 @@ namespace Common.Message.TransactionMessages
         public decimal TotalFeeAmount { get; set; }
 
         [DataMember]
-        public decimal? TotalSubscriptionFeesAmountList { get; set; }
+        public List<SubscriptionFees> TotalSubscriptionFeesAmountList { get; set; }
 
         [DataMember]
-        public string TotalTransactionAmountList { get; set; }
+        public List<TransactionTotalAmountModel> TotalTransactionAmountList { get; set; }
 
         [DataMember]
         public decimal VATPercentage { get; set; }

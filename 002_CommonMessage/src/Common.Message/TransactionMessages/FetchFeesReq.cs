@@ -7,7 +7,7 @@ namespace Common.Message.TransactionMessages
     public class FetchFeesReq : TransformRequestBase
     {
         [DataMember]
-        public long BankId { get; set; }
+        public long? BankId { get; set; }
 
         [DataMember]
         public long Id { get; set; }

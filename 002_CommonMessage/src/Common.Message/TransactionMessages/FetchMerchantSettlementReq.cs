@@ -17,10 +17,10 @@ namespace Common.Message.TransactionMessages
         public DateTime? DateTo { get; set; }
 
         [DataMember]
-        public long MerchantRefId { get; set; }
+        public long? MerchantRefId { get; set; }
 
         [DataMember]
-        public int? SettlementId { get; set; }
+        public string SettlementId { get; set; }
 
         [DataMember]
         public int? SettlementType { get; set; }

@@ -8,18 +8,18 @@ namespace Common.Message.TransactionMessages
     public class FetchMomoPayRefundTransactionDetailsReq : SearchRequestBase
     {
         [DataMember]
-        public DateTime DateTime { get; set; }
+        public DateTime? DateTime { get; set; }
 
         [DataMember]
         public long? MasterTransactionId { get; set; }
 
         [DataMember]
-        public string MerchantId { get; set; }
+        public long? MerchantId { get; set; }
 
         [DataMember]
-        public string TerminalId { get; set; }
+        public long? TerminalId { get; set; }
 
         [DataMember]
-        public long TransactionId { get; set; }
+        public long? TransactionId { get; set; }
     }
 }

@@ -6,5 +6,7 @@ namespace Common.Message.TransactionMessages
     [DataContract]
     public class FetchTransactionReq : TransformRequestBase
     {
+        [DataMember]
+        public long TransactionId { get; set; }
     }
 }

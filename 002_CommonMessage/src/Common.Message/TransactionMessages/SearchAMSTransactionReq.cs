@@ -17,7 +17,7 @@ namespace Common.Message.TransactionMessages
         public long? MerchantBranchID { get; set; }
 
         [DataMember]
-        public long MerchantRefID { get; set; }
+        public int? MerchantRefID { get; set; }
 
         [DataMember]
         public int? ParentId { get; set; }
@@ -32,7 +32,7 @@ namespace Common.Message.TransactionMessages
         public int TransactionTypeId { get; set; }
 
         [DataMember]
-        public long TrxnID { get; set; }
+        public long? TrxnID { get; set; }
 
         [DataMember]
         public int TypeId { get; set; }

@@ -80,7 +80,7 @@ namespace Common.Message.TransactionMessages
         public decimal? SettlmentID { get; set; }
 
         [DataMember]
-        public string TerminalID { get; set; }
+        public decimal? TerminalID { get; set; }
 
         [DataMember]
         public int TerminalTypeID { get; set; }

@@ -6,5 +6,10 @@ namespace Common.Message.TransactionMessages
     [DataContract]
     public class SearchWithdrawalHistoryDetailsRes : TransformResponseBase
     {
+        [DataMember]
+        public int DecimalFraction { get; set; }
+
+        [DataMember]
+        public string TransactionlList { get; set; }
     }
 }

@@ -7,6 +7,6 @@ namespace Common.Message.UserMessages
     public class GenerateTerminalUserIdRes : TransformResponseBase
     {
         [DataMember]
-        public long? GenratedId { get; set; }
+        public string GenratedId { get; set; }
     }
 }

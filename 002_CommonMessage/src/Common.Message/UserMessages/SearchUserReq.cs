@@ -7,7 +7,7 @@ namespace Common.Message.UserMessages
     public class SearchUserReq : SearchRequestBase
     {
         [DataMember]
-        public long AggregatorId { get; set; }
+        public int? AggregatorId { get; set; }
 
         [DataMember]
         public long BankId { get; set; }
@@ -25,7 +25,7 @@ namespace Common.Message.UserMessages
         public bool IsOnline { get; set; }
 
         [DataMember]
-        public long MerchantRefId { get; set; }
+        public long? MerchantRefId { get; set; }
 
         [DataMember]
         public int MerchantRefIdToGetTerminals { get; set; }

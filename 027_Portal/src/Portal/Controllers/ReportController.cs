@@ -1,7 +1,5 @@
 using Common.DbPropertyLayer;
 using Common.Message.LookupMessages;
-using Common.Message.MasterConfigurationManagementMessages;
-using Common.Message.Models;
 using Common.Message.TransactionMessages;
 using Common.Message.TransactionMessages.TransactionModels;
 using CommunicationHelper;

@@ -8,14 +8,12 @@ using CommunicationHelper;
 using CTMS.Constants;
 using CTMS.Helper.HtmlHelpers;
 using Framework.Definitions;
-using GridMvc.Columns.Filter;
 using HtmlSanitizationLibrary;
 using Newtonsoft.Json;
 using SOLRANEX.Utilities;
 using Portal.Base;
 using Portal.Models;
 using Portal.ViewModels;
-using Portal.ViewModels.Transactions;
 using PWMS.QRParser;
 using Resources;
 using System;
@@ -34,7 +32,7 @@ namespace Portal.Controllers
     {
 
         [HttpPost]
-        [AuthorizeRolesAttribute(CTMS.Constants.SystemUserType.AccountingAdmin, CTMS.Constants.SystemUserType.BankFinancial, CTMS.Constants.SystemUserType.Admin, CTMS.Constants.SystemUserType.Bank)]
+        [AuthorizeRolesAttribute(Common.Constants.SystemUserType.AccountingAdmin, Common.Constants.SystemUserType.BankFinancial, Common.Constants.SystemUserType.Admin, Common.Constants.SystemUserType.Bank)]
 
         public ActionResult MerchantSettlement(MerchantSettlementViewModel model)
         {
@@ -235,18 +233,18 @@ namespace Portal.Controllers
 
         [HttpPost]
         [ValidateAntiForgeryToken]
-        [AuthorizeRolesAttribute(CTMS.Constants.SystemUserType.Admin,
-            CTMS.Constants.SystemUserType.Merchant,
-            CTMS.Constants.SystemUserType.AggregatorAdmin,
-            CTMS.Constants.SystemUserType.AggregatorAdminAccount,
-            CTMS.Constants.SystemUserType.Bank,
-            CTMS.Constants.SystemUserType.Terminal,
-            CTMS.Constants.SystemUserType.MerchantBranch,
-            CTMS.Constants.SystemUserType.MerchantSupervisor,
-            CTMS.Constants.SystemUserType.BankHelpDesk,
-            CTMS.Constants.SystemUserType.BankAuditor,
-            CTMS.Constants.SystemUserType.AccountingAdmin,
-            CTMS.Constants.SystemUserType.BankFinancial)]
+        [AuthorizeRolesAttribute(Common.Constants.SystemUserType.Admin,
+            Common.Constants.SystemUserType.Merchant,
+            Common.Constants.SystemUserType.AggregatorAdmin,
+            Common.Constants.SystemUserType.AggregatorAdminAccount,
+            Common.Constants.SystemUserType.Bank,
+            Common.Constants.SystemUserType.Terminal,
+            Common.Constants.SystemUserType.MerchantBranch,
+            Common.Constants.SystemUserType.MerchantSupervisor,
+            Common.Constants.SystemUserType.BankHelpDesk,
+            Common.Constants.SystemUserType.BankAuditor,
+            Common.Constants.SystemUserType.AccountingAdmin,
+            Common.Constants.SystemUserType.BankFinancial)]
         public ActionResult GetBankMerchants(long? bankId, int? merchantRefId, string searchTxt)
         {
             List<Lookup> lookupRes = new List<Lookup>();

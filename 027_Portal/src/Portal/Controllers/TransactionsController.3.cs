@@ -1,23 +1,18 @@
-using Common.DbBusinessEntities;
 using Common.DbPropertyLayer;
 using Common.Message;
 using Common.Message.TransactionMessages;
 
 using CommunicationHelper;
-using CTMS.Base;
 using CTMS.Constants;
 
-using CTMS.Constants.Configuration;
 using CTMS.Helper.HtmlHelpers;
 
 
-using Portal.Areas.CTMS.Base;
 using Portal.Base;
 using Portal.Models;
 using Portal.Resources;
 using Portal.ViewModels;
 using SOLRANEX.Utilities;
-using QRParser;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -28,7 +23,6 @@ using System.Web.UI;
 
 
 using Newtonsoft.Json;
-using static Portal.Models.questionsModel;
 using System.Web.UI.WebControls;
 using Common.Constants;
 
@@ -37,9 +31,6 @@ using Common.Constants;
 using System.Drawing.Imaging;
 using System.Security.Permissions;
 using System.Security.Principal;
-using Portal.Helper.HtmlHelpers;
-using Common.Message.PointMessages;
-using Portal.Helper;
 using Framework.Definitions;
 using Gma.QrCodeNet.Encoding;
 using Gma.QrCodeNet.Encoding.Windows;
@@ -47,8 +38,6 @@ using Gma.QrCodeNet.Encoding.Windows;
 using System.Drawing.Text;
 
 using System.ComponentModel.DataAnnotations;
-using Portal.Base.CustomAttribute;
-using Common.Message.POIMessages;
 
 
 namespace Portal.Controllers

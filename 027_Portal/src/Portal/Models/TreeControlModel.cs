@@ -1,11 +1,11 @@
 using System.Collections.Generic;
-using System.Web.Mvc;
+using Telerik.Web.Mvc.UI;
 
 namespace Portal.Models
 {
     public class TreeControlModel
     {
         public string ControlId { get; set; }
-        public List<System.Web.Mvc.SelectListItem> Items { get; set; }
+        public List<TreeViewItemModel> Items { get; set; }
     }
 }

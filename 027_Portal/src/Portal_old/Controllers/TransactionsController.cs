@@ -21,6 +21,9 @@ using SOLRANEX.Utilities;
 using Portal.Base;
 using Portal.Models;
 using Portal.ViewModels;
+using LookupMessages = Common.Message.LookupMessages;
+using MerchantMessages = Common.Message.MerchantMessages;
+using TransactionMessages = Common.Message.TransactionMessages;
 
 #endregion
 

@@ -6,7 +6,6 @@ using System.Net.Mail;
 using System.Web;
 using System.Web.Mvc;
 using Portal.Base;
-using AntiVirusScanner;
 using CTMS.Constants;
 using Common.Exceptions;
 using Newtonsoft.Json;

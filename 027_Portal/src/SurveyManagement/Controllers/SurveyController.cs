@@ -8,11 +8,8 @@ using System.Net.Mail;
 using System.Web;
 using System.Web.Mvc;
 using Portal.Base;
-using iTextSharp.text.pdf;
-using AntiVirusScanner;
 using CTMS.Constants;
 using Common.Exceptions;
-using Portal.Helper;
 using System.Web.Script.Serialization;
 namespace Portal.Areas.SurveyManagement.Controllers
 {

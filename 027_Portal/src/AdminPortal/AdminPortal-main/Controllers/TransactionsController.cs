@@ -1,15 +1,10 @@
 using Common.Constants;
-using Common.LogManager;
-using Common.LogManager.Enums;
 using Common.Message.ConfParamaterMessages;
 using Common.Message.TransactionMessages;
 using CommunicationHelper;
 using CTMS.Constants;
 using Framework.Definitions;
-using Portal.Async_Helpers;
 using Portal.Base;
-using Portal.Filters;
-using Portal.GridTelrik;
 using Portal.Helpers;
 using Portal.ViewModels;
 using PWMS.QRParser;

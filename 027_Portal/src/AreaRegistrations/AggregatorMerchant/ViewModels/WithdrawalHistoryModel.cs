@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using Common.DbPropertyLayer;
 using Portal.Areas.ViewModels;
 
 namespace Portal.Areas.AggregatorMerchant.ViewModels
@@ -8,7 +6,7 @@ namespace Portal.Areas.AggregatorMerchant.ViewModels
     public class WithdrawalHistoryModel : SearchViewModelBase
     {
         public int DecimalFraction { get; set; }
-        public List<AMSTransactionSearch> TransactionQueryResult { get; set; }
+        public string TransactionQueryResult { get; set; }
         public DateTime? endDate { get; set; }
         public DateTime? startDate { get; set; }
     }

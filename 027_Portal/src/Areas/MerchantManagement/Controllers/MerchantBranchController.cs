@@ -7,7 +7,6 @@ namespace Portal.Areas.MerchantManagement.Controllers
     using System.Web.Mvc;
     using CommunicationHelper;
     using Resources;
-    using Common.Message.RequestResponse;
     using Common.Constants;
     using Common.Message.MerchantMessages;
     using Common.DbPropertyLayer;

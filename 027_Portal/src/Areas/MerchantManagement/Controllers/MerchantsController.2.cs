@@ -4,7 +4,6 @@ using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message.BankMessages;
-using Common.Message.GlobalMessages;
 using Common.Message.MerchantMessages;
 using CTMS.Constants;
 using CTMS.Helper;
@@ -12,11 +11,9 @@ using Framework.Definitions.Transform;
 using Newtonsoft.Json;
 using Portal.Areas.MerchantManagement.ViewModels;
 using Portal.Base;
-using Portal.Common;
 using Portal.Resources;
 using Portal.ViewModels;
 using Telerik.Web.Mvc;
-using Telerik.Web.Mvc.Extensions;
 using SOLRANEX.Security;
 using HtmlSanitizationLibrary;
 using SOLRANEX.Utilities;
@@ -28,6 +25,8 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
+using BankMessages = Common.Message.BankMessages;
+using MerchantMessages = Common.Message.MerchantMessages;
 
 namespace Portal.Areas.MerchantManagement.Controllers
 {

@@ -8,7 +8,6 @@ using Portal.Models;
 using Portal.ViewModels;
 using Portal.Base;
 using Portal.Helpers;
-using Portal.ViewModels.Response;
 using System.Linq;
 #endregion Includes
 

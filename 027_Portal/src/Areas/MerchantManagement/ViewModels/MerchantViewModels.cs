@@ -7,7 +7,6 @@ using System.Web.Mvc;
 using DataAnnotationsExtensions;
 using Common.DbPropertyLayer;
 using Common.Message.MerchantMessages;
-using CTMS.Constants.MDR;
 
 namespace Portal.Areas.MerchantManagement.ViewModels
 {

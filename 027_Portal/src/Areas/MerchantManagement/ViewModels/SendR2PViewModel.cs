@@ -13,7 +13,7 @@ namespace Portal.Areas.MerchantManagement.ViewModels
         public decimal? PercentageConvenienceFees { get; set; }
         public string PurposeOfTransaction { get; set; }
         public string ReceiverId { get; set; }
-        public string ReceiverListModel { get; set; }
+        public List<SelectListItem> ReceiverListModel { get; set; }
         public string ReceiverNumber { get; set; }
         public string ReceiverType { get; set; }
         public List<SelectListItem> TerminalListModel { get; set; }

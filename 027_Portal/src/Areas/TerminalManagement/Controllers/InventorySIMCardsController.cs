@@ -12,7 +12,6 @@ using Framework.Definitions.Transform;
 using Newtonsoft.Json;
 using Portal.Areas.TerminalManagement.ViewModels;
 using Portal.Base;
-using Portal.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;

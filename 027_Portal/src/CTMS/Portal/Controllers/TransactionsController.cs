@@ -5,13 +5,8 @@ namespace Portal.Controllers
     using Common.DbPropertyLayer;
     using Common.Exceptions;
     using Common.Message;
-    using Common.Message.AccountManagement;
-    using Common.Message.MerchantManagement;
-    using Common.Message.ReportManagement;
     using CTMS.Constants;
     using Framework.Definitions;
-    using Framework.Definitions.Configuration;
-    using Portal.Attributes;
     using Portal.Base;
     using Portal.Models;
     using Portal.Models.TransactionModel;
@@ -24,10 +19,8 @@ namespace Portal.Controllers
     using System.Web;
     using System.Web.Mvc;
     using System.Web.UI;
-    using static SOLRANEX.Utilities.GlobalEnum;
     using Language = SOLRANEX.Utilities.GlobalEnum.Language;
     using Common.Message.TransactionMessages;
-    using CTMS.Constants.Portal.Transaction;
 
     public partial class TransactionsController : BaseController
     {

@@ -14,8 +14,8 @@ namespace Portal.ViewModels
         public string ListWallets { get; set; }
         public long? MerchantBranchId { get; set; }
         public List<SelectListItem> MerchantBranchList { get; set; }
-        public long MerchantRefId { get; set; }
-        public int NodeId { get; set; }
+        public int? MerchantRefId { get; set; }
+        public int? NodeId { get; set; }
         public int TypeId { get; set; }
         public List<SelectListItem> TypeList { get; set; }
     }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Portal.ViewModels
 {
     public class ReceiptViewModel
@@ -15,6 +13,6 @@ namespace Portal.ViewModels
         public string ReferenceNumber { get; set; }
         public bool Success { get; set; }
         public string SystemReference { get; set; }
-        public DateTime TxnDate { get; set; }
+        public string TxnDate { get; set; }
     }
 }

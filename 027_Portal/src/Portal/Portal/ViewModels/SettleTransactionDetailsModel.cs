@@ -8,7 +8,7 @@ namespace Portal.ViewModels
     {
         public int DecimalFraction { get; set; }
         public bool IsSettle { get; set; }
-        public List<AMSTransactionSearch> TransactionQueryResult { get; set; }
+        public List<AMSTransactionNonSettledSearch> TransactionQueryResult { get; set; }
         public string TxnList { get; set; }
     }
 }

@@ -16,6 +16,9 @@ using Portal.Areas.AppVersionManagement.ViewModels;
 using Portal.Base;
 using Telerik.Web.Mvc.UI;
 using System.Web.Script.Serialization;
+using AppVersionMessages = Common.Message.AppVersionMessages;
+using BankMessages = Common.Message.BankMessages;
+using TerminalMessages = Common.Message.TerminalMessages;
 namespace Portal.Areas.AppVersionManagement.Controllers
 {
     [AuthorizeRoles(UserGroup.Admin, UserGroup.BankAdmin, UserGroup.BankMerchantsAdministrator)]

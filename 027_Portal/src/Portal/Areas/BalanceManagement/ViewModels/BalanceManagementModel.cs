@@ -5,7 +5,6 @@ using Common.DbPropertyLayer;
 using System.Web.Mvc;
 using Portal.Models;
 using Portal.Areas.ViewModels;
-using GridMvc;
 
 namespace Portal.Areas.BalanceManagement.ViewModels
 {

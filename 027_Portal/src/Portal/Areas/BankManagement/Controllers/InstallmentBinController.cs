@@ -9,11 +9,9 @@ using Common.Message.InstallmentBinMessages;
 using CTMS.Constants;
 using Framework.Definitions;
 using Newtonsoft.Json;
-using Common.Constants.Caching;
 using System.Web.Script.Serialization;
 using Common.Message.LookupMessages;
 using Portal.Base;
-using CTMS.Helper.LookupHelper;
 using AdvancedAuditing.Models;
 
 namespace Portal.Areas.BankManagement.Controllers

@@ -9,11 +9,9 @@ using Common.Message.TransactionRouteMessages;
 using CTMS.Constants;
 using Framework.Definitions;
 using Newtonsoft.Json;
-using Common.Constants.Caching;
 using System.Web.Script.Serialization;
 using Common.Message.LookupMessages;
 using Portal.Base;
-using CTMS.Helper.LookupHelper;
 using CTMS.Helper.HtmlHelpers;
 using AdvancedAuditing.Models;
 

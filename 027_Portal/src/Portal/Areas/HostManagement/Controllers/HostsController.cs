@@ -12,12 +12,10 @@ using Newtonsoft.Json;
 using Portal.Areas.HostManagement.ViewModels;
 using Portal.Base;
 using Common.DbPropertyLayer;
-using Portal.Utils;
 using Common.Message;
 using Common.Message.HostMessages;
 using Common.Message.LookupMessages;
 using Common.Message.BankMessages;
-using AntiVirusScanner;
 
 namespace Portal.Areas.HostManagement.Controllers
 {

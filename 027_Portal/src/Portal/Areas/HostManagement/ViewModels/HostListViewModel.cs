@@ -9,8 +9,8 @@ namespace Portal.Areas.HostManagement.ViewModels
         public long BankId { get; set; }
         public List<SelectListItem> BankList { get; set; }
         public string HostType { get; set; }
-        public string HostTypeList { get; set; }
+        public List<SelectListItem> HostTypeList { get; set; }
         public string Hosts { get; set; }
-        public string VersionList { get; set; }
+        public List<SelectListItem> VersionList { get; set; }
     }
 }

@@ -9,6 +9,6 @@ namespace Portal.Areas.HostManagement.ViewModels
         public string BINsListData { get; set; }
         public List<SelectListItem> Banks { get; set; }
         public Host Host { get; set; }
-        public string Versions { get; set; }
+        public List<SelectListItem> Versions { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using Common.DbPropertyLayer;
-using Portal.Areas.Operations.ViewModels;
 using Portal.Areas.ViewModels;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using Common.DbPropertyLayer;
 using Common.Constants;
 using Portal.Base;
 using Portal.Areas.MerchantManagement.ViewModels;
-using static Portal.Base.Executer;
 using Portal.Models;
 
 namespace Portal.Areas.MerchantManagement.Controllers
@@ -358,7 +357,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
             model.MerchantUserNameType = new List<SelectListItem>();
             model.MerchantUserNameType.Add(new SelectListItem { Text = "Contact Person Mobile Number", Value = "1" });
-            model.MerchantUserNameType.Add(new SelectListItem { Text = Resources.Merchant.MerchantId, Value = "2" });
+            model.MerchantUserNameType.Add(new SelectListItem { Text = Resources.PortalResource.MerchantID, Value = "2" });
 
             model.TokenizationTypeList = new List<SelectListItem>();
             model.TokenizationTypeList.Add(new SelectListItem { Text = "Select...", Value = "" });

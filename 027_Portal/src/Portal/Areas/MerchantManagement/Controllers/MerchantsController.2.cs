@@ -7,7 +7,6 @@ using CTMS.Constants;
 using CTMS.Helper;
 using Framework.Definitions;
 using Newtonsoft.Json;
-using Portal.ActionFilters;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -23,8 +22,6 @@ using Common.DbPropertyLayer;
 using Portal.Areas.MerchantManagement.ViewModels;
 using Portal.ViewModels;
 using Portal.Utility;
-using Portal.Attributes;
-using Portal.Filters;
 using System.Data.SqlClient;
 
 namespace Portal.Areas.MerchantManagement.Controllers

@@ -1,17 +1,14 @@
 using AntiVirus;
 using CTMS.Constants;
 using CTMS.Helper;
-using CTMS.ViewModels;
 using Common.Constants;
 using Common.DbPropertyLayer;
-using Common.Enums;
 using Common.Exceptions;
 using Common.Message;
 using Common.Message.MerchantMessages;
 using CommunicationHelper;
 using Framework.Definitions;
 using Portal.Base;
-using Portal.Infrastructure.Filters;
 using Portal.Utility;
 using System;
 using System.Collections.Generic;
@@ -22,7 +19,6 @@ using System.Runtime.Serialization.Json;
 using System.Web;
 using System.Web.Mvc;
 using Portal.ViewModels;
-using Portal.ViewModels.Helpers;
 using Portal.Areas.MerchantManagement.ViewModels;
 
 namespace Portal.Areas.MerchantManagement.Controllers

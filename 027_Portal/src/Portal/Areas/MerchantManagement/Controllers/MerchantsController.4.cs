@@ -22,8 +22,6 @@ using Portal.Helpers;
 using SOLRANEX.Security;
 using Framework.Definitions.Transform;
 using SOLRANEX.Utilities;
-using Portal.ViewModels.XBSSettlement;
-using static CommunicationHelper.XBSSettlementAccountHelper;
 
 namespace Portal.Areas.MerchantManagement.Controllers
 {

@@ -1,33 +1,16 @@
-using AppServices;
 using CommunicationHelper;
 using CTMS.Constants;
-using CTMS.Constants.MDR;
 using Common.Constants;
-using Common.ConsumerProvisioning.DbPropertyLayer;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
-using Common.Exceptions.MerchantManagement.Contract;
-using Common.MerchantManagement.Contract.Enums;
 using Common.Message;
-using Common.Message.Constants;
 using Common.Message.MerchantMessages;
-using Framework.Definitions.Contract.Resource;
-using GridMvc;
 using Newtonsoft.Json;
 using SOLRANEX.Security;
 using Portal.Areas.MerchantManagement.ViewModels;
-using Portal.Areas.ConsumerProvisioning.ViewModels;
-using Portal.Areas.EPayment.ViewModels;
-using Portal.Areas.Reports.ViewModels;
 using Portal.Base;
 using Portal.Helpers;
-using Portal.ModelMapper;
-using Portal.Services.General.Contract;
-using Portal.Services.MerchantManagement.Contract;
 using Portal.ViewModels;
-using PWMS.QRParser.Common.Models;
-using PWMS.QRParser.CPMQr;
-using PWMS.QRParser.MPQr;
 using Resources;
 using System;
 using System.Collections.Generic;
@@ -36,7 +19,6 @@ using System.Linq.Expressions;
 using System.Text;
 using System.Web;
 using System.Web.Mvc;
-using DataAnnotationsValidator = Portal.Helpers.DataAnnotationsValidator;
 
 namespace Portal.Areas.MerchantManagement.Controllers
 {

@@ -19,7 +19,6 @@ using Resources;
 using Common.Message.MerchantMessages;
 using Common.Message;
 using System.Web.Script.Serialization;
-using Common.Message.CardManagementMessages;
 using Framework.Definitions;
 
 namespace Portal.Areas.TerminalManagement.Controllers

@@ -17,7 +17,6 @@ using Portal.Models;
 using Newtonsoft.Json;
 using DataAnnotationsExtensions;
 using Common.DbPropertyLayer;
-using static SOLRANEX.Utilities.Helpers;
 using CTMS.Helper;
 using Portal.Resources;
 using Common.Message.LookupMessages;

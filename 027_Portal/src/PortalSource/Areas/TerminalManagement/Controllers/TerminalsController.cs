@@ -7,29 +7,19 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Web;
 using System.Web.Mvc;
-using AntiVirusScanner;
 using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
-using Common.Message.EnquiryMessages;
-using Common.Message.PaymentMessages;
-using Common.Message.Request;
-using Common.Message.Response;
 using Common.Message.TerminalMessages;
 using Common.Message.UserMessages;
 using CommunicationHelper;
 using CTMS.Constants;
-using GridMvc;
 using Newtonsoft.Json;
 using SOLRANEX.Security;
 using SOLRANEX.Utilities;
-using Portal.Areas.Base;
-using Portal.Areas.Base.Controllers;
 using Portal.Areas.TerminalManagement.ViewModels;
 using Portal.Areas.ViewModels;
 using Portal.Base;
-using Portal.Constants;
-using PWMS.QRParser.Helper;
 
 namespace Portal.Areas.TerminalManagement.Controllers
 {

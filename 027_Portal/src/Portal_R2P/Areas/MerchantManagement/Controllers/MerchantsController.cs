@@ -18,7 +18,6 @@ using PWMS.QRParser;
 using Common.Constants;
 using Common.Message.LookupMessages;
 using Common.DbPropertyLayer;
-using Framework.Definitions.LookupManagement;
 
 namespace Portal.Areas.MerchantManagement.Controllers
 {

@@ -1,4 +1,3 @@
-using AntiVirusScanner;
 using CommunicationHelper;
 using Common.Constants;
 using Common.DbPropertyLayer;
@@ -9,12 +8,14 @@ using Framework.Definitions;
 using Portal.Areas.TerminalManagement.ViewModels;
 using Portal.Base;
 using Portal.Resources;
-using Portal.Utilities;
 using Portal.ViewModels;
 using System;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using BankMessages = Common.Message.BankMessages;
+using CountMessages = Common.Message.CountMessages;
+using MerchantMessages = Common.Message.MerchantMessages;
 #pragma warning disable 1591
 
 

@@ -3,23 +3,19 @@ using System.Collections.Generic;
 using System.IO;
 using System.Web.Mvc;
 
-using Portal.Attributes;
 using Portal.Base;
 using Common.DbPropertyLayer;
 using Common.Message.MerchantMessages;
 using Framework.Definitions;
 using Telerik.Web.Mvc;
-using Utilities;
 using Common.Message.UserMessages;
 using Portal.Areas.MerchantManagement.ViewModels;
 using Portal.Models;
-using PWMS.QRParser.ValidationFormat;
 using Common.Exceptions;
 using CommunicationHelper;
 using Common.Constants;
 
 using CTMS.Constants;
-using GridMvc.Reflection;
 using Framework.Definitions.Transform;
 using Common.Message.TerminalMessages;
 

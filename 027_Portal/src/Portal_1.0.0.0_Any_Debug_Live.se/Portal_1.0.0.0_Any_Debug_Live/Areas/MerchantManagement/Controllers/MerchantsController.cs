@@ -3,13 +3,9 @@ namespace Portal.Areas.MerchantManagement.Controllers
     using AdvancedAuditing.Models;
     using CommunicationHelper;
     using CTMS.Constants;
-    using CTMS.Constants.Common;
-    using CTMS.Constants.Common.Auth;
-    using CTMS.Constants.MDR;
     using Common.DbPropertyLayer;
     using Common.Message.MerchantMessages;
     using Framework.Definitions;
-    using Framework.Definitions.ExceptionHandling;
     using Framework.Definitions.Transform;
     using Portal.Areas.MerchantManagement.ViewModels;
     using Portal.Base;
@@ -22,8 +18,6 @@ namespace Portal.Areas.MerchantManagement.Controllers
     using System.Web.Mvc;
     using System.Web.Script.Serialization;
     using Common.Message.LookupMessages;
-    using Common.Message.MerchantWalletAccountMessage;
-    using Common.Message.MerchantLimitMessages;
     using Resources;
     using static CTMS.Constants.ControlPropertyConstants;
     using Common.Constants;

@@ -12,30 +12,15 @@ using Common.DbPropertyLayer;
 using CTMS.Constants;
 using Common.Message.TransactionMessages;
 using Common.Constants;
-using GridMvc;
 using Portal.Models;
 using System.Collections.Generic;
-using Portal.Classes;
 using SOLRANEX.Utilities;
 using Resources;
-using Ctms.Helper;
-using DataAnnotations;
-using Common.Message.ProductMessages;
 using Portal.ViewModels;
-using Common.Message.SMSMessages;
-using Portal.Databases;
-using Resources.Portal.Views.MerchantManagement;
-using Common.Message.CommonMessage;
 using Common.Message.UserMessages;
 using System.Transactions;
-using Common.Message.MDRMessages;
-using Common.Message.AggregatorMessages;
-using Common.Message.AsyncMessages;
-using Common.Message.AssignmentMessages;
-using Common.Message.IDDMessages;
-using Common.Message.PortalMerchantMessages;
-using Common.Message.RollingReserveMessages;
-using Portal.ViewModels.MerchantManagement;
+using LookupMessages = Common.Message.LookupMessages;
+using TransactionMessages = Common.Message.TransactionMessages;
 #endregion Imports
 namespace Portal.Areas.MerchantManagement.Controllers
 {

@@ -8,7 +8,6 @@ using Portal.Areas.ExhchangeRateManagement.ViewModels;
 using Common.Constants;
 using System;
 using System.Web.Mvc;
-using SOLRANEX.Utilities.Logger.BLL;
 using AdvancedAuditing.Models;
 using CommunicationHelper;
 using System.Web;

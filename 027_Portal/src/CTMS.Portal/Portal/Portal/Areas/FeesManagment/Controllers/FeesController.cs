@@ -6,7 +6,6 @@ using Common.Message.LookupMessages;
 using Common.Message.TransactionMessages;
 using Framework.Definitions;
 using Newtonsoft.Json.Linq;
-using SOLRANEX.Utilities.Logger.BLL;
 using Portal.Areas.FeesManagment.ViewModels;
 using Portal.Base;
 using System;

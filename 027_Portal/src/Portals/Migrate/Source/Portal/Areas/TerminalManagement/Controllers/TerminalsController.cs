@@ -26,7 +26,6 @@ using System.Collections.Generic;
 using System.Runtime.Serialization.Json;
 using Common.Message.LookupMessages;
 using Common.Message.TerminalMessages;
-using Framework.Definitions.Tables;
 
 
 

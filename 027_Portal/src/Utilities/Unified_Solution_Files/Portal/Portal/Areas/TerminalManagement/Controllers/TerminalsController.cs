@@ -5,10 +5,8 @@ using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Message;
 using Common.Message.BankMessages;
-using Common.Message.CommunicationMessages;
 using Common.Message.LookupMessages;
 using Common.Message.MerchantMessages;
-using Common.Message.ParameterMessages;
 using Common.Message.TerminalMessages;
 using CTMS.Constants;
 using Framework.Definitions;
@@ -140,7 +138,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
 
             model.TerminalUserNameType = new List<SelectListItem>
             {
-                new SelectListItem{ Text = "Mobile", Value = "1" }, new SelectListItem { Text=Resources.Terminal.TerminalId,Value="2"}
+                new SelectListItem{ Text = "Mobile", Value = "1" }, new SelectListItem { Text=Resources.PortalResource.TerminalId,Value="2"}
             };
 
             model.NotificationMethod = new List<SelectListItem>();

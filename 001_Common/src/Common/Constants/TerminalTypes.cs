@@ -1,4 +1,4 @@
-namespace SOLRANEX.Utilities
+namespace Common.Constants
 {
     /// <summary>
     /// Terminal types (TerminalType.Id). ECOMM_TERMINAL is 103, as the adapters and INVCHost compare TerminalTypeId with 103.

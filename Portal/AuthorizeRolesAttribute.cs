@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Web.Mvc;
 
-namespace Portal.Base
+namespace Portal
 {
     /// <summary>
     /// Lets in only users of the given kinds. The kinds come as names (strings) or as members of a user-kind enum
@@ -22,6 +22,13 @@ namespace Portal.Base
                 .Where(r => r != null)
                 .Select(r => r.ToString().Trim())
                 .Where(r => r.Length > 0));
+        }
+
+        /// <summary>The role names let in (the same list as Roles).</summary>
+        public string[] AllowRoles
+        {
+            get { return (Roles ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries); }
+            set { Roles = string.Join(",", (value ?? new string[0]).Where(r => !string.IsNullOrWhiteSpace(r)).Select(r => r.Trim())); }
         }
     }
 }

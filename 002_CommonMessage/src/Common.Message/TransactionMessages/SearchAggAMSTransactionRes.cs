@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.TransactionMessages
+{
+    [DataContract]
+    public class SearchAggAMSTransactionRes : TransformResponseBase
+    {
+    }
+}

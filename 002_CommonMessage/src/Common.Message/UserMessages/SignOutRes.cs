@@ -1,0 +1,10 @@
+using System.Runtime.Serialization;
+using Framework.Definitions.Transform;
+
+namespace Common.Message.UserMessages
+{
+    [DataContract]
+    public class SignOutRes : TransformResponseBase
+    {
+    }
+}

@@ -1,6 +1,0 @@
-namespace Portal.ViewModels
-{
-    public class AdditionalDataFieldTemplate
-    {
-    }
-}
