@@ -2,7 +2,8 @@
 # Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, and the web apps
 # (CubeServer, and as they come PayInterface, INVCHost, Portal) under fastcgi-mono-server4 behind nginx.
 # Ports come from settings.env. Installs PostgreSQL, Mono's FastCGI server and nginx from Debian when missing.
-# `bash start.sh db` brings up only PostgreSQL and the stand-in (what the tests need).
+# `bash start.sh db` brings up only PostgreSQL and the stand-in (what the tests need);
+# SOLRANEX_FRESH_DB=1 starts from a new, empty database.
 set -euo pipefail
 cd "$(dirname "$0")"
 source settings.env
@@ -28,6 +29,10 @@ export PGPASSWORD=$PG_PASSWORD
 psql_admin() { su postgres -c "psql -p $PG_PORT -qAt $*"; }
 if [ -z "$(psql_admin "-c \"SELECT 1 FROM pg_roles WHERE rolname = '$PG_USER'\"")" ]; then
   psql_admin "-c \"CREATE ROLE $PG_USER LOGIN PASSWORD '$PG_PASSWORD'\""
+fi
+if [ -n "${SOLRANEX_FRESH_DB:-}" ]; then # .ci/run: a new database each run
+  pkill -f SqlServerStandIn.dll || true
+  psql_admin "-c \"DROP DATABASE IF EXISTS $PG_DATABASE\""
 fi
 if [ -z "$(psql_admin "-c \"SELECT 1 FROM pg_database WHERE datname = '$PG_DATABASE'\"")" ]; then
   psql_admin "-c \"CREATE DATABASE $PG_DATABASE OWNER $PG_USER\""
