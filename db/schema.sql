@@ -12,6 +12,15 @@ CREATE TABLE Bank (
     UpdateDate    timestamp
 );
 
+-- The currencies the system knows (the Currency lookup): ISO 4217 code, its number and name.
+CREATE TABLE Currency (
+    Code        varchar(3) PRIMARY KEY,
+    NumericCode int NOT NULL UNIQUE,
+    Name        varchar(100) NOT NULL,
+    NameAr      varchar(100),
+    DecimalPlace int NOT NULL DEFAULT 2
+);
+
 CREATE TABLE ExchangeRate (
     Id           bigserial PRIMARY KEY,
     CurrencyName varchar(100) NOT NULL,
@@ -212,7 +221,7 @@ CREATE TABLE BankConfiguration (
     EncryptTo                 varchar(200),
     DomainNames               text,
     USSD                      varchar(50),
-    LightBoxLogo              text,
+    LightBoxLogo              bytea,
     LightBoxTopBarColor       varchar(20),
     LightBoxButtonPayColor    varchar(20),
     PartnerMerchantName       varchar(200),
@@ -352,3 +361,254 @@ CREATE TABLE SystemEventLog (
     EventSubType     int,
     FileIndex        int
 );
+
+-- Merchants (Common.DbPropertyLayer.Merchant): the acquirer's merchant id, its bank, channels and pay-page settings.
+CREATE TABLE Merchant (
+    MerchantRefId             serial PRIMARY KEY,
+    MerchantId                numeric(18, 0) NOT NULL UNIQUE,
+    MerchantName              varchar(200) NOT NULL,
+    MerchantNameAr            varchar(200),
+    BankId                    bigint REFERENCES Bank (Id),
+    AggregatorId              int,
+    AggregatorAccountId       bigint,
+    MerchantParentId          int,
+    IsAggregator              boolean NOT NULL DEFAULT false,
+    IsSettledByAggregator     boolean NOT NULL DEFAULT false,
+    SubMerchnatSettledTypeId  int,
+    AcquirerId                varchar(50),
+    CategoryCodeId            int,
+    CommercialRegNo           varchar(100),
+    ContractRefNo             varchar(100),
+    ContactPersonName         varchar(200),
+    ContactPersonNationalId   varchar(50),
+    ContactPersonPhone        varchar(50),
+    Address1                  varchar(500),
+    Address2                  varchar(500),
+    CountryId                 bigint,
+    StateId                   bigint,
+    Lat                       double precision,
+    Lang                      varchar(10),
+    Logo                      bytea,
+    SettlementId              int,
+    BankMDRTemplateId         bigint,
+    IsMDRExp                  boolean NOT NULL DEFAULT false,
+    TransactionLimitId        bigint,
+    BulkMerchantMasterId      bigint,
+    CanRefund                 boolean,
+    IsDeleted                 boolean NOT NULL DEFAULT false,
+    CreationDate              timestamp NOT NULL DEFAULT now(),
+    LastUpdateDate            timestamp,
+    MerchantSecureKey         varchar(500),
+    NotifyURL                 varchar(1000),
+    NotifySecretKey           varchar(500),
+    MerchantPayLinkUrl        varchar(1000),
+    TermsAndConditions        text,
+    TermsAndConditionsEnabled boolean NOT NULL DEFAULT false,
+    Enforce3DSecure           boolean NOT NULL DEFAULT false,
+    AmountEnforce3DS          numeric(18, 2),
+    IsDeclineNot3DS           boolean NOT NULL DEFAULT false,
+    IsAuthCapture             boolean NOT NULL DEFAULT false,
+    IsAuthCaptureCyberSource  boolean NOT NULL DEFAULT false,
+    IsAuthCaptureEPG          boolean NOT NULL DEFAULT false,
+    IsAuthCaptureMPGS         boolean NOT NULL DEFAULT false,
+    IsAuthCaptureOneShotMPGS  boolean NOT NULL DEFAULT false,
+    IsCyberSource             boolean NOT NULL DEFAULT false,
+    IsEPG                     boolean NOT NULL DEFAULT false,
+    EPGAccountId              bigint,
+    IsMIGS                    boolean NOT NULL DEFAULT false,
+    IsMPGS                    boolean NOT NULL DEFAULT false,
+    IsMeeza                   boolean NOT NULL DEFAULT false,
+    IsMeezaPreAuth            boolean NOT NULL DEFAULT false,
+    IsSingleMessageForMeeza   boolean NOT NULL DEFAULT false,
+    IsDRAVOLIN                boolean NOT NULL DEFAULT false,
+    IsTouchPoint              boolean NOT NULL DEFAULT false,
+    TouchPointAccountId       bigint,
+    TokenizationAccountId     bigint,
+    IsCYDAREL                 boolean NOT NULL DEFAULT false,
+    CYDARELAccountId          bigint,
+    IsmVisa                   boolean NOT NULL DEFAULT false,
+    mVisaAccountId            bigint,
+    IsSetmVisaBinRange        boolean NOT NULL DEFAULT false,
+    MasterPathAccountId       bigint,
+    IsTahweel                 boolean NOT NULL DEFAULT false,
+    WalletAccountId           bigint,
+    IsMoMoPay                 boolean NOT NULL DEFAULT false,
+    MomoPayAccountId          bigint,
+    IsInvoiceCloud            boolean NOT NULL DEFAULT false,
+    IsPayLink                 boolean NOT NULL DEFAULT false,
+    IsPayMobEnabled           boolean NOT NULL DEFAULT false,
+    IsPresentment             boolean NOT NULL DEFAULT false,
+    IsMerchantApp             boolean NOT NULL DEFAULT false,
+    IsMobileSDK               boolean NOT NULL DEFAULT false,
+    IsR2PBulk                 boolean NOT NULL DEFAULT false,
+    VPOSEnabled               boolean NOT NULL DEFAULT false,
+    YallaPay                  boolean NOT NULL DEFAULT false,
+    IsSVAAccount              boolean NOT NULL DEFAULT false,
+    IsManualSettlement        boolean NOT NULL DEFAULT false,
+    CreditorAccountNumber     varchar(100),
+    CreditorBank              varchar(200),
+    AllowCashIn               boolean NOT NULL DEFAULT false,
+    AllowCashOut              boolean NOT NULL DEFAULT false,
+    AllowM2M                  boolean NOT NULL DEFAULT false,
+    IsDocumentsReceived       boolean NOT NULL DEFAULT false,
+    IsDomesticRoute           boolean NOT NULL DEFAULT false,
+    IsLBAnonymousSecureHash   boolean NOT NULL DEFAULT false,
+    IsLBAnonymousSecureHashVersionTwo boolean NOT NULL DEFAULT false,
+    IsTerminalsActive         boolean NOT NULL DEFAULT true,
+    QRLink                    boolean NOT NULL DEFAULT false
+);
+
+-- A merchant's MPGS accounts (MPGSAccount), each on one of its bank's hosts.
+CREATE TABLE MPGSAccount (
+    Id            bigserial PRIMARY KEY,
+    UserName      varchar(200),
+    Password      varchar(500),
+    URL           varchar(1000),
+    MerchantName  varchar(200),
+    MerchantRefId bigint NOT NULL REFERENCES Merchant (MerchantRefId),
+    IsDeleted     boolean NOT NULL DEFAULT false,
+    BankHostId    bigint NOT NULL,
+    IsSubMerchant boolean
+);
+
+-- The invoice cloud's visits of a payment order's page (DAL.InvoiceOrderLog, Entity Framework's InvoiceOrderLogs).
+CREATE TABLE InvoiceOrderLogs (
+    Id             serial PRIMARY KEY,
+    InvoiceOrderId int NOT NULL REFERENCES InvoiceOrders (Id),
+    Domain         varchar(500),
+    LogDate        timestamp NOT NULL DEFAULT now(),
+    CreationTime   timestamp NOT NULL DEFAULT now()
+);
+
+-- The terminals' merchants: the merchants a terminal serves (TerminalMerchant), the batches of each merchant on a
+-- terminal, the terminals' heart beats, their configuration profiles, inventory records and application versions.
+CREATE TABLE TerminalMerchant (
+    Id               bigserial PRIMARY KEY,
+    MerchantRefId    int NOT NULL REFERENCES Merchant (MerchantRefId),
+    NodeId           int REFERENCES Terminal (NodeId),
+    MerchantBranchId bigint,
+    IsPrimary        boolean NOT NULL DEFAULT false
+);
+CREATE INDEX TerminalMerchant_Node ON TerminalMerchant (NodeId, MerchantRefId);
+
+-- Status 1 = open, 0 = closed (settled); a merchant's next batch on the terminal opens at its next sign-in.
+CREATE TABLE TerminalMerchantBatch (
+    Id            bigserial PRIMARY KEY,
+    NodeId        int NOT NULL REFERENCES Terminal (NodeId),
+    MerchantRefId int NOT NULL REFERENCES Merchant (MerchantRefId),
+    BatchId       numeric(18, 0) NOT NULL,
+    Status        int NOT NULL DEFAULT 1,
+    OpenDate      timestamp,
+    CloseDate     timestamp,
+    ClosedBy      varchar(200),
+    UNIQUE (NodeId, MerchantRefId, BatchId)
+);
+
+CREATE TABLE TerminalsHeartBeats (
+    TerminalNodeId int PRIMARY KEY REFERENCES Terminal (NodeId),
+    LastBeatTime   timestamp NOT NULL
+);
+
+CREATE TABLE ConfigurationProfiles (
+    Id                   serial PRIMARY KEY,
+    CreatedDate          timestamp NOT NULL DEFAULT now(),
+    ConfigurationVersion varchar(100),
+    LastModifiedDate     timestamp,
+    VersionMd5           varchar(100),
+    CompressedVersionMd5 varchar(100)
+);
+
+CREATE TABLE InventoryTerminal (
+    Id              serial PRIMARY KEY,
+    SerialNumber    varchar(100),
+    PurchasedDate   timestamp,
+    DeployDate      timestamp,
+    StatusId        int,
+    IsDeleted       boolean NOT NULL DEFAULT false,
+    TerminalNodeId  int REFERENCES Terminal (NodeId),
+    TerminalTypeId  int,
+    TerminalModelId int,
+    BankId          bigint REFERENCES Bank (Id)
+);
+
+CREATE TABLE ApplicationVersions (
+    Id              serial PRIMARY KEY,
+    VersionNo       varchar(50),
+    ApplicationFile varchar(500),
+    VersionGuid     uuid NOT NULL,
+    UploadDate      timestamp NOT NULL DEFAULT now(),
+    VersionDate     timestamp,
+    ApplicationData bytea,
+    VersionMd5      varchar(100),
+    IsDeleted       boolean NOT NULL DEFAULT false,
+    BankId          bigint REFERENCES Bank (Id),
+    TerminalType_Id int
+);
+
+-- Transactions of the terminals and merchants (Common.DbPropertyLayer.Transaction); amounts in the currency's minor unit.
+CREATE TABLE Transactions (
+    ID                                bigserial PRIMARY KEY,
+    EncryptedTrach2                   varchar(500),
+    Date                              timestamp,
+    Amount                            numeric(18, 2),
+    CVV2                              smallint,
+    AcquirerId                        int,
+    MerchantName                      varchar(500),
+    Mobile                            varchar(500),
+    CardNo                            varchar(500),
+    Email                             varchar(500),
+    Signature                         bytea,
+    PosConditionCode                  varchar(500),
+    BatchNo                           int,
+    IsOfflinePinValid                 boolean,
+    IsOnlinePinValid                  boolean,
+    Iso                               varchar(500),
+    MerchantRefId                     int,
+    ResponseCode                      int,
+    AuthCode                          varchar(500),
+    RRN                               numeric(18, 0),
+    HostDate                          timestamp,
+    TerminalId                        numeric(18, 0) NOT NULL DEFAULT 0,
+    TerminalNodeId                    int,
+    CurrencyId                        smallint,
+    TransactionMethodId               int,
+    HostRefId                         int,
+    MerchantId                        numeric(18, 0),
+    CardHolderName                    varchar(500),
+    ApplicationId                     varchar(500),
+    ApplicationName                   varchar(500),
+    ApplicationLabel                  varchar(500),
+    Lat                               double precision,
+    Lng                               double precision,
+    SettlementId                      int,
+    STAN                              varchar(500),
+    URN                               varchar(500),
+    ExternalReceiptNo                 varchar(500),
+    ReceiptToken                      varchar(500),
+    Reported                          int NOT NULL DEFAULT 0,
+    InstallCampaign                   varchar(500),
+    DCCTxnId                          bigint,
+    ForeignCurrency                   varchar(500),
+    ForeignAmount                     varchar(500),
+    ExchangeRate                      varchar(500),
+    TerminalTypeId                    int NOT NULL DEFAULT 0,
+    IsRefunded                        boolean NOT NULL DEFAULT false,
+    FeeAmount                         numeric(18, 2),
+    TipAmount                         numeric(18, 2),
+    OrderId                           varchar(500),
+    InvoiceNumber                     varchar(500),
+    InvoiceReference1                 varchar(500),
+    InvoiceReference2                 varchar(500),
+    InvoiceReference3                 varchar(500),
+    ExtraInformation                  varchar(500),
+    TahweelSchemeName                 varchar(500),
+    OriginalTxnId                     bigint,
+    TotalAmountRefunded               numeric(18, 2) NOT NULL DEFAULT 0,
+    TxnTypeId                         int NOT NULL DEFAULT 0,
+    IsRefund                          boolean NOT NULL DEFAULT false,
+    AggregatorId                      int,
+    IsCaptured                        boolean,
+    MerchantBranchId                  bigint
+);
+CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
+CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);

@@ -11,12 +11,25 @@ INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) 
     (NULL, 'UsersLoginTrialForLastMinutes', '30', true, 'Minutes within which failed sign-ins are counted'),
     (NULL, 'EnableLoginOtp', 'false', true, 'Sign-in asks for a verification code sent by SMS'),
     (NULL, 'LoginOtpExpiryMinutes', '5', true, 'Minutes a sign-in verification code stays valid'),
+    (NULL, 'InvoiceCloudURL', 'http://127.0.0.1:8083', true, 'The invoice host (INVCHost): payment orders, invoices'),
+    (NULL, 'InvoiceCloudClientId', 'SOLRANEXCube', true, 'The Cube''s client id at the invoice host'),
+    (NULL, 'InvoiceCloudSecretKey', 'SOLRANEXInvoiceCloudSecret', true, 'Secret shared with the invoice host (its INVSecretKey)'),
     (NULL, 'MerchantAppName', 'SOLRANEX', false, 'Name of the merchant app of the bank'),
     (NULL, 'DefaultCurrencyCode', 'EGP', false, 'Default currency of the bank'),
     (NULL, 'LinkedAppName', 'SOLRANEX', false, 'Name of the app linked to the bank'),
     (NULL, 'IsMDRExceptional', 'False', false, 'The bank has exceptional MDR rules'),
     (NULL, 'MerchantIdsRangeFrom', '1000000', false, 'First merchant id of the range (a bank gets its own block)'),
     (NULL, 'MerchantIdsRangeTo', '1999999', false, 'Last merchant id of the range (a bank gets its own block)');
+
+-- Currencies (the Currency lookup: a bank's default currency).
+INSERT INTO Currency (Code, NumericCode, Name) VALUES
+    ('EGP', 818, 'Egyptian Pound'),
+    ('LYD', 434, 'Libyan Dinar'),
+    ('USD', 840, 'US Dollar'),
+    ('EUR', 978, 'Euro'),
+    ('GBP', 826, 'Pound Sterling'),
+    ('SAR', 682, 'Saudi Riyal'),
+    ('AED', 784, 'UAE Dirham');
 
 -- Roles: the system user types (Common.Constants.SystemUserType).
 INSERT INTO webpages_Roles (RoleId, RoleName) VALUES

@@ -27,6 +27,12 @@ namespace Portal.Base
         /// <summary>The signed-in user.</summary>
         public SystemUserModel CurrentUser => currentUser ?? (currentUser = new SystemUserModel(User));
 
+        /// <summary>The audit session of the signed-in user (recorded with the changes he makes).</summary>
+        public string AuditSessionId => CurrentUser.AuditId;
+
+        /// <summary>The address the request came from.</summary>
+        public string IpAddress => Request?.UserHostAddress;
+
         /// <summary>
         /// Calls the Cube with the signed-in user's identity in the request. A failure is logged and shown as a model
         /// error; the caller then gets no response (null), or the response with its Errors when the Cube sent them.
@@ -77,9 +83,9 @@ namespace Portal.Base
         /// Throws DataAuthException when the signed-in user may not see data of this bank / merchant / branch / terminal
         /// (an admin sees all; a bank user the data of his bank; a merchant user that of his merchant, branch or terminal).
         /// </summary>
-        public void CheckDataAuth(long? bankId, long? merchantRefId = null, long? merchantBranchId = null, long? terminalNodeId = null)
+        public void CheckDataAuth(long? accessedBankId, long? merchantRefId = null, long? merchantBranchId = null, long? nodeId = null)
         {
-            if (!HasDataAuth(bankId, merchantRefId, merchantBranchId, terminalNodeId))
+            if (!HasDataAuth(accessedBankId, merchantRefId, merchantBranchId, nodeId))
                 throw new DataAuthException();
         }
 
@@ -149,6 +155,7 @@ namespace Portal.Base
         /// </summary>
         public bool IsValidFile(IEnumerable<HttpPostedFileBase> files, int maxSizeMB, List<string> allowedExtensions, bool scanForViruses)
         {
+            errorMessageDescription = "Please select a file.";
             if (files == null)
                 return false;
             var list = files.ToList();
@@ -156,16 +163,31 @@ namespace Portal.Base
                 return false;
             foreach (var file in list)
             {
-                if (file == null || file.ContentLength <= 0 || file.ContentLength > maxSizeMB * 1024L * 1024L)
+                if (file == null || file.ContentLength <= 0)
                     return false;
+                if (file.ContentLength > maxSizeMB * 1024L * 1024L)
+                {
+                    errorMessageDescription = string.Format("The file {0} is larger than {1} MB.", file.FileName, maxSizeMB);
+                    return false;
+                }
                 var extension = Path.GetExtension(file.FileName ?? string.Empty);
                 if (allowedExtensions != null && !allowedExtensions.Any(e => string.Equals(e, extension, StringComparison.OrdinalIgnoreCase)))
+                {
+                    errorMessageDescription = string.Format("The file {0} is not of an allowed type ({1}).", file.FileName, string.Join(", ", allowedExtensions));
                     return false;
+                }
                 if (scanForViruses && !IsClean(file))
+                {
+                    errorMessageDescription = string.Format("The file {0} did not pass the virus scan.", file.FileName);
                     return false;
+                }
             }
+            errorMessageDescription = null;
             return true;
         }
+
+        /// <summary>Why the last IsValidFile check refused the upload (null when it passed).</summary>
+        protected string errorMessageDescription;
 
         /// <summary>Scans a copy of the uploaded file with the virus scanner.</summary>
         private static bool IsClean(HttpPostedFileBase file)

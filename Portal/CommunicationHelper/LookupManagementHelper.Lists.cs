@@ -14,7 +14,8 @@ namespace CommunicationHelper
         public List<Lookup> GetLookup(LookupEntities entity, long? bankId = null, bool isFirstElementSelectString = false,
             bool isforsearchexpression = false, string firstElementSelectString = null, string firstElementValue = null,
             int? merchantRefId = null, bool? enabled = null, int? terminaltypeId = null, bool? includeInConfig = null,
-            long? parent1Id = null, long? parent2Id = null, bool? isPayOnDelivery = null)
+            long? parent1Id = null, long? parent2Id = null, bool? isPayOnDelivery = null, bool prependSelectOption = false,
+            bool isAddSelect = false)
         {
             var request = new FetchLookupReq
             {
@@ -29,27 +30,52 @@ namespace CommunicationHelper
                 IsPayOnDelivery = isPayOnDelivery
             };
             var response = GetLookup(request);
-            return WithFirstElement(response?.Lookup, isFirstElementSelectString, firstElementSelectString, firstElementValue);
+            return WithFirstElement(response?.Lookup, isFirstElementSelectString || prependSelectOption || isAddSelect,
+                firstElementSelectString, firstElementValue);
+        }
+
+        /// <summary>The list in the form the search lists take (a support channel and merchant after the first-element choices).</summary>
+        public List<Lookup> GetLookup(LookupEntities entity, long? bankId, bool withEmpyLine, bool isforsearchexpression,
+            string emptyLineText, string defaultFirstValue, string defaultValue, bool? defaultBooleanValue1, SupportChannel supportChannel,
+            int? merchantRefId = null, bool? defaultBooleanValue2 = null, bool? defaultBooleanValue3 = null)
+        {
+            var request = new FetchLookupReq
+            {
+                Entity = entity,
+                BankId = bankId,
+                MerchantRefId = merchantRefId,
+                SupportChannel = (int)supportChannel < 0 ? (int?)null : (int)supportChannel
+            };
+            var response = GetLookup(request);
+            return WithFirstElement(response?.Lookup, withEmpyLine, emptyLineText, defaultValue ?? defaultFirstValue);
+        }
+
+        /// <summary>A lookup list filtered by the request's search text (Lookup/FetchWithSearch of the Cube).</summary>
+        public FetchLookupRes GetLookupWithSerach(FetchLookupReq request)
+        {
+            return Post<FetchLookupRes>(Services.Lookup, LookupServiceActions.FetchWithSearch, request);
         }
 
         public List<Lookup> GetLookupWithSerach(LookupEntitiesWithSearch entity, long? bankId = null, bool withEmpyLine = false,
             bool isforsearchexpression = false, string emptyLineText = null, int? defaultIntValue = null, string defaultValue = null,
             bool? defaultBooleanValue1 = null, SupportChannel supportChannel = (SupportChannel)(-1), int? merchantRefId = null,
             bool? defaultBooleanValue2 = null, bool? defaultBooleanValue3 = null, string searchText = null,
-            string searchTxt = null, string searchString = null, string serachExpression = null, string searchTextboxVal = null,
-            string searchKey = null, long? merchantBranchId = null, bool? isAggregator = null)
+            long? merchantBranchId = null, string searchTxt = null, string searchString = null, string serachExpression = null,
+            string searchTextboxVal = null, string searchKey = null, bool? isAggregator = null, int? searchIdValue = null,
+            long? parentId = null)
         {
             var request = new FetchLookupReq
             {
                 EntityWithSearch = entity,
                 BankId = bankId,
-                MerchantRefId = merchantRefId,
+                Parent1Id = parentId,
+                MerchantRefId = merchantRefId ?? searchIdValue,
                 MerchantBranchId = merchantBranchId,
                 SupportChannel = (int)supportChannel < 0 ? (int?)null : (int)supportChannel,
                 IsAggregator = isAggregator,
                 SearchTxt = searchText ?? searchTxt ?? searchString ?? serachExpression ?? searchTextboxVal ?? searchKey
             };
-            var response = Post<FetchLookupRes>(Services.Lookup, LookupServiceActions.FetchWithSearch, request);
+            var response = GetLookupWithSerach(request);
             return WithFirstElement(response?.Lookup, withEmpyLine, emptyLineText, defaultValue ?? defaultIntValue?.ToString());
         }
 

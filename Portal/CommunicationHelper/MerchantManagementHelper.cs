@@ -180,7 +180,7 @@ namespace CommunicationHelper
             return Post<Common.Message.MerchantMessages.SearchMerchantNegativeBalanceRes>(Services.Merchant, MerchantServiceActions.SearchMerchantNegativeBalance, request);
         }
 
-        public Common.Message.MerchantMessages.SendR2PRes SendR2P(Common.Message.IntegrationMessages.MOMOPay.SendR2PReq request)
+        public Common.Message.MerchantMessages.SendR2PRes SendR2P(Common.Message.MerchantMessages.SendR2PReq request)
         {
             return Post<Common.Message.MerchantMessages.SendR2PRes>(Services.Merchant, MerchantServiceActions.SendR2P, request);
         }

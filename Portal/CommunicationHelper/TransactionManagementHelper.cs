@@ -90,6 +90,12 @@ namespace CommunicationHelper
             return Post<Common.Message.TransactionMessages.SearchAMSTransactionRes>(Services.Transaction, TransactionServiceActions.AMSTransactionSearch, request);
         }
 
+        /// <summary>The aggregator's AMS transactions (the aggregator screens).</summary>
+        public Common.Message.TransactionMessages.SearchAggAMSTransactionRes SearchAMSTransactions(Common.Message.TransactionMessages.SearchAggAMSTransactionReq request)
+        {
+            return Post<Common.Message.TransactionMessages.SearchAggAMSTransactionRes>(Services.Transaction, TransactionServiceActions.AggAMSTransactionSearch, request);
+        }
+
         public Common.Message.TransactionMessages.SearchBulkDisputeDetailsRes SearchBulkDisputeDetails(Common.Message.TransactionMessages.SearchBulkDisputeDetailsReq request)
         {
             return Post<Common.Message.TransactionMessages.SearchBulkDisputeDetailsRes>(Services.Transaction, TransactionServiceActions.SearchBulkDisputeDetails, request);

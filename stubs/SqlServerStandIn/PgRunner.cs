@@ -143,6 +143,17 @@ public static class SqlRewriter
         // T-SQL COUNT is int (PostgreSQL's is bigint), COUNT_BIG is bigint
         sql = Regex.Replace(sql, @"\bCOUNT\s*\(([^()]*)\)(?!\s*OVER\b)", "CAST(COUNT($1) AS int)", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bCOUNT_BIG\s*\(", "COUNT(", RegexOptions.IgnoreCase);
+        // EF6 inserts as "INSERT t(...) VALUES (...) SELECT id FROM t WHERE @@ROWCOUNT > 0 AND id = scope_identity()":
+        // PostgreSQL's INSERT INTO ... RETURNING answers the generated columns
+        var insert = Regex.Match(sql, @"^\s*INSERT\s+(?:INTO\s+)?(.*?)\s+SELECT\s+(.+?)\s+FROM\s+\S+(?:\s+AS\s+(\S+))?\s+WHERE\s+@@ROWCOUNT\s*>\s*0\s+AND\s+.+?=\s*scope_identity\s*\(\s*\)\s*;?\s*$",
+            RegexOptions.IgnoreCase | RegexOptions.Singleline);
+        if (insert.Success)
+        {
+            var returning = insert.Groups[3].Success ? insert.Groups[2].Value.Replace(insert.Groups[3].Value + ".", "") : insert.Groups[2].Value;
+            sql = "INSERT INTO " + insert.Groups[1].Value + " RETURNING " + returning;
+        }
+        else
+            sql = Regex.Replace(sql, @"^\s*INSERT\s+(?!INTO\b)", "INSERT INTO ", RegexOptions.IgnoreCase);
         var top = Regex.Match(sql, @"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
         if (top.Success)
             sql = "SELECT " + sql.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[1].Value;

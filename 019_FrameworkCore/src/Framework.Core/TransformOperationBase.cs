@@ -104,6 +104,7 @@ namespace Framework.Core
                 }
                 ValidateRequest(requestParameter);
                 BeforeExecute(requestParameter, responseParameter);
+                NameExportFile(requestParameter, responseParameter);
                 Execute(requestParameter, responseParameter);
                 AfterExecute(requestParameter, responseParameter);
                 var transformResponse = responseParameter as TransformResponseBase;
@@ -165,6 +166,31 @@ namespace Framework.Core
             return new StringBuilder();
         }
 
+        /// <summary>The name of the export file of this run, given before Execute (see NameExportFile).</summary>
+        private string exportFileName;
+
+        /// <summary>
+        /// An export is written by a task the search does not wait for (SearchBank...): its file name is given to the
+        /// response before Execute so that the caller gets it; CallGetAndSaveExportFile then writes the file under it.
+        /// </summary>
+        private void NameExportFile(T requestParameter, R responseParameter)
+        {
+            var exportRequest = requestParameter as TransformRequestBase;
+            var exportResponse = responseParameter as TransformResponseBase;
+            var getExportFile = GetType().GetMethod(nameof(GetExportFile), new[] { typeof(T), typeof(R) });
+            if (exportRequest == null || !exportRequest.IsForExport || exportResponse == null
+                || getExportFile == null || getExportFile.GetBaseDefinition().DeclaringType == getExportFile.DeclaringType)
+                return;
+            exportFileName = NewExportFileName(exportRequest);
+            exportResponse.ExportFileUrl = exportFileName;
+        }
+
+        private string NewExportFileName(RequestBase request)
+        {
+            return string.Format("{0}_{1}_{2:yyyyMMddHHmmssfff}.csv", ReportFileName,
+                request == null || !request.CurrentUserId.HasValue ? 0 : request.CurrentUserId.Value, DateTime.Now);
+        }
+
         /// <summary>Writes GetExportFile's text to a file in the export folder (conf parameter) and sets the response's ExportFileUrl.</summary>
         protected void CallGetAndSaveExportFile(T requestParameter, R responseParameter)
         {
@@ -176,8 +202,7 @@ namespace Framework.Core
             }
             Directory.CreateDirectory(folder);
             var request = requestParameter as RequestBase;
-            var fileName = string.Format("{0}_{1}_{2:yyyyMMddHHmmssfff}.csv", ReportFileName,
-                request == null || !request.CurrentUserId.HasValue ? 0 : request.CurrentUserId.Value, DateTime.Now);
+            var fileName = exportFileName ?? NewExportFileName(request);
             var encoding = IsApplyUnicode ? (Encoding)new UTF8Encoding(true) : new UTF8Encoding(false);
             File.WriteAllText(Path.Combine(folder, fileName), content.ToString(), encoding);
             var transformResponse = responseParameter as TransformResponseBase;

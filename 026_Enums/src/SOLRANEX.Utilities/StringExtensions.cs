@@ -11,5 +11,14 @@ namespace SOLRANEX.Utilities
             value = value ?? string.Empty;
             return value.Length > totalWidth ? value.Substring(0, totalWidth) : value.PadRight(totalWidth, paddingChar);
         }
+
+        /// <summary>The text without its HTML tags, entities decoded (null stays null), e.g. an audited field value shown as plain text.</summary>
+        public static string RemoveHtmlTags(this string value)
+        {
+            if (value == null)
+                return null;
+            var text = System.Text.RegularExpressions.Regex.Replace(value, "<[^>]*>", string.Empty);
+            return System.Net.WebUtility.HtmlDecode(text);
+        }
     }
 }

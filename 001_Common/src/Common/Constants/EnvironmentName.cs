@@ -16,6 +16,15 @@ namespace Common.Constants
         Production,
         ReleaseMode,
         Test,
-        UAT
+        UAT,
+        SAT,
+        TestServer,
+        TestEnvironment,
+        LiveEnvironment,
+        ProductionEnv,
+        Prod,
+        DEV,
+        CTMS,
+        IntegratedPortals
     }
 }

@@ -10,6 +10,11 @@ namespace Common.Constants
         Suspended = 3,
         SUSPENDED = Suspended,
         Terminated = 4,
-        CLOSED = Terminated
+        CLOSED = Terminated,
+
+        // Status of one row of a bulk terminal file (BulkTerminalDetails.RecordStatus) as the portal filters it.
+        Saving = 11,
+        NotSaved = 12,
+        Saved = 13
     }
 }

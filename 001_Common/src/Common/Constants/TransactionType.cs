@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Common.Constants
 {
     /// <summary>
@@ -29,6 +31,16 @@ namespace Common.Constants
         PREPAID_FULL_REDEMPTION = 110,
         PREPAID_BALANCE_ENQUIRY_REQUEST = 111,
         FAWRY = 112,
-        DORRENO_QR = 113
+        DORRENO_QR = 113,
+
+        /// <summary>A withdrawal from a merchant's AMS balance made by a user (the lookup's "Manual Withdrawal").</summary>
+        [Description("Manual Withdrawal")]
+        Withdrawal = 1000,
+        /// <summary>Clearance of a merchant's AMS balance to zero (stored without RRN: its receipt shows the transaction id).</summary>
+        [Description("Zero Clearance")]
+        ZeroClearance = 1002,
+        /// <summary>Clearance of the amount a withdrawal took from the AMS balance (stored without RRN, like ZeroClearance).</summary>
+        [Description("Withdrawal Clearance")]
+        WithdrawalClearance = 1003
     }
 }

@@ -5,7 +5,7 @@ namespace Common.DbPropertyLayer
     public class AMSTransactionSearch
     {
         public virtual decimal? AcqFees { get; set; }
-        public virtual string Amount { get; set; }
+        public virtual decimal Amount { get; set; }
         public virtual decimal CRDRType { get; set; }
         public virtual decimal? ConsumerAmount { get; set; }
         public virtual decimal ConvFees { get; set; }

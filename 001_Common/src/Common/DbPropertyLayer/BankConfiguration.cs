@@ -21,7 +21,7 @@ namespace Common.DbPropertyLayer
 
         public virtual string USSD { get; set; }
 
-        public virtual string LightBoxLogo { get; set; }
+        public virtual byte[] LightBoxLogo { get; set; }
 
         public virtual string LightBoxTopBarColor { get; set; }
 
@@ -74,6 +74,8 @@ namespace Common.DbPropertyLayer
         public virtual bool DomesticRoute { get; set; }
 
         public virtual bool YallaPay { get; set; }
+
+        public virtual bool IsPayOnDelivery { get; set; }
 
         public virtual bool IsPayShield { get; set; }
 

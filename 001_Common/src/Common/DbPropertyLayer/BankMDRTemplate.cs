@@ -12,7 +12,7 @@ namespace Common.DbPropertyLayer
 
         public virtual bool IsDeleted { get; set; }
 
-        public virtual DateTime? CreateDate { get; set; }
+        public virtual DateTime CreateDate { get; set; }
 
         public virtual DateTime? UpdateDate { get; set; }
 

@@ -7,5 +7,7 @@ namespace Common.DbPropertyLayer
         public virtual string Describtion { get; set; }
 
         public virtual int DecimalPlace { get; set; }
+
+        public virtual string DescriptionAr { get; set; }
     }
 }

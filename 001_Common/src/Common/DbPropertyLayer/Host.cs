@@ -5,7 +5,7 @@ namespace Common.DbPropertyLayer
     /// </summary>
     public class Host
     {
-        public virtual long HostId { get; set; }
+        public virtual int? HostId { get; set; }
 
         public virtual int HostRefId { get; set; }
 
@@ -24,6 +24,12 @@ namespace Common.DbPropertyLayer
         public virtual int ServerPort { get; set; }
 
         public virtual bool IsSSLEnabled { get; set; }
+
+        public virtual byte[] SslCertContent { get; set; }
+
+        public virtual string SslCertFile { get; set; }
+
+        public virtual bool IsMaster { get; set; }
 
         public virtual bool IsEnabled { get; set; }
 

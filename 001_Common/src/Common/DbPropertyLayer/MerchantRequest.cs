@@ -12,6 +12,8 @@ namespace Common.DbPropertyLayer
 
         public virtual long? MerchantRefId { get; set; }
 
+        public virtual long? MerchantBranchId { get; set; }
+
         public virtual bool? IsHandled { get; set; }
 
         public virtual string Details { get; set; }

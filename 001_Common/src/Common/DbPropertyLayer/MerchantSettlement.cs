@@ -10,5 +10,13 @@ namespace Common.DbPropertyLayer
         public virtual long? MerchantRefId { get; set; }
 
         public virtual string SettCurrency { get; set; }
+
+        public virtual string SettCountry { get; set; }
+
+        /// <summary>The settlement account number, stored encrypted (RC4DataEncryption).</summary>
+        public virtual string SettBankAccNumber { get; set; }
+
+        /// <summary>Days between two settlements.</summary>
+        public virtual int? SettDuration { get; set; }
     }
 }

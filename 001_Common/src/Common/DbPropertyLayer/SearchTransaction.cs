@@ -6,7 +6,7 @@ namespace Common.DbPropertyLayer
         public virtual decimal? FeeAmount { get; set; }
         public virtual bool IsRefund { get; set; }
         public virtual int? ResponseCode { get; set; }
-        public virtual string TipAmount { get; set; }
+        public virtual decimal? TipAmount { get; set; }
         public virtual int TxnTypeId { get; set; }
     }
 }

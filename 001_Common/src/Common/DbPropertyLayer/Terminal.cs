@@ -45,5 +45,8 @@ namespace Common.DbPropertyLayer
         public virtual bool YallaPay { get; set; }
         public virtual int? TerminalGroup { get; set; }
         public virtual bool EnableMoto { get; set; }
+
+        /// <summary>The merchants the terminal serves (the primary one first), where a screen loaded them.</summary>
+        public virtual System.Collections.Generic.List<TerminalMerchant> TerminalMerchants { get; set; }
     }
 }

@@ -7,11 +7,14 @@ namespace Common.DbPropertyLayer
     /// </summary>
     public class TerminalMerchantBatch
     {
+        public virtual long Id { get; set; }
         public virtual int NodeId { get; set; }
         public virtual int MerchantRefId { get; set; }
         public virtual decimal BatchId { get; set; }
         public virtual int Status { get; set; }
         public virtual DateTime? OpenDate { get; set; }
         public virtual DateTime? CloseDate { get; set; }
+        /// <summary>Who closed the batch (a user or the system closing it from the portal).</summary>
+        public virtual string ClosedBy { get; set; }
     }
 }

@@ -1,6 +1,6 @@
 namespace Common.DbPropertyLayer
 {
-    public class TerminalType
+    public partial class TerminalType
     {
 
         public virtual int Id { get; set; }

@@ -7,11 +7,11 @@ namespace Common.DbPropertyLayer
         public virtual long Id { get; set; }
         public virtual decimal MinTxnAmount { get; set; }
         public virtual decimal MaxTxnLimit { get; set; }
-        public virtual int? MaxTxnCountDay { get; set; }
+        public virtual int MaxTxnCountDay { get; set; }
         public virtual TimeSpan? TxnOperationHourFrom { get; set; }
         public virtual TimeSpan? TxnOperationHourTo { get; set; }
-        public virtual decimal? DailyLimitAmount { get; set; }
-        public virtual decimal? MonthlyLimitAmount { get; set; }
+        public virtual decimal DailyLimitAmount { get; set; }
+        public virtual decimal MonthlyLimitAmount { get; set; }
         public virtual decimal? MaxLimitForAggregator { get; set; }
     }
 }

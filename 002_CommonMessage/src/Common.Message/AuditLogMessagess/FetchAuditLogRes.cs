@@ -12,6 +12,6 @@ namespace Common.Message.AuditLogMessagess
         public List<AuditactionLog> AuditActionLogs { get; set; }
 
         [DataMember]
-        public long UserBankId { get; set; }
+        public long? UserBankId { get; set; }
     }
 }

@@ -17,10 +17,10 @@ namespace Common.Message.AuditLogMessagess
         public int ApprovalMakerId { get; set; }
 
         [DataMember]
-        public string AuditLogId { get; set; }
+        public int AuditLogId { get; set; }
 
         [DataMember]
-        public long BankId { get; set; }
+        public long? BankId { get; set; }
 
         [DataMember]
         public string Destination { get; set; }

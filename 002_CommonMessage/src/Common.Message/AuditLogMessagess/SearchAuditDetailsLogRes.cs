@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.AuditLogMessagess
@@ -7,6 +9,6 @@ namespace Common.Message.AuditLogMessagess
     public class SearchAuditDetailsLogRes : TransformResponseBase
     {
         [DataMember]
-        public string AuditDetailsLog { get; set; }
+        public List<SearchAuditDetailsLog> AuditDetailsLog { get; set; }
     }
 }

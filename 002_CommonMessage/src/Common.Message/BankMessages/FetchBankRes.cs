@@ -38,6 +38,10 @@ namespace Common.Message.BankMessages
         [DataMember]
         public BankConfiguration BankConfiguration { get; set; }
 
+        /// <summary>The bank's settings (its BankConfiguration) under the name some terminal screens use.</summary>
+        [IgnoreDataMember]
+        public BankConfiguration BankInfo => BankConfiguration;
+
         [DataMember]
         public DataTransferFile DataTransferFile { get; set; }
 

@@ -7,6 +7,6 @@ namespace Common.Message.CountMessages
     public class FetchCountRes : TransformResponseBase
     {
         [DataMember]
-        public int EntityCount { get; set; }
+        public global::Framework.Definitions.EntityCount EntityCount { get; set; }
     }
 }

@@ -12,6 +12,6 @@ namespace Common.Message.HostMessages
         public List<Host> Hosts { get; set; }
 
         [DataMember]
-        public string HostsMigsMpgs { get; set; }
+        public List<Host> HostsMigsMpgs { get; set; }
     }
 }

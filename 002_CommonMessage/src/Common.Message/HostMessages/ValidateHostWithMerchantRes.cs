@@ -7,6 +7,6 @@ namespace Common.Message.HostMessages
     public class ValidateHostWithMerchantRes : TransformResponseBase
     {
         [DataMember]
-        public string isAttachedToMerchant { get; set; }
+        public bool isAttachedToMerchant { get; set; }
     }
 }

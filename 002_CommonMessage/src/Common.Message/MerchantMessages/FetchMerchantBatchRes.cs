@@ -10,6 +10,6 @@ namespace Common.Message.MerchantMessages
         public long BankId { get; set; }
 
         [DataMember]
-        public string TerminalMerchantBatch { get; set; }
+        public Common.DbPropertyLayer.TerminalMerchantBatch TerminalMerchantBatch { get; set; }
     }
 }

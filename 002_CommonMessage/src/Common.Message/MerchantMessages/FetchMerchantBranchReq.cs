@@ -8,13 +8,13 @@ namespace Common.Message.MerchantMessages
     public class FetchMerchantBranchReq : TransformRequestBase
     {
         [DataMember]
-        public Common.Constants.FetchCubeTransactionType FetchType { get; set; }
+        public FetchMerchantBranchType FetchType { get; set; }
 
         [DataMember]
         public string MerchantBranchCode { get; set; }
 
         [DataMember]
-        public long MerchantBranchId { get; set; }
+        public long? MerchantBranchId { get; set; }
 
         [DataMember]
         public string MerchantBranchName { get; set; }

@@ -16,9 +16,9 @@ namespace Common.Message.MerchantMessages
         public bool? IncludeDeleted { get; set; }
 
         [DataMember]
-        public long MerchantId { get; set; }
+        public decimal MerchantId { get; set; }
 
         [DataMember]
-        public int MerchantRefId { get; set; }
+        public long MerchantRefId { get; set; }
     }
 }

@@ -81,7 +81,7 @@ namespace Common.Message.MerchantMessages
         public string QRLinkURL { get; set; }
 
         [DataMember]
-        public string[] SubMerchantIds { get; set; }
+        public string SubMerchantIds { get; set; }
 
         [DataMember]
         public TokenizationAccount TokenizationAccount { get; set; }

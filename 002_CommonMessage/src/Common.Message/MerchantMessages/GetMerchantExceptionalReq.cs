@@ -26,7 +26,7 @@ namespace Common.Message.MerchantMessages
         public DateTime? CreationDateTo { get; set; }
 
         [DataMember]
-        public bool IsActive { get; set; }
+        public bool? IsActive { get; set; }
 
         [DataMember]
         public bool IsDocumentsReceived { get; set; }

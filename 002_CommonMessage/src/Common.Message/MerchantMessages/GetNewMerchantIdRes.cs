@@ -7,6 +7,6 @@ namespace Common.Message.MerchantMessages
     public class GetNewMerchantIdRes : TransformResponseBase
     {
         [DataMember]
-        public string MerchantId { get; set; }
+        public decimal MerchantId { get; set; }
     }
 }

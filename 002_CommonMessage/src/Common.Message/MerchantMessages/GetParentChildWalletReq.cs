@@ -8,13 +8,13 @@ namespace Common.Message.MerchantMessages
     public class GetParentChildWalletReq : SearchRequestBase
     {
         [DataMember]
-        public long BankId { get; set; }
+        public long? BankId { get; set; }
 
         [DataMember]
         public bool IsForZIPExport { get; set; }
 
         [DataMember]
-        public bool IsParent { get; set; }
+        public bool? IsParent { get; set; }
 
         [DataMember]
         public bool? IsUnThemedEnabled { get; set; }
@@ -29,13 +29,13 @@ namespace Common.Message.MerchantMessages
         public DateTime? MerchantCreationDateTo { get; set; }
 
         [DataMember]
-        public long MerchantRefId { get; set; }
+        public int? MerchantRefId { get; set; }
 
         [DataMember]
-        public int NodeId { get; set; }
+        public int? NodeId { get; set; }
 
         [DataMember]
-        public int TypeId { get; set; }
+        public int? TypeId { get; set; }
 
         [DataMember]
         public bool WithChild { get; set; }

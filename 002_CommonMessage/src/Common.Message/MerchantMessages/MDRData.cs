@@ -2,11 +2,11 @@ namespace Common.Message.MerchantMessages
 {
     public class MDRData
     {
-        public long Id { get; set; }
+        public int Id { get; set; }
         public decimal MDRFlat { get; set; }
         public decimal MDRValue { get; set; }
         public decimal MaxMDRLimits { get; set; }
         public decimal MinMDRLimits { get; set; }
-        public int? TerminalTypeId { get; set; }
+        public int TerminalTypeId { get; set; }
     }
 }

@@ -10,6 +10,6 @@ namespace Common.Message.MerchantMessages
         public bool? IsRegisterUser { get; set; }
 
         [DataMember]
-        public long PipelineId { get; set; }
+        public long? PipelineId { get; set; }
     }
 }

@@ -32,10 +32,10 @@ namespace Common.Message.MerchantMessages
         public string CyberSourceMID { get; set; }
 
         [DataMember]
-        public bool IsActive { get; set; }
+        public bool? IsActive { get; set; }
 
         [DataMember]
-        public bool IsDeleted { get; set; }
+        public bool? IsDeleted { get; set; }
 
         [DataMember]
         public bool IsDocumentsReceived { get; set; }
@@ -47,7 +47,7 @@ namespace Common.Message.MerchantMessages
         public int? MerchantParentId { get; set; }
 
         [DataMember]
-        public long MerchantRefId { get; set; }
+        public long? MerchantRefId { get; set; }
 
         [DataMember]
         public string Name { get; set; }

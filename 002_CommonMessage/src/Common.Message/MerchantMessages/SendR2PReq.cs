@@ -19,7 +19,7 @@ namespace Common.Message.MerchantMessages
         public string LoyaltyNumber { get; set; }
 
         [DataMember]
-        public long MerchantRefId { get; set; }
+        public long? MerchantRefId { get; set; }
 
         [DataMember]
         public string MobileNumber { get; set; }
@@ -34,7 +34,7 @@ namespace Common.Message.MerchantMessages
         public string ReceiverMobileNumber { get; set; }
 
         [DataMember]
-        public string ReceiverType { get; set; }
+        public int ReceiverType { get; set; }
 
         [DataMember]
         public int? TerminalNodeId { get; set; }
@@ -46,6 +46,6 @@ namespace Common.Message.MerchantMessages
         public string TransactionReference { get; set; }
 
         [DataMember]
-        public string TxnAmount { get; set; }
+        public decimal TxnAmount { get; set; }
     }
 }

@@ -13,7 +13,7 @@ namespace Common.Message.MerchantMessages
         public long BankId { get; set; }
 
         [DataMember]
-        public string MerchantId { get; set; }
+        public decimal MerchantId { get; set; }
 
         [DataMember]
         public string MerchantName { get; set; }

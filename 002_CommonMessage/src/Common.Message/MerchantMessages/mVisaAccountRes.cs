@@ -10,7 +10,7 @@ namespace Common.Message.MerchantMessages
         public string AccountId { get; set; }
 
         [DataMember]
-        public string BankNotmVisaBin { get; set; }
+        public bool BankNotmVisaBin { get; set; }
 
         [DataMember]
         public string MerchantAccountId { get; set; }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
@@ -8,6 +9,6 @@ namespace Common.Message.SurveyMessages
     public class FetchAllQuestionsForSurveyRes : TransformResponseBase
     {
         [DataMember]
-        public QuestionForSurvey QuestionForSurvey { get; set; }
+        public List<QuestionForSurvey> QuestionForSurvey { get; set; }
     }
 }

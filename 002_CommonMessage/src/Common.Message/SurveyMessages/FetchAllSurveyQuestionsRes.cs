@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.SurveyMessages
@@ -7,6 +9,6 @@ namespace Common.Message.SurveyMessages
     public class FetchAllSurveyQuestionsRes : TransformResponseBase
     {
         [DataMember]
-        public string SurveyQuestions { get; set; }
+        public List<SurveyQuestion> SurveyQuestions { get; set; }
     }
 }

@@ -9,6 +9,6 @@ namespace Common.Message.SurveyMessages
     public class SearchSurveyRes : TransformResponseBase
     {
         [DataMember]
-        public List<SearchQuestionsForSurvey> Surveys { get; set; }
+        public List<SearchSurvey> Surveys { get; set; }
     }
 }

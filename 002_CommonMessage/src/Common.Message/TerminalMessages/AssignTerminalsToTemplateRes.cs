@@ -7,6 +7,6 @@ namespace Common.Message.TerminalMessages
     public class AssignTerminalsToTemplateRes : TransformResponseBase
     {
         [DataMember]
-        public string UpdatedTerminals { get; set; }
+        public System.Collections.Generic.List<TerminalNodesModel> UpdatedTerminals { get; set; }
     }
 }

@@ -7,6 +7,6 @@ namespace Common.Message.TerminalMessages
     public class FetchAllInventoryTerminalRes : TransformResponseBase
     {
         [DataMember]
-        public string InventoryTerminals { get; set; }
+        public System.Collections.Generic.List<Common.DbPropertyLayer.InventoryTerminal> InventoryTerminals { get; set; }
     }
 }

@@ -7,6 +7,6 @@ namespace Common.Message.TerminalMessages
     public class FetchAllTerminalTypeRes : TransformResponseBase
     {
         [DataMember]
-        public string TerminalTypes { get; set; }
+        public System.Collections.Generic.List<Common.DbPropertyLayer.TerminalType> TerminalTypes { get; set; }
     }
 }

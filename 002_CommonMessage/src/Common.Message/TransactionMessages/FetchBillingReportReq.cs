@@ -14,7 +14,7 @@ namespace Common.Message.TransactionMessages
         public DateTime ByDate { get; set; }
 
         [DataMember]
-        public int FeesType { get; set; }
+        public long FeesType { get; set; }
 
         [DataMember]
         public bool IsSettlementReport { get; set; }

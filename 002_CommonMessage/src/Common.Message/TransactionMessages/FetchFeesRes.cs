@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.TransactionMessages
@@ -10,6 +12,6 @@ namespace Common.Message.TransactionMessages
         public int DecimalFraction { get; set; }
 
         [DataMember]
-        public decimal? ListFees { get; set; }
+        public List<FeesViewModel> ListFees { get; set; }
     }
 }

@@ -1,5 +1,5 @@
 using System.Runtime.Serialization;
-using Common.Constants;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.TransactionMessages
@@ -11,10 +11,10 @@ namespace Common.Message.TransactionMessages
         public int DecimalFraction { get; set; }
 
         [DataMember]
-        public MessageFormat MessageFormat { get; set; }
+        public string MessageFormat { get; set; }
 
         [DataMember]
-        public string Receipt { get; set; }
+        public TransactionReceipt Receipt { get; set; }
 
         [DataMember]
         public int RefundButton { get; set; }

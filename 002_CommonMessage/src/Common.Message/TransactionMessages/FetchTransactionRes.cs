@@ -1,6 +1,6 @@
 using System.Runtime.Serialization;
 using Common.Constants;
-using Common.Message.IntegrationMessages.EPG;
+using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
 
 namespace Common.Message.TransactionMessages
@@ -36,7 +36,7 @@ namespace Common.Message.TransactionMessages
         public bool IsVoidEnabled { get; set; }
 
         [DataMember]
-        public string MDRCalcValue { get; set; }
+        public decimal? MDRCalcValue { get; set; }
 
         [DataMember]
         public long? MerchantBranchId { get; set; }
@@ -54,7 +54,7 @@ namespace Common.Message.TransactionMessages
         public string RefundReason { get; set; }
 
         [DataMember]
-        public int RefundSource { get; set; }
+        public string RefundSource { get; set; }
 
         [DataMember]
         public string RefundUserCreator { get; set; }
@@ -63,7 +63,7 @@ namespace Common.Message.TransactionMessages
         public string TerminalTypeName { get; set; }
 
         [DataMember]
-        public EPGTransaction Transaction { get; set; }
+        public TransactionData Transaction { get; set; }
 
         [DataMember]
         public MessageFormat TransactionMessageFormat { get; set; }
@@ -78,6 +78,6 @@ namespace Common.Message.TransactionMessages
         public string TransactionTypeName { get; set; }
 
         [DataMember]
-        public int TxnSource { get; set; }
+        public string TxnSource { get; set; }
     }
 }

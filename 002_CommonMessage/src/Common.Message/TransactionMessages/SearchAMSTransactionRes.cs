@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Framework.Definitions.Transform;
 
@@ -25,9 +26,9 @@ namespace Common.Message.TransactionMessages
         public decimal TotalNetAmount { get; set; }
 
         [DataMember]
-        public string TransactionNonSettledList { get; set; }
+        public List<Common.DbPropertyLayer.AMSTransactionNonSettledSearch> TransactionNonSettledList { get; set; }
 
         [DataMember]
-        public string TransactionlList { get; set; }
+        public List<Common.DbPropertyLayer.AMSTransactionSearch> TransactionlList { get; set; }
     }
 }

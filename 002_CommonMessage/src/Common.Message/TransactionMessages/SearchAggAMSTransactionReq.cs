@@ -7,7 +7,7 @@ namespace Common.Message.TransactionMessages
     public class SearchAggAMSTransactionReq : SearchRequestBase
     {
         [DataMember]
-        public long BankId { get; set; }
+        public long? BankId { get; set; }
 
         [DataMember]
         public long? MerchantRefID { get; set; }

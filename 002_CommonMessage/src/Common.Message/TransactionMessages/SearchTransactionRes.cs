@@ -18,6 +18,6 @@ namespace Common.Message.TransactionMessages
         public List<TransactionTypes> TransactionTypes { get; set; }
 
         [DataMember]
-        public string TransactionlList { get; set; }
+        public List<Common.DbPropertyLayer.SearchTransactionGrid> TransactionlList { get; set; }
     }
 }

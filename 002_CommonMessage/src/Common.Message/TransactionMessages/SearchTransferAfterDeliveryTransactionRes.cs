@@ -7,6 +7,6 @@ namespace Common.Message.TransactionMessages
     public class SearchTransferAfterDeliveryTransactionRes : TransformResponseBase
     {
         [DataMember]
-        public string TransferAfterDeliveryList { get; set; }
+        public System.Collections.Generic.List<TransferAfterDeliveryTransaction> TransferAfterDeliveryList { get; set; }
     }
 }

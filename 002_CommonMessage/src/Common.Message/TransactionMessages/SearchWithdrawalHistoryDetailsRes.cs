@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Framework.Definitions.Transform;
 
@@ -10,6 +11,6 @@ namespace Common.Message.TransactionMessages
         public int DecimalFraction { get; set; }
 
         [DataMember]
-        public string TransactionlList { get; set; }
+        public List<Common.DbPropertyLayer.WithdrawalHistoryDetailsSearch> TransactionlList { get; set; }
     }
 }

@@ -21,7 +21,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
     using Portal.Areas.ViewModels;
     using Portal.Areas.TerminalManagement.ViewModels;
     using Base;
-    using Models;
+    using Portal.Models;
 
     using AdvancedAuditing.Models;
 
@@ -147,8 +147,8 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 FetchInventoryPaperRollReq request = new FetchInventoryPaperRollReq();
                 request.InventoryId = model.InventoryPaperRoll.Id;
 
-                FetchInventoryPaperRollRes response = SecureExecute<FetchInventoryPaperRollReq, FetchInventoryPaperRollRes>(TerminalManagementHelper.Instance.FetchInventoryPaperRoll, request);
-                CheckDataAuth(response.InventPaperRoll.BankId);
+                FetchInventoryPaperRollRes fetchResponse = SecureExecute<FetchInventoryPaperRollReq, FetchInventoryPaperRollRes>(TerminalManagementHelper.Instance.FetchInventoryPaperRoll, request);
+                CheckDataAuth(fetchResponse.InventPaperRoll.BankId);
             }
 
             SystemUserModel user = new SystemUserModel(User);

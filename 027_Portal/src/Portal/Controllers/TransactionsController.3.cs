@@ -70,7 +70,7 @@ namespace Portal.Controllers
                 Text = x.DisplayName,
                 Value = x.Value.ToString()
             }).ToList();
-            var JSONObject = new ac<Boolean, List<SelectListItem>>(true, MerchantSelectList);
+            var JSONObject = new { result = true, data = MerchantSelectList };
             return new JsonResult { Data = JsonConvert.SerializeObject(JSONObject), MaxJsonLength = Int32.MaxValue, JsonRequestBehavior = JsonRequestBehavior.AllowGet };
         }
 
@@ -157,7 +157,7 @@ namespace Portal.Controllers
             sum = TempWithdrawalAmount.Where(x => x.IsWithdrawal).Sum(x => x.Amount ?? 0);
             TempData["WithdrawalAmount"] = TempWithdrawalAmount;
             TempData.Keep();
-            return Json(new ab<Boolean, Decimal>(true, AmountConverter.ConvertFromPiaster(sum, Convert.ToInt32(CurrentUser.BankCurrency))),
+            return Json(new { result = true, SelectedAmount = AmountConverter.ConvertFromPiaster(sum, Convert.ToInt32(CurrentUser.BankCurrency)) },
                         JsonRequestBehavior.AllowGet);
         }
         #endregion UpdateWithdrawalAmount

@@ -7,7 +7,7 @@ namespace Portal.Models
     {
         public string Description { get; set; }
         public bool IsMultiSelect { get; set; }
-        public List<System.Web.Mvc.SelectListItem> Items { get; set; }
+        public List<MultiSelectItem> Items { get; set; }
         public string Label { get; set; }
         public string Name { get; set; }
         public int RefrenceId { get; set; }

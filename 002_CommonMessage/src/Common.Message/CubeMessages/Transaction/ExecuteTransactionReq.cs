@@ -224,7 +224,7 @@ namespace Common.Message.CubeMessages
         public decimal MomoPayOrderTotalDeliveryAmount { get; set; }
 
         [DataMember]
-        public MomoPaySubMerchantsData MomoPaySubMerchantsData { get; set; }
+        public PayInterface.Models.MomoPaySubMerchantsData MomoPaySubMerchantsData { get; set; }
 
         [DataMember]
         public string MotoFlag { get; set; }

@@ -26,6 +26,6 @@ namespace Common.Message.Framework.core
         public long BankId { get; set; }
 
         [DataMember]
-        public MomoPaySubMerchantsData MomoPaySubMerchantsData { get; set; }
+        public PayInterface.Models.MomoPaySubMerchantsData MomoPaySubMerchantsData { get; set; }
     }
 }

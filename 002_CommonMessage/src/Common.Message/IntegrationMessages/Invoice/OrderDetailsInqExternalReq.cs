@@ -9,5 +9,7 @@ namespace Common.Message.IntegrationMessages.Invoice
         public string MobileNumber { get; set; }
         public int? PaymentMethodFromLightBox { get; set; }
         public long MerchantId { get; set; }
+        public string POID { get; set; }
+        public string VisitorDomain { get; set; }
     }
 }

@@ -15,7 +15,7 @@ namespace Portal.Areas.MerchantManagement.ViewModels
         public List<SelectListItem> BankList { get; set; }
         public ComboBoxModel MerchantsListModel { get; set; }
         public long? BankId { get; set; }
-        public int? MerchantId { get; set; }
+        public long? MerchantId { get; set; }
 
         [RegularExpression(@"^([a-zA-Z0-9 .&:'\-@\\_\\]+)$", ErrorMessage = "Special characters are not allowed.")]
         public string MerchantBranchFullName { get; set; }

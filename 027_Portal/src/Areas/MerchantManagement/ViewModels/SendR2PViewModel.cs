@@ -15,11 +15,11 @@ namespace Portal.Areas.MerchantManagement.ViewModels
         public string ReceiverId { get; set; }
         public List<SelectListItem> ReceiverListModel { get; set; }
         public string ReceiverNumber { get; set; }
-        public string ReceiverType { get; set; }
+        public int ReceiverType { get; set; }
         public List<SelectListItem> TerminalListModel { get; set; }
-        public int TerminalNodeId { get; set; }
+        public int? TerminalNodeId { get; set; }
         public string TipsEnabled { get; set; }
         public string TransactionReference { get; set; }
-        public string TxnAmount { get; set; }
+        public decimal TxnAmount { get; set; }
     }
 }

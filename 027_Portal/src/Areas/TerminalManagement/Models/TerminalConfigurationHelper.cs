@@ -10,7 +10,7 @@ namespace Portal.Areas.TerminalManagement.Models
 {
     public class TerminalConfigurationHelper
     {
-        public static void SaveTerminalXMLFile(string fileBath, string compressedBath, string fileContent)
+        public static string SaveTerminalXMLFile(string fileBath, string compressedBath, string fileContent)
         {
             var bytes = System.Text.Encoding.ASCII.GetBytes(fileContent);
 
@@ -21,6 +21,7 @@ namespace Portal.Areas.TerminalManagement.Models
                 var compressedBytes = SOLRANEX.Utilities.DataUtility.Compressdata(bytes);
                 System.IO.File.WriteAllBytes(compressedBath, compressedBytes);
             }
+            return fileBath;
         }
 
         public static MultiSelectListModel ConvertMultiSelect(MultiSelectModel model)

@@ -5,7 +5,7 @@ namespace Portal.ViewModels
         public string MerchantReference { get; set; }
         public string Message { get; set; }
         public string NetworkReference { get; set; }
-        public bool Success { get; set; }
+        public string Success { get; set; }
         public string SystemReference { get; set; }
     }
 }

@@ -5,7 +5,7 @@ namespace Portal.ViewModels
 {
     public class DorreNoCardViewModel
     {
-        public string Amount { get; set; }
+        public decimal Amount { get; set; }
         public string CVV { get; set; }
         public string CardNumber { get; set; }
         public string CurrSymbol { get; set; }

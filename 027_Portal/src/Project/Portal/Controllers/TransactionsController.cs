@@ -74,7 +74,7 @@ namespace Portal.Controllers
         }
         else
         {
-            sb.AppendLine(string.Format("{0},{1}", "Transaction Type", TransactionType.Withdrawal.GetName()));
+            sb.AppendLine(string.Format("{0},{1}", "Transaction Type", Common.Constants.TransactionType.Withdrawal.GetName()));
         }
 
         if (searchReq.TrxnID.HasValue)
@@ -176,7 +176,7 @@ namespace Portal.Controllers
                     : string.Empty,
                 Merchant = string.Format("{0}-{1}", t.MerchantID, t.MerchantName),
                 Type = !t.TransactionTypeID.HasValue
-                    ? TransactionType.Withdrawal.GetName()
+                    ? Common.Constants.TransactionType.Withdrawal.GetName()
                     : t.TransactionType.UnicodeSpecialCharacters(),
                 CR_DR = t.CRDRType == 0 ? "DR" : "CR",
                 Amount = "\"" + string.Format("{0:N2}", ((decimal?) t.Amount).ConvertFromPiaster(model.DecimalFraction)) + "\"",
@@ -304,8 +304,8 @@ namespace Portal.Controllers
                     }
                     else
                     {
-                        if (model.TxnTypeId == (int) TransactionType.ZeroClearance ||
-                            model.TxnTypeId == (int) TransactionType.WithdrawalClearance)
+                        if (model.TxnTypeId == (int) Common.Constants.TransactionType.ZeroClearance ||
+                            model.TxnTypeId == (int) Common.Constants.TransactionType.WithdrawalClearance)
                         {
                             model.RRN = receipt.Id.ToString();
                         }

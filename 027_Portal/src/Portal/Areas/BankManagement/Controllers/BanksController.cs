@@ -988,7 +988,7 @@ namespace Portal.Areas.BankManagement.Controllers
                 ConfParameter = new ConfParameter
                 {
                     BankId = model.BankId,
-                    ParamKey = model.TransactionType == "Sale" ?  CTMS.Constants.ConfParameterConstants.TransactionSMSTemplate : Common.Constants.ConfParameterConstants.TransactionSMSTemplateVoid,
+                    ParamKey = model.TransactionType == "Sale" ?  Common.Constants.ConfParameterConstants.TransactionSMSTemplate : Common.Constants.ConfParameterConstants.TransactionSMSTemplateVoid,
                     ParamValue = string.IsNullOrWhiteSpace(model.SMSTemplateContent) ? string.Empty : model.SMSTemplateContent
                 },
                 IsFromTemplate = true

@@ -8,7 +8,7 @@ namespace Portal.Areas.HostManagement.ViewModels
     {
         public long BankId { get; set; }
         public List<SelectListItem> BankList { get; set; }
-        public string HostType { get; set; }
+        public int? HostType { get; set; }
         public List<SelectListItem> HostTypeList { get; set; }
         public string Hosts { get; set; }
         public List<SelectListItem> VersionList { get; set; }

@@ -57,7 +57,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                 ClosedBy = "CTMS",
                 MerchantRefId = merchantBatchRes.TerminalMerchantBatch.MerchantRefId,
                 NodeId = merchantBatchRes.TerminalMerchantBatch.NodeId,
-                Status = CTMS.Constants.BatchStatus.Close,
+                Status = (int)Common.Constants.BatchStatus.Closed,
             };
 
             var req = new SaveMerchantBatchReq

@@ -1,0 +1,13 @@
+namespace Common.Constants
+{
+    /// <summary>
+    /// Status of one request to pay of a bulk file; numbered as BulkRefundDetailesStatusEnum.
+    /// </summary>
+    public enum MerchantBulkR2PDetailsStatus
+    {
+        Sending = BulkRefundDetailesStatusEnum.Sending,
+        NotSent = 2,
+        Sent = BulkRefundDetailesStatusEnum.Sent,
+        Error = BulkRefundDetailesStatusEnum.Error
+    }
+}

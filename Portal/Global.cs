@@ -1,0 +1,40 @@
+using System;
+using System.Security.Claims;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using System.Web.Security;
+
+namespace Portal
+{
+    /// <summary>
+    /// Starts the portal: the areas of 027, the default route, the error filter; on each request rebuilds the
+    /// signed-in user (the claims of CTMSCliamTypes kept in the forms cookie) so that controllers' User carries them.
+    /// </summary>
+    public class Global : HttpApplication
+    {
+        protected void Application_Start(object sender, EventArgs e)
+        {
+            AreaRegistration.RegisterAllAreas();
+            GlobalFilters.Filters.Add(new HandleErrorAttribute());
+            RegisterRoutes(RouteTable.Routes);
+        }
+
+        public static void RegisterRoutes(RouteCollection routes)
+        {
+            routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+            routes.MapRoute(
+                "Default",
+                "{controller}/{action}/{id}",
+                new { controller = "Home", action = "Index", id = UrlParameter.Optional },
+                new[] { "Portal.Controllers" });
+        }
+
+        protected void Application_PostAuthenticateRequest(object sender, EventArgs e)
+        {
+            var identity = SignInCookie.Read(Context);
+            if (identity != null)
+                Context.User = new ClaimsPrincipal(identity);
+        }
+    }
+}

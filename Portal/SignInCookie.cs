@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Claims;
+using System.Web;
+using System.Web.Security;
+using Common.DbPropertyLayer;
+using CTMS.Constants;
+using Newtonsoft.Json;
+
+namespace Portal
+{
+    /// <summary>
+    /// The forms cookie of a signed-in user: its ticket carries the claims of CTMSCliamTypes (profile, role, session)
+    /// that SystemUserModel reads; Read rebuilds them on each request.
+    /// </summary>
+    public static class SignInCookie
+    {
+        private const string AuthenticationType = "ApplicationCookie";
+
+        public static void Write(HttpContextBase context, UserProfile user, string sessionId)
+        {
+            var claims = new List<KeyValuePair<string, string>>
+            {
+                Pair(ClaimTypes.NameIdentifier, user.UserId.ToString()),
+                Pair(CTMSCliamTypes.IdentityProvider, CTMSCliamTypes.ASPNETIdentity),
+                Pair(ClaimTypes.Name, user.UserName),
+                Pair(ClaimTypes.Role, user.UserType),
+                Pair(CTMSCliamTypes.UserId, user.UserId.ToString()),
+                Pair(CTMSCliamTypes.Profile, JsonConvert.SerializeObject(user)),
+                Pair(CTMSCliamTypes.SessionId, sessionId),
+                Pair(CTMSCliamTypes.AuditId, sessionId),
+                Pair(CTMSCliamTypes.LoginDateTime, DateTime.Now.ToString("o"))
+            };
+            if (user.MerchantRefId.HasValue)
+                claims.Add(Pair(CTMSCliamTypes.MerchantRefID, user.MerchantRefId.Value.ToString()));
+
+            var ticket = new FormsAuthenticationTicket(1, user.UserName, DateTime.Now,
+                DateTime.Now.Add(FormsAuthentication.Timeout), false,
+                JsonConvert.SerializeObject(claims.Where(c => c.Value != null)));
+            var cookie = new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket))
+            {
+                HttpOnly = true,
+                Secure = FormsAuthentication.RequireSSL,
+                Path = FormsAuthentication.FormsCookiePath
+            };
+            context.Response.Cookies.Add(cookie);
+        }
+
+        /// <summary>The claims identity of the request's forms ticket, or null when nobody is signed in.</summary>
+        public static ClaimsIdentity Read(HttpContext context)
+        {
+            if (!(context.User?.Identity is FormsIdentity forms) || !forms.IsAuthenticated || string.IsNullOrEmpty(forms.Ticket.UserData))
+                return null;
+            List<KeyValuePair<string, string>> claims;
+            try
+            {
+                claims = JsonConvert.DeserializeObject<List<KeyValuePair<string, string>>>(forms.Ticket.UserData);
+            }
+            catch (JsonException)
+            {
+                return null;
+            }
+            return new ClaimsIdentity(claims.Select(c => new Claim(c.Key, c.Value)), AuthenticationType, ClaimTypes.Name, ClaimTypes.Role);
+        }
+
+        public static void Clear()
+        {
+            FormsAuthentication.SignOut();
+        }
+
+        private static KeyValuePair<string, string> Pair(string type, string value) => new KeyValuePair<string, string>(type, value);
+    }
+}
