@@ -1,5 +1,6 @@
 using System;
 using System.Security.Claims;
+using System.Security.Principal;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -34,7 +35,7 @@ namespace Portal
         {
             var identity = SignInCookie.Read(Context);
             if (identity != null)
-                Context.User = new ClaimsPrincipal(identity);
+                Context.User = new GenericPrincipal(identity, new[] { identity.FindFirst(ClaimTypes.Role)?.Value });
         }
     }
 }

@@ -37,7 +37,7 @@ namespace Portal
 
             var ticket = new FormsAuthenticationTicket(1, user.UserName, DateTime.Now,
                 DateTime.Now.Add(FormsAuthentication.Timeout), false,
-                JsonConvert.SerializeObject(claims.Where(c => c.Value != null)));
+                JsonConvert.SerializeObject(claims.Where(c => c.Value != null).ToDictionary(c => c.Key, c => c.Value)));
             var cookie = new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket))
             {
                 HttpOnly = true,
@@ -50,14 +50,19 @@ namespace Portal
         /// <summary>The claims identity of the request's forms ticket, or null when nobody is signed in.</summary>
         public static ClaimsIdentity Read(HttpContext context)
         {
-            if (!(context.User?.Identity is FormsIdentity forms) || !forms.IsAuthenticated || string.IsNullOrEmpty(forms.Ticket.UserData))
+            // The ticket is read from the cookie itself: Mono's FormsIdentity does not hand it on reliably.
+            var cookie = context.Request.Cookies[FormsAuthentication.FormsCookieName];
+            if (context.User?.Identity == null || !context.User.Identity.IsAuthenticated || string.IsNullOrEmpty(cookie?.Value))
                 return null;
-            List<KeyValuePair<string, string>> claims;
+            Dictionary<string, string> claims;
             try
             {
-                claims = JsonConvert.DeserializeObject<List<KeyValuePair<string, string>>>(forms.Ticket.UserData);
+                var ticket = FormsAuthentication.Decrypt(cookie.Value);
+                if (ticket == null || ticket.Expired || string.IsNullOrEmpty(ticket.UserData))
+                    return null;
+                claims = JsonConvert.DeserializeObject<Dictionary<string, string>>(ticket.UserData);
             }
-            catch (JsonException)
+            catch (Exception)
             {
                 return null;
             }
