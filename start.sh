@@ -44,7 +44,7 @@ for f in db/procedures/*.sql; do pg -f "$f"; done
 if [ -n "${fresh:-}" ]; then pg -f db/seed.sql; fi
 
 # The SQL Server stand-in.
-dotnet build stubs/SqlServerStandIn -c Release -nologo -clp:ErrorsOnly >/dev/null
+dotnet build stubs/SqlServerStandIn -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
 if ! (exec 3<>"/dev/tcp/127.0.0.1/$STANDIN_PORT") 2>/dev/null; then
   nohup dotnet stubs/SqlServerStandIn/bin/Release/net10.0/SqlServerStandIn.dll "$STANDIN_PORT" \
     "Host=127.0.0.1;Port=$PG_PORT;Username=$PG_USER;Password=$PG_PASSWORD;Database=$PG_DATABASE" \
@@ -55,15 +55,15 @@ echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDI
 [ "${1:-}" = db ] && exit 0
 
 # The web apps.
-dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly >/dev/null
+dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
 mkdir -p "$RUN_DIR"
 servers=""
 serve() { # app folder, HTTP port, FastCGI port
   local app=$1 port=$2 fcgi=$3
   [ -f "$app/bin/$app.dll" ] || return 0
   pkill -f "fastcgi-mono-server4.*tcp:127.0.0.1:$fcgi" || true
-  (cd "$app" && nohup fastcgi-mono-server4 "/applications=/:$PWD/" "/socket=tcp:127.0.0.1:$fcgi" \
-    > "$RUN_DIR/$app.log" 2>&1 &)
+  (cd "$app" && exec nohup fastcgi-mono-server4 "/applications=/:$PWD/" "/socket=tcp:127.0.0.1:$fcgi") \
+    < /dev/null > "$RUN_DIR/$app.log" 2>&1 &
   servers="$servers
   server {
     listen 127.0.0.1:$port;

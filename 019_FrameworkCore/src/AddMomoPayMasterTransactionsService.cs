@@ -51,7 +51,7 @@ namespace Framework.Core
                         throw new SOLRANEXBusinessException(MwServerConstants.InvalidTerminal);
                     }
 
-                    var amount = ToMinorUnits(subMerchantData.Amount, decimalFraction);
+                    var amount = AmountConverter.ConvertToLongPiaster(subMerchantData.Amount, decimalFraction);
                     MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(new MomoPaySettelmentAfterDelivery
                     {
                         MasterTransactionId = requestParameter.MasterTransactionId,
@@ -59,10 +59,10 @@ namespace Framework.Core
                         MerchantRefId = subMerchant.MerchantRefId,
                         TerminalNodeId = subTerminal.NodeId,
                         Amount = amount,
-                        DeliveryAmount = ToMinorUnits(subMerchantData.DeliveryAmount, decimalFraction),
-                        LogisticFeesAmount = ToMinorUnits(subMerchantData.LogisticFeesAmount, decimalFraction),
-                        CommissionAmount = ToMinorUnits(subMerchantData.CommissionAmount, decimalFraction),
-                        DiscountAmount = ToMinorUnits(subMerchantData.DiscountAmount, decimalFraction),
+                        DeliveryAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.DeliveryAmount, decimalFraction),
+                        LogisticFeesAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.LogisticFeesAmount, decimalFraction),
+                        CommissionAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.CommissionAmount, decimalFraction),
+                        DiscountAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.DiscountAmount, decimalFraction),
                         ServiceName = nameof(AddMomoPayMasterTransactions<T, R>)
                     });
                     totalNetAmount += amount;
@@ -94,11 +94,6 @@ namespace Framework.Core
             }
 
             return response;
-        }
-
-        private static long ToMinorUnits(decimal amount, int decimalFraction)
-        {
-            return (long)Math.Round(amount * (decimal)Math.Pow(10, decimalFraction));
         }
     }
 }

@@ -38,8 +38,8 @@ public sealed class TdsSession
                     case SqlBatch: await RunBatchAsync(payload, response); break;
                     case Rpc: await RunRpcAsync(payload, response); break;
                     case TransactionManager: await RunTransactionRequestAsync(payload, response); break;
-                    case Attention: response.Done(TdsWriter.DoneToken, 0x20, 0, null); break;
-                    default: response.Error($"TDS packet type {type} is not supported by the stand-in"); response.Done(TdsWriter.DoneToken, 0x02, 0, null); break;
+                    case Attention: response.Done(TdsWriter.DoneToken, 0x20, 0); break;
+                    default: response.Error($"TDS packet type {type} is not supported by the stand-in"); response.Done(TdsWriter.DoneToken, 0x02, 0); break;
                 }
                 await WriteMessageAsync(response.ToArray());
             }
@@ -123,7 +123,7 @@ public sealed class TdsSession
         w.EnvChangeCollation();
         w.EnvChange(4, PacketSize.ToString(), PacketSize.ToString());
         w.LoginAck();
-        w.Done(TdsWriter.DoneToken, 0, 0, null);
+        w.Done(TdsWriter.DoneToken, 0, 0);
     }
 
     async Task RunBatchAsync(byte[] payload, TdsWriter w)
@@ -134,12 +134,12 @@ public sealed class TdsSession
         {
             var results = await new PgRunner(pg, transaction).RunTextAsync(sql, new List<RpcParameter>());
             foreach (var result in results) w.Result(result, TdsWriter.DoneToken, true);
-            w.Done(TdsWriter.DoneToken, 0, 0, null);
+            w.Done(TdsWriter.DoneToken, 0, 0);
         }
         catch (Exception e)
         {
             w.Error(e.Message);
-            w.Done(TdsWriter.DoneToken, 0x02, 0, null);
+            w.Done(TdsWriter.DoneToken, 0x02, 0);
         }
     }
 
@@ -161,12 +161,12 @@ public sealed class TdsSession
                 if (!p.IsOutput) continue;
                 w.ReturnValue((ushort)i, p, OutputValue(p, first));
             }
-            w.Done(TdsWriter.DoneProcToken, 0, 0, null);
+            w.Done(TdsWriter.DoneProcToken, 0, 0);
         }
         catch (Exception e)
         {
             w.Error(e is PostgresException pe ? pe.MessageText : e.Message);
-            w.Done(TdsWriter.DoneProcToken, 0x02, 0, null);
+            w.Done(TdsWriter.DoneProcToken, 0x02, 0);
         }
     }
 
@@ -201,9 +201,9 @@ public sealed class TdsSession
                 break;
             default:
                 w.Error("distributed transactions are not supported by the stand-in");
-                w.Done(TdsWriter.DoneToken, 0x02, 0, null);
+                w.Done(TdsWriter.DoneToken, 0x02, 0);
                 return;
         }
-        w.Done(TdsWriter.DoneToken, 0, 0, null);
+        w.Done(TdsWriter.DoneToken, 0, 0);
     }
 }

@@ -73,7 +73,7 @@ public sealed class TdsWriter
     });
 
     // command: SqlClient adds the count to the rows affected only when it is not 0xC1 (SELECT).
-    public void Done(byte token, ushort status, long count, ResultSet result, ushort command = 0xC1)
+    public void Done(byte token, ushort status, long count, ushort command = 0xC1)
     {
         Byte(token); UInt16(status); UInt16(command); Int64(count);
     }
@@ -100,7 +100,7 @@ public sealed class TdsWriter
         }
         var count = result.Columns.Count > 0 ? result.Rows.Count : result.RecordsAffected;
         // a procedure's rows and a statement's changes are rows affected; a batch query's rows are not
-        Done(doneToken, 0x11, count, result, batch && result.Columns.Count > 0 ? (ushort)0xC1 : (ushort)0xC5);
+        Done(doneToken, 0x11, count, batch && result.Columns.Count > 0 ? (ushort)0xC1 : (ushort)0xC5);
     }
 
     public void ReturnValue(ushort ordinal, RpcParameter p, object value)

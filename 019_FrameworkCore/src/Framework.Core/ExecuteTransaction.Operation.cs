@@ -170,7 +170,7 @@ namespace Framework.Core
                 }
 
                 decimalFraction = CurrencyManagement.GetDecimalFraction(requestParameter.CurrencyCodeTrxn);
-                maskedCardNo = MaskCard(requestParameter.PAN);
+                maskedCardNo = requestParameter.PAN.MaskCard();
                 encryptedCardNo = string.IsNullOrWhiteSpace(requestParameter.PAN) ? null : RC4DataEncryption.EncryptData(requestParameter.PAN);
 
                 bool autoBatch;
@@ -788,7 +788,7 @@ namespace Framework.Core
             var track2 = requestParameter.Track2Data;
             var cvv = requestParameter.cvv2;
             var pinBlock = requestParameter.PinBlock;
-            requestParameter.PAN = MaskCard(card);
+            requestParameter.PAN = card.MaskCard();
             requestParameter.Track2Data = string.IsNullOrWhiteSpace(track2) ? track2 : "***";
             requestParameter.cvv2 = string.IsNullOrWhiteSpace(cvv) ? cvv : "***";
             requestParameter.PinBlock = string.IsNullOrWhiteSpace(pinBlock) ? pinBlock : "***";
@@ -832,16 +832,6 @@ namespace Framework.Core
         {
             int currency;
             return int.TryParse(requestParameter.CurrencyCodeTrxn, out currency) ? currency : (int?)null;
-        }
-
-        private static string MaskCard(string pan)
-        {
-            if (string.IsNullOrWhiteSpace(pan) || pan.Length < 10)
-            {
-                return pan;
-            }
-
-            return pan.Substring(0, 6) + new string('*', pan.Length - 10) + pan.Substring(pan.Length - 4);
         }
 
         #endregion

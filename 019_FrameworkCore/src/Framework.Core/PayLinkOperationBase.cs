@@ -106,20 +106,23 @@ namespace Framework.Core
             {
                 throw new SOLRANEXBusinessException(MwServerConstants.RequestAlreadyExecuted);
             }
-            if (SysConfigurationManager.GetConfParamBool(ConfParameterConstants.SecureHashEnabled))
+            if (SysConfigurationManager.GetConfParamBool(ConfParameterConstants.SecureHashEnabled) && !IsSecureHashValid(requestParameter))
             {
-                var pairs = new SortedDictionary<string, string>(StringComparer.Ordinal)
-                {
-                    { "DateTimeLocalTrxn", requestParameter.DateTimeLocalTrxn },
-                    { "MerchantId", requestParameter.MerchantId },
-                    { "TerminalId", requestParameter.TerminalId }
-                };
-                var data = string.Join("&", pairs.Select(p => string.Format("{0}={1}", p.Key, p.Value)));
-                if (requestParameter.SecureHash != SecureHash.GenerateSecureHash(data, MwServerConstants.TerminalSecretKey))
-                {
-                    throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
-                }
+                throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
             }
+        }
+
+        /// <summary>Whether SecureHash is the hash of the request's DateTimeLocalTrxn, MerchantId and TerminalId (empty ones too).</summary>
+        protected static bool IsSecureHashValid(PayLinkRequestBase request)
+        {
+            var pairs = new SortedDictionary<string, string>(StringComparer.Ordinal)
+            {
+                { "DateTimeLocalTrxn", request.DateTimeLocalTrxn },
+                { "MerchantId", request.MerchantId },
+                { "TerminalId", request.TerminalId }
+            };
+            var data = string.Join("&", pairs.Select(p => string.Format("{0}={1}", p.Key, p.Value)));
+            return request.SecureHash == SecureHash.GenerateSecureHash(data, MwServerConstants.TerminalSecretKey);
         }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using Common.Constants;
 using Common.Exceptions;
 using Common.Message.CubeMessages.PayLink;
@@ -9,7 +7,6 @@ using Framework.Core;
 using Framework.Manager;
 using PayInterface.Messages.Cube;
 using SOLRANEX.HostsCommunicatorEngine;
-using SOLRANEX.Security;
 
 namespace SOLRANEX.CubeManagement
 {
@@ -128,18 +125,6 @@ namespace SOLRANEX.CubeManagement
                 throw new SOLRANEXBusinessException(response.Message);
             }
             return response;
-        }
-
-        private static bool IsSecureHashValid(FetchOrderDetailsReq request)
-        {
-            var pairs = new SortedDictionary<string, string>(StringComparer.Ordinal)
-            {
-                { "DateTimeLocalTrxn", request.DateTimeLocalTrxn },
-                { "MerchantId", request.MerchantId },
-                { "TerminalId", request.TerminalId }
-            };
-            var data = string.Join("&", pairs.Select(p => string.Format("{0}={1}", p.Key, p.Value)));
-            return request.SecureHash == SecureHash.GenerateSecureHash(data, MwServerConstants.TerminalSecretKey);
         }
     }
 }

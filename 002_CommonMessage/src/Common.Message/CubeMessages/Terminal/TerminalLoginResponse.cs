@@ -1,66 +1,17 @@
-using Framework.Definitions.Cube;
 using System.Runtime.Serialization;
 
 namespace Common.Message.CubeMessages
 {
     /// <summary>
-    /// Answer to a terminal sign-in: the merchants of the terminal and the configuration/application updates due.
+    /// Answer to a terminal sign-in: that of a heart beat, with the host's time and the application file port.
     /// </summary>
     [DataContract]
-    public class TerminalLoginResponse : CubeResponseBase
+    public class TerminalLoginResponse : KeepAliveResponse
     {
-        [DataMember]
-        public string RespCode { get; set; }
-
-        [DataMember]
-        public string Message { get; set; }
-
         [DataMember]
         public string CurrentDateTime { get; set; }
 
         [DataMember]
         public string ApplicationFilePort { get; set; }
-
-        [DataMember]
-        public LoginResponseMerchant[] Merchants { get; set; }
-
-        [DataMember]
-        public string ConfigVer { get; set; }
-
-        [DataMember]
-        public string ConfigXmlpath { get; set; }
-
-        [DataMember]
-        public string ConfigXmlFile { get; set; }
-
-        [DataMember]
-        public string ConfigCompressedpath { get; set; }
-
-        [DataMember]
-        public string ConfigCompressedFile { get; set; }
-
-        [DataMember]
-        public string ConfigVerMD5 { get; set; }
-
-        [DataMember]
-        public string ConfigVerCompressedMD5 { get; set; }
-
-        [DataMember]
-        public string FlashMessage { get; set; }
-
-        [DataMember]
-        public string ApplicationVersion { get; set; }
-
-        [DataMember]
-        public System.Guid ApplicationVersionGUID { get; set; }
-
-        [DataMember]
-        public string ApplicationVersionMD5 { get; set; }
-
-        [DataMember]
-        public string ApplicationUrl { get; set; }
-
-        [DataMember]
-        public string ApplicationFile { get; set; }
     }
 }

@@ -3,20 +3,7 @@ namespace Common.Message.IntegrationMessages
     /// <summary>
     /// Latest PayMob order of a merchant.
     /// </summary>
-    public class LatestOrderInquiryRes : PayMobResponseBase
+    public class LatestOrderInquiryRes : OrderInquiryRes
     {
-        public long id { get; set; }
-
-        public long amount_cents { get; set; }
-
-        public string created_at { get; set; }
-
-        public string currency { get; set; }
-
-        public string wallet_notification { get; set; }
-
-        public string merchant_order_id { get; set; }
-
-        public long paid_amount_cents { get; set; }
     }
 }

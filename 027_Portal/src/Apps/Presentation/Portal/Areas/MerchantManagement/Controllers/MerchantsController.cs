@@ -540,7 +540,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
         public ActionResult GenerateSecureHash()
         {
             var randomBytes = Encoding.ASCII.GetBytes(System.Guid.NewGuid().ToString());
-            var secureHash = Utility.HexConverter.ByteArrayToString(randomBytes);
+            var secureHash = SOLRANEX.Utilities.HexConverter.ByteArrayToString(randomBytes);
             TempData["SecureHash"] = secureHash;
             return Json(new
             {
