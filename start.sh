@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, and the web apps
 # (CubeServer, and as they come PayInterface, INVCHost, Portal) under fastcgi-mono-server4 behind nginx.
-# Ports come from settings.env. Installs PostgreSQL, Mono's FastCGI server and nginx from Debian when missing.
+# Ports come from settings.env. Installs PostgreSQL, Mono's FastCGI server, nginx and ClamAV from Debian when missing.
 # `bash start.sh db` brings up only PostgreSQL and the stand-in (what the tests need);
 # SOLRANEX_FRESH_DB=1 starts from a new, empty database.
 set -euo pipefail
@@ -13,6 +13,7 @@ command -v pg_ctlcluster >/dev/null 2>&1 || need="$need postgresql"
 if [ "${1:-}" != db ]; then
   command -v fastcgi-mono-server4 >/dev/null 2>&1 || need="$need mono-fastcgi-server4"
   command -v nginx >/dev/null 2>&1 || need="$need nginx-light"
+  command -v clamscan >/dev/null 2>&1 || need="$need clamav" # the portal's uploads are scanned (stubs/AntiVirus)
 fi
 if [ -n "$need" ]; then
   export DEBIAN_FRONTEND=noninteractive

@@ -458,14 +458,14 @@ CREATE TABLE Merchant (
     QRLink                    boolean NOT NULL DEFAULT false
 );
 
--- A merchant's MPGS accounts (MPGSAccount), each on one of its bank's hosts.
+-- A merchant's MPGS accounts (MPGSAccount), each on one of its bank's hosts; a bank group's account has no merchant.
 CREATE TABLE MPGSAccount (
     Id            bigserial PRIMARY KEY,
     UserName      varchar(200),
     Password      varchar(500),
     URL           varchar(1000),
     MerchantName  varchar(200),
-    MerchantRefId bigint NOT NULL REFERENCES Merchant (MerchantRefId),
+    MerchantRefId bigint REFERENCES Merchant (MerchantRefId),
     IsDeleted     boolean NOT NULL DEFAULT false,
     BankHostId    bigint NOT NULL,
     IsSubMerchant boolean
@@ -612,3 +612,69 @@ CREATE TABLE Transactions (
 );
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
+
+-- issue 13: merchant category codes, banks' groups of them with the groups' payment accounts
+CREATE TABLE MerchantCategoryCode (
+    Id      int PRIMARY KEY,
+    CatName varchar(200) NOT NULL
+);
+
+CREATE TABLE GroupCategoryCode (
+    Id                 bigserial PRIMARY KEY,
+    GroupName          varchar(200) NOT NULL,
+    BankId             bigint NOT NULL REFERENCES Bank (Id),
+    AutoSettlementDays int NOT NULL DEFAULT 0,
+    QRSettlementDays   int NOT NULL DEFAULT 0
+);
+
+-- A category code is in at most one group of a bank.
+CREATE TABLE GroupCategoryCodeRelation (
+    Id             bigserial PRIMARY KEY,
+    GroupId        bigint NOT NULL REFERENCES GroupCategoryCode (Id),
+    CategoryCodeId int NOT NULL REFERENCES MerchantCategoryCode (Id),
+    BankId         bigint NOT NULL REFERENCES Bank (Id),
+    UNIQUE (BankId, CategoryCodeId)
+);
+
+CREATE TABLE CyberSourceAccount (
+    Id                  bigserial PRIMARY KEY,
+    MerchantId          varchar(500),
+    KeyId               varchar(500),
+    SecretKey           varchar(1000),
+    APIKey              varchar(1000),
+    APIKeyIdentifier    varchar(500),
+    OrgUnitId           varchar(200),
+    FingerPrintOrgId    varchar(200),
+    SamsungPayServiceId varchar(200),
+    Is3ds2              boolean NOT NULL DEFAULT false,
+    IsIgnoreDM          boolean NOT NULL DEFAULT false,
+    IsCallDMwithTxn     boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE MiGSAccount (
+    Id               bigserial PRIMARY KEY,
+    AMAMerchantId    varchar(200),
+    AMAUser          varchar(200),
+    AMAPassword      varchar(500),
+    AMAAccessCode    varchar(200),
+    AMASecretHashKey varchar(500),
+    MerchantRefId    bigint REFERENCES Merchant (MerchantRefId),
+    IsDeleted        boolean NOT NULL DEFAULT false,
+    BankHostId       bigint NOT NULL DEFAULT 0
+);
+
+CREATE TABLE GroupCategoryCodeAccounts (
+    Id                   bigserial PRIMARY KEY,
+    GroupId              bigint NOT NULL UNIQUE REFERENCES GroupCategoryCode (Id),
+    CyberSourceAccountId bigint REFERENCES CyberSourceAccount (Id),
+    MIGSAccountId        bigint REFERENCES MiGSAccount (Id),
+    MPGSAccountId        bigint REFERENCES MPGSAccount (Id),
+    PayLinkEnabled       boolean NOT NULL DEFAULT false,
+    EnForce3DS           boolean NOT NULL DEFAULT false,
+    IsTokenized          boolean NOT NULL DEFAULT false,
+    TokenizationType     int,
+    InvoiceCloudEnable   boolean NOT NULL DEFAULT false,
+    SettlementCurrency   int NOT NULL DEFAULT 0,
+    MomopayEnable        boolean NOT NULL DEFAULT false,
+    NotifyURL            varchar(1000)
+);

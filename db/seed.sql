@@ -121,3 +121,29 @@ INSERT INTO webpages_Membership (UserId, CreateDate, IsConfirmed, Password, Pass
 SELECT UserId, now(), true, 'AN1GJkBsm8Pqh7FpslwbYFEekzOn6LnNdcYViSobQuy6dKAIelfdIZHE2EQ8W8PsBQ==', '', now() FROM UserProfile WHERE UserName = 'admin';
 INSERT INTO webpages_UsersInRoles (UserId, RoleId)
 SELECT p.UserId, r.RoleId FROM UserProfile p JOIN webpages_Roles r ON r.RoleName = 'Admin' WHERE p.UserName = 'admin';
+
+-- issue 13: merchant category codes (ISO 18245) that banks group, and the port of the terminals' application downloads
+-- (the portal's folder TerminalsApplications, served at the CubeServer's TMSSW path on the portal's port).
+INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
+    (742, 'Veterinary Services'),
+    (4111, 'Commuter Transport'),
+    (4121, 'Taxicabs and Limousines'),
+    (4814, 'Telecommunication Services'),
+    (4900, 'Utilities'),
+    (5311, 'Department Stores'),
+    (5411, 'Grocery Stores and Supermarkets'),
+    (5499, 'Miscellaneous Food Stores'),
+    (5541, 'Service Stations'),
+    (5651, 'Family Clothing Stores'),
+    (5732, 'Electronics Stores'),
+    (5812, 'Eating Places and Restaurants'),
+    (5814, 'Fast Food Restaurants'),
+    (5912, 'Drug Stores and Pharmacies'),
+    (5999, 'Miscellaneous and Specialty Retail Stores'),
+    (7011, 'Hotels and Motels'),
+    (8062, 'Hospitals'),
+    (8220, 'Colleges and Universities'),
+    (8398, 'Charitable Organizations'),
+    (9399, 'Government Services');
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'TerminalAppFilePort', '8080', true, 'Port the terminals download their application files from (the portal''s)');

@@ -214,7 +214,10 @@ RETURNS SETOF InventoryTerminal AS $$
     ORDER BY i.Id
 $$ LANGUAGE sql;
 
+-- A version by id, or (id NULL) all of them.
 CREATE OR REPLACE FUNCTION solranex_ApplicationVersionsSelect(id int DEFAULT NULL)
 RETURNS SETOF ApplicationVersions AS $$
-    SELECT * FROM ApplicationVersions a WHERE a.Id = solranex_ApplicationVersionsSelect.id AND NOT a.IsDeleted
+    SELECT * FROM ApplicationVersions a
+    WHERE (solranex_ApplicationVersionsSelect.id IS NULL OR a.Id = solranex_ApplicationVersionsSelect.id) AND NOT a.IsDeleted
+    ORDER BY a.Id
 $$ LANGUAGE sql;

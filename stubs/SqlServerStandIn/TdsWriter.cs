@@ -4,7 +4,7 @@ using System.Text;
 
 namespace SqlServerStandIn;
 
-public enum Kind { Int8, Int16, Int32, Int64, Bool, Decimal, Double, Single, DateTime, Guid, Bytes, String }
+public enum Kind { Int8, Int16, Int32, Int64, Bool, Decimal, Double, Single, DateTime, Time, Guid, Bytes, String }
 
 public sealed class Column
 {
@@ -125,6 +125,7 @@ public sealed class TdsWriter
             case Kind.Double: Byte(0x6D); Byte(8); break;
             case Kind.Single: Byte(0x6D); Byte(4); break;
             case Kind.DateTime: Byte(0x6F); Byte(8); break;
+            case Kind.Time: Byte(0x29); Byte(7); break;
             case Kind.Guid: Byte(0x24); Byte(16); break;
             case Kind.Bytes: Byte(0xA5); UInt16(c.Max ? (ushort)0xFFFF : (ushort)8000); break;
             default: Byte(0xE7); UInt16(c.Max ? (ushort)0xFFFF : (ushort)8000); Bytes(Collation); break;
@@ -168,6 +169,12 @@ public sealed class TdsWriter
                 var days = (int)(t.Date - SqlEpoch).TotalDays;
                 var ticks = (uint)Math.Round((t - t.Date).TotalMilliseconds * 0.3);
                 Byte(8); Int32(days); Bytes(BitConverter.GetBytes(ticks));
+                break;
+            }
+            case Kind.Time: // time(7): 5 bytes of 100 ns units since midnight
+            {
+                var ticks = value is TimeOnly only ? only.Ticks : ((TimeSpan)value).Ticks;
+                Byte(5); Bytes(BitConverter.GetBytes(ticks).AsSpan(0, 5).ToArray());
                 break;
             }
             case Kind.Bytes: Long(c, (byte[])value); break;
