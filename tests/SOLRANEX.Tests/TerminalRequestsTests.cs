@@ -20,7 +20,7 @@ namespace SOLRANEX.Tests
         private static readonly string CubeServer = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("CUBE_PORT") ?? "8081");
         private static readonly Random Random = new Random();
 
-        private static JObject Post(string action, object request)
+        internal static JObject Post(string action, object request)
         {
             var body = new StringContent(JObject.FromObject(request).ToString(), Encoding.UTF8, "application/json");
             var response = Client.PostAsync(CubeServer + "/Cube/" + action, body).Result;
@@ -28,7 +28,7 @@ namespace SOLRANEX.Tests
         }
 
         /// <summary>A terminal with its configuration profile, serving a new merchant, and a user of the terminal.</summary>
-        private static (int NodeId, Merchant Merchant, string UserName) NewTerminal(string password)
+        internal static (int NodeId, Merchant Merchant, string UserName) NewTerminal(string password)
         {
             var suffix = Random.Next(100000, 999999);
             var profileId = ConfigurationProfilesDBHelper.SaveConfigurationProfile(new ConfigurationProfile
