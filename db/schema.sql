@@ -612,3 +612,78 @@ CREATE TABLE Transactions (
 );
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
+
+-- issue 15: terminal templates, configuration profiles' parameters and files, their change history, terminal types
+-- (TerminalType is h16's table: IF NOT EXISTS lets either definition stand).
+CREATE TABLE IF NOT EXISTS TerminalType (
+    Id                  int PRIMARY KEY,
+    TypeName            varchar(100) NOT NULL,
+    TerminalTemplate_Id int,
+    InvetoryAllowed     boolean
+);
+
+CREATE TABLE TerminalTemplate (
+    Id                      serial PRIMARY KEY,
+    TemplateName            varchar(200) NOT NULL,
+    ConfigurationProfile_Id int NOT NULL REFERENCES ConfigurationProfiles (Id),
+    IsDeleted               boolean NOT NULL DEFAULT false,
+    BankId                  bigint REFERENCES Bank (Id),
+    TerminalType_Id         int
+);
+
+CREATE TABLE TerminalAssignedTemplates (
+    Id                 serial PRIMARY KEY,
+    TerminalNodeId     int NOT NULL REFERENCES Terminal (NodeId),
+    TerminalTemplateId int NOT NULL REFERENCES TerminalTemplate (Id)
+);
+
+-- The parameters a terminal's configuration holds: ParamterId is the id the terminal knows it by (PID), Id the
+-- RefrenceId that a profile's values point at; Type "file" holds files, MultiString a list, others one value.
+CREATE TABLE Parameters (
+    Id           serial PRIMARY KEY,
+    ParamterId   int NOT NULL,
+    Name         varchar(200) NOT NULL,
+    Type         varchar(50) NOT NULL,
+    IsMulti      boolean NOT NULL DEFAULT false,
+    DefaultValue text
+);
+
+CREATE TABLE ConfigurationProfileParamters (
+    Id                     bigserial PRIMARY KEY,
+    ConfigurationProfileId int NOT NULL REFERENCES ConfigurationProfiles (Id),
+    ParameterId            int NOT NULL REFERENCES Parameters (Id),
+    ParamterValue          text,
+    ColoumnId              int,
+    RowId                  int
+);
+CREATE INDEX ConfigurationProfileParamters_Profile ON ConfigurationProfileParamters (ConfigurationProfileId);
+
+CREATE TABLE TerminalFileCategory (
+    Id   int PRIMARY KEY,
+    Name varchar(100) NOT NULL
+);
+
+CREATE TABLE TerminalFiles (
+    ID                     serial PRIMARY KEY,
+    FileName               varchar(260) NOT NULL,
+    FileContent            bytea,
+    UploadDate             timestamp NOT NULL DEFAULT now(),
+    IsTerminalSpecific     boolean NOT NULL DEFAULT false,
+    TerminalFileCategoryId int
+);
+
+-- One changed parameter or file of a configuration profile: who changed it, when, from what to what.
+CREATE TABLE ConfigHistory (
+    AuditId                serial PRIMARY KEY,
+    ConfigurationProfileId int NOT NULL,
+    SessionId              varchar(100),
+    IpAddress              varchar(100),
+    UserId                 int,
+    UserName               varchar(100),
+    ActionDate             timestamp NOT NULL DEFAULT now(),
+    ActionName             varchar(100) NOT NULL,
+    Label                  varchar(300),
+    OldValue               text,
+    NewValue               text
+);
+CREATE INDEX ConfigHistory_Profile ON ConfigHistory (ConfigurationProfileId, ActionDate);

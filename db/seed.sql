@@ -121,3 +121,21 @@ INSERT INTO webpages_Membership (UserId, CreateDate, IsConfirmed, Password, Pass
 SELECT UserId, now(), true, 'AN1GJkBsm8Pqh7FpslwbYFEekzOn6LnNdcYViSobQuy6dKAIelfdIZHE2EQ8W8PsBQ==', '', now() FROM UserProfile WHERE UserName = 'admin';
 INSERT INTO webpages_UsersInRoles (UserId, RoleId)
 SELECT p.UserId, r.RoleId FROM UserProfile p JOIN webpages_Roles r ON r.RoleName = 'Admin' WHERE p.UserName = 'admin';
+
+-- issue 15: terminal types (h16's list too: a type already there stays), the parameters of a terminal's
+-- configuration with their default values, and the categories of its files.
+INSERT INTO TerminalType (Id, TypeName, InvetoryAllowed) VALUES
+    (101, 'POS', true), (102, 'MPOS', true), (103, 'E-commerce', false), (104, 'Mini POS', true), (105, 'MOTO', false),
+    (106, 'Digital QR', false), (107, 'Meeza Digital', false), (108, 'POS bank', true), (109, 'POS merchant', true),
+    (110, 'VPOS', false), (111, 'MPOS smart', true), (112, 'ECR', false), (113, 'TML', false)
+ON CONFLICT (Id) DO NOTHING;
+
+INSERT INTO Parameters (ParamterId, Name, Type, IsMulti, DefaultValue) VALUES
+    (1, 'ReceiptHeader', 'string', false, 'SOLRANEX'),
+    (2, 'ReceiptFooter', 'string', false, 'Thank you'),
+    (3, 'KeepAliveInterval', 'int', false, '60'),
+    (4, 'EnableTip', 'bool', false, 'false'),
+    (5, 'SupervisorPhones', 'MultiString', true, NULL),
+    (6, 'Files', 'file', true, NULL);
+
+INSERT INTO TerminalFileCategory (Id, Name) VALUES (1, 'Keys'), (2, 'Card ranges'), (3, 'Other');

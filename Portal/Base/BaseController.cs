@@ -60,6 +60,8 @@ namespace Portal.Base
                 {
                     foreach (var error in responseBase.Errors.Where(e => !string.IsNullOrWhiteSpace(e)))
                         ModelState.AddModelError(string.Empty, error);
+                    // The screens hand the error on (TempData) under ViewBag.Error when they redirect.
+                    ViewBag.Error = responseBase.Errors.FirstOrDefault(e => !string.IsNullOrWhiteSpace(e)) ?? ViewBag.Error;
                 }
                 return response;
             }

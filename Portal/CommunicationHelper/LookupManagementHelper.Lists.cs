@@ -20,10 +20,10 @@ namespace CommunicationHelper
             var request = new FetchLookupReq
             {
                 Entity = entity,
-                BankId = bankId,
+                BankId = bankId ?? parent1Id, // the lists of a bank's items name the bank their first parent
                 MerchantRefId = merchantRefId,
                 Enabled = enabled,
-                TerminalTypeId = terminaltypeId,
+                TerminalTypeId = terminaltypeId ?? (int?)parent2Id,
                 IncludeInConfig = includeInConfig,
                 Parent1Id = parent1Id,
                 Parent2Id = parent2Id,

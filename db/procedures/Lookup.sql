@@ -2,11 +2,33 @@
 -- (Framework.Definitions.LookupEntities): Currency = 24 (the currencies, by their code), MvisaBin = 45 (the bank owning
 -- an mVisa BIN, by its id).
 
+-- (issue 15) Bank = 8 (all banks), Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by
+-- serial), Merchant = 33 (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates
+-- and those of no bank), TerminalType = 64.
+DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar);
 CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
-    mvisabin varchar DEFAULT NULL)
+    mvisabin varchar DEFAULT NULL, terminaltypeid int DEFAULT NULL)
 RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
     (SELECT c.Code, c.Code FROM Currency c WHERE solranex_GetLookUp.queryidentifier = 24 ORDER BY c.Code)
     UNION ALL
     (SELECT b.Name, b.Id::varchar FROM BankConfiguration bc JOIN Bank b ON b.Id = bc.BankId
       WHERE solranex_GetLookUp.queryidentifier = 45 AND bc.mVisaBin = solranex_GetLookUp.mvisabin ORDER BY b.Id)
+    UNION ALL
+    (SELECT b.Name, b.Id::varchar FROM Bank b WHERE solranex_GetLookUp.queryidentifier = 8 ORDER BY b.Name)
+    UNION ALL
+    (SELECT i.SerialNumber, i.Id::varchar FROM InventoryTerminal i
+      WHERE solranex_GetLookUp.queryidentifier = 30 AND NOT i.IsDeleted AND i.TerminalNodeId IS NULL
+        AND i.BankId = solranex_GetLookUp.bankid AND i.TerminalTypeId = solranex_GetLookUp.terminaltypeid ORDER BY i.SerialNumber)
+    UNION ALL
+    (SELECT (m.MerchantId::varchar || ' - ' || m.MerchantName)::varchar, m.MerchantRefId::varchar FROM Merchant m
+      WHERE solranex_GetLookUp.queryidentifier = 33 AND NOT m.IsDeleted
+        AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR m.BankId = solranex_GetLookUp.bankid) ORDER BY m.MerchantName)
+    UNION ALL
+    (SELECT f.Name, f.Id::varchar FROM TerminalFileCategory f WHERE solranex_GetLookUp.queryidentifier = 58 ORDER BY f.Id)
+    UNION ALL
+    (SELECT tt.TemplateName, tt.Id::varchar FROM TerminalTemplate tt
+      WHERE solranex_GetLookUp.queryidentifier = 63 AND NOT tt.IsDeleted
+        AND (tt.BankId IS NULL OR tt.BankId = solranex_GetLookUp.bankid) ORDER BY tt.TemplateName)
+    UNION ALL
+    (SELECT ty.TypeName, ty.Id::varchar FROM TerminalType ty WHERE solranex_GetLookUp.queryidentifier = 64 ORDER BY ty.Id)
 $$;

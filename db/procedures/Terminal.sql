@@ -218,3 +218,338 @@ CREATE OR REPLACE FUNCTION solranex_ApplicationVersionsSelect(id int DEFAULT NUL
 RETURNS SETOF ApplicationVersions AS $$
     SELECT * FROM ApplicationVersions a WHERE a.Id = solranex_ApplicationVersionsSelect.id AND NOT a.IsDeleted
 $$ LANGUAGE sql;
+
+-- issue 15: the terminals' portal pages (search, deploy, edit), templates, configuration profiles, files and history.
+
+CREATE OR REPLACE FUNCTION solranex_GetMaxTerminalId()
+RETURNS numeric AS $$
+    SELECT coalesce(max(t.TerminalId), 10000000) FROM Terminal t
+$$ LANGUAGE sql;
+
+-- The bank's (not deleted) terminal of that acquirer terminal id.
+CREATE OR REPLACE FUNCTION solranex_GetTerminalByAcquirerTerminalId(acquirerterminalid varchar DEFAULT NULL, bankid bigint DEFAULT NULL)
+RETURNS SETOF Terminal AS $$
+    SELECT * FROM Terminal t
+    WHERE t.AcquirerTerminalId = solranex_GetTerminalByAcquirerTerminalId.acquirerterminalid
+      AND t.BankId IS NOT DISTINCT FROM solranex_GetTerminalByAcquirerTerminalId.bankid AND NOT t.IsDeleted
+    ORDER BY t.NodeId LIMIT 1
+$$ LANGUAGE sql;
+
+-- The web (e-commerce) terminal paired with the digital QR terminal.
+CREATE OR REPLACE FUNCTION solranex_GetTerminalByQRNodeId(qrnodeid int DEFAULT NULL)
+RETURNS SETOF Terminal AS $$
+    SELECT * FROM Terminal t WHERE t.DigQRNodeId = solranex_GetTerminalByQRNodeId.qrnodeid AND t.TerminalTypeId = 103 AND NOT t.IsDeleted
+    ORDER BY t.NodeId LIMIT 1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION SOLRANEX_TerminalSelectByBank(bankid bigint DEFAULT NULL)
+RETURNS SETOF Terminal AS $$
+    SELECT * FROM Terminal t WHERE t.BankId = SOLRANEX_TerminalSelectByBank.bankid AND NOT t.IsDeleted ORDER BY t.NodeId
+$$ LANGUAGE sql;
+
+-- The bank's terminals whose type is (or is not) kept in the inventory: the hardware terminals.
+CREATE OR REPLACE FUNCTION SOLRANEX_TerminalSelectByBankAndInvetoryAllowed(bankid bigint DEFAULT NULL, invetoryallowed boolean DEFAULT NULL)
+RETURNS SETOF Terminal AS $$
+    SELECT t.* FROM Terminal t JOIN TerminalType tt ON tt.Id = t.TerminalTypeId
+    WHERE t.BankId = SOLRANEX_TerminalSelectByBankAndInvetoryAllowed.bankid AND NOT t.IsDeleted
+      AND coalesce(tt.InvetoryAllowed, false) = coalesce(SOLRANEX_TerminalSelectByBankAndInvetoryAllowed.invetoryallowed, false)
+    ORDER BY t.NodeId
+$$ LANGUAGE sql;
+
+-- The terminals page: filters on the terminal, its merchants (ref id, branch, acquirer merchant id, aggregator) and its
+-- inventory serial; "creation" is the deploy date.
+CREATE OR REPLACE FUNCTION solranex_TerminalSearch_Grid(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, bankid bigint DEFAULT NULL, isupdated boolean DEFAULT NULL,
+    merchantrefid bigint DEFAULT NULL, appversionid int DEFAULT NULL, terminalserial varchar DEFAULT NULL,
+    nodeid bigint DEFAULT NULL, terminalid bigint DEFAULT NULL, lastupdate timestamp DEFAULT NULL,
+    acquirerid varchar DEFAULT NULL, merchantbranchid bigint DEFAULT NULL, terminaltypeid int DEFAULT NULL,
+    aggregatorid bigint DEFAULT NULL, terminalname varchar DEFAULT NULL, bulkterminalmasterid bigint DEFAULT NULL,
+    creationdatefrom timestamp DEFAULT NULL, creationdateto timestamp DEFAULT NULL)
+RETURNS TABLE (NodeId int, TerminalId numeric, Name varchar, BankId bigint, TerminalTypeId int, TerminalTemplateId int,
+    ConfigurationProfile_Id int, Status int, IsUpdated boolean, LastUpdate timestamp, DeployDate timestamp,
+    AcquirerTerminalId varchar, TotalCount int) AS $$
+    SELECT t.NodeId, t.TerminalId, t.Name, t.BankId, t.TerminalTypeId, t.TerminalTemplateId, t.ConfigurationProfile_Id, t.Status,
+           t.IsUpdated, t.LastUpdate, t.DeployDate, t.AcquirerTerminalId, (count(*) OVER ())::int
+    FROM Terminal t
+    WHERE NOT t.IsDeleted
+      AND (solranex_TerminalSearch_Grid.bankid IS NULL OR t.BankId = solranex_TerminalSearch_Grid.bankid)
+      AND (solranex_TerminalSearch_Grid.isupdated IS NULL OR t.IsUpdated = solranex_TerminalSearch_Grid.isupdated)
+      AND (solranex_TerminalSearch_Grid.appversionid IS NULL OR t.ApplicationVersionId = solranex_TerminalSearch_Grid.appversionid)
+      AND (solranex_TerminalSearch_Grid.nodeid IS NULL OR t.NodeId = solranex_TerminalSearch_Grid.nodeid)
+      AND (solranex_TerminalSearch_Grid.terminalid IS NULL OR t.TerminalId = solranex_TerminalSearch_Grid.terminalid)
+      AND (solranex_TerminalSearch_Grid.lastupdate IS NULL OR t.LastUpdate::date = solranex_TerminalSearch_Grid.lastupdate::date)
+      AND (solranex_TerminalSearch_Grid.terminaltypeid IS NULL OR t.TerminalTypeId = solranex_TerminalSearch_Grid.terminaltypeid)
+      AND (nullif(solranex_TerminalSearch_Grid.terminalname, '') IS NULL OR t.Name ILIKE '%' || solranex_TerminalSearch_Grid.terminalname || '%')
+      AND (solranex_TerminalSearch_Grid.bulkterminalmasterid IS NULL OR t.BulkTerminalMasterId = solranex_TerminalSearch_Grid.bulkterminalmasterid)
+      AND (solranex_TerminalSearch_Grid.creationdatefrom IS NULL OR t.DeployDate >= solranex_TerminalSearch_Grid.creationdatefrom::date)
+      AND (solranex_TerminalSearch_Grid.creationdateto IS NULL OR t.DeployDate < solranex_TerminalSearch_Grid.creationdateto::date + 1)
+      AND (nullif(solranex_TerminalSearch_Grid.terminalserial, '') IS NULL OR EXISTS (SELECT 1 FROM InventoryTerminal i
+           WHERE i.TerminalNodeId = t.NodeId AND NOT i.IsDeleted AND i.SerialNumber ILIKE '%' || solranex_TerminalSearch_Grid.terminalserial || '%'))
+      AND (solranex_TerminalSearch_Grid.merchantrefid IS NULL AND solranex_TerminalSearch_Grid.merchantbranchid IS NULL
+           AND nullif(solranex_TerminalSearch_Grid.acquirerid, '') IS NULL AND solranex_TerminalSearch_Grid.aggregatorid IS NULL
+           OR EXISTS (SELECT 1 FROM TerminalMerchant tm JOIN Merchant m ON m.MerchantRefId = tm.MerchantRefId
+               WHERE tm.NodeId = t.NodeId
+                 AND (solranex_TerminalSearch_Grid.merchantrefid IS NULL OR tm.MerchantRefId = solranex_TerminalSearch_Grid.merchantrefid)
+                 AND (solranex_TerminalSearch_Grid.merchantbranchid IS NULL OR tm.MerchantBranchId = solranex_TerminalSearch_Grid.merchantbranchid)
+                 AND (nullif(solranex_TerminalSearch_Grid.acquirerid, '') IS NULL OR m.AcquirerId = solranex_TerminalSearch_Grid.acquirerid)
+                 AND (solranex_TerminalSearch_Grid.aggregatorid IS NULL OR m.AggregatorId = solranex_TerminalSearch_Grid.aggregatorid
+                      OR m.MerchantRefId = solranex_TerminalSearch_Grid.aggregatorid)))
+    ORDER BY
+        CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE CASE lower(sortcol) WHEN 'name' THEN t.Name END END ASC,
+        CASE WHEN lower(sortdir) = 'desc' THEN CASE lower(sortcol) WHEN 'name' THEN t.Name END END DESC,
+        CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE CASE lower(sortcol) WHEN 'terminalid' THEN t.TerminalId END END ASC,
+        CASE WHEN lower(sortdir) = 'desc' THEN CASE lower(sortcol) WHEN 'terminalid' THEN t.TerminalId END END DESC,
+        CASE WHEN lower(sortdir) = 'desc' THEN -t.NodeId ELSE t.NodeId END
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_DeleteTerminalMerchant(id bigint DEFAULT NULL)
+RETURNS void AS $$
+    DELETE FROM TerminalMerchant tm WHERE tm.Id = solranex_DeleteTerminalMerchant.id
+$$ LANGUAGE sql;
+
+-- Deploying a terminal ties its inventory item to it.
+CREATE OR REPLACE FUNCTION solranex_InventoryTerminalUpdate(id int DEFAULT NULL, serialnumber varchar DEFAULT NULL,
+    purchaseddate timestamp DEFAULT NULL, deploydate timestamp DEFAULT NULL, statusid int DEFAULT NULL,
+    isdeleted boolean DEFAULT false, terminalnodeid int DEFAULT NULL, terminaltypeid int DEFAULT NULL,
+    terminalmodelid int DEFAULT NULL, bankid bigint DEFAULT NULL)
+RETURNS SETOF int AS $$
+    UPDATE InventoryTerminal i
+    SET SerialNumber = solranex_InventoryTerminalUpdate.serialnumber, PurchasedDate = solranex_InventoryTerminalUpdate.purchaseddate,
+        DeployDate = solranex_InventoryTerminalUpdate.deploydate, StatusId = solranex_InventoryTerminalUpdate.statusid,
+        IsDeleted = coalesce(solranex_InventoryTerminalUpdate.isdeleted, false),
+        TerminalNodeId = solranex_InventoryTerminalUpdate.terminalnodeid, TerminalTypeId = solranex_InventoryTerminalUpdate.terminaltypeid,
+        TerminalModelId = solranex_InventoryTerminalUpdate.terminalmodelid, BankId = solranex_InventoryTerminalUpdate.bankid
+    WHERE i.Id = solranex_InventoryTerminalUpdate.id
+    RETURNING i.Id
+$$ LANGUAGE sql;
+
+-- Templates. A template by id, or (id NULL) the one of the configuration profile.
+CREATE OR REPLACE FUNCTION solranex_TerminalTemplateSelect(id int DEFAULT NULL, confprofileid int DEFAULT NULL)
+RETURNS SETOF TerminalTemplate AS $$
+    SELECT * FROM TerminalTemplate tt
+    WHERE (solranex_TerminalTemplateSelect.id IS NULL OR tt.Id = solranex_TerminalTemplateSelect.id)
+      AND (solranex_TerminalTemplateSelect.confprofileid IS NULL OR tt.ConfigurationProfile_Id = solranex_TerminalTemplateSelect.confprofileid)
+      AND NOT tt.IsDeleted
+    ORDER BY tt.Id LIMIT 1
+$$ LANGUAGE sql;
+
+-- The default template of the terminal type.
+CREATE OR REPLACE FUNCTION solranex_TerminalDefaultTemplateSelect(id int DEFAULT NULL)
+RETURNS SETOF TerminalTemplate AS $$
+    SELECT tt.* FROM TerminalType ty JOIN TerminalTemplate tt ON tt.Id = ty.TerminalTemplate_Id
+    WHERE ty.Id = solranex_TerminalDefaultTemplateSelect.id AND NOT tt.IsDeleted
+$$ LANGUAGE sql;
+
+-- Another (not deleted) template of the same name.
+CREATE OR REPLACE FUNCTION solranex_TerminalTemplateCheckExists(id int DEFAULT NULL, templatename varchar DEFAULT NULL)
+RETURNS SETOF TerminalTemplate AS $$
+    SELECT * FROM TerminalTemplate tt
+    WHERE lower(tt.TemplateName) = lower(solranex_TerminalTemplateCheckExists.templatename)
+      AND tt.Id <> coalesce(solranex_TerminalTemplateCheckExists.id, 0) AND NOT tt.IsDeleted
+    LIMIT 1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalTemplateSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, bankid bigint DEFAULT NULL, terminaltypeid int DEFAULT NULL)
+RETURNS TABLE (Id int, TemplateName varchar, ConfigurationProfile_Id int, IsDeleted boolean, BankId bigint,
+    TerminalType_Id int, TerminalsCount int, TotalCount int) AS $$
+    SELECT tt.Id, tt.TemplateName, tt.ConfigurationProfile_Id, tt.IsDeleted, tt.BankId, tt.TerminalType_Id, (SELECT count(*) FROM TerminalAssignedTemplates a JOIN Terminal t ON t.NodeId = a.TerminalNodeId
+                  WHERE a.TerminalTemplateId = tt.Id AND NOT t.IsDeleted)::int,
+           (count(*) OVER ())::int
+    FROM TerminalTemplate tt
+    WHERE NOT tt.IsDeleted
+      AND (solranex_TerminalTemplateSearch.bankid IS NULL OR tt.BankId = solranex_TerminalTemplateSearch.bankid)
+      AND (solranex_TerminalTemplateSearch.terminaltypeid IS NULL OR tt.TerminalType_Id = solranex_TerminalTemplateSearch.terminaltypeid)
+    ORDER BY
+        CASE WHEN lower(sortcol) = 'templatename' AND lower(sortdir) = 'desc' THEN tt.TemplateName END DESC,
+        CASE WHEN lower(sortcol) = 'templatename' THEN tt.TemplateName END ASC,
+        tt.Id
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalTemplateInsert(templatename varchar DEFAULT NULL, configurationprofile_id int DEFAULT NULL,
+    isdeleted boolean DEFAULT false, bankid bigint DEFAULT NULL, terminaltype_id int DEFAULT NULL)
+RETURNS int AS $$
+    INSERT INTO TerminalTemplate (TemplateName, ConfigurationProfile_Id, IsDeleted, BankId, TerminalType_Id)
+    VALUES (templatename, configurationprofile_id, coalesce(isdeleted, false), bankid, terminaltype_id)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalTemplateUpdate(id int DEFAULT NULL, templatename varchar DEFAULT NULL,
+    configurationprofile_id int DEFAULT NULL, isdeleted boolean DEFAULT false, bankid bigint DEFAULT NULL, terminaltype_id int DEFAULT NULL)
+RETURNS SETOF int AS $$
+    UPDATE TerminalTemplate tt
+    SET TemplateName = solranex_TerminalTemplateUpdate.templatename,
+        ConfigurationProfile_Id = coalesce(nullif(solranex_TerminalTemplateUpdate.configurationprofile_id, 0), tt.ConfigurationProfile_Id),
+        IsDeleted = coalesce(solranex_TerminalTemplateUpdate.isdeleted, false), BankId = solranex_TerminalTemplateUpdate.bankid,
+        TerminalType_Id = solranex_TerminalTemplateUpdate.terminaltype_id
+    WHERE tt.Id = solranex_TerminalTemplateUpdate.id
+    RETURNING tt.Id
+$$ LANGUAGE sql;
+
+-- The terminals of a template with their update state (updated: took their new configuration at a sign-in).
+CREATE OR REPLACE FUNCTION solranex_UpdateTerminalStateSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, terminaltemplateid bigint DEFAULT NULL, isupdated boolean DEFAULT NULL)
+RETURNS TABLE (NodeId int, TerminalId numeric, SerialNumber varchar, LastUpdate timestamp, TotalCount int) AS $$
+    SELECT t.NodeId, t.TerminalId,
+           (SELECT i.SerialNumber FROM InventoryTerminal i WHERE i.TerminalNodeId = t.NodeId AND NOT i.IsDeleted ORDER BY i.Id LIMIT 1),
+           t.LastUpdate, (count(*) OVER ())::int
+    FROM Terminal t
+    WHERE t.TerminalTemplateId = solranex_UpdateTerminalStateSearch.terminaltemplateid AND NOT t.IsDeleted
+      AND (solranex_UpdateTerminalStateSearch.isupdated IS NULL OR t.IsUpdated = solranex_UpdateTerminalStateSearch.isupdated)
+    ORDER BY t.NodeId
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+-- Assignments of terminals to templates, by id, template or terminal.
+CREATE OR REPLACE FUNCTION solranex_TerminalAssignedTemplatesSelect(id int DEFAULT NULL, terminaltemplateid int DEFAULT NULL,
+    terminalnodeid int DEFAULT NULL)
+RETURNS SETOF TerminalAssignedTemplates AS $$
+    SELECT * FROM TerminalAssignedTemplates a
+    WHERE (solranex_TerminalAssignedTemplatesSelect.id IS NULL OR a.Id = solranex_TerminalAssignedTemplatesSelect.id)
+      AND (solranex_TerminalAssignedTemplatesSelect.terminaltemplateid IS NULL OR a.TerminalTemplateId = solranex_TerminalAssignedTemplatesSelect.terminaltemplateid)
+      AND (solranex_TerminalAssignedTemplatesSelect.terminalnodeid IS NULL OR a.TerminalNodeId = solranex_TerminalAssignedTemplatesSelect.terminalnodeid)
+    ORDER BY a.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalAssignedTemplatesInsert(terminalnodeid int DEFAULT NULL, terminaltemplateid int DEFAULT NULL)
+RETURNS int AS $$
+    INSERT INTO TerminalAssignedTemplates (TerminalNodeId, TerminalTemplateId) VALUES (terminalnodeid, terminaltemplateid) RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalAssignedTemplatesDelete(id int DEFAULT NULL)
+RETURNS void AS $$
+    DELETE FROM TerminalAssignedTemplates a WHERE a.Id = solranex_TerminalAssignedTemplatesDelete.id
+$$ LANGUAGE sql;
+
+-- A copy of a profile's values in the new profile; each one-value parameter the old profile lacks (none when it is 0)
+-- starts from its default value.
+CREATE OR REPLACE FUNCTION solranex_CloneConfigurationProfile(newprofileid int DEFAULT NULL, oldprofileid int DEFAULT NULL)
+RETURNS int AS $$
+    INSERT INTO ConfigurationProfileParamters (ConfigurationProfileId, ParameterId, ParamterValue, ColoumnId, RowId)
+    SELECT newprofileid, v.ParameterId, v.ParamterValue, v.ColoumnId, v.RowId
+    FROM ConfigurationProfileParamters v WHERE v.ConfigurationProfileId = oldprofileid
+    UNION ALL
+    SELECT newprofileid, p.Id, p.DefaultValue, NULL, NULL FROM Parameters p
+    WHERE NOT p.IsMulti AND NOT EXISTS (SELECT 1 FROM ConfigurationProfileParamters v
+                                        WHERE v.ConfigurationProfileId = oldprofileid AND v.ParameterId = p.Id);
+    SELECT newprofileid
+$$ LANGUAGE sql;
+
+-- The parameters a profile holds: every parameter (a profile starts with a value for each one-value parameter).
+CREATE OR REPLACE FUNCTION solranex_ParametersSelect(configurationprofileid int DEFAULT NULL)
+RETURNS TABLE (ParamterId int, Name varchar, Type varchar, IsMulti boolean, RefrenceId int) AS $$
+    SELECT p.ParamterId, p.Name, p.Type, p.IsMulti, p.Id FROM Parameters p ORDER BY p.ParamterId
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_ConfigurationProfileParamtersSelect(id bigint DEFAULT NULL, configurationprofileid int DEFAULT NULL)
+RETURNS SETOF ConfigurationProfileParamters AS $$
+    SELECT * FROM ConfigurationProfileParamters v
+    WHERE (solranex_ConfigurationProfileParamtersSelect.id IS NULL OR v.Id = solranex_ConfigurationProfileParamtersSelect.id)
+      AND v.ConfigurationProfileId = solranex_ConfigurationProfileParamtersSelect.configurationprofileid
+    ORDER BY v.ParameterId, v.RowId, v.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_ConfigurationProfileParamtersInsert(configurationprofileid int DEFAULT NULL,
+    parameterid int DEFAULT NULL, paramtervalue text DEFAULT NULL, coloumnid int DEFAULT NULL, rowid int DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO ConfigurationProfileParamters (ConfigurationProfileId, ParameterId, ParamterValue, ColoumnId, RowId)
+    VALUES (configurationprofileid, parameterid, paramtervalue, coloumnid, rowid)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_ConfigurationProfileParamtersUpdate(id bigint DEFAULT NULL, configurationprofileid int DEFAULT NULL,
+    parameterid int DEFAULT NULL, paramtervalue text DEFAULT NULL, coloumnid int DEFAULT NULL, rowid int DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    UPDATE ConfigurationProfileParamters v
+    SET ConfigurationProfileId = solranex_ConfigurationProfileParamtersUpdate.configurationprofileid,
+        ParameterId = solranex_ConfigurationProfileParamtersUpdate.parameterid,
+        ParamterValue = solranex_ConfigurationProfileParamtersUpdate.paramtervalue,
+        ColoumnId = solranex_ConfigurationProfileParamtersUpdate.coloumnid, RowId = solranex_ConfigurationProfileParamtersUpdate.rowid
+    WHERE v.Id = solranex_ConfigurationProfileParamtersUpdate.id
+    RETURNING v.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_ConfigurationProfileParamtersDelete(id bigint DEFAULT NULL)
+RETURNS void AS $$
+    DELETE FROM ConfigurationProfileParamters v WHERE v.Id = solranex_ConfigurationProfileParamtersDelete.id
+$$ LANGUAGE sql;
+
+-- Files: by id; by id when it is one of the profile's files; the profile's file of that name.
+CREATE OR REPLACE FUNCTION solranex_TerminalFilesSelect(id int DEFAULT NULL)
+RETURNS SETOF TerminalFiles AS $$
+    SELECT * FROM TerminalFiles f WHERE f.ID = solranex_TerminalFilesSelect.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalFilesSelectByNode(id int DEFAULT NULL, nodeid int DEFAULT NULL,
+    configid int DEFAULT NULL, templateid int DEFAULT NULL)
+RETURNS SETOF TerminalFiles AS $$
+    SELECT f.* FROM TerminalFiles f
+    WHERE f.ID = solranex_TerminalFilesSelectByNode.id
+      AND EXISTS (SELECT 1 FROM ConfigurationProfileParamters v JOIN Parameters p ON p.Id = v.ParameterId
+                  WHERE v.ConfigurationProfileId = solranex_TerminalFilesSelectByNode.configid AND p.Type = 'file'
+                    AND v.ParamterValue = f.ID::text)
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalFilesCheckExists(profileid int DEFAULT NULL, filename varchar DEFAULT NULL)
+RETURNS SETOF TerminalFiles AS $$
+    SELECT f.* FROM TerminalFiles f
+    WHERE f.FileName = solranex_TerminalFilesCheckExists.filename
+      AND EXISTS (SELECT 1 FROM ConfigurationProfileParamters v JOIN Parameters p ON p.Id = v.ParameterId
+                  WHERE v.ConfigurationProfileId = solranex_TerminalFilesCheckExists.profileid AND p.Type = 'file'
+                    AND v.ParamterValue = f.ID::text)
+    ORDER BY f.ID LIMIT 1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalFilesInsert(filename varchar DEFAULT NULL, filecontent bytea DEFAULT NULL,
+    uploaddate timestamp DEFAULT NULL, isterminalspecific boolean DEFAULT false, terminalfilecategoryid int DEFAULT NULL)
+RETURNS int AS $$
+    INSERT INTO TerminalFiles (FileName, FileContent, UploadDate, IsTerminalSpecific, TerminalFileCategoryId)
+    VALUES (filename, filecontent, coalesce(uploaddate, now()), coalesce(isterminalspecific, false), terminalfilecategoryid)
+    RETURNING ID
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalFilesUpdate(id int DEFAULT NULL, filename varchar DEFAULT NULL, filecontent bytea DEFAULT NULL,
+    uploaddate timestamp DEFAULT NULL, isterminalspecific boolean DEFAULT false, terminalfilecategoryid int DEFAULT NULL)
+RETURNS SETOF int AS $$
+    UPDATE TerminalFiles f
+    SET FileName = solranex_TerminalFilesUpdate.filename, FileContent = solranex_TerminalFilesUpdate.filecontent,
+        UploadDate = coalesce(solranex_TerminalFilesUpdate.uploaddate, now()),
+        IsTerminalSpecific = coalesce(solranex_TerminalFilesUpdate.isterminalspecific, false),
+        TerminalFileCategoryId = solranex_TerminalFilesUpdate.terminalfilecategoryid
+    WHERE f.ID = solranex_TerminalFilesUpdate.id
+    RETURNING f.ID
+$$ LANGUAGE sql;
+
+-- The change history of a configuration profile, newest first.
+CREATE OR REPLACE FUNCTION solranex_ConfigHistoryInsert(configurationprofileid int DEFAULT NULL, sessionid varchar DEFAULT NULL,
+    ipaddress varchar DEFAULT NULL, userid int DEFAULT NULL, username varchar DEFAULT NULL, actionname varchar DEFAULT NULL,
+    label varchar DEFAULT NULL, oldvalue text DEFAULT NULL, newvalue text DEFAULT NULL)
+RETURNS int AS $$
+    INSERT INTO ConfigHistory (ConfigurationProfileId, SessionId, IpAddress, UserId, UserName, ActionName, Label, OldValue, NewValue)
+    VALUES (configurationprofileid, sessionid, ipaddress, userid, username, actionname, label, oldvalue, newvalue)
+    RETURNING AuditId
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_ConfigHistorySearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, configurationprofileid int DEFAULT NULL)
+RETURNS TABLE (AuditId int, Label varchar, UserName varchar, ActionDate timestamp, ActionName varchar, OldValue text,
+    NewValue text, TotalCount int) AS $$
+    SELECT h.AuditId, h.Label, h.UserName, h.ActionDate, h.ActionName, h.OldValue, h.NewValue, (count(*) OVER ())::int
+    FROM ConfigHistory h WHERE h.ConfigurationProfileId = solranex_ConfigHistorySearch.configurationprofileid
+    ORDER BY h.AuditId DESC
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalSelectByAppVersion(appversionid bigint DEFAULT NULL)
+RETURNS SETOF Terminal AS $$
+    SELECT * FROM Terminal t WHERE t.ApplicationVersionId = solranex_TerminalSelectByAppVersion.appversionid AND NOT t.IsDeleted
+    ORDER BY t.NodeId
+$$ LANGUAGE sql;
+
+-- Terminal IDs stay unique among deleted terminals too.
+CREATE OR REPLACE FUNCTION solranex_TerminalIsExistByTerminalId(terminalid numeric DEFAULT NULL)
+RETURNS SETOF int AS $$
+    SELECT t.NodeId FROM Terminal t WHERE t.TerminalId = solranex_TerminalIsExistByTerminalId.terminalid
+$$ LANGUAGE sql;

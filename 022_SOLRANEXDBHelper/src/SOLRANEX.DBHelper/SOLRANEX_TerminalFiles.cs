@@ -27,8 +27,8 @@ namespace SOLRANEX.DBHelper
         {
             DynamicParameters parameters = new DynamicParameters();
             parameters.Add(ID, id);
-            parameters.Add("@NodeId", configId);
-            parameters.Add("@ConfigId", nodeId);
+            parameters.Add("@NodeId", nodeId);
+            parameters.Add("@ConfigId", configId);
             parameters.Add("@TemplateId", templateId);
             return DataAccessDapper.SelectSingleObject<TerminalFile>(true, Procedures.solranex_TerminalFilesSelectByNode.ToString(), parameters);
         }

@@ -172,6 +172,8 @@ namespace Common.Constants
         public const string solranex_CommunicationLogSelect = "solranex_CommunicationLogSelect";
         public const string solranex_CommunicationLogUpdate = "solranex_CommunicationLogUpdate";
         public const string solranex_CommunicationMessageFormatSelect = "solranex_CommunicationMessageFormatSelect";
+        public const string solranex_ConfigHistoryInsert = "solranex_ConfigHistoryInsert";
+        public const string solranex_ConfigHistorySearch = "solranex_ConfigHistorySearch";
         public const string solranex_ConfigurationProfileParamtersDelete = "solranex_ConfigurationProfileParamtersDelete";
         public const string solranex_ConfigurationProfileParamtersInsert = "solranex_ConfigurationProfileParamtersInsert";
         public const string solranex_ConfigurationProfileParamtersSelect = "solranex_ConfigurationProfileParamtersSelect";

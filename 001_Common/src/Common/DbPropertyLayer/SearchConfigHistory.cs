@@ -11,5 +11,6 @@ namespace Common.DbPropertyLayer
         public virtual string NewValue { get; set; }
         public virtual string OldValue { get; set; }
         public virtual string UserName { get; set; }
+        public virtual int TotalCount { get; set; }
     }
 }

@@ -17,6 +17,7 @@ namespace Portal.Areas.TerminalManagement.Models
 
             if (bytes != null)
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(fileBath));
                 System.IO.File.WriteAllBytes(fileBath, bytes);
                 var compressedBytes = SOLRANEX.Utilities.DataUtility.Compressdata(bytes);
                 System.IO.File.WriteAllBytes(compressedBath, compressedBytes);

@@ -217,7 +217,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 ConvertToSafeHtmlFragment(typeof(TerminalTemplate), req.Template);
             SaveTerminalTemplateRes res = this.SecureExecute(TerminalManagementHelper.Instance.SaveTerminalTemplate, req);
 
-            if (res.Success == SuccessEnum.Success)
+            if (res.Success != SuccessEnum.Success)
                 TempData[this.GetType().ToString()] = ViewBag.Error;
 
             this.ModelState.Clear();
