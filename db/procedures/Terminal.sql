@@ -226,12 +226,12 @@ RETURNS numeric AS $$
     SELECT coalesce(max(t.TerminalId), 10000000) FROM Terminal t
 $$ LANGUAGE sql;
 
--- The bank's (not deleted) terminal of that acquirer terminal id.
+-- The bank's (not deleted) terminal of that acquirer terminal id (bank 0: a terminal of no bank).
 CREATE OR REPLACE FUNCTION solranex_GetTerminalByAcquirerTerminalId(acquirerterminalid varchar DEFAULT NULL, bankid bigint DEFAULT NULL)
 RETURNS SETOF Terminal AS $$
     SELECT * FROM Terminal t
     WHERE t.AcquirerTerminalId = solranex_GetTerminalByAcquirerTerminalId.acquirerterminalid
-      AND t.BankId IS NOT DISTINCT FROM solranex_GetTerminalByAcquirerTerminalId.bankid AND NOT t.IsDeleted
+      AND t.BankId IS NOT DISTINCT FROM nullif(solranex_GetTerminalByAcquirerTerminalId.bankid, 0) AND NOT t.IsDeleted
     ORDER BY t.NodeId LIMIT 1
 $$ LANGUAGE sql;
 

@@ -96,7 +96,7 @@ namespace SOLRANEX.TerminalManagement
         {
             return requestParameter.RegisterUserByMobile && !string.IsNullOrWhiteSpace(requestParameter.Phone)
                 ? requestParameter.Phone.Trim()
-                : requestParameter.Terminal.TerminalId.ToString(CultureInfo.InvariantCulture);
+                : requestParameter.Terminal.TerminalId.ToString("0", CultureInfo.InvariantCulture);
         }
 
         private string CreateUser(T requestParameter, Terminal terminal)
@@ -128,7 +128,7 @@ namespace SOLRANEX.TerminalManagement
             {
                 try
                 {
-                    SmsGateway.Get(terminal.BankId).SendSms(requestParameter.Phone, $"Your terminal {terminal.TerminalId} user is {userName}, PIN {pin}",
+                    SmsGateway.Get(terminal.BankId).SendSms(requestParameter.Phone, $"Your terminal {terminal.TerminalId:0} user is {userName}, PIN {pin}",
                         "Terminal user PIN", 0, terminal.BankId);
                 }
                 catch (Exception ex)

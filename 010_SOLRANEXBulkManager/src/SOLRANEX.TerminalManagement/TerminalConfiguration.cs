@@ -38,8 +38,8 @@ namespace SOLRANEX.TerminalManagement
             {
                 var primary = TerminalMerchantDBHelper.GetTerminalMerchantByNodeId(terminal.NodeId).FirstOrDefault(m => m.IsPrimary);
                 var merchant = primary == null ? null : MerchantDBHelper.GetMerchant(primary.MerchantRefId);
-                content = ConfigurationProfilesDBHelper.ExportConfigurationXML(profileId, terminal.TerminalId.ToString(CultureInfo.InvariantCulture),
-                    merchant?.MerchantId.ToString(CultureInfo.InvariantCulture));
+                content = ConfigurationProfilesDBHelper.ExportConfigurationXML(profileId, terminal.TerminalId.ToString("0", CultureInfo.InvariantCulture),
+                    merchant?.MerchantId.ToString("0", CultureInfo.InvariantCulture));
                 var bytes = Encoding.ASCII.GetBytes(content);
                 profile.VersionMd5 = DataUtility.GetHashFromFile(bytes);
                 profile.CompressedVersionMd5 = DataUtility.GetHashFromFile(bytes.Compressdata());
