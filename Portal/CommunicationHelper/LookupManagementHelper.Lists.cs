@@ -11,8 +11,9 @@ namespace CommunicationHelper
     /// <summary>The lookup lists as the portal's drop-downs take them (Lookup/Fetch and Lookup/FetchWithSearch of the Cube).</summary>
     public partial class LookupManagementHelper
     {
+        /// <summary>The list of the entity; a leading "Select..." choice stands for none with 0 unless told otherwise.</summary>
         public List<Lookup> GetLookup(LookupEntities entity, long? bankId = null, bool isFirstElementSelectString = false,
-            bool isforsearchexpression = false, string firstElementSelectString = null, string firstElementValue = null,
+            bool isforsearchexpression = false, string firstElementSelectString = null, string firstElementValue = "0",
             int? merchantRefId = null, bool? enabled = null, int? terminaltypeId = null, bool? includeInConfig = null,
             long? parent1Id = null, long? parent2Id = null, bool? isPayOnDelivery = null, bool prependSelectOption = false,
             bool isAddSelect = false)
