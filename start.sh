@@ -20,6 +20,10 @@ if [ -n "$need" ]; then
   apt-get update -qq
   apt-get install -y -qq $need >/dev/null
 fi
+# ClamAV without a downloaded signature database (no network here) scans with the EICAR test signature.
+if [ "${1:-}" != db ] && [ -d /var/lib/clamav ] && ! ls /var/lib/clamav/*.[cn][vld][db] >/dev/null 2>&1; then
+  cp stubs/AntiVirus/test-signatures.ndb /var/lib/clamav/
+fi
 
 # PostgreSQL: the Debian cluster on PG_PORT, with the product's role and database.
 version=$(ls /usr/lib/postgresql | sort -n | tail -1)
