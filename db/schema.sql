@@ -612,3 +612,58 @@ CREATE TABLE Transactions (
 );
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
+
+-- issue 20: the audit log (a session of a user and its actions), users' approval module access, balance audits
+CREATE TABLE Audits (
+    AuditId   serial PRIMARY KEY,
+    SessionId varchar(100),
+    IPAddress varchar(100),
+    UserName  varchar(200),
+    UserId    int
+);
+
+CREATE TABLE AuditActionLog (
+    Id                      serial PRIMARY KEY,
+    AuditId                 int NOT NULL REFERENCES Audits (AuditId),
+    ActionDate              timestamp NOT NULL DEFAULT now(),
+    ActionName              varchar(200),
+    ActionValue             text,
+    ActionType              int,
+    OperationType           int,
+    BankId                  bigint,
+    IsSucceeded             boolean,
+    IPAddress               varchar(100),
+    OldDataUpdateSerialized text
+);
+CREATE INDEX AuditActionLog_Audit ON AuditActionLog (AuditId, ActionDate);
+
+CREATE TABLE ApprovalModuleAccess (
+    Id                bigserial PRIMARY KEY,
+    UserId            int NOT NULL REFERENCES UserProfile (UserId),
+    PipelineOperation int NOT NULL
+);
+
+CREATE TABLE ShadowBalanceAudit (
+    Id                bigserial PRIMARY KEY,
+    MerchantRefId     int NOT NULL,
+    AuditMessage      text,
+    CreateDate        timestamp NOT NULL DEFAULT now(),
+    OriginalTrxnId    bigint,
+    MethodId          int,
+    TransactionTypeId int
+);
+CREATE INDEX ShadowBalanceAudit_Merchant ON ShadowBalanceAudit (MerchantRefId, CreateDate);
+
+CREATE TABLE AMSBalance (
+    AMSBalanceId    bigserial PRIMARY KEY,
+    MerchantRefID   bigint NOT NULL,
+    Balance         numeric(18, 2),
+    MaxBalanceLimit numeric(18, 2)
+);
+
+CREATE TABLE AMSBalanceAudit (
+    AuditId      bigserial PRIMARY KEY,
+    AMSBalanceId bigint NOT NULL REFERENCES AMSBalance (AMSBalanceId),
+    AuditMessage text,
+    CreateDate   timestamp NOT NULL DEFAULT now()
+);

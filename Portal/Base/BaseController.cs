@@ -35,7 +35,8 @@ namespace Portal.Base
 
         /// <summary>
         /// Calls the Cube with the signed-in user's identity in the request. A failure is logged and shown as a model
-        /// error; the caller then gets no response (null), or the response with its Errors when the Cube sent them.
+        /// error (and ViewBag.Error, which controllers hand on); the caller then gets no response (null), or the response
+        /// with its Errors when the Cube sent them.
         /// Authority failures go on to the error handling of the portal.
         /// </summary>
         public TRes SecureExecute<TReq, TRes>(Func<TReq, TRes> execute, TReq request)
@@ -59,7 +60,10 @@ namespace Portal.Base
                 if (response is ResponseBase responseBase && responseBase.Errors != null)
                 {
                     foreach (var error in responseBase.Errors.Where(e => !string.IsNullOrWhiteSpace(e)))
+                    {
                         ModelState.AddModelError(string.Empty, error);
+                        ViewBag.Error = error;
+                    }
                 }
                 return response;
             }
@@ -74,7 +78,9 @@ namespace Portal.Base
             catch (Exception e)
             {
                 System.Diagnostics.Trace.TraceError($"{GetType().Name}: {e}");
-                ModelState.AddModelError(string.Empty, e is CubeServerException ? "The service is not available now, please try again later." : e.Message);
+                var message = e is CubeServerException ? "The service is not available now, please try again later." : e.Message;
+                ModelState.AddModelError(string.Empty, message);
+                ViewBag.Error = message;
                 return default(TRes);
             }
         }

@@ -52,3 +52,22 @@ RETURNS bigint AS $$
     WHERE c.Id = solranex_CommunicationLogUpdate.id
     RETURNING c.Id
 $$ LANGUAGE sql;
+
+-- The communication log page (Log/CommunicationLogSearchPWMS): the exchanges between the dates, of a terminal (its
+-- TerminalId) or merchant (its MerchantId), newest first, with what locates their content in the log files.
+CREATE OR REPLACE FUNCTION solranex_CommunicationLogSearchPWMS(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, datefrom timestamp DEFAULT NULL, dateto timestamp DEFAULT NULL,
+    terminalid varchar DEFAULT NULL, merchantid varchar DEFAULT NULL)
+RETURNS TABLE (Id bigint, TransactionLogId bigint, InsertionDate timestamp, ServiceName varchar, TerminalID varchar,
+    MerchantID varchar, FileIndex int, FilePrefix varchar, TotalCount int) AS $$
+    SELECT c.Id, c.TransactionLogId, c.InsertionDate, c.ServiceName, t.TerminalId::varchar, m.MerchantId::varchar,
+        c.FileIndex, c.FilePrefix, (count(*) OVER ())::int
+    FROM CommunicationLog c LEFT JOIN Terminal t ON t.NodeId = c.TerminalNodeId
+        LEFT JOIN Merchant m ON m.MerchantRefId = c.MerchantRefId
+    WHERE (solranex_CommunicationLogSearchPWMS.datefrom IS NULL OR c.InsertionDate >= solranex_CommunicationLogSearchPWMS.datefrom)
+      AND (solranex_CommunicationLogSearchPWMS.dateto IS NULL OR c.InsertionDate <= solranex_CommunicationLogSearchPWMS.dateto)
+      AND (nullif(solranex_CommunicationLogSearchPWMS.terminalid, '') IS NULL OR t.TerminalId::varchar = solranex_CommunicationLogSearchPWMS.terminalid)
+      AND (nullif(solranex_CommunicationLogSearchPWMS.merchantid, '') IS NULL OR m.MerchantId::varchar = solranex_CommunicationLogSearchPWMS.merchantid)
+    ORDER BY c.Id DESC
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;

@@ -1,10 +1,37 @@
 -- The lists of LookupDBHelper.GetLookup (Lookup/Fetch): DisplayName and Value of the entity named by queryidentifier
 -- (Framework.Definitions.LookupEntities): Currency = 24 (the currencies, by their code), MvisaBin = 45 (the bank owning
--- an mVisa BIN, by its id).
+-- an mVisa BIN, by its id); issue 20: AGENT = 2 and Bank = 8 (the banks, by id; one bank when bankid is given),
+-- BankMerchantUsers = 17 and BankMerchantUsersAll = 18 (the users of the bank, or all, by user id; All with the deleted),
+-- Tahweelmerchants = 53 (merchants by ref id), TidStatusReport = 67 (merchants by merchant id), Terminal = 57 and
+-- TerminalsByBank = 61 (terminals of the bank or merchant, by node id), Tahweeltids = 56 (terminals by terminal id),
+-- UserRoles = 70 (the roles by name).
 
+DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar); -- issue 20 gave it merchantrefid
 CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
-    mvisabin varchar DEFAULT NULL)
+    mvisabin varchar DEFAULT NULL, merchantrefid int DEFAULT NULL)
 RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
+    (SELECT b.Name, b.Id::varchar FROM Bank b
+      WHERE solranex_GetLookUp.queryidentifier IN (2, 8) AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR b.Id = solranex_GetLookUp.bankid)
+      ORDER BY b.Name)
+    UNION ALL
+    (SELECT p.UserName, p.UserId::varchar FROM UserProfile p
+      WHERE solranex_GetLookUp.queryidentifier IN (17, 18) AND (solranex_GetLookUp.queryidentifier = 18 OR NOT p.IsDeleted)
+        AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR p.BankId = solranex_GetLookUp.bankid) ORDER BY p.UserName)
+    UNION ALL
+    (SELECT m.MerchantName, (CASE WHEN solranex_GetLookUp.queryidentifier = 53 THEN m.MerchantRefId::varchar ELSE m.MerchantId::varchar END)::varchar
+      FROM Merchant m WHERE solranex_GetLookUp.queryidentifier IN (53, 67)
+        AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR m.BankId = solranex_GetLookUp.bankid) ORDER BY m.MerchantName)
+    UNION ALL
+    (SELECT coalesce(t.Name, t.TerminalId::varchar)::varchar,
+        (CASE WHEN solranex_GetLookUp.queryidentifier = 56 THEN t.TerminalId::varchar ELSE t.NodeId::varchar END)::varchar
+      FROM Terminal t WHERE solranex_GetLookUp.queryidentifier IN (56, 57, 61)
+        AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR t.BankId = solranex_GetLookUp.bankid)
+        AND (solranex_GetLookUp.merchantrefid IS NULL OR t.NodeId IN
+             (SELECT tm.NodeId FROM TerminalMerchant tm WHERE tm.MerchantRefId = solranex_GetLookUp.merchantrefid))
+      ORDER BY t.TerminalId)
+    UNION ALL
+    (SELECT r.RoleName, r.RoleName FROM webpages_Roles r WHERE solranex_GetLookUp.queryidentifier = 70 ORDER BY r.RoleName)
+    UNION ALL
     (SELECT c.Code, c.Code FROM Currency c WHERE solranex_GetLookUp.queryidentifier = 24 ORDER BY c.Code)
     UNION ALL
     (SELECT b.Name, b.Id::varchar FROM BankConfiguration bc JOIN Bank b ON b.Id = bc.BankId

@@ -190,3 +190,79 @@ RETURNS SETOF bigint AS $$
       AND v.ExpiryTime > coalesce(serverdatetime, now())
     RETURNING v.Id
 $$ LANGUAGE sql;
+
+-- The portal's user search (User/Search): filters left empty match all; includedeleted false leaves the deleted users
+-- out; a merchant sees its users and its terminals' users; an aggregator the users of its merchants.
+CREATE OR REPLACE FUNCTION solranex_UserProfileSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, bankid bigint DEFAULT 0, username varchar DEFAULT NULL,
+    fullname varchar DEFAULT NULL, email varchar DEFAULT NULL, phone varchar DEFAULT NULL, isonline boolean DEFAULT false,
+    terminalnodeid int DEFAULT NULL, usertype varchar DEFAULT NULL, merchantrefid bigint DEFAULT NULL,
+    merchantrefidtogetterminals int DEFAULT 0, includedeleted boolean DEFAULT false, status int DEFAULT NULL,
+    aggregatorid int DEFAULT NULL)
+RETURNS TABLE (UserId int, UserName varchar, FullName varchar, Email varchar, Phone varchar, LastActivityDate timestamp,
+    IsOnline boolean, IsDeleted boolean, BankId bigint, TerminalNodeId int, Status int, UserType varchar,
+    MerchantBranchId bigint, UserTypeDescription varchar, MerchantRefId int, NotificationMethod int,
+    ForceChangePassword boolean, ExpirationDate timestamp, CreatedByUserId int, CreatedByUserName varchar,
+    AuditsCount int, TotalCount int) AS $$
+    SELECT v.UserId, v.UserName, v.FullName, v.Email, v.Phone, v.LastActivityDate, v.IsOnline, v.IsDeleted, v.BankId,
+        v.TerminalNodeId, v.Status, v.UserType, v.MerchantBranchId, v.UserTypeDescription, v.MerchantRefId,
+        v.NotificationMethod, v.ForceChangePassword, v.ExpirationDate, v.CreatedByUserId, c.UserName,
+        (SELECT count(*) FROM Audits a WHERE a.UserId = v.UserId)::int, (count(*) OVER ())::int
+    FROM UserProfileView v LEFT JOIN UserProfile c ON c.UserId = v.CreatedByUserId
+    WHERE (coalesce(solranex_UserProfileSearch.bankid, 0) = 0 OR v.BankId = solranex_UserProfileSearch.bankid)
+      AND (nullif(solranex_UserProfileSearch.username, '') IS NULL OR v.UserName ILIKE '%' || solranex_UserProfileSearch.username || '%')
+      AND (nullif(solranex_UserProfileSearch.fullname, '') IS NULL OR v.FullName ILIKE '%' || solranex_UserProfileSearch.fullname || '%')
+      AND (nullif(solranex_UserProfileSearch.email, '') IS NULL OR v.Email ILIKE '%' || solranex_UserProfileSearch.email || '%')
+      AND (nullif(solranex_UserProfileSearch.phone, '') IS NULL OR v.Phone ILIKE '%' || solranex_UserProfileSearch.phone || '%')
+      AND (NOT coalesce(solranex_UserProfileSearch.isonline, false) OR v.IsOnline)
+      AND (coalesce(solranex_UserProfileSearch.terminalnodeid, 0) = 0 OR v.TerminalNodeId = solranex_UserProfileSearch.terminalnodeid)
+      AND (nullif(solranex_UserProfileSearch.usertype, '') IS NULL OR v.UserType = solranex_UserProfileSearch.usertype)
+      AND (coalesce(solranex_UserProfileSearch.merchantrefid, 0) = 0 OR v.MerchantRefId = solranex_UserProfileSearch.merchantrefid)
+      AND (coalesce(solranex_UserProfileSearch.merchantrefidtogetterminals, 0) = 0
+           OR v.MerchantRefId = solranex_UserProfileSearch.merchantrefidtogetterminals
+           OR v.TerminalNodeId IN (SELECT tm.NodeId FROM TerminalMerchant tm
+                                   WHERE tm.MerchantRefId = solranex_UserProfileSearch.merchantrefidtogetterminals))
+      AND (coalesce(solranex_UserProfileSearch.includedeleted, false) OR NOT v.IsDeleted)
+      AND (solranex_UserProfileSearch.status IS NULL OR v.Status = solranex_UserProfileSearch.status)
+      AND (coalesce(solranex_UserProfileSearch.aggregatorid, 0) = 0 OR v.MerchantRefId IN
+           (SELECT m.MerchantRefId FROM Merchant m WHERE m.MerchantRefId = solranex_UserProfileSearch.aggregatorid
+                OR m.AggregatorId = solranex_UserProfileSearch.aggregatorid))
+    ORDER BY
+        CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE
+            CASE lower(sortcol) WHEN 'username' THEN v.UserName WHEN 'fullname' THEN v.FullName WHEN 'email' THEN v.Email
+                WHEN 'usertype' THEN v.UserType END END ASC,
+        CASE WHEN lower(sortdir) = 'desc' THEN
+            CASE lower(sortcol) WHEN 'username' THEN v.UserName WHEN 'fullname' THEN v.FullName WHEN 'email' THEN v.Email
+                WHEN 'usertype' THEN v.UserType END END DESC,
+        v.UserId DESC
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+-- The pipeline operations (Common.Constants.PipelineOperations) an approver or auditor may act on.
+CREATE OR REPLACE FUNCTION solranex_ApprovalModuleAccessSelectByUserId(userid int DEFAULT NULL)
+RETURNS SETOF ApprovalModuleAccess AS $$
+    SELECT * FROM ApprovalModuleAccess a WHERE a.UserId = solranex_ApprovalModuleAccessSelectByUserId.userid ORDER BY a.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION SOLRANEX_ApprovalModuleAccessInsert(pipelineoperation int DEFAULT NULL, userid int DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO ApprovalModuleAccess (UserId, PipelineOperation) VALUES (userid, pipelineoperation) RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION SOLRANEX_ApprovalModuleAccessUpdate(id bigint DEFAULT NULL, pipelineoperation int DEFAULT NULL,
+    userid int DEFAULT NULL)
+RETURNS bigint AS $$
+    UPDATE ApprovalModuleAccess a SET PipelineOperation = SOLRANEX_ApprovalModuleAccessUpdate.pipelineoperation,
+        UserId = SOLRANEX_ApprovalModuleAccessUpdate.userid
+    WHERE a.Id = SOLRANEX_ApprovalModuleAccessUpdate.id
+    RETURNING a.Id
+$$ LANGUAGE sql;
+
+-- By id, or (id NULL) all of a user's.
+CREATE OR REPLACE FUNCTION SOLRANEX_ApprovalModuleAccessDelete(userid int DEFAULT NULL, id bigint DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    DELETE FROM ApprovalModuleAccess a
+    WHERE (SOLRANEX_ApprovalModuleAccessDelete.id IS NOT NULL AND a.Id = SOLRANEX_ApprovalModuleAccessDelete.id)
+       OR (SOLRANEX_ApprovalModuleAccessDelete.id IS NULL AND a.UserId = SOLRANEX_ApprovalModuleAccessDelete.userid)
+    RETURNING a.Id
+$$ LANGUAGE sql;

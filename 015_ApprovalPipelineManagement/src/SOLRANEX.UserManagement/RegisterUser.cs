@@ -110,5 +110,11 @@ namespace SOLRANEX.UserManagement
             responseParameter.UserId = user.UserId;
             responseParameter.Success = SuccessEnum.Success;
         }
+
+        protected override void AfterExecute(T requestParameter, R responseParameter)
+        {
+            SaveDirectChangeAudit(requestParameter, PipelineOperations.RegisterUser, PipelineActions.Add, responseParameter.UserId,
+                requestParameter.UserName, requestParameter.BankId);
+        }
     }
 }

@@ -64,5 +64,17 @@ namespace SOLRANEX.UserManagement
             responseParameter.UserId = requestParameter.User.UserId;
             responseParameter.Success = SuccessEnum.Success;
         }
+
+        protected override void BeforeExecute(T requestParameter, R responseParameter)
+        {
+            FillCurrentDataForAudit(requestParameter);
+        }
+
+        protected override void AfterExecute(T requestParameter, R responseParameter)
+        {
+            SaveDirectChangeAudit(requestParameter, PipelineOperations.RegisterUser,
+                requestParameter.User.IsDeleted ? PipelineActions.Delete : PipelineActions.Edit, responseParameter.UserId,
+                requestParameter.User.UserName, requestParameter.User.BankId);
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message.UserMessages;
@@ -107,6 +108,17 @@ namespace SOLRANEX.UserManagement
 
             responseParameter.UserId = user.UserId;
             responseParameter.Success = SuccessEnum.Success;
+        }
+
+        protected override void BeforeExecute(T requestParameter, R responseParameter)
+        {
+            FillCurrentDataForAudit(requestParameter);
+        }
+
+        protected override void AfterExecute(T requestParameter, R responseParameter)
+        {
+            SaveDirectChangeAudit(requestParameter, PipelineOperations.RegisterUser, PipelineActions.Edit, responseParameter.UserId,
+                userForAudit == null ? requestParameter.UserName : userForAudit.UserName, requestParameter.BankId);
         }
     }
 }

@@ -233,6 +233,22 @@ namespace Framework.Core
             return new List<DataAudit>();
         }
 
+        /// <summary>
+        /// Writes the audit of a change the portal made directly (the approval pipeline sets PipelineAction on the runs
+        /// it makes and audits them itself): the fields GetChangingForAudit finds changed since FillCurrentDataForAudit.
+        /// </summary>
+        protected void SaveDirectChangeAudit(T requestParameter, PipelineOperations operation, PipelineActions action,
+            long entityId, string magicField, long? bankId)
+        {
+            if (PipelineAction.HasValue)
+            {
+                return;
+            }
+            PipelineOperation = operation;
+            PipelineAction = action;
+            SaveAuditLogData(requestParameter, profile, entityId, true, magicField, GetChangingForAudit(requestParameter, false, bankId), bankId);
+        }
+
         /// <summary>Writes the audit of the run: who did it, from where, on what, and what it changed.</summary>
         protected void SaveAuditLogData(T requestParameter, UserProfile userProfile, long entityId, bool isSucceeded,
             string magicField = null, List<DataAudit> dataForAudit = null, long? bankId = null)

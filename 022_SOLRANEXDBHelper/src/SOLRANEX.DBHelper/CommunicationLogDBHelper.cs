@@ -51,6 +51,21 @@ namespace SOLRANEX.DBHelper
             return DataAccessDapper.SelectList<SearchCommunicationLog>(true, solranex_CommunicationLogSearch.ToString(), databaseParameters);
         }
 
+        /// <summary>The communication log page's search: the logs with their terminal's and merchant's ids (their messages are in the log files).</summary>
+        public static List<Common.Message.TahweelMessages.CommunicationLogPwmsSearch> SearchCommunicationLogsPWMS(CommunicationLogSearchPWMSReq request)
+        {
+            DynamicParameters databaseParameters = new DynamicParameters();
+            databaseParameters.Add("@DisplayLength", request.DisplayLength);
+            databaseParameters.Add("@DisplayStart", request.DisplayStart);
+            databaseParameters.Add("@SortCol", request.SortCol);
+            databaseParameters.Add("@SortDir", request.SortDir);
+            databaseParameters.Add("@dateFrom", request.DateFrom);
+            databaseParameters.Add("@dateto", request.DateTo);
+            databaseParameters.Add("@TerminalId", request.TerminalId);
+            databaseParameters.Add("@MerchantId", request.MerchantId);
+            return DataAccessDapper.SelectList<Common.Message.TahweelMessages.CommunicationLogPwmsSearch>(true, solranex_CommunicationLogSearchPWMS.ToString(), databaseParameters);
+        }
+
         public static CommunicationLog GetCommunicationLog(long id)
         {
 

@@ -1,5 +1,6 @@
 using Common.Constants;
 using Common.DbPropertyLayer;
+using Common.Message.UserMessages;
 using Dapper;
 using SOLRANEX.Data;
 using System;
@@ -44,6 +45,30 @@ namespace SOLRANEX.DBHelper
             var parameters = new DynamicParameters();
             parameters.Add(TerminalNodeId, terminalNodeId);
             return DataAccessDapper.SelectSingleObject<UserProfile>(false, Procedures.solranex_UserProfileSelectByTerminalNodeId.ToString(), parameters);
+        }
+
+        /// <summary>The portal's user search; the request's IsDeleted keeps the deleted users in the result.</summary>
+        public static List<SearchUser> SearchUsers(SearchUserReq request)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("@DisplayLength", request.DisplayLength);
+            parameters.Add("@DisplayStart", request.DisplayStart);
+            parameters.Add("@SortCol", request.SortCol);
+            parameters.Add("@SortDir", request.SortDir);
+            parameters.Add("@BankId", request.BankId);
+            parameters.Add(UserName, request.UserName);
+            parameters.Add("@FullName", request.FullName);
+            parameters.Add("@Email", request.Email);
+            parameters.Add("@Phone", request.Phone);
+            parameters.Add("@IsOnline", request.IsOnline);
+            parameters.Add(TerminalNodeId, request.TerminalNodeId);
+            parameters.Add("@UserType", request.UserType);
+            parameters.Add(MerchantRefId, request.MerchantRefId);
+            parameters.Add("@MerchantRefIdToGetTerminals", request.MerchantRefIdToGetTerminals);
+            parameters.Add("@IncludeDeleted", request.IsDeleted);
+            parameters.Add("@Status", request.Status);
+            parameters.Add("@AggregatorId", request.AggregatorId);
+            return DataAccessDapper.SelectList<SearchUser>(true, Procedures.solranex_UserProfileSearch.ToString(), parameters);
         }
 
         /// <summary>Inserts a user profile (UserId 0) or updates it; returns its user id.</summary>

@@ -61,6 +61,7 @@ namespace Common.Constants
         public const string solranex_AppVersionSelectByVersion = "solranex_AppVersionSelectByVersion";
         public const string solranex_AppVersionSelectLast = "solranex_AppVersionSelectLast";
         public const string solranex_AssignTerminalToAppVersion = "solranex_AssignTerminalToAppVersion";
+        public const string solranex_AuditDetailsLogSearch = "solranex_AuditDetailsLogSearch";
         public const string solranex_AuditsActionLogBySessionId = "solranex_AuditsActionLogBySessionId";
         public const string solranex_AuditsActionLogBySessionIdSelectOne = "solranex_AuditsActionLogBySessionIdSelectOne";
         public const string solranex_AuditsInsert = "solranex_AuditsInsert";
@@ -169,6 +170,7 @@ namespace Common.Constants
         public const string solranex_CloneConfigurationProfile = "solranex_CloneConfigurationProfile";
         public const string solranex_CommunicationLogInsert = "solranex_CommunicationLogInsert";
         public const string solranex_CommunicationLogSearch = "solranex_CommunicationLogSearch";
+        public const string solranex_CommunicationLogSearchPWMS = "solranex_CommunicationLogSearchPWMS";
         public const string solranex_CommunicationLogSelect = "solranex_CommunicationLogSelect";
         public const string solranex_CommunicationLogUpdate = "solranex_CommunicationLogUpdate";
         public const string solranex_CommunicationMessageFormatSelect = "solranex_CommunicationMessageFormatSelect";
@@ -207,6 +209,7 @@ namespace Common.Constants
         public const string solranex_EPGAccountSelect = "solranex_EPGAccountSelect";
         public const string solranex_ExceptionLogInsert = "solranex_ExceptionLogInsert";
         public const string solranex_ExceptionLogSearch = "solranex_ExceptionLogSearch";
+        public const string solranex_ExceptionLogSearchPWMS = "solranex_ExceptionLogSearchPWMS";
         public const string solranex_ExceptionLogSelect = "solranex_ExceptionLogSelect";
         public const string solranex_ExceptionLogSelectByCommunicationLog = "solranex_ExceptionLogSelectByCommunicationLog";
         public const string solranex_ExceptionLogUpdate = "solranex_ExceptionLogUpdate";
@@ -607,6 +610,7 @@ namespace Common.Constants
         public const string solranex_UserPasswordHistorySelect = "solranex_UserPasswordHistorySelect";
         public const string solranex_UserPasswordHistoryUpdate = "solranex_UserPasswordHistoryUpdate";
         public const string solranex_UserProfileInsert = "solranex_UserProfileInsert";
+        public const string solranex_UserProfileSearch = "solranex_UserProfileSearch";
         public const string solranex_UserProfileSelect = "solranex_UserProfileSelect";
         public const string solranex_UserProfileSelectByMerchantRefId = "solranex_UserProfileSelectByMerchantRefId";
         public const string solranex_UserProfileSelectByTerminalNodeId = "solranex_UserProfileSelectByTerminalNodeId";

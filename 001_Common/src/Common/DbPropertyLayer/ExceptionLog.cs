@@ -15,5 +15,8 @@ namespace Common.DbPropertyLayer
         public virtual int? FileIndex { get; set; }
 
         public virtual string FilePrefix { get; set; }
+
+        /// <summary>The number of logs the search found (a search's rows).</summary>
+        public virtual int TotalCount { get; set; }
     }
 }

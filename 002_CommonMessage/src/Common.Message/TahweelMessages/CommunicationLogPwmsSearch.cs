@@ -4,6 +4,9 @@ namespace Common.Message.TahweelMessages
 {
     public class CommunicationLogPwmsSearch
     {
+        public long Id { get; set; }
+        public string ServiceName { get; set; }
+        public int TotalCount { get; set; }
         public string ExternalRequest { get; set; }
         public string ExternalResponse { get; set; }
         public DateTime? InsertionDate { get; set; }

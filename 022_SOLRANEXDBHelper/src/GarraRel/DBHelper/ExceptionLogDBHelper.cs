@@ -106,6 +106,17 @@ namespace SOLRANEX.DBHelper
 
         public static List<ExceptionLog> SearchExceptionLogs(SearchExceptionLogReq request)
         {
+            return SearchExceptionLogs(request, Procedures.solranex_ExceptionLogSearch);
+        }
+
+        /// <summary>The exceptions raised while serving a terminal's or host's exchange (those with a communication log).</summary>
+        public static List<ExceptionLog> SearchExceptionLogsPWMS(SearchExceptionLogReq request)
+        {
+            return SearchExceptionLogs(request, Procedures.solranex_ExceptionLogSearchPWMS);
+        }
+
+        private static List<ExceptionLog> SearchExceptionLogs(SearchExceptionLogReq request, string procedure)
+        {
             DynamicParameters param = new DynamicParameters();
             param.Add("@DisplayLength", request.DisplayLength, null, null, null, null, null);
             param.Add("@DisplayStart", request.DisplayStart, null, null, null, null, null);
@@ -118,7 +129,7 @@ namespace SOLRANEX.DBHelper
             param.Add("@TotalCountParam", request.TotalCountParam, null, null, null, null, null);
 
             return DataAccessDapper.SelectList<ExceptionLog>(true,
-              Procedures.solranex_ExceptionLogSearch.ToString(),
+              procedure,
               param);
         }
 

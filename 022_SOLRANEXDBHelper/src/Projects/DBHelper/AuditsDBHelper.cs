@@ -89,6 +89,28 @@ namespace SOLRANEX.DBHelper
             return DataAccessDapper.SelectList<SearchAuditLog>(true, Procedures.solranex_AuditsSearch.ToString(), proc);
         }
 
+        /// <summary>Every audited action with its details, as the audit details page filters them.</summary>
+        public static List<SearchAuditDetailsLog> SearchAuditDetailsLog(AuditLogMessagess.SearchAuditDetailsLogReq request)
+        {
+            DynamicParameters proc = new DynamicParameters();
+            proc.Add("@DisplayLength", request.DisplayLength);
+            proc.Add("@DisplayStart", request.DisplayStart);
+            proc.Add("@SortCol", request.SortCol);
+            proc.Add("@SortDir", request.SortDir);
+            proc.Add("@UserName", request.UserName);
+            proc.Add("@BankId", request.BankId);
+            proc.Add("@startDate", request.StartDate);
+            proc.Add("@endDate", request.EndDate);
+            proc.Add("@IPAddress", request.IPAddress);
+            proc.Add("@ActionTypeList", request.ActionTypeList);
+            proc.Add("@OperationTypeList", request.OperationTypeList);
+            proc.Add("@Destination", request.Destination);
+            proc.Add("@ApprovalMakerId", request.ApprovalMakerId);
+            proc.Add("@AuditLogId", request.AuditLogId);
+            proc.Add("@SessionAuditId", request.SessionAuditId);
+            return DataAccessDapper.SelectList<SearchAuditDetailsLog>(true, Procedures.solranex_AuditDetailsLogSearch.ToString(), proc);
+        }
+
         private static DynamicParameters WrapeObjectUpdate(Audit objectModel)
         {
             var parameters = new DynamicParameters();

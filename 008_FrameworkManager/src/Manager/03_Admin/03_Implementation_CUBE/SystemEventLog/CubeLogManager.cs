@@ -565,8 +565,8 @@ namespace Framework.Manager.CUBE
             }
             if (File.Exists(filePath))
             {
-                var underScoreIndex = myFile.ToString().IndexOf("_");
-                index = Convert.ToInt32(myFile.ToString().Substring(0, underScoreIndex));
+                var underScoreIndex = myFile.Name.IndexOf("_");
+                index = Convert.ToInt32(myFile.Name.Substring(0, underScoreIndex));
 
                 long b = new System.IO.FileInfo(filePath).Length;
 
@@ -622,8 +622,8 @@ namespace Framework.Manager.CUBE
             }
             else if (new System.IO.FileInfo(saveData.FilePath).Length >= saveData.SizeOfFileToSaveLogs)
             {
-                var underScoreIndex = saveData.MyFile.ToString().IndexOf("_");
-                var fileIndex = Convert.ToInt32(saveData.MyFile.ToString().Substring(0, underScoreIndex)) + 1;
+                var underScoreIndex = saveData.MyFile.Name.IndexOf("_");
+                var fileIndex = Convert.ToInt32(saveData.MyFile.Name.Substring(0, underScoreIndex)) + 1;
                 bool archived = false;
                 int attemptsCount = 0;
                 while (!archived && attemptsCount < 3)
