@@ -17,7 +17,16 @@ namespace Portal.Controllers
         public ActionResult Login(string returnUrl)
         {
             if (User.Identity != null && User.Identity.IsAuthenticated)
+            {
+                // A signed-in user sent back here from a page was refused it (his role may not open it): sending him
+                // back would go round in circles.
+                if (!string.IsNullOrEmpty(returnUrl))
+                {
+                    Response.StatusCode = 403;
+                    return View("Forbidden");
+                }
                 return RedirectToLocal(returnUrl);
+            }
             ViewBag.ReturnUrl = returnUrl;
             return View(new LoginViewModel());
         }

@@ -11,7 +11,8 @@ namespace SOLRANEX.LogManagement
 {
     /// <summary>
     /// Writes an entry of the portal's Audit attribute (Log/LogAudit): the page the user opened (controller/action,
-    /// address) in his session's audit log, with the auditing operation type when it has one.
+    /// address) in his session's audit log. Its auditing level and type are the portal's (not the pipeline operations
+    /// and actions of the Cube's changes) and are not kept.
     /// </summary>
     public class LogAudit : LogAudit<LogAuditReq, TransformResponseBase>
     {
@@ -34,7 +35,6 @@ namespace SOLRANEX.LogManagement
                     ActionDate = requestParameter.Date == DateTime.MinValue ? DateTime.Now : requestParameter.Date,
                     ActionName = requestParameter.Controller + "/" + requestParameter.Action,
                     ActionValue = requestParameter.Url,
-                    OperationType = requestParameter.OperationType < 0 ? (int?)null : requestParameter.OperationType,
                     BankId = profile.BankId,
                     IsSucceeded = requestParameter.Succeeded
                 })
