@@ -67,6 +67,7 @@ serve() { # app folder, HTTP port, FastCGI port
   local app=$1 port=$2 fcgi=$3
   [ -f "$app/bin/$app.dll" ] || return 0
   pkill -f "fastcgi-mono-server4.*tcp:127.0.0.1:$fcgi" || true
+  for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$fcgi") 2>/dev/null || break; sleep 0.2; done # the old one gone
   (cd "$app" && exec nohup fastcgi-mono-server4 "/applications=/:$PWD/" "/socket=tcp:127.0.0.1:$fcgi") \
     < /dev/null > "$RUN_DIR/$app.log" 2>&1 &
   servers="$servers
