@@ -612,3 +612,63 @@ CREATE TABLE Transactions (
 );
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
+
+-- issue 17: POS transactions (routes by card BIN, response codes and types, shadow balances, MPGS orders)
+CREATE TABLE TransactionRoute (
+    Id        bigserial PRIMARY KEY,
+    BankId    bigint NOT NULL REFERENCES Bank (Id),
+    HostRefId int NOT NULL,
+    Bin       varchar(10) NOT NULL
+);
+
+CREATE TABLE TransactionResponseCode (
+    Code        int PRIMARY KEY,
+    Description varchar(200) NOT NULL
+);
+
+CREATE TABLE LookupTransactionType (
+    TransactionTypeId   int PRIMARY KEY,
+    TransactionTypeName varchar(100) NOT NULL,
+    TransactionChannel  int NOT NULL DEFAULT 0,
+    IsRefund            boolean NOT NULL DEFAULT false
+);
+
+-- A merchant's balance at the acquirer: CurrentBalance less BookedBalance (debits in progress) plus BalanceLimit is
+-- what a refund or void may take.
+CREATE TABLE ShadowBalance (
+    MerchantRefId  int PRIMARY KEY REFERENCES Merchant (MerchantRefId),
+    AccType        int NOT NULL DEFAULT 0,
+    BalanceLimit   numeric(18, 2) NOT NULL DEFAULT 0,
+    CurrentBalance numeric(18, 2) NOT NULL DEFAULT 0,
+    BookedBalance  numeric(18, 2) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE AMSTransactions (
+    Id                  bigserial PRIMARY KEY,
+    TxnId               bigint,
+    TransactionTypeId   int,
+    Amount              numeric(18, 2),
+    CRDRType            numeric(18, 2),
+    MDRCalcValue        numeric(18, 2),
+    ConvFees            numeric(18, 2),
+    Tips                numeric(18, 2),
+    AcqFees             numeric(18, 2),
+    NetAmount           numeric(18, 2),
+    ConsumerAmount      numeric(18, 2),
+    MerchantRefID       int,
+    IsSettled           boolean NOT NULL DEFAULT false,
+    IsWithdrawal        boolean NOT NULL DEFAULT false,
+    IsSuspect           boolean NOT NULL DEFAULT false,
+    ExternalReferenceId varchar(200),
+    CreateDateTime      timestamp,
+    UpdateDateTime      timestamp
+);
+
+CREATE TABLE MPGSTransaction (
+    Id                bigserial PRIMARY KEY,
+    CubeOriginalTxnId bigint NOT NULL,
+    MPGSTxnId         varchar(200),
+    OrderId           varchar(200),
+    TxnType           int,
+    AuthCode          varchar(50)
+);

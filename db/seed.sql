@@ -121,3 +121,47 @@ INSERT INTO webpages_Membership (UserId, CreateDate, IsConfirmed, Password, Pass
 SELECT UserId, now(), true, 'AN1GJkBsm8Pqh7FpslwbYFEekzOn6LnNdcYViSobQuy6dKAIelfdIZHE2EQ8W8PsBQ==', '', now() FROM UserProfile WHERE UserName = 'admin';
 INSERT INTO webpages_UsersInRoles (UserId, RoleId)
 SELECT p.UserId, r.RoleId FROM UserProfile p JOIN webpages_Roles r ON r.RoleName = 'Admin' WHERE p.UserName = 'admin';
+
+-- issue 17: POS transactions. Events (the hosts' links) are logged to files only.
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
+VALUES (NULL, 'SaveEventInCSVFile', 'false', true, 'Events are also written as CSV files');
+-- The hosts' response codes and the card transaction types (IsRefund: it debits the merchant).
+INSERT INTO TransactionResponseCode (Code, Description) VALUES
+    (0, 'Approved'), (1, 'Refer to card issuer'), (3, 'Invalid merchant'), (4, 'Pick up card'), (5, 'Do not honour'),
+    (12, 'Invalid transaction'), (13, 'Invalid amount'), (14, 'Invalid card number'), (25, 'Unable to locate record'),
+    (30, 'Format error'), (51, 'Insufficient funds'), (54, 'Expired card'), (55, 'Incorrect PIN'),
+    (57, 'Transaction not permitted to cardholder'), (58, 'Transaction not permitted to terminal'),
+    (91, 'Issuer or switch inoperative'), (94, 'Duplicate transmission'), (95, 'Reconcile error'), (96, 'System malfunction');
+INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, TransactionChannel, IsRefund) VALUES
+    (1, 'Sale', 10, false), (2, 'Refund', 10, true), (3, 'Void Sale', 10, true), (4, 'Void Refund', 10, false),
+    (11, 'Reversal', 10, true), (35, 'Sale with Installments', 10, false);
+
+-- The POS demo of the README: a bank with an ISO 8583 host (EBS format) and an HTTP host (MPGS) on the bank-host
+-- stand-in (start.sh passes its ports: an ISO host of message format N listens on bankhost_port + N), routes of the
+-- stand-in's card BINs, a merchant with a terminal and its user pos_demo (password Pos#2024).
+INSERT INTO Bank (Code, Name) VALUES ('DEMO', 'Demo Bank');
+INSERT INTO BankConfiguration (BankId, IsPos) SELECT Id, true FROM Bank WHERE Code = 'DEMO';
+INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 17001, 'Demo ISO host (EBS)', Id, 9, 'EBS', 1, '127.0.0.1', :bankhost_port + 9 FROM Bank WHERE Code = 'DEMO'
+UNION ALL
+SELECT 17002, 'Demo HTTP host (MPGS)', Id, 16, 'MPGS', 2, '127.0.0.1', :bankhost_port FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, h.HostRefId FROM Bank b JOIN Host h ON h.BankId = b.Id WHERE b.Code = 'DEMO';
+INSERT INTO TransactionRoute (BankId, HostRefId, Bin) SELECT Id, 17001, '476173' FROM Bank WHERE Code = 'DEMO'
+UNION ALL SELECT Id, 17002, '512345' FROM Bank WHERE Code = 'DEMO';
+INSERT INTO Merchant (MerchantId, MerchantName, BankId, AcquirerId, IsTerminalsActive, IsMPGS, IsAuthCaptureMPGS)
+SELECT 1700001, 'Demo Shop', Id, '1700001', true, true, true FROM Bank WHERE Code = 'DEMO';
+-- its MPGS account (names and password RC4-encrypted; no URL: the host record's address is used)
+INSERT INTO MPGSAccount (UserName, Password, URL, MerchantName, MerchantRefId, BankHostId)
+SELECT '3GGMqi43A+C01cCPkchjTFs=', '9WGTpmUbHfPpoA==', '', '9UGzhhUeIsQ=', m.MerchantRefId, bh.Id
+FROM Merchant m JOIN BankHost bh ON bh.BankId = m.BankId AND bh.HostRefId = 17002 WHERE m.MerchantId = 1700001;
+INSERT INTO ConfigurationProfiles (ConfigurationVersion) VALUES ('1');
+INSERT INTO Terminal (TerminalId, Name, BankId, ConfigurationProfile_Id, Status, IsUpdateNow, AcquirerTerminalId)
+SELECT 17000001, 'Demo POS', Id, (SELECT max(Id) FROM ConfigurationProfiles), 1, false, 'DEMO0001' FROM Bank WHERE Code = 'DEMO';
+INSERT INTO TerminalMerchant (MerchantRefId, NodeId, IsPrimary)
+SELECT m.MerchantRefId, t.NodeId, true FROM Merchant m, Terminal t WHERE m.MerchantId = 1700001 AND t.TerminalId = 17000001;
+INSERT INTO UserProfile (UserName, FullName, Status, UserType, IsDeleted, ForceChangePassword, Lang, TerminalNodeId)
+SELECT 'pos_demo', 'Demo Cashier', 1, 'Terminal', false, false, 'en', NodeId FROM Terminal WHERE TerminalId = 17000001;
+INSERT INTO webpages_Membership (UserId, CreateDate, IsConfirmed, Password, PasswordSalt, PasswordChangedDate)
+SELECT UserId, now(), true, 'APJG7Hmifz2SOLgFhunxxTi+jkWvy6cl4X67D1IiFtghU/1b/uMIRbHZ6B2JeNKl+Q==', '', now()
+FROM UserProfile WHERE UserName = 'pos_demo';

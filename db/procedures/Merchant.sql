@@ -230,3 +230,17 @@ RETURNS SETOF int AS $$
     WHERE m.MerchantRefId = solranex_MerchantUpdate.merchantrefid
     RETURNING m.MerchantRefId
 $$ LANGUAGE sql;
+
+-- issue 17: the merchant's MPGS account on the bank's host that a transaction is sent to.
+CREATE OR REPLACE FUNCTION solranex_MPGSAccountSelectByMerchantRefId_Trxn(merchantrefid bigint DEFAULT NULL,
+    bankid bigint DEFAULT NULL, hostrefid bigint DEFAULT NULL)
+RETURNS TABLE (Id bigint, UserName varchar, Password varchar, URL varchar, MerchantName varchar, MerchantRefId bigint,
+    IsDeleted boolean, BankHostId bigint, IsSubMerchant boolean, BankId bigint, HostRefId bigint, HostName varchar) AS $$
+    SELECT a.Id, a.UserName, a.Password, a.URL, a.MerchantName, a.MerchantRefId, a.IsDeleted, a.BankHostId, a.IsSubMerchant,
+        bh.BankId, bh.HostRefId::bigint, h.HostName
+    FROM MPGSAccount a JOIN BankHost bh ON bh.Id = a.BankHostId LEFT JOIN Host h ON h.HostRefId = bh.HostRefId
+    WHERE a.MerchantRefId = solranex_MPGSAccountSelectByMerchantRefId_Trxn.merchantrefid AND NOT a.IsDeleted
+      AND (coalesce(solranex_MPGSAccountSelectByMerchantRefId_Trxn.bankid, 0) = 0 OR bh.BankId = solranex_MPGSAccountSelectByMerchantRefId_Trxn.bankid)
+      AND (solranex_MPGSAccountSelectByMerchantRefId_Trxn.hostrefid IS NULL OR bh.HostRefId = solranex_MPGSAccountSelectByMerchantRefId_Trxn.hostrefid)
+    ORDER BY a.Id LIMIT 1
+$$ LANGUAGE sql;

@@ -210,3 +210,53 @@ RETURNS SETOF bigint AS $$
     WHERE t.ID = solranex_TransactionUpdate.id
     RETURNING t.ID
 $$ LANGUAGE sql;
+
+-- issue 17: POS transactions.
+CREATE OR REPLACE FUNCTION solranex_TransactionSelect(id bigint DEFAULT NULL)
+RETURNS SETOF TransactionDataView AS $$
+    SELECT * FROM TransactionDataView t WHERE t.ID = solranex_TransactionSelect.id
+$$ LANGUAGE sql;
+
+-- The lookups of CacheManager: the hosts' response codes and the transaction types (IsRefund: it debits the merchant).
+CREATE OR REPLACE FUNCTION solranex_TransactionResponseCodeSelect(code int DEFAULT NULL)
+RETURNS SETOF TransactionResponseCode AS $$
+    SELECT * FROM TransactionResponseCode c
+    WHERE solranex_TransactionResponseCodeSelect.code IS NULL OR c.Code = solranex_TransactionResponseCodeSelect.code
+    ORDER BY c.Code
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_GetTransactionTypes()
+RETURNS SETOF LookupTransactionType AS $$
+    SELECT * FROM LookupTransactionType ORDER BY TransactionTypeId
+$$ LANGUAGE sql;
+
+-- The movement of a merchant's shadow balance for a transaction.
+CREATE OR REPLACE FUNCTION solranex_AMSTransactionInsert(txnid bigint DEFAULT NULL, transactiontypeid int DEFAULT NULL,
+    amount numeric DEFAULT NULL, crdrtype numeric DEFAULT NULL, mdrcalcvalue numeric DEFAULT NULL, convfees numeric DEFAULT NULL,
+    tips numeric DEFAULT NULL, acqfees numeric DEFAULT NULL, netamount numeric DEFAULT NULL, consumeramount numeric DEFAULT NULL,
+    merchantrefid int DEFAULT NULL, issettled boolean DEFAULT false, iswithdrawal boolean DEFAULT false,
+    issuspect boolean DEFAULT false, externalreferenceid varchar DEFAULT NULL, createdatetime timestamp DEFAULT NULL,
+    updatedatetime timestamp DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO AMSTransactions (TxnId, TransactionTypeId, Amount, CRDRType, MDRCalcValue, ConvFees, Tips, AcqFees, NetAmount,
+        ConsumerAmount, MerchantRefID, IsSettled, IsWithdrawal, IsSuspect, ExternalReferenceId, CreateDateTime, UpdateDateTime)
+    VALUES (txnid, transactiontypeid, amount, crdrtype, mdrcalcvalue, convfees, tips, acqfees, netamount, consumeramount,
+        merchantrefid, coalesce(issettled, false), coalesce(iswithdrawal, false), coalesce(issuspect, false),
+        externalreferenceid, coalesce(createdatetime, now()), coalesce(updatedatetime, now()))
+    RETURNING Id
+$$ LANGUAGE sql;
+
+-- The MPGS order and transaction of a Cube transaction, which a refund or void of it names.
+CREATE OR REPLACE FUNCTION solranex_MPGSTransactionInsert(cubeoriginaltxnid bigint DEFAULT NULL, mpgstxnid varchar DEFAULT NULL,
+    orderid varchar DEFAULT NULL, txntype int DEFAULT NULL, authcode varchar DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO MPGSTransaction (CubeOriginalTxnId, MPGSTxnId, OrderId, TxnType, AuthCode)
+    VALUES (cubeoriginaltxnid, mpgstxnid, orderid, txntype, authcode)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MPGSTransactionSelectByOriginalTrxnId(id bigint DEFAULT NULL)
+RETURNS SETOF MPGSTransaction AS $$
+    SELECT * FROM MPGSTransaction t WHERE t.CubeOriginalTxnId = solranex_MPGSTransactionSelectByOriginalTrxnId.id
+    ORDER BY t.Id LIMIT 1
+$$ LANGUAGE sql;

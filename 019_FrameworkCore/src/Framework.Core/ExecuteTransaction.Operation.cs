@@ -109,6 +109,16 @@ namespace Framework.Core
             }
 
             Execute(requestParameter, responseParameter);
+            if (InternalResponse == null)
+            {
+                // the answer to the terminal joins its request in the communication log (the card number masked)
+                var pan = responseParameter.PAN;
+                responseParameter.PAN = pan.MaskCard();
+                InternalResponse = JsonConvert.SerializeObject(responseParameter);
+                responseParameter.PAN = pan;
+                SaveCommunicationLogsAndExceptionLogs(FillCommunicationLogObj(requestParameter), out currCommunicationLog);
+            }
+
             return responseParameter;
         }
 
@@ -153,6 +163,13 @@ namespace Framework.Core
                 if (TerminalMerchantDBHelper.GetTerminalMerchantByNodeId(transactionTerminal.NodeId, transactionMerchant.MerchantRefId) == null)
                 {
                     throw new SOLRANEXBusinessException(MwServerConstants.TerminalNotMerchant);
+                }
+
+                // TerminalLogin opens the merchant's batch on the terminal; settling closes it until the next sign-in.
+                var batch = TerminalMerchantBatchDBHelper.GetTerminalMerchantBatch(transactionMerchant.MerchantRefId, transactionTerminal.NodeId);
+                if (!requestParameter.IsWebRequest && (batch == null || batch.Status != (int)BatchStatus.Open))
+                {
+                    throw new SOLRANEXBusinessException(MwServerConstants.TerminalNotSignedIn);
                 }
 
                 bankId = transactionMerchant.BankId;
@@ -235,7 +252,8 @@ namespace Framework.Core
         /// <summary>A financial request must carry a positive amount that the terminal's channel accepts.</summary>
         private void ValidateTransactionAmount(T requestParameter)
         {
-            if (requestParameter.MessageTypeID == MessageTypeConstants.MT0800 || requestParameter.MessageTypeID == MessageTypeConstants.MT0500)
+            if (requestParameter.MessageTypeID == MessageTypeConstants.MT0800 || requestParameter.MessageTypeID == MessageTypeConstants.MT0500
+                || (requestParameter.ProcessingCode ?? string.Empty).StartsWith(ProcessingCodeConstants.BalanceInquiry))
             {
                 return;
             }
@@ -547,6 +565,11 @@ namespace Framework.Core
             }
 
             TxnTypeId = CacheManager.Instance.WrapTransactionLookup(int.Parse(requestParameter.MessageTypeID), int.Parse(requestParameter.ProcessingCode), requestParameter.isOfflinePinValid ?? false, null);
+            if (TxnTypeId == 0)
+            {
+                return; // no financial type (a balance inquiry): the merchant's balance does not move
+            }
+
             shadowBalanceReq = new ValidateShadowBalanceReq
             {
                 CurrencyId = CurrencyId(requestParameter),

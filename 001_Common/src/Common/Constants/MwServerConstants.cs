@@ -95,6 +95,7 @@ namespace Common.Constants
         public const string TerminalNotExistsError = "Terminal not exists error";
         public const string TerminalNotFound = "Terminal not found";
         public const string TerminalNotMerchant = "Terminal not merchant";
+        public const string TerminalNotSignedIn = "The terminal has not signed in for the merchant (no open batch)";
         public const string TerminalSecretKey = "SOLRANEXTerminalSecretKey";
         public const string TID = "TID";
         public const string TransactionAlreadyRefunded = "Transaction already refunded";

@@ -16,6 +16,8 @@ namespace Common.Constants
         public const string PC220000 = "220000";
         public const string PC300000 = "300000";
         public const string PC970000 = "970000";
+        /// <summary>Balance inquiry (first two digits of the processing code).</summary>
+        public const string BalanceInquiry = "31";
 
         /// <summary>Processing codes of the EBS host's messages (by operation).</summary>
         public const string Purchase = PC000000;

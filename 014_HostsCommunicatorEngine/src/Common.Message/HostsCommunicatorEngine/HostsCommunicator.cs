@@ -142,6 +142,10 @@ namespace SOLRANEX.HostsCommunicatorEngine
                 case MessageFormat.MerchantPresented:
                 case MessageFormat.MerchantPresentedPush:
                     return new MOMOPayCommunicator();
+                case MessageFormat.MPGS:
+                    return new MPGSCommunicator();
+                case MessageFormat.CyberSource:
+                    return new CyberSourceCommunicator();
             }
 
             switch (messageType)

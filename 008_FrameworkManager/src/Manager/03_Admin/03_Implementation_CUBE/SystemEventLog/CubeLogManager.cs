@@ -561,12 +561,12 @@ namespace Framework.Manager.CUBE
             }
             else
             {
-                filePath = System.IO.Path.Combine(path, $"{myFile.ToString()}");
+                filePath = System.IO.Path.Combine(path, $"{myFile.Name}");
             }
             if (File.Exists(filePath))
             {
-                var underScoreIndex = myFile.ToString().IndexOf("_");
-                index = Convert.ToInt32(myFile.ToString().Substring(0, underScoreIndex));
+                var underScoreIndex = myFile.Name.IndexOf("_");
+                index = Convert.ToInt32(myFile.Name.Substring(0, underScoreIndex));
 
                 long b = new System.IO.FileInfo(filePath).Length;
 

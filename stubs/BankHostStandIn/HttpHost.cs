@@ -1,0 +1,125 @@
+// Stand-in for the banks' HTTP gateways (not the product): answers each request in the shape the product's message
+// classes read, computed on the ledger.
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Net;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace BankHostStandIn;
+
+public sealed class HttpHost(int port, Ledger ledger)
+{
+    /// <summary>MPGS: the sale (ledger reference) of each order and transaction id.</summary>
+    readonly ConcurrentDictionary<string, string> mpgsSales = new();
+
+    public async Task RunAsync()
+    {
+        var listener = new HttpListener();
+        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Start();
+        while (true)
+        {
+            var context = await listener.GetContextAsync();
+            _ = Task.Run(() => Serve(context));
+        }
+    }
+
+    void Serve(HttpListenerContext context)
+    {
+        int status = 200;
+        JsonNode answer;
+        try
+        {
+            string body = new StreamReader(context.Request.InputStream).ReadToEnd();
+            var request = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body);
+            var path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
+            answer = path.Length >= 8 && path[0] == "api" && path[6] == "order"
+                ? Mpgs(path[5], path[7], path.Length > 9 ? path[9] : null, request)
+                : null;
+            if (answer == null)
+            {
+                status = 404;
+                answer = new JsonObject { ["error"] = new JsonObject { ["cause"] = "INVALID_REQUEST", ["explanation"] = "Unknown resource " + context.Request.Url.AbsolutePath } };
+            }
+        }
+        catch (Exception e) when (e is JsonException or FormatException or InvalidOperationException or NullReferenceException)
+        {
+            status = 400;
+            answer = new JsonObject { ["result"] = "ERROR", ["error"] = new JsonObject { ["cause"] = "INVALID_REQUEST", ["explanation"] = e.Message } };
+        }
+        var bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
+        context.Response.StatusCode = status;
+        context.Response.ContentType = "application/json";
+        context.Response.OutputStream.Write(bytes);
+        context.Response.Close();
+    }
+
+    /// <summary>MPGS (PUT .../merchant/{m}/order/{order}/transaction/{txn}): AUTHORIZE or PAY debits the card, CAPTURE
+    /// takes what was authorized, REFUND credits part of the order, VOID gives back its target transaction.</summary>
+    JsonNode Mpgs(string merchant, string order, string txn, JsonNode request)
+    {
+        string operation = (string)request["apiOperation"];
+        var card = request["sourceOfFunds"]?["provided"]?["card"];
+        string pan = (string)card?["number"] ?? ((string)card?["track2"])?.Split('=', 'D')[0].TrimStart(';');
+        string pin = (string)card?["pin"]?["payload"];
+        long amount = Minor(request["order"]?["amount"] ?? request["transaction"]?["amount"]);
+        string terminal = "MPGS " + merchant;
+        mpgsSales.TryGetValue(order, out var sale);
+        Result result = operation switch
+        {
+            "AUTHORIZE" or "PAY" => ledger.Purchase(pan, pin, amount, terminal, txn),
+            "CAPTURE" => sale == null ? new Result { Outcome = Outcome.NotFound } : new Result { Outcome = Outcome.Approved, Rrn = sale },
+            "REFUND" => sale == null ? new Result { Outcome = Outcome.NotFound } : ledger.Refund(ledger.PanOf(sale), null, amount, terminal, sale),
+            "VOID" => mpgsSales.TryGetValue(order + "/" + (string)request["transaction"]?["targetTransactionId"], out var target)
+                ? ledger.Void(target, 0, terminal) : new Result { Outcome = Outcome.NotFound },
+            _ => throw new InvalidOperationException("apiOperation " + operation + " is not served"),
+        };
+        if (result.Approved && operation is "AUTHORIZE" or "PAY")
+        {
+            mpgsSales[order] = result.Rrn;
+            mpgsSales[order + "/" + txn] = result.Rrn;
+        }
+        string code = result.Outcome switch
+        {
+            Outcome.Approved => "00", Outcome.InvalidCard => "14", Outcome.WrongPin => "55",
+            Outcome.InsufficientFunds => "51", Outcome.NotFound => "25", _ => "12",
+        };
+        string amountText = (amount / 100m).ToString("0.00", CultureInfo.InvariantCulture);
+        return new JsonObject
+        {
+            ["result"] = result.Approved ? "SUCCESS" : "FAILURE",
+            ["merchant"] = merchant,
+            ["response"] = new JsonObject
+            {
+                ["gatewayCode"] = result.Outcome switch
+                {
+                    Outcome.Approved => "APPROVED", Outcome.InsufficientFunds => "INSUFFICIENT_FUNDS", _ => "DECLINED",
+                },
+                ["acquirerCode"] = code,
+                ["acquirerMessage"] = result.Outcome.ToString(),
+            },
+            ["authorizationResponse"] = new JsonObject
+            {
+                ["responseCode"] = code, ["stan"] = result.Rrn?[^6..], ["transactionIdentifier"] = result.Rrn,
+            },
+            ["transaction"] = new JsonObject
+            {
+                ["id"] = txn, ["type"] = operation, ["amount"] = amountText, ["authorizationCode"] = result.AuthCode, ["receipt"] = result.Rrn,
+            },
+            ["order"] = new JsonObject
+            {
+                ["id"] = order, ["amount"] = amountText,
+                ["status"] = !result.Approved ? "FAILED" : operation switch
+                {
+                    "AUTHORIZE" => "AUTHORIZED", "REFUND" => "REFUNDED", "VOID" => "CANCELLED", _ => "CAPTURED",
+                },
+            },
+        };
+    }
+
+    /// <summary>An amount in major units (a JSON number or text) in minor units.</summary>
+    static long Minor(JsonNode amount) =>
+        amount == null ? 0 : (long)Math.Round(decimal.Parse(amount.ToString(), CultureInfo.InvariantCulture) * 100);
+}
