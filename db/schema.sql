@@ -672,3 +672,9 @@ CREATE TABLE MPGSTransaction (
     TxnType           int,
     AuthCode          varchar(50)
 );
+
+CREATE TABLE ActionCodeMada (
+    ActionCode  varchar(3) PRIMARY KEY,
+    Description varchar(200) NOT NULL,
+    IsApproved  boolean NOT NULL DEFAULT false
+);

@@ -132,6 +132,10 @@ INSERT INTO TransactionResponseCode (Code, Description) VALUES
     (30, 'Format error'), (51, 'Insufficient funds'), (54, 'Expired card'), (55, 'Incorrect PIN'),
     (57, 'Transaction not permitted to cardholder'), (58, 'Transaction not permitted to terminal'),
     (91, 'Issuer or switch inoperative'), (94, 'Duplicate transmission'), (95, 'Reconcile error'), (96, 'System malfunction');
+INSERT INTO ActionCodeMada (ActionCode, Description, IsApproved) VALUES
+    ('000', 'Approved', true), ('111', 'Invalid card number', false), ('116', 'Insufficient funds', false),
+    ('117', 'Incorrect PIN', false), ('302', 'Unable to locate record', false), ('902', 'Invalid transaction', false),
+    ('915', 'Reconcile error', false);
 INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, TransactionChannel, IsRefund) VALUES
     (1, 'Sale', 10, false), (2, 'Refund', 10, true), (3, 'Void Sale', 10, true), (4, 'Void Refund', 10, false),
     (11, 'Reversal', 10, true), (35, 'Sale with Installments', 10, false);

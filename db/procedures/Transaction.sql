@@ -260,3 +260,9 @@ RETURNS SETOF MPGSTransaction AS $$
     SELECT * FROM MPGSTransaction t WHERE t.CubeOriginalTxnId = solranex_MPGSTransactionSelectByOriginalTrxnId.id
     ORDER BY t.Id LIMIT 1
 $$ LANGUAGE sql;
+
+-- The MADA host's action codes (ISO 8583:1993) and whether each approves.
+CREATE OR REPLACE FUNCTION solranex_ActionCodeMadaSelectAll()
+RETURNS SETOF ActionCodeMada AS $$
+    SELECT * FROM ActionCodeMada ORDER BY ActionCode
+$$ LANGUAGE sql;

@@ -134,6 +134,12 @@ public sealed class IsoHost(MessageFormat format, int port, Ledger ledger)
                 break;
         }
 
+        var layout = MessageFactory.Instance.GetLayout(format).For(response.Type);
+        if (!request.HasField(12) && layout.GetTemplate(12).Length == 6) // ISO 8583:1987: the host's local time and date
+        {
+            MessageFactory.Instance.SetMessageFieldValue(response, 12, DateTime.Now.ToString("HHmmss"));
+            MessageFactory.Instance.SetMessageFieldValue(response, 13, DateTime.Now.ToString("MMdd"));
+        }
         if (result.Rrn != null && !request.HasField(37)) Set(response, 37, result.Rrn);
         if (result.Approved && result.AuthCode != null) Set(response, 38, result.AuthCode);
         Set(response, 39, Code(response, result.Outcome));
@@ -180,10 +186,10 @@ public sealed class IsoHost(MessageFormat format, int port, Ledger ledger)
     }
 
     /// <summary>The response code: 2 characters (ISO 8583:1987), or the 3-digit action code of ISO 8583:1993.</summary>
-    static string Code(IsoMessage response, Outcome outcome)
+    string Code(IsoMessage response, Outcome outcome)
     {
-        bool iso93 = MessageFactory.Instance.GetLayout(response.MessageFormat).For(response.Type).GetTemplate(39).Length == 3;
-        return outcome switch
+        bool iso93 = MessageFactory.Instance.GetLayout(format).For(response.Type).GetTemplate(39).Length == 3 && format != MessageFormat.DRAVOLIN;
+        var code = outcome switch
         {
             Outcome.Approved => iso93 ? "000" : "00",
             Outcome.InvalidCard => iso93 ? "111" : "14",
@@ -193,6 +199,7 @@ public sealed class IsoHost(MessageFormat format, int port, Ledger ledger)
             Outcome.ReconcileError => iso93 ? "915" : "95",
             _ => iso93 ? "902" : "12",
         };
+        return format == MessageFormat.DRAVOLIN ? int.Parse(code).ToString() : code; // DRAVOLIN: the code as a number
     }
 
     /// <summary>The card's balance: EBS as text in field 63, else field 54 (account, amount type 02, currency, C, amount).</summary>

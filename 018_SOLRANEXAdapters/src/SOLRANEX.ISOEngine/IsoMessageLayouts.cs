@@ -45,9 +45,10 @@ namespace SOLRANEX.ISOEngine
                 case MessageFormat.MADA:
                     return Iso1993(format, false, string.Empty).Set(41, A(16));
 
-                // DRAVOLIN: ISO 8583:1993 ASCII; the adapter writes field 43 with its own length byte
+                // DRAVOLIN: ISO 8583:1993 ASCII; the adapter writes field 43 with its own length byte, and reads the
+                // response code as a number ("0" approves, "800" answers a network message)
                 case MessageFormat.DRAVOLIN:
-                    return Iso1993(format, false, string.Empty).Set(43, A(41));
+                    return Iso1993(format, false, string.Empty).Set(43, A(41)).Set(39, LL(3));
 
                 // Selrelia: ISO 8583:1987 ASCII for transactions (16-character terminal id),
                 // ISO 8583:1993 (Coral) for network, file and settlement messages
@@ -61,10 +62,11 @@ namespace SOLRANEX.ISOEngine
                 case MessageFormat.Coral8583:
                     return Iso1993(format, false, string.Empty);
 
-                // BM: ISO 8583:1993 in ASCII with binary private fields
+                // BM: ISO 8583:1993 in ASCII with binary private fields and the 2-character response codes of
+                // ISO 8583:1987 (the adapter looks them up in the transaction response codes)
                 case MessageFormat.Iso8583v2:
                 case MessageFormat.HttpIso87Ascii:
-                    return Iso1993(format, false, string.Empty).Set(15, N(4)).Set(53, LLBin(48)).Set(55, LLLBin(999))
+                    return Iso1993(format, false, string.Empty).Set(15, N(4)).Set(39, A(2)).Set(53, LLBin(48)).Set(55, LLLBin(999))
                         .Set(62, LLLBin(999)).Set(63, LLLBin(999)).Set(72, LLLBin(999)).Set(101, LLBin(99));
 
                 // EBS: binary, every value given as hex digits packed into nibbles
