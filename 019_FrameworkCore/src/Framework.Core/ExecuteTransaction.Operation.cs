@@ -172,6 +172,11 @@ namespace Framework.Core
                     throw new SOLRANEXBusinessException(MwServerConstants.TerminalNotSignedIn);
                 }
 
+                if (batch != null && string.IsNullOrWhiteSpace(requestParameter.BatchID))
+                {
+                    requestParameter.BatchID = batch.BatchId.ToString("0"); // the transaction joins the open batch
+                }
+
                 bankId = transactionMerchant.BankId;
 
                 if (!AllowAnonymous && !IsSecureHashValid(requestParameter))
@@ -448,9 +453,10 @@ namespace Framework.Core
 
         #region Transaction
 
+        /// <summary>A new transaction, not the upload of one already stored (batch upload, 0320).</summary>
         private bool IsLogTransaction(T requestParameter, HostsCommunicator host)
         {
-            return currentTransaction == null;
+            return currentTransaction == null && requestParameter.MessageTypeID != MessageTypeConstants.MT0320;
         }
 
         /// <summary>Stores the transaction with the host's answer; answers its id.</summary>
