@@ -678,3 +678,23 @@ CREATE TABLE ActionCodeMada (
     Description varchar(200) NOT NULL,
     IsApproved  boolean NOT NULL DEFAULT false
 );
+
+-- The Cube's numbers of its BEE bill payments and the BEE server's numbers of them; merchants' mVisa accounts.
+CREATE TABLE BEETransactionOrders (
+    TransactionNo    bigserial PRIMARY KEY,
+    BEETransactionNo varchar(100),
+    CreateDate       timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE mVisaAccount (
+    Id                bigserial PRIMARY KEY,
+    AccountId         varchar(50) NOT NULL,
+    MerchantAccountId varchar(50),
+    IsMerchant        boolean NOT NULL DEFAULT true,
+    mVisaRange        int NOT NULL DEFAULT 0,
+    mVisaSequence     int NOT NULL DEFAULT 0,
+    BankId            bigint REFERENCES Bank (Id),
+    MerchantRefId     int,
+    TerminalNodeId    int,
+    IsTemp            boolean NOT NULL DEFAULT false
+);

@@ -150,6 +150,10 @@ INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, Com
 SELECT 17001, 'Demo ISO host (EBS)', Id, 9, 'EBS', 1, '127.0.0.1', :bankhost_port + 9 FROM Bank WHERE Code = 'DEMO'
 UNION ALL
 SELECT 17002, 'Demo HTTP host (MPGS)', Id, 16, 'MPGS', 2, '127.0.0.1', :bankhost_port FROM Bank WHERE Code = 'DEMO';
+-- the BEE (bill payment) server, whose host id the Cube names (BEEConstants.BEESHostID), on the stand-in too
+INSERT INTO Host (HostId, HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 50, 17003, 'Demo BEE server', Id, 22, 'BEE', 2, '127.0.0.1', :bankhost_port FROM Bank WHERE Code = 'DEMO';
 INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, h.HostRefId FROM Bank b JOIN Host h ON h.BankId = b.Id WHERE b.Code = 'DEMO';
 INSERT INTO TransactionRoute (BankId, HostRefId, Bin) SELECT Id, 17001, '476173' FROM Bank WHERE Code = 'DEMO'
 UNION ALL SELECT Id, 17002, '512345' FROM Bank WHERE Code = 'DEMO';

@@ -266,3 +266,25 @@ CREATE OR REPLACE FUNCTION solranex_ActionCodeMadaSelectAll()
 RETURNS SETOF ActionCodeMada AS $$
     SELECT * FROM ActionCodeMada ORDER BY ActionCode
 $$ LANGUAGE sql;
+
+-- The next number of a BEE bill payment, and the BEE server's number of it.
+CREATE OR REPLACE FUNCTION solranex_BEETransactionOrdersIncTrxn()
+RETURNS SETOF BEETransactionOrders AS $$
+    INSERT INTO BEETransactionOrders DEFAULT VALUES RETURNING *
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_BEETransactionOrdersUpdate(transactionno bigint DEFAULT NULL, beetransactionno varchar DEFAULT NULL)
+RETURNS bigint AS $$
+    UPDATE BEETransactionOrders o SET BEETransactionNo = solranex_BEETransactionOrdersUpdate.beetransactionno
+    WHERE o.TransactionNo = solranex_BEETransactionOrdersUpdate.transactionno
+    RETURNING o.TransactionNo
+$$ LANGUAGE sql;
+
+-- The mVisa account of the merchant on the terminal (else the merchant's own).
+CREATE OR REPLACE FUNCTION solranex_mVisaAccountByMerchantRefIdAndTerminalNodeId(merchantrefid int DEFAULT NULL, terminalnodeid int DEFAULT NULL)
+RETURNS SETOF mVisaAccount AS $$
+    SELECT * FROM mVisaAccount a
+    WHERE a.MerchantRefId = solranex_mVisaAccountByMerchantRefIdAndTerminalNodeId.merchantrefid AND NOT a.IsTemp
+      AND (a.TerminalNodeId = solranex_mVisaAccountByMerchantRefIdAndTerminalNodeId.terminalnodeid OR a.TerminalNodeId IS NULL)
+    ORDER BY a.TerminalNodeId NULLS LAST, a.Id LIMIT 1
+$$ LANGUAGE sql;

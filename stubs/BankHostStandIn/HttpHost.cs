@@ -35,8 +35,9 @@ public sealed class HttpHost(int port, Ledger ledger)
             string body = new StreamReader(context.Request.InputStream).ReadToEnd();
             var request = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body);
             var path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
-            answer = path.Length >= 8 && path[0] == "api" && path[6] == "order"
-                ? Mpgs(path[5], path[7], path.Length > 9 ? path[9] : null, request)
+            answer = path.Length >= 8 && path[0] == "api" && path[6] == "order" ? Mpgs(path[5], path[7], path.Length > 9 ? path[9] : null, request)
+                : path[0] == "UpdateServicesList" ? BeeServicesList()
+                : path[0] == "" && request["TransactionNo"] != null ? BeePayment(request)
                 : null;
             if (answer == null)
             {
@@ -81,11 +82,7 @@ public sealed class HttpHost(int port, Ledger ledger)
             mpgsSales[order] = result.Rrn;
             mpgsSales[order + "/" + txn] = result.Rrn;
         }
-        string code = result.Outcome switch
-        {
-            Outcome.Approved => "00", Outcome.InvalidCard => "14", Outcome.WrongPin => "55",
-            Outcome.InsufficientFunds => "51", Outcome.NotFound => "25", _ => "12",
-        };
+        string code = IsoCode(result.Outcome);
         string amountText = (amount / 100m).ToString("0.00", CultureInfo.InvariantCulture);
         return new JsonObject
         {
@@ -118,6 +115,34 @@ public sealed class HttpHost(int port, Ledger ledger)
             },
         };
     }
+
+    /// <summary>The BEE server's biller services; their list's version is a checksum of them.</summary>
+    static readonly string[] BeeServices = ["Electricity", "Water", "Telephone"];
+
+    static JsonNode BeeServicesList() => new JsonObject
+    {
+        ["status"] = "0", ["statusText"] = string.Join(", ", BeeServices),
+        ["ListVersion"] = string.Join("|", BeeServices).Aggregate(0, (sum, c) => (sum * 31 + c) % 1000000).ToString(),
+    };
+
+    /// <summary>A BEE bill payment debits the card (status "0", else the ISO 8583 response code).</summary>
+    JsonNode BeePayment(JsonNode request)
+    {
+        string pan = (string)request["PAN"] ?? ((string)request["Track2Data"])?.Split('=', 'D')[0];
+        var result = ledger.Purchase(pan, (string)request["PinBlock"], long.Parse((string)request["Amount"] ?? "0"),
+            (string)request["TerminalId"], (string)request["SystemTraceNr"]);
+        return new JsonObject
+        {
+            ["status"] = result.Approved ? "0" : IsoCode(result.Outcome), ["statusText"] = result.Outcome.ToString(),
+            ["BEETransactionNo"] = result.Rrn, ["ApprovalCode"] = result.AuthCode,
+        };
+    }
+
+    static string IsoCode(Outcome outcome) => outcome switch
+    {
+        Outcome.Approved => "00", Outcome.InvalidCard => "14", Outcome.WrongPin => "55",
+        Outcome.InsufficientFunds => "51", Outcome.NotFound => "25", _ => "12",
+    };
 
     /// <summary>An amount in major units (a JSON number or text) in minor units.</summary>
     static long Minor(JsonNode amount) =>

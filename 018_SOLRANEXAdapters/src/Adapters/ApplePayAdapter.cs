@@ -1,10 +1,10 @@
 namespace SOLRANEX.Adapters
 {
     /// <summary>
-    /// Adapter of the ApplePay host, which the adapter factory names but whose message mapping is not part of this
-    /// program: every conversion answers NotSupportedException from the base, so a transaction routed to ApplePay fails cleanly.
+    /// Adapter of the Apple Pay host: the card (device account number and expiry) that the wallet gives is paid through
+    /// the card gateway API of MPGS (the merchant's gateway account on the Apple Pay host).
     /// </summary>
-    public class ApplePayAdapter : HTTPMessagesAdapter
+    public class ApplePayAdapter : MPGSMessagesAdapter
     {
     }
 }

@@ -1,10 +1,10 @@
 namespace SOLRANEX.Adapters
 {
     /// <summary>
-    /// Adapter of the MiGS host, which the adapter factory names but whose message mapping is not part of this
-    /// program: every conversion answers NotSupportedException from the base, so a transaction routed to MiGS fails cleanly.
+    /// Adapter of the MiGS host, the card gateway that a failed purchase of a MiGS-enabled host is sent on to: it is
+    /// spoken to through the gateway API of its successor MPGS (the merchant's gateway account on the MiGS host).
     /// </summary>
-    public class MiGSMessagesAdapter : HTTPMessagesAdapter
+    public class MiGSMessagesAdapter : MPGSMessagesAdapter
     {
     }
 }

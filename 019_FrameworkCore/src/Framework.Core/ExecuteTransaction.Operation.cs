@@ -327,7 +327,7 @@ namespace Framework.Core
             adapter.TransactionTypeId = TxnTypeId;
 
             AdditionalConfigurations configurations = null;
-            if (host.MessageFormat == MessageFormat.MPGS)
+            if (adapter is MPGSMessagesAdapter) // MPGS and the gateways spoken through its API (MiGS, Apple Pay)
             {
                 if (TxnTypeId == (int)TransactionType.AUTHORIZATION)
                 {

@@ -143,6 +143,8 @@ namespace SOLRANEX.HostsCommunicatorEngine
                 case MessageFormat.MerchantPresentedPush:
                     return new MOMOPayCommunicator();
                 case MessageFormat.MPGS:
+                case MessageFormat.MiGS:
+                case MessageFormat.ApplePay:
                     return new MPGSCommunicator();
                 case MessageFormat.CyberSource:
                     return new CyberSourceCommunicator();
