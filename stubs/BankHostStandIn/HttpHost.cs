@@ -38,6 +38,7 @@ public sealed class HttpHost(int port, Ledger ledger)
             answer = path.Length >= 8 && path[0] == "api" && path[6] == "order" ? Mpgs(path[5], path[7], path.Length > 9 ? path[9] : null, request)
                 : path[0] == "UpdateServicesList" ? BeeServicesList()
                 : path[0] == "" && request["TransactionNo"] != null ? BeePayment(request)
+                : path[0] == "" && (request["Authorization"] ?? request["Refund"] ?? request["Reversal"]) != null ? Epg(request)
                 : null;
             if (answer == null)
             {
@@ -135,6 +136,32 @@ public sealed class HttpHost(int port, Ledger ledger)
         {
             ["status"] = result.Approved ? "0" : IsoCode(result.Outcome), ["statusText"] = result.Outcome.ToString(),
             ["BEETransactionNo"] = result.Rrn, ["ApprovalCode"] = result.AuthCode,
+        };
+    }
+
+    /// <summary>EPG: an Authorization debits the card, a Refund credits part of its transaction, a Reversal gives the
+    /// transaction back; the code is a number (0 approves).</summary>
+    JsonNode Epg(JsonNode request)
+    {
+        JsonNode body;
+        Result result;
+        if ((body = request["Authorization"]) != null)
+            result = ledger.Purchase((string)body["CardNumber"] ?? (string)body["AccountNumber"], null, Minor(body["Amount"]), "EPG", (string)body["OrderID"]);
+        else if ((body = request["Refund"]) != null)
+        {
+            string sale = (string)body["TransactionID"];
+            result = ledger.Refund(ledger.PanOf(sale), null, Minor(body["Amount"]), "EPG", sale);
+        }
+        else
+            result = ledger.Void((string)(body = request["Reversal"])["TransactionID"], 0, "EPG");
+        return new JsonObject
+        {
+            ["Transaction"] = new JsonObject
+            {
+                ["TransactionID"] = result.Rrn, ["ResponseCode"] = int.Parse(IsoCode(result.Outcome)).ToString(),
+                ["ResponseDescription"] = result.Outcome.ToString(), ["ApprovalCode"] = result.AuthCode,
+                ["Amount"] = (string)body["Amount"], ["OrderID"] = (string)body["OrderID"],
+            },
         };
     }
 

@@ -148,6 +148,8 @@ namespace SOLRANEX.HostsCommunicatorEngine
                     return new MPGSCommunicator();
                 case MessageFormat.CyberSource:
                     return new CyberSourceCommunicator();
+                case MessageFormat.EPG:
+                    return new EPGCommunicator();
             }
 
             switch (messageType)
