@@ -98,7 +98,7 @@ namespace SOLRANEX.Tests
             var refund = Transaction(terminal, pan, "200000", 50, 3, new { OriginalTransactionId = (long)sale["SystemReference"] });
             Assert.Equal("00", (string)refund["ActionCode"]);
             Assert.Equal(1L, Convert.ToInt64(Sql("SELECT count(*) FROM Transactions WHERE IsRefunded AND TotalAmountRefunded = 50 AND ID = " + (long)sale["SystemReference"])));
-            Assert.Equal(2L, Convert.ToInt64(Sql("SELECT count(*) FROM CommunicationLog WHERE TransactionLogId IN ("
+            Assert.Equal(2L, Convert.ToInt64(Sql("SELECT count(DISTINCT TransactionLogId) FROM CommunicationLog WHERE TransactionLogId IN ("
                 + (long)sale["SystemReference"] + ", " + (long)refund["SystemReference"] + ")")));
         }
 

@@ -622,8 +622,8 @@ namespace Framework.Manager.CUBE
             }
             else if (new System.IO.FileInfo(saveData.FilePath).Length >= saveData.SizeOfFileToSaveLogs)
             {
-                var underScoreIndex = saveData.MyFile.ToString().IndexOf("_");
-                var fileIndex = Convert.ToInt32(saveData.MyFile.ToString().Substring(0, underScoreIndex)) + 1;
+                var underScoreIndex = saveData.MyFile.Name.IndexOf("_");
+                var fileIndex = Convert.ToInt32(saveData.MyFile.Name.Substring(0, underScoreIndex)) + 1;
                 bool archived = false;
                 int attemptsCount = 0;
                 while (!archived && attemptsCount < 3)
