@@ -142,6 +142,14 @@ namespace SOLRANEX.HostsCommunicatorEngine
                 case MessageFormat.MerchantPresented:
                 case MessageFormat.MerchantPresentedPush:
                     return new MOMOPayCommunicator();
+                case MessageFormat.MPGS:
+                case MessageFormat.MiGS:
+                case MessageFormat.ApplePay:
+                    return new MPGSCommunicator();
+                case MessageFormat.CyberSource:
+                    return new CyberSourceCommunicator();
+                case MessageFormat.EPG:
+                    return new EPGCommunicator();
             }
 
             switch (messageType)

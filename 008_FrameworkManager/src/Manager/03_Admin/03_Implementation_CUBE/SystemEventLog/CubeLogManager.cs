@@ -561,7 +561,7 @@ namespace Framework.Manager.CUBE
             }
             else
             {
-                filePath = System.IO.Path.Combine(path, $"{myFile.ToString()}");
+                filePath = System.IO.Path.Combine(path, $"{myFile.Name}");
             }
             if (File.Exists(filePath))
             {
