@@ -612,3 +612,155 @@ CREATE TABLE Transactions (
 );
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
+
+-- issue 26: the invoice cloud's other Entity Framework tables (DAL.InvoiceCloudEntities): currencies, payment methods,
+-- billers with their categories, configurations, texts, services and fields, accounts, invoices and their payments,
+-- the payments of payment orders and their one-time passwords.
+CREATE TABLE Currencies (
+    Id           serial PRIMARY KEY,
+    Name         varchar(50) NOT NULL,
+    Code         bigint NOT NULL,
+    DecimalPlace int NOT NULL DEFAULT 2,
+    NameAr       varchar(50)
+);
+CREATE TABLE PaymentMethods (
+    Id       serial PRIMARY KEY,
+    Name     varchar(100) NOT NULL,
+    Type     int NOT NULL,
+    TenantId int
+);
+CREATE TABLE BillerCategories (
+    Id     serial PRIMARY KEY,
+    Name   varchar(200) NOT NULL,
+    NameAr varchar(200)
+);
+CREATE TABLE Billers (
+    Id               serial PRIMARY KEY,
+    Name             varchar(200) NOT NULL,
+    NameAr           varchar(200),
+    MerchantId       bigint NOT NULL,
+    TenantId         int,
+    CreatorUserId    bigint,
+    BillerCategoryId int REFERENCES BillerCategories (Id)
+);
+-- IntegrationType: 0 offline (invoices kept here), 1 online (asked of the biller's InquiryApi/NotifyApi through
+-- the adapter of AdapterType: 1 Online, 2 Elmelia), 2 services.
+CREATE TABLE BillerConfigurations (
+    Id              serial PRIMARY KEY,
+    BillerId        int NOT NULL REFERENCES Billers (Id),
+    IntegrationType int NOT NULL,
+    AdapterType     int NOT NULL DEFAULT 0,
+    InquiryApi      varchar(1000),
+    NotifyApi       varchar(1000),
+    SecretKey       varchar(500)
+);
+CREATE TABLE BillerLocalizations (
+    Id       serial PRIMARY KEY,
+    TenantId int,
+    Key      varchar(200) NOT NULL,
+    Language varchar(10) NOT NULL,
+    Value    varchar(1000)
+);
+CREATE TABLE BillerPayments (
+    Id              serial PRIMARY KEY,
+    BillerId        int NOT NULL REFERENCES Billers (Id),
+    PaymentMethodId int NOT NULL REFERENCES PaymentMethods (Id)
+);
+CREATE TABLE Fields (
+    Id            bigserial PRIMARY KEY,
+    Name          varchar(100) NOT NULL,
+    DataType      varchar(50),
+    SubType       varchar(50),
+    PlaceHolder   varchar(200),
+    PlaceHolderAr varchar(200)
+);
+CREATE TABLE Services (
+    Id                bigserial PRIMARY KEY,
+    BillerId          int NOT NULL REFERENCES Billers (Id),
+    ParentServiceId   bigint,
+    Name              varchar(200) NOT NULL,
+    NameAr            varchar(200),
+    ExternalServiceId varchar(100),
+    Amount            numeric(18, 2) NOT NULL DEFAULT 0,
+    IsDeleted         boolean NOT NULL DEFAULT false
+);
+CREATE TABLE ServiceFields (
+    Id                   bigserial PRIMARY KEY,
+    ServiceId            bigint NOT NULL REFERENCES Services (Id),
+    FieldId              bigint NOT NULL REFERENCES Fields (Id),
+    ExternalServiceField varchar(100),
+    OrderId              int,
+    IsOptional           boolean NOT NULL DEFAULT false
+);
+CREATE TABLE Accounts (
+    Id               serial PRIMARY KEY,
+    Name             varchar(200),
+    ReferenceNumber1 varchar(100),
+    ReferenceNumber2 varchar(100),
+    ReferenceNumber3 varchar(100),
+    TenantId         int NOT NULL DEFAULT 0,
+    IsDeleted        boolean NOT NULL DEFAULT false,
+    CreationTime     timestamp NOT NULL DEFAULT now(),
+    CreatorUserId    bigint
+);
+CREATE TABLE Invoices (
+    Id                   serial PRIMARY KEY,
+    Number               bigint NOT NULL,
+    Amount               numeric(18, 2) NOT NULL,
+    AmountPaid           numeric(18, 2) NOT NULL DEFAULT 0,
+    AdditionalFees       numeric(18, 2) NOT NULL DEFAULT 0,
+    Status               int NOT NULL DEFAULT 0,
+    IssueDate            timestamp NOT NULL DEFAULT now(),
+    ExpireDate           timestamp,
+    IsPartiallyAllowed   boolean NOT NULL DEFAULT false,
+    BillerId             int NOT NULL REFERENCES Billers (Id),
+    ExtraInformation     text,
+    ExtraInformationAr   text,
+    AccountId            int NOT NULL REFERENCES Accounts (Id),
+    ChargeType           varchar(50),
+    CurrencyId           int NOT NULL REFERENCES Currencies (Id),
+    TenantId             int NOT NULL DEFAULT 0,
+    IsDeleted            boolean NOT NULL DEFAULT false,
+    DeleterUserId        bigint,
+    DeletionTime         timestamp,
+    LastModificationTime timestamp,
+    LastModifierUserId   bigint,
+    CreationTime         timestamp NOT NULL DEFAULT now(),
+    CreatorUserId        bigint
+);
+CREATE TABLE Payments (
+    Id                     serial PRIMARY KEY,
+    InvoiceId              int NOT NULL REFERENCES Invoices (Id),
+    Amount                 numeric(18, 2) NOT NULL,
+    PaidDate               timestamp NOT NULL,
+    PaymentMethodId        int NOT NULL REFERENCES PaymentMethods (Id),
+    CurrencyId             int NOT NULL REFERENCES Currencies (Id),
+    SystemReferenceNumber  varchar(100),
+    NetworkReferenceNumber varchar(100),
+    TraceNumber            varchar(100),
+    TerminalId             varchar(50),
+    ExtraInformation       text,
+    ExtraInformationAr     text,
+    TenantId               int,
+    IsDeleted              boolean NOT NULL DEFAULT false,
+    CreationTime           timestamp NOT NULL DEFAULT now(),
+    CreatorUserId          bigint
+);
+CREATE TABLE OrderPayments (
+    Id                     serial PRIMARY KEY,
+    InvoiceOrderId         int NOT NULL REFERENCES InvoiceOrders (Id),
+    Amount                 numeric(18, 2) NOT NULL,
+    PaidDate               timestamp NOT NULL,
+    SystemReferenceNumber  varchar(100),
+    NetworkReferenceNumber varchar(100),
+    PaymentMethodId        int NOT NULL REFERENCES PaymentMethods (Id),
+    CurrencyId             int NOT NULL REFERENCES Currencies (Id),
+    IsDeleted              boolean NOT NULL DEFAULT false,
+    CreationTime           timestamp NOT NULL DEFAULT now()
+);
+CREATE TABLE Otps (
+    Id             serial PRIMARY KEY,
+    InvoiceOrderId int NOT NULL REFERENCES InvoiceOrders (Id),
+    Code           varchar(20) NOT NULL,
+    ExpireDate     timestamp NOT NULL
+);

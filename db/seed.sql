@@ -121,3 +121,17 @@ INSERT INTO webpages_Membership (UserId, CreateDate, IsConfirmed, Password, Pass
 SELECT UserId, now(), true, 'AN1GJkBsm8Pqh7FpslwbYFEekzOn6LnNdcYViSobQuy6dKAIelfdIZHE2EQ8W8PsBQ==', '', now() FROM UserProfile WHERE UserName = 'admin';
 INSERT INTO webpages_UsersInRoles (UserId, RoleId)
 SELECT p.UserId, r.RoleId FROM UserProfile p JOIN webpages_Roles r ON r.RoleName = 'Admin' WHERE p.UserName = 'admin';
+
+-- issue 26: the invoice host's lookups: its currencies (by ISO number, named by ISO code), the payment methods of
+-- InvoicePaymentMethod and the fields of FieldsEnum that billers' services ask for.
+INSERT INTO Currencies (Name, Code, DecimalPlace, NameAr) VALUES
+    ('EGP', 818, 2, 'ج.م'), ('LYD', 434, 3, 'د.ل'), ('USD', 840, 2, 'دولار'), ('EUR', 978, 2, 'يورو'),
+    ('GBP', 826, 2, 'جنيه إسترليني'), ('SAR', 682, 2, 'ر.س'), ('AED', 784, 2, 'د.إ');
+INSERT INTO PaymentMethods (Name, Type) VALUES
+    ('Cash', 1), ('Card', 2), ('Check', 3), ('CreditCard', 4), ('Tahweel', 5), ('RetailOutlet', 6), ('InternetBanking', 7),
+    ('QPAY', 8), ('OTP', 9), ('DigitalWallets', 10), ('ChannelPartner', 11), ('LightBox', 12), ('CardTest', 13),
+    ('BenefitPaySubscription', 14);
+INSERT INTO Fields (Name, DataType, PlaceHolder) VALUES
+    ('InvoiceNumber', 'string', 'Invoice number'), ('Amount', 'decimal', 'Amount'), ('MobileNumber', 'string', 'Mobile number'),
+    ('ReferenceNumber1', 'string', 'Reference number'), ('Month', 'string', 'Month'), ('PolicyNumber', 'string', 'Policy number'),
+    ('BusinessCaseNo', 'string', 'Business case number'), ('AccountName', 'string', 'Account name');

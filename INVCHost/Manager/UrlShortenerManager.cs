@@ -8,7 +8,7 @@ namespace INVCHost.Manager
 {
     /// <summary>
     /// Shortens a payment link through the URL shortener service of the UrlShortenerServiceURL setting (bearer token
-    /// UrlShortenerAuthToken); the link comes back unchanged when no service is set or it does not answer.
+    /// UrlShortenerAuthToken); null (the caller keeps its link) when no service is set or it does not answer.
     /// </summary>
     public static class UrlShortenerManager
     {
@@ -16,7 +16,7 @@ namespace INVCHost.Manager
         {
             string serviceUrl = SysConfigurationManager.GetConfParameterValue("UrlShortenerServiceURL");
             if (string.IsNullOrWhiteSpace(serviceUrl) || string.IsNullOrWhiteSpace(longUrl))
-                return longUrl;
+                return null;
             try
             {
                 var client = new RestClient(serviceUrl);
@@ -37,7 +37,7 @@ namespace INVCHost.Manager
             {
                 LogManager.LogException(ex);
             }
-            return longUrl;
+            return null;
         }
     }
 }

@@ -138,6 +138,10 @@ public static class SqlRewriter
     {
         sql = Regex.Replace(sql, @"SET\s+NOCOUNT\s+(ON|OFF)\s*;?", "", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\[dbo\]\.|\bdbo\.", "", RegexOptions.IgnoreCase);
+        // EF6 reads an insert's generated columns by their names, in their own case: "[Id]" is answered as "Id"
+        sql = Regex.Replace(sql, @"(\bSELECT\s+)(.+?)(\s+FROM\s+\S+(?:\s+AS\s+\S+)?\s+WHERE\s+@@ROWCOUNT\b)", m => m.Groups[1].Value
+            + Regex.Replace(m.Groups[2].Value, @"\[([^\]]+)\]\s*(?=,|$)", c => c.Value.TrimEnd() + " AS \"" + c.Groups[1].Value + "\"") + m.Groups[3].Value,
+            RegexOptions.IgnoreCase | RegexOptions.Singleline);
         sql = Regex.Replace(sql, @"\[([^\]]+)\]", m => "\"" + m.Groups[1].Value.ToLowerInvariant() + "\"");
         sql = Regex.Replace(sql, @"\bN'", "'");
         // T-SQL COUNT is int (PostgreSQL's is bigint), COUNT_BIG is bigint
