@@ -54,9 +54,22 @@ fi
 echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT"
 [ "${1:-}" = db ] && exit 0
 
+# The stand-ins of the biller API and the SMTP server.
+mkdir -p "$RUN_DIR"
+standin() { # project, port, arguments after the port
+  local name=$1 port=$2; shift 2
+  dotnet build "stubs/$name" -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
+  if ! (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; then
+    nohup dotnet "stubs/$name/bin/Release/net10.0/$name.dll" "$port" "$@" > "$RUN_DIR/$name.log" 2>&1 &
+    for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.2; done
+  fi
+  echo "$name on 127.0.0.1:$port"
+}
+standin BillerStandIn "$BILLER_PORT" "$BILLER_SECRET_KEY"
+standin MailStandIn "$MAIL_PORT" "$RUN_DIR/mail"
+
 # The web apps.
 dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
-mkdir -p "$RUN_DIR"
 servers=""
 serve() { # app folder, HTTP port, FastCGI port
   local app=$1 port=$2 fcgi=$3

@@ -32,7 +32,7 @@ namespace INVCHost.Communicator
 
         public GenerateQrResponse GenerateQr(GenerateQrRequest request)
         {
-            return Send<GenerateQrRequest, GenerateQrResponse>(request, "GenerateQr");
+            return Send<GenerateQrRequest, GenerateQrResponse>(request, "GenerateQRService");
         }
 
         public SendSmsResponse SendSms(SendSmsRequest request)

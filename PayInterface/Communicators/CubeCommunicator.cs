@@ -46,7 +46,9 @@ namespace PayInterface.Communicators
             if (string.IsNullOrWhiteSpace(cubeUrl))
                 throw new ConfigurationErrorsException("appSettings CubeServerUrl is not set");
 
-            string url = cubeUrl.Trim().TrimEnd('/') + "/" + CubeService + "/" + action;
+            // the pay page's QR is the Cube's GenerateQRService (its GenerateQR is the terminals' wallet QR)
+            string operation = action == CubeCommunicatorActions.GenerateQR ? "GenerateQRService" : action.ToString();
+            string url = cubeUrl.Trim().TrimEnd('/') + "/" + CubeService + "/" + operation;
             using (var message = new HttpRequestMessage(HttpMethod.Post, url))
             {
                 message.Content = new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json");

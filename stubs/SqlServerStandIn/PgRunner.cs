@@ -144,9 +144,11 @@ public static class SqlRewriter
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
         sql = Regex.Replace(sql, @"\[([^\]]+)\]", m => "\"" + m.Groups[1].Value.ToLowerInvariant() + "\"");
         sql = Regex.Replace(sql, @"\bN'", "'");
+        sql = Regex.Replace(sql, @"\bSysDateTime\s*\(\s*\)", "LOCALTIMESTAMP", RegexOptions.IgnoreCase);
         // T-SQL COUNT is int (PostgreSQL's is bigint), COUNT_BIG is bigint
         sql = Regex.Replace(sql, @"\bCOUNT\s*\(([^()]*)\)(?!\s*OVER\b)", "CAST(COUNT($1) AS int)", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bCOUNT_BIG\s*\(", "COUNT(", RegexOptions.IgnoreCase);
+        sql = Regex.Replace(sql, @"\bSUM\s*\(", "tsql_sum(", RegexOptions.IgnoreCase);
         // EF6 inserts as "INSERT t(...) VALUES (...) SELECT id FROM t WHERE @@ROWCOUNT > 0 AND id = scope_identity()":
         // PostgreSQL's INSERT INTO ... RETURNING answers the generated columns
         var insert = Regex.Match(sql, @"^\s*INSERT\s+(?:INTO\s+)?(.*?)\s+SELECT\s+(.+?)\s+FROM\s+\S+(?:\s+AS\s+(\S+))?\s+WHERE\s+@@ROWCOUNT\s*>\s*0\s+AND\s+.+?=\s*scope_identity\s*\(\s*\)\s*;?\s*$",

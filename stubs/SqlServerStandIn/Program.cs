@@ -8,6 +8,13 @@ using SqlServerStandIn;
 var port = args.Length > 0 ? int.Parse(args[0]) : 14330;
 var pg = args.Length > 1 ? args[1] : Environment.GetEnvironmentVariable("STANDIN_PG")
     ?? "Host=127.0.0.1;Port=5432;Username=solranex;Password=solranex;Database=solranex";
+// T-SQL's SUM keeps its argument's integer type (PostgreSQL's widens it): the rewritten SQL text calls tsql_sum
+await using (var setup = new Npgsql.NpgsqlConnection(pg))
+{
+    await setup.OpenAsync();
+    foreach (var (type, step) in new[] { ("int4", "int4pl"), ("int8", "int8pl"), ("numeric", "numeric_add"), ("float8", "float8pl") })
+        await new Npgsql.NpgsqlCommand($"CREATE OR REPLACE AGGREGATE tsql_sum({type}) (SFUNC = {step}, STYPE = {type})", setup).ExecuteNonQueryAsync();
+}
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();
 Console.WriteLine($"SQL Server stand-in listening on 127.0.0.1:{port}");

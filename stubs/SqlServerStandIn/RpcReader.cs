@@ -83,6 +83,7 @@ public sealed class RpcReader
             case 0x29: case 0x2A: case 0x2B: t.Scale = Byte(); break;
             case 0xA5: case 0xAD: t.Length = UInt16(); break;
             case 0xA7: case 0xAF: case 0xE7: case 0xEF: t.Length = UInt16(); Take(5); break;
+            case 0x22: case 0x23: case 0x63: t.Length = Int32(); if (t.Id != 0x22) Take(5); break; // image, text, ntext
             case 0xF1: if (Byte() != 0) { Unicode(Byte()); Unicode(Byte()); Unicode(UInt16()); } t.Length = 0xFFFF; break;
             case 0xF3: TableTypeInfo(t); break;
             default: throw new NotSupportedException($"parameter type 0x{t.Id:X2} is not supported by the stand-in");
@@ -96,7 +97,7 @@ public sealed class RpcReader
             0x3B => Kind.Single, 0x3E => Kind.Double, 0x6D => t.Length == 4 ? Kind.Single : Kind.Double,
             0x3A or 0x3D or 0x6F or 0x28 or 0x29 or 0x2A or 0x2B => Kind.DateTime,
             0x24 => Kind.Guid,
-            0x25 or 0x2D or 0xA5 or 0xAD => Kind.Bytes,
+            0x25 or 0x2D or 0xA5 or 0xAD or 0x22 => Kind.Bytes,
             _ => Kind.String,
         };
         p.Scale = t.Id is 0x3C or 0x7A or 0x6E ? 4 : t.Scale;
@@ -145,6 +146,12 @@ public sealed class RpcReader
             for (var n = Int32(); n != 0; n = Int32()) ms.Write(Take(n));
             bytes = ms.ToArray();
         }
+        else if (t.Id is 0x22 or 0x23 or 0x63)
+        {
+            var n = Int32();
+            if (n == -1) return null;
+            bytes = Take(n);
+        }
         else if (t.Id is 0xA5 or 0xA7 or 0xAD or 0xAF or 0xE7 or 0xEF)
         {
             var n = UInt16();
@@ -192,8 +199,8 @@ public sealed class RpcReader
             case 0x2A: return DateFrom(b, b.Length - 3).AddTicks(TimeTicks(b, b.Length - 3, t.Scale));
             case 0x2B: return DateFrom(b, b.Length - 5).AddTicks(TimeTicks(b, b.Length - 5, t.Scale));
             case 0x24: return new Guid(b);
-            case 0x25: case 0x2D: case 0xA5: case 0xAD: return b;
-            case 0xE7: case 0xEF: case 0xF1: return Encoding.Unicode.GetString(b);
+            case 0x25: case 0x2D: case 0xA5: case 0xAD: case 0x22: return b;
+            case 0xE7: case 0xEF: case 0xF1: case 0x63: return Encoding.Unicode.GetString(b);
             default: return Encoding.Latin1.GetString(b);
         }
     }

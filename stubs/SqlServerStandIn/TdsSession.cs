@@ -165,6 +165,7 @@ public sealed class TdsSession
         }
         catch (Exception e)
         {
+            Console.WriteLine($"{call.ProcName} failed: {e.Message}\n{(call.ProcName == "sp_executesql" ? call.Parameters[0].Value : "")}");
             w.Error(e is PostgresException pe ? pe.MessageText : e.Message);
             w.Done(TdsWriter.DoneProcToken, 0x02, 0);
         }

@@ -71,7 +71,7 @@ namespace SOLRANEX.CubeManagement
             responseParameter.BillerRefNumber = order.BillerRefNumber;
             responseParameter.Amount = order.Amount;
             responseParameter.Currency = order.Currency;
-            responseParameter.PaymentMethod = order.PaymentMethod;
+            responseParameter.PaymentMethod = PayPageChannels(order.PaymentMethod);
             responseParameter.NotificationMethod = order.NotificationMethod;
             responseParameter.NotificationValue = order.NotificationValue;
             responseParameter.MaxNumberOfPayment = order.MaxNumberOfPayment;
@@ -99,6 +99,15 @@ namespace SOLRANEX.CubeManagement
             responseParameter.OrderStatus = status == OrderPaymentStatus.Failed || status == OrderPaymentStatus.Expired
                 ? OrderCancelled : OrderOpen;
             responseParameter.Success = true;
+        }
+
+        /// <summary>
+        /// The pay page's channels (1 card, 2 wallet, 3 both) of the invoice host's payment method: its wallet methods
+        /// (6 Tahweel and mVisa, 8 either of them) are the wallet, 7 (wallets and card) both; the others are the same.
+        /// </summary>
+        private static int PayPageChannels(int paymentMethod)
+        {
+            return paymentMethod == 6 || paymentMethod == 8 ? 2 : paymentMethod == 7 ? 3 : paymentMethod;
         }
 
         /// <summary>The order of the POID (of the merchant when merchantId is set) from the invoice host.</summary>

@@ -23,6 +23,8 @@ namespace SOLRANEX.HostsCommunicatorEngine
         public const string TxnDateTimeKey = "TxnDateTime";
         public const string ClientIdKey = "ClientId";
         public const string OrderIdKey = "OrderId";
+        public const string TerminalIdKey = "TerminalId";
+        public const string MerchantIdKey = "MerchantId";
         public const string TxnDateTimeFormat = "yyMMddHHmmss";
         private const string AcceptLanguageHeader = "Accept-Language";
         private const string JsonContentType = "application/json";
@@ -88,6 +90,19 @@ namespace SOLRANEX.HostsCommunicatorEngine
             {
                 { TxnDateTimeKey, request.TxnDateTime },
                 { OrderIdKey, request.OrderId.ToString() }
+            });
+        }
+
+        /// <summary>
+        /// The hmac the host's order service checks: over TxnDateTime, TerminalId and MerchantId.
+        /// </summary>
+        public string GetInitiateOrderHmac(InitiateOrderExReq request)
+        {
+            return GenerateHmac(new Dictionary<string, string>
+            {
+                { TxnDateTimeKey, request.TxnDateTime },
+                { TerminalIdKey, request.TerminalId.ToString() },
+                { MerchantIdKey, request.MerchantId.ToString("0") }
             });
         }
 

@@ -50,6 +50,15 @@ namespace SOLRANEX.HostsCommunicatorEngine
         CancelPaymentOrder = 14,
 
         [Description("ChangePaymentOrderStatus")]
-        ChangePaymentOrderStatus = 15
+        ChangePaymentOrderStatus = 15,
+
+        [Description("InitiateOrder")]
+        InitiateOrder = 16,
+
+        [Description("PayOnDelivery")]
+        PayOnDelivery = 17,
+
+        [Description("GetYallaCode")]
+        GetYallaCode = 18
     }
 }
