@@ -95,7 +95,8 @@ namespace Common.Constants
         public const string TerminalNotExistsError = "Terminal not exists error";
         public const string TerminalNotFound = "Terminal not found";
         public const string TerminalNotMerchant = "Terminal not merchant";
-        public const string TerminalSecretKey = "SOLRANEXTerminalSecretKey";
+        // hex, as NotifyInvoice reads it (HexConverter): the bytes of "SOLRANEXTerminalSecretKey"
+        public const string TerminalSecretKey = "534F4C52414E45585465726D696E616C5365637265744B6579";
         public const string TID = "TID";
         public const string TransactionAlreadyRefunded = "Transaction already refunded";
         public const string TransactionAlreadySetteled = "Transaction already setteled";
