@@ -144,6 +144,7 @@ public static class SqlRewriter
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
         sql = Regex.Replace(sql, @"\[([^\]]+)\]", m => "\"" + m.Groups[1].Value.ToLowerInvariant() + "\"");
         sql = Regex.Replace(sql, @"\bN'", "'");
+        sql = Regex.Replace(sql, @"\bCAST\s*\(\s*([01])\s+AS\s+bit\s*\)", m => m.Groups[1].Value == "1" ? "true" : "false", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bSysDateTime\s*\(\s*\)", "LOCALTIMESTAMP", RegexOptions.IgnoreCase);
         // T-SQL COUNT is int (PostgreSQL's is bigint), COUNT_BIG is bigint
         sql = Regex.Replace(sql, @"\bCOUNT\s*\(([^()]*)\)(?!\s*OVER\b)", "CAST(COUNT($1) AS int)", RegexOptions.IgnoreCase);
@@ -160,6 +161,7 @@ public static class SqlRewriter
         }
         else
             sql = Regex.Replace(sql, @"^\s*INSERT\s+(?!INTO\b)", "INSERT INTO ", RegexOptions.IgnoreCase);
+        sql = Regex.Replace(sql, @"^\s*DELETE\s+(?!FROM\b)", "DELETE FROM ", RegexOptions.IgnoreCase);
         var top = Regex.Match(sql, @"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
         if (top.Success)
             sql = "SELECT " + sql.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[1].Value;

@@ -14,6 +14,12 @@ await using (var setup = new Npgsql.NpgsqlConnection(pg))
     await setup.OpenAsync();
     foreach (var (type, step) in new[] { ("int4", "int4pl"), ("int8", "int8pl"), ("numeric", "numeric_add"), ("float8", "float8pl") })
         await new Npgsql.NpgsqlCommand($"CREATE OR REPLACE AGGREGATE tsql_sum({type}) (SFUNC = {step}, STYPE = {type})", setup).ExecuteNonQueryAsync();
+    // a bit column compared with 1 or 0 (Entity Framework's "IsDeleted <> 1"): boolean = and <> integer
+    foreach (var (name, op) in new[] { ("eq", "="), ("ne", "<>") })
+        await new Npgsql.NpgsqlCommand($"CREATE OR REPLACE FUNCTION tsql_bit_{name}(boolean, integer) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT $1 {op} ($2 <> 0)'; "
+            + $"CREATE OR REPLACE FUNCTION tsql_bit_{name}(integer, boolean) RETURNS boolean LANGUAGE sql IMMUTABLE AS 'SELECT ($1 <> 0) {op} $2'; "
+            + $"DO $$ BEGIN CREATE OPERATOR {op} (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = tsql_bit_{name}); "
+            + $"CREATE OPERATOR {op} (LEFTARG = integer, RIGHTARG = boolean, FUNCTION = tsql_bit_{name}); EXCEPTION WHEN duplicate_function THEN NULL; END $$", setup).ExecuteNonQueryAsync();
 }
 var listener = new TcpListener(IPAddress.Loopback, port);
 listener.Start();
