@@ -54,7 +54,7 @@ fi
 echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT"
 [ "${1:-}" = db ] && exit 0
 
-# The stand-ins of the biller API and the SMTP server.
+# The stand-ins of the biller API, the SMTP server and the URL shortener.
 mkdir -p "$RUN_DIR"
 standin() { # project, port, arguments after the port
   local name=$1 port=$2; shift 2
@@ -67,6 +67,7 @@ standin() { # project, port, arguments after the port
 }
 standin BillerStandIn "$BILLER_PORT" "$BILLER_SECRET_KEY"
 standin MailStandIn "$MAIL_PORT" "$RUN_DIR/mail"
+standin UrlShortenerStandIn "$SHORTENER_PORT" "$SHORTENER_TOKEN"
 
 # The web apps.
 dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null

@@ -37,6 +37,7 @@ namespace INVCHost
         public const string PRN = "[PRN]";
         public const string MR = "[MR]";
         public const string YC = "[YC]";
+        public const string OTP = "[OTP]";
         public const string AMNTFRMT = "[AMNTFRMT]";
         public const string WalletService = "[WalletService]";
         public const string PaidDate = "[PaidDate]";

@@ -17,6 +17,7 @@ namespace INVCHost
         public const string SMSTemplateInitiatePayemtOrderMR = "SMSTemplateInitiatePayemtOrderMR";
         public const string SMSTemplatePayOnDeliveryOrder = "SMSTemplatePayOnDeliveryOrder";
         public const string SMSTemplateConfirmPayemtOrder = "SMSTemplateConfirmPayemtOrder";
+        public const string SMSTemplateOTP = "SMSTemplateOTP";
         public const string OrderIsPaid = "OrderIsPaid";
         public const string NotFoundNotification = "NotFoundNotification";
         public const string InvalidOTPOrExpireDate = "InvalidOTPOrExpireDate";

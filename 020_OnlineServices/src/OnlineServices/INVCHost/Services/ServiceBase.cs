@@ -66,8 +66,8 @@ namespace INVCHost.Services
                 //END-Validate Request
 
                 //execute service operation
-                Execute(request, response);
                 response.Success = true;
+                Execute(request, response);
                 //end execute service operation
             }
             catch (InvoiceCloudException ex)
