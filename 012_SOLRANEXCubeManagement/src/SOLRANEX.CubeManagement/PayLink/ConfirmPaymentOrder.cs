@@ -16,6 +16,10 @@ namespace SOLRANEX.CubeManagement
     {
         protected override void ExecuteInternal(ConfirmPaymentOrderReq requestParameter, ConfirmPaymentOrderResponse responseParameter)
         {
+            if (string.IsNullOrWhiteSpace(requestParameter.OrderId))
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.InvalidRequest);
+            }
             var request = new ConfirmPaymentOrderExternalReq
             {
                 OrderId = requestParameter.OrderId,
