@@ -139,11 +139,18 @@ public static class SqlRewriter
     {
         sql = Regex.Replace(sql, @"SET\s+NOCOUNT\s+(ON|OFF)\s*;?", "", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\[dbo\]\.|\bdbo\.", "", RegexOptions.IgnoreCase);
+        // EF6 reads an insert's generated columns by their names, in their own case: "[Id]" is answered as "Id"
+        sql = Regex.Replace(sql, @"(\bSELECT\s+)(.+?)(\s+FROM\s+\S+(?:\s+AS\s+\S+)?\s+WHERE\s+@@ROWCOUNT\b)", m => m.Groups[1].Value
+            + Regex.Replace(m.Groups[2].Value, @"\[([^\]]+)\]\s*(?=,|$)", c => c.Value.TrimEnd() + " AS \"" + c.Groups[1].Value + "\"") + m.Groups[3].Value,
+            RegexOptions.IgnoreCase | RegexOptions.Singleline);
         sql = Regex.Replace(sql, @"\[([^\]]+)\]", m => "\"" + m.Groups[1].Value.ToLowerInvariant() + "\"");
         sql = Regex.Replace(sql, @"\bN'", "'");
+        sql = Regex.Replace(sql, @"\bCAST\s*\(\s*([01])\s+AS\s+bit\s*\)", m => m.Groups[1].Value == "1" ? "true" : "false", RegexOptions.IgnoreCase);
+        sql = Regex.Replace(sql, @"\bSysDateTime\s*\(\s*\)", "LOCALTIMESTAMP", RegexOptions.IgnoreCase);
         // T-SQL COUNT is int (PostgreSQL's is bigint), COUNT_BIG is bigint
         sql = Regex.Replace(sql, @"\bCOUNT\s*\(([^()]*)\)(?!\s*OVER\b)", "CAST(COUNT($1) AS int)", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bCOUNT_BIG\s*\(", "COUNT(", RegexOptions.IgnoreCase);
+        sql = Regex.Replace(sql, @"\bSUM\s*\(", "tsql_sum(", RegexOptions.IgnoreCase);
         // EF6 inserts as "INSERT t(...) VALUES (...) SELECT id FROM t WHERE @@ROWCOUNT > 0 AND id = scope_identity()":
         // PostgreSQL's INSERT INTO ... RETURNING answers the generated columns
         var insert = Regex.Match(sql, @"^\s*INSERT\s+(?:INTO\s+)?(.*?)\s+SELECT\s+(.+?)\s+FROM\s+\S+(?:\s+AS\s+(\S+))?\s+WHERE\s+@@ROWCOUNT\s*>\s*0\s+AND\s+.+?=\s*scope_identity\s*\(\s*\)\s*;?\s*$",
@@ -155,6 +162,7 @@ public static class SqlRewriter
         }
         else
             sql = Regex.Replace(sql, @"^\s*INSERT\s+(?!INTO\b)", "INSERT INTO ", RegexOptions.IgnoreCase);
+        sql = Regex.Replace(sql, @"^\s*DELETE\s+(?!FROM\b)", "DELETE FROM ", RegexOptions.IgnoreCase);
         var top = Regex.Match(sql, @"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?", RegexOptions.IgnoreCase);
         if (top.Success)
             sql = "SELECT " + sql.Substring(top.Length).TrimEnd().TrimEnd(';') + " LIMIT " + top.Groups[1].Value;
