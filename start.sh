@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, and the web apps
+# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, the SMS/SMTP stand-in, and the web apps
 # (CubeServer, and as they come PayInterface, INVCHost, Portal) under fastcgi-mono-server4 behind nginx.
 # Ports come from settings.env. Installs PostgreSQL, Mono's FastCGI server, nginx and ClamAV from Debian when missing.
 # `bash start.sh db` brings up only PostgreSQL and the stand-in (what the tests need);
@@ -56,7 +56,14 @@ if ! (exec 3<>"/dev/tcp/127.0.0.1/$STANDIN_PORT") 2>/dev/null; then
     > /tmp/solranex-sqlserver-standin.log 2>&1 &
   for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$STANDIN_PORT") 2>/dev/null && break; sleep 0.2; done
 fi
-echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT"
+# The SMS gateways' and mail server's stand-in: GET /messages lists the SMS, GET /mails the e-mails (in $RUN_DIR/mail).
+dotnet build stubs/MessagingStandIn -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
+if ! (exec 3<>"/dev/tcp/127.0.0.1/$SMS_PORT") 2>/dev/null; then
+  nohup dotnet stubs/MessagingStandIn/bin/Release/net10.0/MessagingStandIn.dll "$SMS_PORT" "$SMTP_PORT" "$RUN_DIR/mail" \
+    > /tmp/solranex-messaging-standin.log 2>&1 &
+  for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$SMS_PORT") 2>/dev/null && break; sleep 0.2; done
+fi
+echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT, SMS/SMTP stand-in on 127.0.0.1:$SMS_PORT/$SMTP_PORT"
 [ "${1:-}" = db ] && exit 0
 
 # The web apps.

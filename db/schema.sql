@@ -752,3 +752,21 @@ CREATE TABLE ConfigHistory (
     NewValue               text
 );
 CREATE INDEX ConfigHistory_Profile ON ConfigHistory (ConfigurationProfileId, ActionDate);
+
+-- issue 23: the SMS sent (LogManager.LogSMS: the gateway's answer updates Status)
+CREATE TABLE SMSLog (
+    Id             bigserial PRIMARY KEY,
+    ToMobileNumber varchar(50),
+    SMS            text,
+    DateTime       timestamp NOT NULL DEFAULT now(),
+    Status         varchar(200),
+    API            varchar(50),
+    BankId         bigint
+);
+
+-- issue 23: countries (a merchant's CountryId)
+CREATE TABLE Country (
+    Id   serial PRIMARY KEY,
+    Name varchar(100) NOT NULL,
+    Iso  varchar(3)
+);

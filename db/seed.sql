@@ -164,3 +164,35 @@ INSERT INTO Parameters (ParamterId, Name, Type, IsMulti, DefaultValue) VALUES
     (6, 'Files', 'file', true, NULL);
 
 INSERT INTO TerminalFileCategory (Id, Name) VALUES (1, 'Keys'), (2, 'Card ranges'), (3, 'Other');
+-- issue 23: the SMS gateways and the mail server (all on the SMS/SMTP stand-in, ports SMS_PORT and SMTP_PORT of
+-- settings.env; ActiveSMSApi names the gateway in use: VODAFONE, IVAS, SmartSMSGateway, TWILIO or MOMOPay), and the
+-- bank templates of the transaction SMS and the users' e-mails that each new bank gets.
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'ActiveSMSApi', 'VODAFONE', true, 'The SMS gateway in use (a bank may name its own)'),
+    (NULL, 'VodafoneServiceUrl', 'http://127.0.0.1:8700/vodafone', true, 'Vodafone Web2SMS address'),
+    (NULL, 'VodafoneSMSAccountId', 'SOLRANEX', true, 'Vodafone Web2SMS account'),
+    (NULL, 'VodafoneSMSPassword', 'SolranexSms', true, 'Vodafone Web2SMS password'),
+    (NULL, 'VodafoneSMSSenderName', 'SOLRANEX', true, 'Sender name of the SMS'),
+    (NULL, 'VodafoneSecretKey', 'SolranexSmsSecret', true, 'Key of the Vodafone requests'' secure hash'),
+    (NULL, 'IvasServiceUrl', 'http://127.0.0.1:8700/ivas', true, 'Ivas SMS address'),
+    (NULL, 'IvasSMSEmail', 'sms@solranex.local', true, 'Ivas SMS user'),
+    (NULL, 'IvasSMSpassword', 'SolranexSms', true, 'Ivas SMS password'),
+    (NULL, 'SmartSMSGatewayServiceUrl', 'http://127.0.0.1:8700/smart', true, 'Smart SMS gateway address'),
+    (NULL, 'SmartSMSGatewayUsername', 'SOLRANEX', true, 'Smart SMS gateway user'),
+    (NULL, 'SmartSMSGatewayPassword', 'SolranexSms', true, 'Smart SMS gateway password'),
+    (NULL, 'SmartSMSGatewaySenderId', 'SOLRANEX', true, 'Smart SMS gateway sender'),
+    (NULL, 'TwilioApiUrl', 'http://127.0.0.1:8700', true, 'Twilio REST API address'),
+    (NULL, 'TwilioAccountSID', 'AC00000000000000000000000000000000', true, 'Twilio account'),
+    (NULL, 'TwilioAuthToken', 'SolranexSmsToken', true, 'Twilio token'),
+    (NULL, 'TwilioFromNumber', '+15005550006', true, 'Twilio sender number'),
+    (NULL, 'SmtpHost', '127.0.0.1', true, 'Mail server'),
+    (NULL, 'SmtpPort', '8725', true, 'Mail server port'),
+    (NULL, 'SmtpSenderEmail', 'no-reply@solranex.local', true, 'Sender of the e-mails'),
+    (NULL, 'SendSMSWithTransactionSale', 'true', false, 'Send the card holder an SMS of each sale'),
+    (NULL, 'SendSMSWithTransactionVoid', 'true', false, 'Send the card holder an SMS of each void'),
+    (NULL, 'TransactionSMSTemplate', 'You paid {Amount} to {MerchantName} ({MerchantID}) with card {PAN}. Reference {ReferenceNumber}.', false, 'SMS of a sale'),
+    (NULL, 'TransactionSMSTemplateVoid', 'Your payment of {Amount} to {MerchantName} ({MerchantID}) was voided. Reference {ReferenceNumber}.', false, 'SMS of a void'),
+    (NULL, 'UserCreationSubjectEmailTemplate', 'Your {BankName} portal account', false, 'Subject of a new user''s e-mail'),
+    (NULL, 'UserCreationBodyEmailTemplate', 'Dear {FullName}, your user name is {UserName} and your password is {Password}. Please change it when you first sign in.', false, 'Body of a new user''s e-mail'),
+    (NULL, 'UserResetPasswordSubjectEmailTemplate', 'Your {BankName} portal password', false, 'Subject of a password reset e-mail'),
+    (NULL, 'UserResetPasswordBodyEmailTemplate', 'Dear {FullName}, the new password of {UserName} is {Password}. Please change it when you next sign in.', false, 'Body of a password reset e-mail');

@@ -210,3 +210,86 @@ RETURNS SETOF bigint AS $$
     WHERE t.ID = solranex_TransactionUpdate.id
     RETURNING t.ID
 $$ LANGUAGE sql;
+
+-- (issue 23) A transaction by its id, and the dashboards' figures: transactions of a period (approved: response code 0;
+-- approvedonly false: the declined ones) of a bank (its merchants; all banks when bankid is NULL or 0), a merchant or a
+-- branch, counted and summed by day and by terminal type, merchant or terminal.
+CREATE OR REPLACE FUNCTION solranex_TransactionSelect(id bigint DEFAULT NULL)
+RETURNS SETOF TransactionDataView AS $$
+    SELECT * FROM TransactionDataView t WHERE t.ID = solranex_TransactionSelect.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionDashboardRows(startdate timestamp, enddate timestamp, approvedonly boolean,
+    bankid bigint, merchantrefid int, merchantbranchid int)
+RETURNS SETOF Transactions AS $$
+    SELECT t.* FROM Transactions t LEFT JOIN Merchant m ON m.MerchantRefId = t.MerchantRefId
+    WHERE t.Date BETWEEN $1 AND $2 AND ($3 IS NULL OR (t.ResponseCode = 0) = $3) AND (coalesce($4, 0) = 0 OR m.BankId = $4)
+      AND (coalesce($5, 0) = 0 OR t.MerchantRefId = $5) AND (coalesce($6, 0) = 0 OR t.MerchantBranchId = $6)
+$$ LANGUAGE sql STABLE;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionDashboard(startdate timestamp DEFAULT NULL, enddate timestamp DEFAULT NULL,
+    approvedonly boolean DEFAULT true, bankid bigint DEFAULT NULL, merchantrefid int DEFAULT NULL, merchantbranchid int DEFAULT NULL)
+RETURNS TABLE (Date timestamp, TotalCount bigint, TotalAmount numeric) AS $$
+    SELECT date_trunc('day', t.Date), count(*), coalesce(sum(t.Amount), 0)
+    FROM solranex_TransactionDashboardRows(startdate, enddate, approvedonly, bankid, merchantrefid, merchantbranchid) t
+    GROUP BY 1 ORDER BY 1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionDashboardByTerminalType(startdate timestamp DEFAULT NULL, enddate timestamp DEFAULT NULL,
+    approvedonly boolean DEFAULT true, bankid bigint DEFAULT NULL, merchantrefid int DEFAULT NULL, merchantbranchid int DEFAULT NULL)
+RETURNS TABLE (Date timestamp, TerminalTypeId int, TotalCount bigint, TotalAmount numeric) AS $$
+    SELECT date_trunc('day', t.Date), t.TerminalTypeId, count(*), coalesce(sum(t.Amount), 0)
+    FROM solranex_TransactionDashboardRows(startdate, enddate, approvedonly, bankid, merchantrefid, merchantbranchid) t
+    GROUP BY 1, 2 ORDER BY 1, 2
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionDashboardByMerchant(startdate timestamp DEFAULT NULL, enddate timestamp DEFAULT NULL,
+    approvedonly boolean DEFAULT true, bankid bigint DEFAULT NULL, merchantrefid int DEFAULT NULL, merchantbranchid int DEFAULT NULL)
+RETURNS TABLE (Date timestamp, MerchantID bigint, TotalCount bigint, TotalAmount numeric) AS $$
+    SELECT date_trunc('day', t.Date), t.MerchantId::bigint, count(*), coalesce(sum(t.Amount), 0)
+    FROM solranex_TransactionDashboardRows(startdate, enddate, approvedonly, bankid, merchantrefid, merchantbranchid) t
+    WHERE t.MerchantId IS NOT NULL GROUP BY 1, 2 ORDER BY 1, 2
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionDashboardForMerchant(startdate timestamp DEFAULT NULL, enddate timestamp DEFAULT NULL,
+    approvedonly boolean DEFAULT true, bankid bigint DEFAULT NULL, merchantrefid int DEFAULT NULL, merchantbranchid int DEFAULT NULL)
+RETURNS TABLE (Date timestamp, TotalCount bigint, TotalAmount numeric) AS $$
+    SELECT * FROM solranex_TransactionDashboard(startdate, enddate, approvedonly, bankid, merchantrefid, merchantbranchid)
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionDashboardForMerchantTerminal(startdate timestamp DEFAULT NULL, enddate timestamp DEFAULT NULL,
+    approvedonly boolean DEFAULT true, bankid bigint DEFAULT NULL, merchantrefid int DEFAULT NULL, merchantbranchid int DEFAULT NULL)
+RETURNS TABLE (Date timestamp, TerminalId bigint, TotalCount bigint, TotalAmount numeric) AS $$
+    SELECT date_trunc('day', t.Date), t.TerminalId::bigint, count(*), coalesce(sum(t.Amount), 0)
+    FROM solranex_TransactionDashboardRows(startdate, enddate, approvedonly, bankid, merchantrefid, merchantbranchid) t
+    GROUP BY 1, 2 ORDER BY 1, 2
+$$ LANGUAGE sql;
+
+-- The approved transactions of each terminal of the bank in the period.
+CREATE OR REPLACE FUNCTION solranex_TransactionDashboardActiveTerminals(bankid bigint DEFAULT NULL, startdate timestamp DEFAULT NULL,
+    enddate timestamp DEFAULT NULL)
+RETURNS TABLE (TerminalNodeId bigint, TotalCount bigint, TotalAmount numeric) AS $$
+    SELECT t.TerminalNodeId::bigint, count(*), coalesce(sum(t.Amount), 0)
+    FROM Transactions t JOIN Terminal n ON n.NodeId = t.TerminalNodeId
+    WHERE t.ResponseCode = 0 AND t.Date BETWEEN startdate AND enddate
+      AND (coalesce(solranex_TransactionDashboardActiveTerminals.bankid, 0) = 0 OR n.BankId = solranex_TransactionDashboardActiveTerminals.bankid)
+    GROUP BY 1
+$$ LANGUAGE sql;
+
+-- The bank's transactions of the period (approved, declined, or all when approvedonly is NULL).
+CREATE OR REPLACE FUNCTION solranex_TransactionSelectByBankId(bankid bigint DEFAULT NULL, startdate timestamp DEFAULT NULL,
+    enddate timestamp DEFAULT NULL, approvedonly boolean DEFAULT NULL)
+RETURNS SETOF Transactions AS $$
+    SELECT * FROM solranex_TransactionDashboardRows(coalesce(startdate, '-infinity'), coalesce(enddate, 'infinity'),
+        approvedonly, bankid, NULL, NULL)
+$$ LANGUAGE sql;
+
+-- The transactions of the period with the response code, of a merchant or branch (all when none), for the account summary.
+CREATE OR REPLACE FUNCTION solranex_TransactionSearchForDashBoard(startdate timestamp DEFAULT NULL, enddate timestamp DEFAULT NULL,
+    responsecode int DEFAULT NULL, merchantrefid int DEFAULT NULL, merchantbranchid int DEFAULT NULL, bankid bigint DEFAULT NULL)
+RETURNS TABLE (Id bigint, TxnTypeId int, TransactionMethodId int, Amount numeric, TipAmount numeric, TotalCount int) AS $$
+    SELECT t.ID, t.TxnTypeId, coalesce(t.TransactionMethodId, 0), t.Amount, coalesce(t.TipAmount, 0), (count(*) OVER ())::int
+    FROM solranex_TransactionDashboardRows(startdate, enddate, NULL, bankid, merchantrefid, merchantbranchid) t
+    WHERE solranex_TransactionSearchForDashBoard.responsecode IS NULL OR t.ResponseCode = solranex_TransactionSearchForDashBoard.responsecode
+    ORDER BY t.ID
+$$ LANGUAGE sql;

@@ -13,7 +13,8 @@ using SOLRANEX.DBHelper;
 namespace SOLRANEX.UserManagement
 {
     /// <summary>
-    /// Registers a new portal user: its membership account (user name and password) and its profile with its approval module access.
+    /// Registers a new portal user: its membership account (user name and password) and its profile with its approval module access;
+    /// the user is told his credentials as his NotificationMethod asks.
     /// </summary>
     public class RegisterUser : RegisterUser<RegisterUserReq, RegisterUserRes>
     {
@@ -106,6 +107,8 @@ namespace SOLRANEX.UserManagement
                     ApprovalModuleAccessDBHelper.SaveApprovalModuleAccess(new ApprovalModuleAccess { UserId = user.UserId, PipelineOperation = pipelineOperation });
                 }
             }
+
+            UserCredentialsNotifier.Send(user, requestParameter.Password, CTMS.Constants.EmailTermplateType.UserCreation);
 
             responseParameter.UserId = user.UserId;
             responseParameter.Success = SuccessEnum.Success;

@@ -72,6 +72,12 @@ namespace Common.Constants
         public const string SmartSMSGatewaySenderId = "SmartSMSGatewaySenderId";
         public const string SmartSMSGatewayServiceUrl = "SmartSMSGatewayServiceUrl";
         public const string SmartSMSGatewayUsername = "SmartSMSGatewayUsername";
+        public const string SmtpEnableSsl = "SmtpEnableSsl";
+        public const string SmtpHost = "SmtpHost";
+        public const string SmtpPassword = "SmtpPassword";
+        public const string SmtpPort = "SmtpPort";
+        public const string SmtpSenderEmail = "SmtpSenderEmail";
+        public const string SmtpUserName = "SmtpUserName";
         public const string StartHoursWindowsService = "StartHoursWindowsService";
         public const string SYRINEXIsLogoff = "SYRINEXIsLogoff";
         public const string TakeMDRWithRefund = "TakeMDRWithRefund";
@@ -84,6 +90,8 @@ namespace Common.Constants
         public const string TransactionSMSTemplate = "TransactionSMSTemplate";
         public const string TransactionSMSTemplateVoid = "TransactionSMSTemplateVoid";
         public const string TwilioAccountSID = "TwilioAccountSID";
+        /// <summary>Address of the Twilio REST API (when set, the SMS go there instead of api.twilio.com).</summary>
+        public const string TwilioApiUrl = "TwilioApiUrl";
         public const string TwilioAuthToken = "TwilioAuthToken";
         public const string TwilioFromNumber = "TwilioFromNumber";
         public const string UserCreationBodyEmailTemplate = "UserCreationBodyEmailTemplate";

@@ -135,6 +135,8 @@ namespace SOLRANEX.HostsCommunicatorEngine
             {
                 case MessageFormat.MOMOPayNotification:
                     return new MOMOPayNotificationCommunicator();
+                case MessageFormat.BankNotificationJSON:
+                    return new BankNotificationCommunicator();
                 case MessageFormat.MOMOPay:
                 case MessageFormat.MOMPayREST:
                 case MessageFormat.MomoPayTransfer:

@@ -133,6 +133,12 @@ namespace Framework.Core
                 toMobileNumber = toMobileNumber.TrimStart('+');
                 toMobileNumber = toMobileNumber.StartsWith("01") ? $"+2{toMobileNumber}" : $"+{toMobileNumber}";
                 TwilioClient.Init(TwilioAccountSID, TwilioAuthToken);
+                string apiUrl = SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.TwilioApiUrl, BankId);
+                if (!string.IsNullOrWhiteSpace(apiUrl))
+                {
+                    TwilioClient.SetRestClient(new Twilio.Clients.TwilioRestClient(TwilioAccountSID, TwilioAuthToken,
+                        httpClient: new Twilio.Http.SystemNetHttpClient(new System.Net.Http.HttpClient(new ApiAddress(new Uri(apiUrl))))));
+                }
                 smsLogId = LogManager.LogSMS(SMSAPIType.TwilioSMS, toMobileNumber, logMessage, null, 0, bankId);
                 MessageResource smsRes = MessageResource.Create(
                                                         to: new PhoneNumber(toMobileNumber),
@@ -156,6 +162,23 @@ namespace Framework.Core
                 LogManager.LogSMS(SMSAPIType.TwilioSMS, null, null, SMSAPIStatus.Failed.ToString(), smsLogId);
                 LogManager.LogException(ex, communicationLogId);
                 return false;
+            }
+        }
+
+        /// <summary>Sends Twilio's requests to the TwilioApiUrl address instead of api.twilio.com.</summary>
+        private class ApiAddress : System.Net.Http.DelegatingHandler
+        {
+            private readonly Uri address;
+
+            public ApiAddress(Uri address) : base(new System.Net.Http.HttpClientHandler())
+            {
+                this.address = address;
+            }
+
+            protected override System.Threading.Tasks.Task<System.Net.Http.HttpResponseMessage> SendAsync(System.Net.Http.HttpRequestMessage request, System.Threading.CancellationToken cancellationToken)
+            {
+                request.RequestUri = new Uri(address, request.RequestUri.PathAndQuery);
+                return base.SendAsync(request, cancellationToken);
             }
         }
     }

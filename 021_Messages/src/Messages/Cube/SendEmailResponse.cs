@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace PayInterface.Messages.Cube
+{
+    [DataContract]
+    public class SendEmailResponse : PayLinkResponseBase
+    {
+    }
+}
