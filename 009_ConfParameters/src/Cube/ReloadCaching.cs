@@ -31,10 +31,12 @@ namespace SOLRANEX.ConfParamaterManagement
                 if (requestParameter.LoadMWServer)
                 {
                     MWServer.Instance.InitMWServer(HostingEnvironment.ApplicationPhysicalPath);
+                    CacheManager.Instance.Reload();
                 }
                 if (requestParameter.LoadConfParam)
                 {
                     SysConfigurationManager.ReloadAllConfParameters();
+                    ResetSmsApi();
                 }
 
                 responseParameter.Success = SuccessEnum.Successful;
