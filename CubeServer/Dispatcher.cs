@@ -79,13 +79,15 @@ namespace CubeServer
         }
 
         /// <summary>
-        /// The operation named {Action}{Service} (Bank/Search: SearchBank), else {Action} (User/UserLogin), else
-        /// {Action} followed by a shortening of the service's name (ConfParamater/Fetch: FetchConfParam).
+        /// The operation named {Action}{Service} (Bank/Search: SearchBank), else {Action} (User/UserLogin) or its singular
+        /// (Dashboard/FetchActiveTerminals: FetchActiveTerminal), else {Action} followed by a shortening of the service's
+        /// name (ConfParamater/Fetch: FetchConfParam).
         /// </summary>
         private static Type FindOperation(string service, string action)
         {
             var operations = Operations.Value;
-            if (operations.TryGetValue(action + service, out var type) || operations.TryGetValue(action, out type))
+            if (operations.TryGetValue(action + service, out var type) || operations.TryGetValue(action, out type)
+                || (action.EndsWith("s") && operations.TryGetValue(action.Substring(0, action.Length - 1), out type)))
                 return type;
             return operations.Where(o => o.Key.StartsWith(action) && o.Key.Length - action.Length >= 4
                                          && service.StartsWith(o.Key.Substring(action.Length)))

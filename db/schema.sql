@@ -764,6 +764,33 @@ CREATE TABLE SMSLog (
     BankId         bigint
 );
 
+-- issue 23: the system preference of the dashboards (a bank's own, or the system's with BankId NULL), and the merchants'
+-- requests (support tickets) whose unhandled ones the dashboards count
+CREATE TABLE SystemPrefrences (
+    Id                           serial PRIMARY KEY,
+    ActivityTransactionThreshold numeric(18, 2) NOT NULL DEFAULT 1,
+    ActivityIsCount              boolean NOT NULL DEFAULT true,
+    DateFrom                     timestamp,
+    DateTo                       timestamp,
+    BankId                       bigint
+);
+
+CREATE TABLE MerchantRequests (
+    Id               bigserial PRIMARY KEY,
+    RequestTypeId    int,
+    RequestDateTime  timestamp,
+    MerchantRefId    bigint,
+    MerchantBranchId bigint,
+    IsHandled        boolean,
+    Details          text,
+    CloseDate        timestamp,
+    ClosedBy         varchar(200),
+    Comments         text,
+    TerminalNodeId   bigint,
+    SeverityTypeId   int,
+    CreatorId        bigint
+);
+
 -- issue 23: countries (a merchant's CountryId)
 CREATE TABLE Country (
     Id   serial PRIMARY KEY,

@@ -15,7 +15,7 @@ INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) 
     (NULL, 'InvoiceCloudClientId', 'SOLRANEXCube', true, 'The Cube''s client id at the invoice host'),
     (NULL, 'InvoiceCloudSecretKey', 'SOLRANEXInvoiceCloudSecret', true, 'Secret shared with the invoice host (its INVSecretKey)'),
     (NULL, 'MerchantAppName', 'SOLRANEX', false, 'Name of the merchant app of the bank'),
-    (NULL, 'DefaultCurrencyCode', 'EGP', false, 'Default currency of the bank'),
+    (NULL, 'DefaultCurrencyCode', '818', false, 'Default currency of the bank (ISO 4217 number)'),
     (NULL, 'LinkedAppName', 'SOLRANEX', false, 'Name of the app linked to the bank'),
     (NULL, 'IsMDRExceptional', 'False', false, 'The bank has exceptional MDR rules'),
     (NULL, 'MerchantIdsRangeFrom', '1000000', false, 'First merchant id of the range (a bank gets its own block)'),
@@ -196,3 +196,7 @@ INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) 
     (NULL, 'UserCreationBodyEmailTemplate', 'Dear {FullName}, your user name is {UserName} and your password is {Password}. Please change it when you first sign in.', false, 'Body of a new user''s e-mail'),
     (NULL, 'UserResetPasswordSubjectEmailTemplate', 'Your {BankName} portal password', false, 'Subject of a password reset e-mail'),
     (NULL, 'UserResetPasswordBodyEmailTemplate', 'Dear {FullName}, the new password of {UserName} is {Password}. Please change it when you next sign in.', false, 'Body of a password reset e-mail');
+-- issue 23: the system preference by which the dashboards call a merchant or terminal active (one approved transaction
+-- since 2024).
+INSERT INTO SystemPrefrences (ActivityTransactionThreshold, ActivityIsCount, DateFrom, DateTo, BankId)
+VALUES (1, true, '2024-01-01', '2099-12-31', NULL);

@@ -1,6 +1,6 @@
 -- The lists of LookupDBHelper.GetLookup (Lookup/Fetch): DisplayName and Value of the entity named by queryidentifier
--- (Framework.Definitions.LookupEntities): Currency = 24 (the currencies, by their code), MvisaBin = 45 (the bank owning
--- an mVisa BIN, by its id).
+-- (Framework.Definitions.LookupEntities): Currency = 24 (the currencies: their code, by their ISO number), MvisaBin = 45
+-- (the bank owning an mVisa BIN, by its id).
 
 -- (issue 15) Bank = 8 (all banks), Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by
 -- serial), Merchant = 33 (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates
@@ -9,7 +9,7 @@ DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar);
 CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
     mvisabin varchar DEFAULT NULL, terminaltypeid int DEFAULT NULL)
 RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
-    (SELECT c.Code, c.Code FROM Currency c WHERE solranex_GetLookUp.queryidentifier = 24 ORDER BY c.Code)
+    (SELECT c.Code, c.NumericCode::varchar FROM Currency c WHERE solranex_GetLookUp.queryidentifier = 24 ORDER BY c.Code)
     UNION ALL
     (SELECT b.Name, b.Id::varchar FROM BankConfiguration bc JOIN Bank b ON b.Id = bc.BankId
       WHERE solranex_GetLookUp.queryidentifier = 45 AND bc.mVisaBin = solranex_GetLookUp.mvisabin ORDER BY b.Id)

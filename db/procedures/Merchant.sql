@@ -230,3 +230,15 @@ RETURNS SETOF int AS $$
     WHERE m.MerchantRefId = solranex_MerchantUpdate.merchantrefid
     RETURNING m.MerchantRefId
 $$ LANGUAGE sql;
+
+-- (issue 23) How many of the bank's merchants were active in the period: their approved transactions reach the threshold
+-- in count (activityiscount) or in amount.
+CREATE OR REPLACE FUNCTION solranex_MerchantActiveCount(bankid bigint DEFAULT NULL, datefrom timestamp DEFAULT NULL,
+    dateto timestamp DEFAULT NULL, activityiscount boolean DEFAULT true, activitytransactionthreshold numeric DEFAULT 1)
+RETURNS int AS $$
+    SELECT count(*)::int FROM (
+        SELECT m.MerchantRefId FROM Merchant m JOIN Transactions t ON t.MerchantRefId = m.MerchantRefId
+        WHERE m.BankId = $1 AND NOT m.IsDeleted AND t.ResponseCode = 0 AND t.Date BETWEEN $2 AND $3
+        GROUP BY m.MerchantRefId
+        HAVING (CASE WHEN $4 THEN count(*) ELSE coalesce(sum(t.Amount), 0) END) >= $5) active
+$$ LANGUAGE sql;

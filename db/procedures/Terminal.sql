@@ -556,3 +556,10 @@ CREATE OR REPLACE FUNCTION solranex_TerminalIsExistByTerminalId(terminalid numer
 RETURNS SETOF int AS $$
     SELECT t.NodeId FROM Terminal t WHERE t.TerminalId = solranex_TerminalIsExistByTerminalId.terminalid
 $$ LANGUAGE sql;
+
+-- (issue 23) The bank's terminals, whose activity in the period the inactive terminals' dashboard weighs.
+CREATE OR REPLACE FUNCTION solranex_TerminalActivitySelect(bankid bigint DEFAULT NULL, startdate timestamp DEFAULT NULL,
+    enddate timestamp DEFAULT NULL)
+RETURNS TABLE (NodeId int, TerminalId numeric) AS $$
+    SELECT t.NodeId, t.TerminalId FROM Terminal t WHERE t.BankId = $1 AND NOT t.IsDeleted ORDER BY t.TerminalId
+$$ LANGUAGE sql;
