@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, and the web apps
+# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, the SMS/SMTP stand-in, and the web apps
 # (CubeServer, and as they come PayInterface, INVCHost, Portal) under fastcgi-mono-server4 behind nginx.
 # Ports come from settings.env. Installs PostgreSQL, Mono's FastCGI server, nginx and ClamAV from Debian when missing.
 # `bash start.sh db` brings up only PostgreSQL and the stand-in (what the tests need);
@@ -59,17 +59,7 @@ if ! (exec 3<>"/dev/tcp/127.0.0.1/$STANDIN_PORT") 2>/dev/null; then
 fi
 echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT"
 
-# The bank-host stand-in (ISO 8583 hosts and HTTP gateway of the seeded host records).
-dotnet build stubs/BankHostStandIn -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
-if ! (exec 3<>"/dev/tcp/127.0.0.1/$BANKHOST_PORT") 2>/dev/null; then
-  nohup dotnet stubs/BankHostStandIn/bin/Release/net10.0/BankHostStandIn.dll "$BANKHOST_PORT" stubs/BankHostStandIn/cards.txt \
-    > /tmp/solranex-bankhost-standin.log 2>&1 &
-  for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$BANKHOST_PORT") 2>/dev/null && break; sleep 0.2; done
-fi
-echo "Bank-host stand-in on 127.0.0.1:$BANKHOST_PORT (ISO 8583 hosts on $BANKHOST_PORT + message format)"
-[ "${1:-}" = db ] && exit 0
-
-# The stand-ins of the biller API, the SMTP server and the URL shortener.
+# The stand-ins of outside hosts (stubs/), each on its port of settings.env, logging to $RUN_DIR/<name>.log.
 mkdir -p "$RUN_DIR"
 standin() { # project, port, arguments after the port
   local name=$1 port=$2; shift 2
@@ -80,9 +70,13 @@ standin() { # project, port, arguments after the port
   fi
   echo "$name on 127.0.0.1:$port"
 }
+# The SMS gateways (HTTP) and the mail server (SMTP): GET /messages lists the SMS, GET /mails the e-mails ($RUN_DIR/mail).
+standin MessagingStandIn "$SMS_PORT" "$SMTP_PORT" "$RUN_DIR/mail"
+# The banks' hosts: the HTTP gateway on BANKHOST_PORT, the ISO 8583 host of message format N on BANKHOST_PORT + N.
+standin BankHostStandIn "$BANKHOST_PORT" stubs/BankHostStandIn/cards.txt
 standin BillerStandIn "$BILLER_PORT" "$BILLER_SECRET_KEY"
-standin MailStandIn "$MAIL_PORT" "$RUN_DIR/mail"
 standin UrlShortenerStandIn "$SHORTENER_PORT" "$SHORTENER_TOKEN"
+[ "${1:-}" = db ] && exit 0
 
 # The web apps.
 dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null

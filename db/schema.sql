@@ -1044,3 +1044,48 @@ CREATE TABLE Otps (
     Code           varchar(20) NOT NULL,
     ExpireDate     timestamp NOT NULL
 );
+
+-- issue 23: the SMS sent (LogManager.LogSMS: the gateway's answer updates Status)
+CREATE TABLE SMSLog (
+    Id             bigserial PRIMARY KEY,
+    ToMobileNumber varchar(50),
+    SMS            text,
+    DateTime       timestamp NOT NULL DEFAULT now(),
+    Status         varchar(200),
+    API            varchar(50),
+    BankId         bigint
+);
+
+-- issue 23: the system preference of the dashboards (a bank's own, or the system's with BankId NULL), and the merchants'
+-- requests (support tickets) whose unhandled ones the dashboards count
+CREATE TABLE SystemPrefrences (
+    Id                           serial PRIMARY KEY,
+    ActivityTransactionThreshold numeric(18, 2) NOT NULL DEFAULT 1,
+    ActivityIsCount              boolean NOT NULL DEFAULT true,
+    DateFrom                     timestamp,
+    DateTo                       timestamp,
+    BankId                       bigint
+);
+
+CREATE TABLE MerchantRequests (
+    Id               bigserial PRIMARY KEY,
+    RequestTypeId    int,
+    RequestDateTime  timestamp,
+    MerchantRefId    bigint,
+    MerchantBranchId bigint,
+    IsHandled        boolean,
+    Details          text,
+    CloseDate        timestamp,
+    ClosedBy         varchar(200),
+    Comments         text,
+    TerminalNodeId   bigint,
+    SeverityTypeId   int,
+    CreatorId        bigint
+);
+
+-- issue 23: countries (a merchant's CountryId)
+CREATE TABLE Country (
+    Id   serial PRIMARY KEY,
+    Name varchar(100) NOT NULL,
+    Iso  varchar(3)
+);

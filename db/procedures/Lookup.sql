@@ -1,5 +1,5 @@
 -- The lists of LookupDBHelper.GetLookup (Lookup/Fetch): DisplayName and Value of the entity named by queryidentifier
--- (Framework.Definitions.LookupEntities): Currency = 24 (the currencies, by their code), MvisaBin = 45 (the bank owning
+-- (Framework.Definitions.LookupEntities): Currency = 24 (the currencies: their code, by their ISO number), MvisaBin = 45 (the bank owning
 -- an mVisa BIN, by its id); issue 20: AGENT = 2 and Bank = 8 (the banks, by id; one bank when bankid is given),
 -- BankMerchantUsers = 17 and BankMerchantUsersAll = 18 (the users of the bank, or all, by user id; All with the deleted),
 -- Tahweelmerchants = 53 (merchants by ref id), TidStatusReport = 67 (merchants by merchant id), Terminal = 57 and
@@ -36,7 +36,7 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
     UNION ALL
     (SELECT r.RoleName, r.RoleName FROM webpages_Roles r WHERE solranex_GetLookUp.queryidentifier = 70 ORDER BY r.RoleName)
     UNION ALL
-    (SELECT c.Code, c.Code FROM Currency c WHERE solranex_GetLookUp.queryidentifier = 24 ORDER BY c.Code)
+    (SELECT c.Code, c.NumericCode::varchar FROM Currency c WHERE solranex_GetLookUp.queryidentifier = 24 ORDER BY c.Code)
     UNION ALL
     (SELECT b.Name, b.Id::varchar FROM BankConfiguration bc JOIN Bank b ON b.Id = bc.BankId
       WHERE solranex_GetLookUp.queryidentifier = 45 AND bc.mVisaBin = solranex_GetLookUp.mvisabin ORDER BY b.Id)

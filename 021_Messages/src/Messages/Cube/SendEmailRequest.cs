@@ -1,13 +1,11 @@
 using System.Runtime.Serialization;
+using PayInterface.Messages.Cube.Base;
 
-namespace Common.Message.CubeMessages.PayLink
+namespace PayInterface.Messages.Cube
 {
-    /// <summary>
-    /// An e-mail to send for the merchant's terminal (Cube action SendEmail, from the invoice host): HTML body, one or
-    /// more addresses separated by ';' and an optional attachment (base64, with its media type and name).
-    /// </summary>
+    /// <summary>An e-mail the invoice host asks the Cube to send (its SendEmailRequest): the attachment is base64.</summary>
     [DataContract]
-    public class SendEmailReq : PayLinkRequestBase
+    public class SendEmailRequest : PayLinkRequestBase
     {
         [DataMember]
         public string EmailAddress { get; set; }
@@ -26,5 +24,12 @@ namespace Common.Message.CubeMessages.PayLink
 
         [DataMember]
         public string EmailAttachmentName { get; set; }
+
+        /// <summary>0 none, 1 attachment, 2 linked resource (shown in the body).</summary>
+        [DataMember]
+        public int AttachmentType { get; set; }
+
+        [DataMember]
+        public NotificationObject NotificationData { get; set; }
     }
 }
