@@ -51,7 +51,13 @@ if ! (exec 3<>"/dev/tcp/127.0.0.1/$STANDIN_PORT") 2>/dev/null; then
     > /tmp/solranex-sqlserver-standin.log 2>&1 &
   for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$STANDIN_PORT") 2>/dev/null && break; sleep 0.2; done
 fi
-echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT"
+# The PWMS (Meeza Digital wallet) stand-in.
+dotnet build stubs/PWMSStandIn -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
+if ! (exec 3<>"/dev/tcp/127.0.0.1/$PWMS_PORT") 2>/dev/null; then
+  nohup dotnet stubs/PWMSStandIn/bin/Release/net10.0/PWMSStandIn.dll "$PWMS_PORT" > /tmp/solranex-pwms-standin.log 2>&1 &
+  for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$PWMS_PORT") 2>/dev/null && break; sleep 0.2; done
+fi
+echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT, PWMS stand-in on 127.0.0.1:$PWMS_PORT"
 [ "${1:-}" = db ] && exit 0
 
 # The web apps.

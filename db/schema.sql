@@ -612,3 +612,161 @@ CREATE TABLE Transactions (
 );
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
+
+-- issue 14: merchants' branches, documents, limits, settlement and MDR, mVisa accounts, balances (shadow balance and
+-- its movements), the lock of a merchant under approval; the MDR templates and category codes they refer to.
+CREATE TABLE MerchantBranch (
+    Id            bigserial PRIMARY KEY,
+    Code          varchar(50) NOT NULL,
+    Name          varchar(200) NOT NULL,
+    Address       varchar(500),
+    InsertionDate timestamp NOT NULL DEFAULT now(),
+    UpdateDate    timestamp,
+    MerchantRefId bigint NOT NULL REFERENCES Merchant (MerchantRefId),
+    IsDeleted     boolean NOT NULL DEFAULT false,
+    CanRefund     boolean,
+    DeletionDate  timestamp,
+    StateCityId   bigint
+);
+
+CREATE TABLE MerchantDocuments (
+    DocumentId     bigserial PRIMARY KEY,
+    MerchantRefID  bigint NOT NULL REFERENCES Merchant (MerchantRefId),
+    FilePath       varchar(1000) NOT NULL,
+    FileName       varchar(500) NOT NULL,
+    CreationDate   timestamp NOT NULL DEFAULT now(),
+    LastUpdateDate timestamp,
+    IsDeleted      boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE TransactionLimit (
+    Id                    bigserial PRIMARY KEY,
+    MinTxnAmount          numeric(18, 3) NOT NULL DEFAULT 0,
+    MaxTxnLimit           numeric(18, 3) NOT NULL DEFAULT 0,
+    MaxTxnCountDay        int NOT NULL DEFAULT 0,
+    TxnOperationHourFrom  time,
+    TxnOperationHourTo    time,
+    DailyLimitAmount      numeric(18, 3) NOT NULL DEFAULT 0,
+    MonthlyLimitAmount    numeric(18, 3) NOT NULL DEFAULT 0,
+    MaxLimitForAggregator numeric(18, 3)
+);
+
+CREATE TABLE MerchantSettlement (
+    Id                bigserial PRIMARY KEY,
+    MerchantRefId     bigint,
+    SettCurrency      varchar(10),
+    SettCountry       varchar(100),
+    SettBankAccNumber varchar(500),
+    SettDuration      int
+);
+
+-- MDRType: 1 Visa/MasterCard, 2 domestic card, 3 wallet, 4 mVisa; per terminal type of the merchant's settlement.
+CREATE TABLE MerchantMDR (
+    Id                    serial PRIMARY KEY,
+    MDRType               int NOT NULL,
+    MDRValue              numeric(18, 3) NOT NULL DEFAULT 0,
+    MDRFlat               numeric(18, 3) NOT NULL DEFAULT 0,
+    MinMDRLimits          numeric(18, 3) NOT NULL DEFAULT 0,
+    MaxMDRLimits          numeric(18, 3) NOT NULL DEFAULT 0,
+    MerchantSettlement_Id int NOT NULL,
+    TerminalTypeId        int NOT NULL DEFAULT 0
+);
+
+-- mVisa accounts: a bank's range (its mVisa BIN) numbered by sequence; IsTemp marks an id handed out and not yet saved.
+CREATE TABLE mVisaAccount (
+    Id               bigserial PRIMARY KEY,
+    AccountId        varchar(100),
+    MerchantAccountId varchar(100),
+    IsMerchant       boolean NOT NULL DEFAULT true,
+    mVisaRange       int NOT NULL DEFAULT 0,
+    mVisaSequence    int NOT NULL DEFAULT 0,
+    BankId           bigint NOT NULL,
+    MerchantRefId    int,
+    TerminalNodeId   int,
+    IsTemp           boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE MerchantData (
+    Id            bigserial PRIMARY KEY,
+    MerchantRefId bigint NOT NULL UNIQUE,
+    IsLocked      boolean NOT NULL DEFAULT false
+);
+
+-- A merchant's balance as the Cube keeps it (ShadowBalance) and the movements behind it (AMSTransactions).
+CREATE TABLE IF NOT EXISTS ShadowBalance (
+    MerchantRefId  int PRIMARY KEY,
+    AccType        int NOT NULL DEFAULT 1,
+    BalanceLimit   numeric(18, 3) NOT NULL DEFAULT 0,
+    CurrentBalance numeric(18, 3) NOT NULL DEFAULT 0,
+    BookedBalance  numeric(18, 3) NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS AMSTransactions (
+    Id                  bigserial PRIMARY KEY,
+    TxnId               bigint NOT NULL DEFAULT 0,
+    TransactionTypeId   int NOT NULL DEFAULT 0,
+    Amount              numeric(18, 3) NOT NULL DEFAULT 0,
+    CRDRType            numeric(18, 0) NOT NULL DEFAULT 1,
+    MDRCalcValue        numeric(18, 3) NOT NULL DEFAULT 0,
+    ConvFees            numeric(18, 3) NOT NULL DEFAULT 0,
+    Tips                numeric(18, 3) NOT NULL DEFAULT 0,
+    AcqFees             numeric(18, 3) NOT NULL DEFAULT 0,
+    NetAmount           numeric(18, 3) NOT NULL DEFAULT 0,
+    ConsumerAmount      numeric(18, 3) NOT NULL DEFAULT 0,
+    MerchantRefID       int,
+    IsSettled           boolean NOT NULL DEFAULT false,
+    IsWithdrawal        boolean NOT NULL DEFAULT false,
+    IsSuspect           boolean NOT NULL DEFAULT false,
+    ExternalReferenceId varchar(200),
+    CreateDateTime      timestamp NOT NULL DEFAULT now(),
+    UpdateDateTime      timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE IF NOT EXISTS MerchantCategoryCode (
+    Id      int PRIMARY KEY,
+    CatName varchar(200) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS BankMDRTemplate (
+    Id             bigserial PRIMARY KEY,
+    BankId         bigint NOT NULL,
+    TemplateName   varchar(200) NOT NULL,
+    IsDeleted      boolean NOT NULL DEFAULT false,
+    CreateDate     timestamp NOT NULL DEFAULT now(),
+    UpdateDate     timestamp,
+    TerminalTypeId int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS MDRTemplate (
+    Id                bigserial PRIMARY KEY,
+    BankMDRTemplateId bigint NOT NULL REFERENCES BankMDRTemplate (Id),
+    ChanelId          int NOT NULL,
+    IsBinRule         boolean NOT NULL DEFAULT false,
+    IsSeasonalRule    boolean NOT NULL DEFAULT false,
+    IsAmountRule      boolean NOT NULL DEFAULT false,
+    IsMIDRule         boolean NOT NULL DEFAULT false,
+    IsMCCRule         boolean NOT NULL DEFAULT false,
+    RuleOrder         varchar(50),
+    IsInstallment     boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE IF NOT EXISTS BankMDRExceptional (
+    Id                bigserial PRIMARY KEY,
+    MDRTemplateId     bigint NOT NULL REFERENCES MDRTemplate (Id),
+    BinFrom           int,
+    BinTo             int,
+    DateFrom          timestamp,
+    DateTo            timestamp,
+    AmountFrom        numeric(18, 3),
+    AmountTo          numeric(18, 3),
+    MerchantId        text,
+    MerchantCatCodeId text,
+    MDRValue          numeric(18, 3) NOT NULL DEFAULT 0,
+    MaxMDRLimits      numeric(18, 3) NOT NULL DEFAULT 0,
+    MinMDRLimits      numeric(18, 3) NOT NULL DEFAULT 0,
+    IsDeleted         boolean NOT NULL DEFAULT false,
+    CreateDate        timestamp DEFAULT now(),
+    MDRFlat           numeric(18, 3) NOT NULL DEFAULT 0,
+    TahweelScheme     varchar(200),
+    InstallmentMonths int
+);

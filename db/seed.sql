@@ -121,3 +121,16 @@ INSERT INTO webpages_Membership (UserId, CreateDate, IsConfirmed, Password, Pass
 SELECT UserId, now(), true, 'AN1GJkBsm8Pqh7FpslwbYFEekzOn6LnNdcYViSobQuy6dKAIelfdIZHE2EQ8W8PsBQ==', '', now() FROM UserProfile WHERE UserName = 'admin';
 INSERT INTO webpages_UsersInRoles (UserId, RoleId)
 SELECT p.UserId, r.RoleId FROM UserProfile p JOIN webpages_Roles r ON r.RoleName = 'Admin' WHERE p.UserName = 'admin';
+
+-- issue 14: the PWMS (Meeza Digital wallet) service the merchant operations call (its stand-in, PWMS_PORT) with the
+-- Cube's channel at it, and the merchant category codes a merchant must have one of.
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'PWMSServiceUrl', 'http://127.0.0.1:8400', true, 'The PWMS (Meeza Digital wallet) service'),
+    (NULL, 'CubePwmsChannelId', '1', true, 'The Cube''s channel id at the PWMS'),
+    (NULL, 'CubePwmsSecretKey', 'SOLRANEXPwmsChannelSecret', true, 'Secret key of the Cube''s channel at the PWMS');
+INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
+    (5411, 'Grocery Stores, Supermarkets'),
+    (5812, 'Eating Places, Restaurants'),
+    (5999, 'Miscellaneous and Specialty Retail Stores'),
+    (7011, 'Hotels, Motels, Resorts')
+ON CONFLICT (Id) DO NOTHING;

@@ -230,3 +230,474 @@ RETURNS SETOF int AS $$
     WHERE m.MerchantRefId = solranex_MerchantUpdate.merchantrefid
     RETURNING m.MerchantRefId
 $$ LANGUAGE sql;
+
+-- issue 14: the merchant search (MerchantDBHelper.SearchMerchants) and the next free merchant id of a range.
+-- IsActive is the merchant's IsTerminalsActive; TotalCount is the number of merchants the search names.
+CREATE OR REPLACE FUNCTION solranex_MerchantSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, bankid bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL,
+    merchantid numeric DEFAULT NULL, name varchar DEFAULT NULL, acquirerid varchar DEFAULT NULL, categorycodeid int DEFAULT NULL,
+    isactive boolean DEFAULT NULL, isdeleted boolean DEFAULT NULL, merchantparentid int DEFAULT NULL, aggregatorid bigint DEFAULT NULL,
+    bulkmerchantmasterid bigint DEFAULT NULL, nationalid varchar DEFAULT NULL, isdocumentsreceived boolean DEFAULT NULL,
+    terminalnodeid int DEFAULT NULL, creationdatefrom timestamp DEFAULT NULL, creationdateto timestamp DEFAULT NULL,
+    updateddatefrom timestamp DEFAULT NULL, updateddateto timestamp DEFAULT NULL)
+RETURNS TABLE (MerchantRefId int, MerchantId numeric, MerchantName varchar, BankId bigint, BankName varchar,
+    AcquirerId varchar, CategoryCodeName varchar, ContactPersonName varchar, ContactPersonPhone varchar, TemplateName varchar,
+    IsTerminalsActive boolean, IsDeleted boolean, CreationDate timestamp, LastUpdateDate timestamp, TotalCount int) AS $$
+    SELECT m.MerchantRefId, m.MerchantId, m.MerchantName, m.BankId, b.Name, m.AcquirerId, c.CatName, m.ContactPersonName,
+           m.ContactPersonPhone, t.TemplateName, m.IsTerminalsActive, m.IsDeleted, m.CreationDate, m.LastUpdateDate,
+           (count(*) OVER ())::int
+    FROM Merchant m
+    LEFT JOIN Bank b ON b.Id = m.BankId
+    LEFT JOIN MerchantCategoryCode c ON c.Id = m.CategoryCodeId
+    LEFT JOIN BankMDRTemplate t ON t.Id = m.BankMDRTemplateId
+    WHERE (coalesce(solranex_MerchantSearch.bankid, 0) = 0 OR m.BankId = solranex_MerchantSearch.bankid)
+      AND (coalesce(solranex_MerchantSearch.merchantrefid, 0) = 0 OR m.MerchantRefId = solranex_MerchantSearch.merchantrefid)
+      AND (coalesce(solranex_MerchantSearch.merchantid, 0) = 0 OR m.MerchantId = solranex_MerchantSearch.merchantid)
+      AND (nullif(solranex_MerchantSearch.name, '') IS NULL OR m.MerchantName ILIKE '%' || solranex_MerchantSearch.name || '%'
+           OR m.MerchantNameAr ILIKE '%' || solranex_MerchantSearch.name || '%')
+      AND (nullif(solranex_MerchantSearch.acquirerid, '') IS NULL OR m.AcquirerId ILIKE '%' || solranex_MerchantSearch.acquirerid || '%')
+      AND (coalesce(solranex_MerchantSearch.categorycodeid, 0) = 0 OR m.CategoryCodeId = solranex_MerchantSearch.categorycodeid)
+      AND (solranex_MerchantSearch.isactive IS NULL OR m.IsTerminalsActive = solranex_MerchantSearch.isactive)
+      AND (solranex_MerchantSearch.isdeleted IS NULL OR m.IsDeleted = solranex_MerchantSearch.isdeleted)
+      AND (coalesce(solranex_MerchantSearch.merchantparentid, 0) = 0 OR m.MerchantParentId = solranex_MerchantSearch.merchantparentid)
+      AND (coalesce(solranex_MerchantSearch.aggregatorid, 0) = 0 OR m.AggregatorId = solranex_MerchantSearch.aggregatorid)
+      AND (coalesce(solranex_MerchantSearch.bulkmerchantmasterid, 0) = 0 OR m.BulkMerchantMasterId = solranex_MerchantSearch.bulkmerchantmasterid)
+      AND (nullif(solranex_MerchantSearch.nationalid, '') IS NULL OR m.ContactPersonNationalId = solranex_MerchantSearch.nationalid)
+      AND (solranex_MerchantSearch.isdocumentsreceived IS NULL OR m.IsDocumentsReceived = solranex_MerchantSearch.isdocumentsreceived)
+      AND (coalesce(solranex_MerchantSearch.terminalnodeid, 0) = 0 OR EXISTS (SELECT 1 FROM TerminalMerchant tm
+           WHERE tm.MerchantRefId = m.MerchantRefId AND tm.NodeId = solranex_MerchantSearch.terminalnodeid))
+      AND (solranex_MerchantSearch.creationdatefrom IS NULL OR m.CreationDate >= solranex_MerchantSearch.creationdatefrom)
+      AND (solranex_MerchantSearch.creationdateto IS NULL OR m.CreationDate < solranex_MerchantSearch.creationdateto + interval '1 day')
+      AND (solranex_MerchantSearch.updateddatefrom IS NULL OR m.LastUpdateDate >= solranex_MerchantSearch.updateddatefrom)
+      AND (solranex_MerchantSearch.updateddateto IS NULL OR m.LastUpdateDate < solranex_MerchantSearch.updateddateto + interval '1 day')
+    ORDER BY
+        CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE
+            CASE lower(sortcol) WHEN 'merchantname' THEN m.MerchantName WHEN 'acquirerid' THEN m.AcquirerId WHEN 'bankname' THEN b.Name END END ASC,
+        CASE WHEN lower(sortdir) = 'desc' THEN
+            CASE lower(sortcol) WHEN 'merchantname' THEN m.MerchantName WHEN 'acquirerid' THEN m.AcquirerId WHEN 'bankname' THEN b.Name END END DESC,
+        CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE
+            CASE lower(sortcol) WHEN 'merchantid' THEN m.MerchantId END END ASC,
+        CASE WHEN lower(sortdir) = 'desc' THEN
+            CASE lower(sortcol) WHEN 'merchantid' THEN m.MerchantId END END DESC,
+        CASE WHEN lower(sortdir) = 'asc' THEN m.MerchantRefId ELSE -m.MerchantRefId END
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+-- The first merchant id of the range that no merchant (a deleted one too) has; 0 when the range is full.
+CREATE OR REPLACE FUNCTION solranex_MerchantSelectNewMerchantId(rangefrom numeric DEFAULT NULL, rangeto numeric DEFAULT NULL)
+RETURNS numeric AS $$
+    SELECT coalesce((SELECT min(n) FROM (SELECT rangefrom AS n UNION ALL SELECT m.MerchantId + 1 FROM Merchant m
+                     WHERE m.MerchantId BETWEEN rangefrom AND rangeto) c
+                     WHERE n <= rangeto AND NOT EXISTS (SELECT 1 FROM Merchant x WHERE x.MerchantId = c.n)), 0)
+$$ LANGUAGE sql;
+
+-- A merchant's documents (MerchantDocumentsDBHelper), its branches (MerchantBranchDBHelper), transaction limits
+-- (TransactionLimitDBHelper), settlement account and MDR (MerchantSettlementDBHelper, MerchantMDRDBHelper), its lock
+-- while a change waits for approval (MerchantDataDBHelper) and its category code (MerchantCategoryCodeDBHelper).
+CREATE OR REPLACE FUNCTION solranex_MerchantDocumentsSelectByMerchantRefID(merchantrefid bigint DEFAULT NULL)
+RETURNS SETOF MerchantDocuments AS $$
+    SELECT * FROM MerchantDocuments d WHERE d.MerchantRefID = solranex_MerchantDocumentsSelectByMerchantRefID.merchantrefid
+    ORDER BY d.DocumentId
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantDocumentsInsert(merchantrefid bigint DEFAULT NULL, filepath varchar DEFAULT NULL,
+    filename varchar DEFAULT NULL, creationdate timestamp DEFAULT NULL, lastupdatedate timestamp DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO MerchantDocuments (MerchantRefID, FilePath, FileName, CreationDate, LastUpdateDate)
+    VALUES (merchantrefid, filepath, filename, coalesce(nullif(creationdate, '0001-01-01'), now()), lastupdatedate)
+    RETURNING DocumentId
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantDocumentsUpdate(documentid bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL,
+    filepath varchar DEFAULT NULL, filename varchar DEFAULT NULL, lastupdatedate timestamp DEFAULT NULL, isdeleted boolean DEFAULT false)
+RETURNS SETOF bigint AS $$
+    UPDATE MerchantDocuments d
+    SET FilePath = solranex_MerchantDocumentsUpdate.filepath, FileName = solranex_MerchantDocumentsUpdate.filename,
+        LastUpdateDate = coalesce(solranex_MerchantDocumentsUpdate.lastupdatedate, now()),
+        IsDeleted = coalesce(solranex_MerchantDocumentsUpdate.isdeleted, false)
+    WHERE d.DocumentId = solranex_MerchantDocumentsUpdate.documentid
+    RETURNING d.DocumentId
+$$ LANGUAGE sql;
+
+-- Branches with their merchant's name and bank (SearchMerchantBranch); a branch of a merchant by code or name.
+CREATE OR REPLACE FUNCTION solranex_MerchantBranchSelect(id bigint DEFAULT NULL)
+RETURNS TABLE (Id bigint, Code varchar, Name varchar, Address varchar, InsertionDate timestamp, UpdateDate timestamp,
+    MerchantRefId bigint, IsDeleted boolean, CanRefund boolean, DeletionDate timestamp, StateCityId bigint, BankId bigint,
+    MerchantName varchar) AS $$
+    SELECT mb.Id, mb.Code, mb.Name, mb.Address, mb.InsertionDate, mb.UpdateDate, mb.MerchantRefId, mb.IsDeleted, mb.CanRefund,
+           mb.DeletionDate, mb.StateCityId, m.BankId, m.MerchantName
+    FROM MerchantBranch mb JOIN Merchant m ON m.MerchantRefId = mb.MerchantRefId
+    WHERE solranex_MerchantBranchSelect.id IS NULL OR mb.Id = solranex_MerchantBranchSelect.id
+    ORDER BY mb.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantBranchSelectByCodeOrName(merchantrefid bigint DEFAULT NULL, code varchar DEFAULT NULL,
+    name varchar DEFAULT NULL)
+RETURNS TABLE (Id bigint, Code varchar, Name varchar, Address varchar, InsertionDate timestamp, UpdateDate timestamp,
+    MerchantRefId bigint, IsDeleted boolean, CanRefund boolean, DeletionDate timestamp, StateCityId bigint, BankId bigint,
+    MerchantName varchar) AS $$
+    SELECT b.* FROM solranex_MerchantBranchSelect(NULL) b
+    WHERE b.MerchantRefId = solranex_MerchantBranchSelectByCodeOrName.merchantrefid AND NOT b.IsDeleted
+      AND (nullif(solranex_MerchantBranchSelectByCodeOrName.code, '') IS NULL OR lower(b.Code) = lower(solranex_MerchantBranchSelectByCodeOrName.code))
+      AND (nullif(solranex_MerchantBranchSelectByCodeOrName.name, '') IS NULL OR lower(b.Name) = lower(solranex_MerchantBranchSelectByCodeOrName.name))
+    LIMIT 1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantBranchSelectByMerchatRefId(merchantrefid bigint DEFAULT NULL)
+RETURNS SETOF MerchantBranch AS $$
+    SELECT * FROM MerchantBranch mb WHERE mb.MerchantRefId = solranex_MerchantBranchSelectByMerchatRefId.merchantrefid
+      AND NOT mb.IsDeleted ORDER BY mb.Name
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantBranchInsert(merchantrefid bigint DEFAULT NULL, code varchar DEFAULT NULL,
+    name varchar DEFAULT NULL, isdeleted boolean DEFAULT false, address varchar DEFAULT NULL, insertiondate timestamp DEFAULT NULL,
+    updatedate timestamp DEFAULT NULL, canrefund boolean DEFAULT NULL, statecityid bigint DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO MerchantBranch (MerchantRefId, Code, Name, IsDeleted, Address, InsertionDate, UpdateDate, CanRefund, StateCityId)
+    VALUES (merchantrefid, code, name, coalesce(isdeleted, false), address, coalesce(insertiondate, now()), updatedate, canrefund,
+            statecityid)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+-- The merchant and insertion date of a branch do not change.
+CREATE OR REPLACE FUNCTION solranex_MerchantBranchUpdate(id bigint DEFAULT NULL, code varchar DEFAULT NULL, name varchar DEFAULT NULL,
+    isdeleted boolean DEFAULT false, address varchar DEFAULT NULL, insertiondate timestamp DEFAULT NULL,
+    updatedate timestamp DEFAULT NULL, canrefund boolean DEFAULT NULL, deletiondate timestamp DEFAULT NULL,
+    statecityid bigint DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    UPDATE MerchantBranch mb
+    SET Code = solranex_MerchantBranchUpdate.code, Name = solranex_MerchantBranchUpdate.name,
+        IsDeleted = coalesce(solranex_MerchantBranchUpdate.isdeleted, false), Address = solranex_MerchantBranchUpdate.address,
+        UpdateDate = coalesce(solranex_MerchantBranchUpdate.updatedate, now()), CanRefund = solranex_MerchantBranchUpdate.canrefund,
+        DeletionDate = solranex_MerchantBranchUpdate.deletiondate, StateCityId = solranex_MerchantBranchUpdate.statecityid
+    WHERE mb.Id = solranex_MerchantBranchUpdate.id
+    RETURNING mb.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantBranchSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, merchantrefid bigint DEFAULT NULL, bankid bigint DEFAULT NULL,
+    name varchar DEFAULT NULL, code varchar DEFAULT NULL, aggregatorid bigint DEFAULT NULL, isdeleted boolean DEFAULT NULL)
+RETURNS TABLE (Id bigint, Code varchar, Name varchar, Address varchar, InsertionDate timestamp, UpdateDate timestamp,
+    MerchantRefId bigint, IsDeleted boolean, CanRefund boolean, DeletionDate timestamp, StateCityId bigint, MerchantName varchar,
+    TotalCount int) AS $$
+    SELECT mb.Id, mb.Code, mb.Name, mb.Address, mb.InsertionDate, mb.UpdateDate, mb.MerchantRefId, mb.IsDeleted, mb.CanRefund,
+           mb.DeletionDate, mb.StateCityId, m.MerchantName, (count(*) OVER ())::int
+    FROM MerchantBranch mb JOIN Merchant m ON m.MerchantRefId = mb.MerchantRefId
+    WHERE (coalesce(solranex_MerchantBranchSearch.merchantrefid, 0) = 0 OR mb.MerchantRefId = solranex_MerchantBranchSearch.merchantrefid)
+      AND (coalesce(solranex_MerchantBranchSearch.bankid, 0) = 0 OR m.BankId = solranex_MerchantBranchSearch.bankid)
+      AND (coalesce(solranex_MerchantBranchSearch.aggregatorid, 0) = 0 OR m.AggregatorId = solranex_MerchantBranchSearch.aggregatorid)
+      AND (nullif(solranex_MerchantBranchSearch.name, '') IS NULL OR mb.Name ILIKE '%' || solranex_MerchantBranchSearch.name || '%')
+      AND (nullif(solranex_MerchantBranchSearch.code, '') IS NULL OR mb.Code ILIKE '%' || solranex_MerchantBranchSearch.code || '%')
+      AND (solranex_MerchantBranchSearch.isdeleted IS NULL OR mb.IsDeleted = solranex_MerchantBranchSearch.isdeleted)
+    ORDER BY
+        CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE
+            CASE lower(sortcol) WHEN 'code' THEN mb.Code WHEN 'name' THEN mb.Name WHEN 'merchantname' THEN m.MerchantName END END ASC,
+        CASE WHEN lower(sortdir) = 'desc' THEN
+            CASE lower(sortcol) WHEN 'code' THEN mb.Code WHEN 'name' THEN mb.Name WHEN 'merchantname' THEN m.MerchantName END END DESC,
+        CASE WHEN lower(sortdir) = 'desc' THEN -mb.Id ELSE mb.Id END
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionLimitSelect(id bigint DEFAULT NULL)
+RETURNS SETOF TransactionLimit AS $$
+    SELECT * FROM TransactionLimit l WHERE l.Id = solranex_TransactionLimitSelect.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionLimitInsert(mintxnamount numeric DEFAULT 0, maxtxnlimit numeric DEFAULT 0,
+    maxtxncountday int DEFAULT 0, txnoperationhourfrom time DEFAULT NULL, txnoperationhourto time DEFAULT NULL,
+    dailylimitamount numeric DEFAULT 0, monthlylimitamount numeric DEFAULT 0, maxlimitforaggregator numeric DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO TransactionLimit (MinTxnAmount, MaxTxnLimit, MaxTxnCountDay, TxnOperationHourFrom, TxnOperationHourTo,
+        DailyLimitAmount, MonthlyLimitAmount, MaxLimitForAggregator)
+    VALUES (coalesce(mintxnamount, 0), coalesce(maxtxnlimit, 0), coalesce(maxtxncountday, 0), txnoperationhourfrom,
+        txnoperationhourto, coalesce(dailylimitamount, 0), coalesce(monthlylimitamount, 0), maxlimitforaggregator)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionLimitUpdate(id bigint DEFAULT NULL, mintxnamount numeric DEFAULT 0,
+    maxtxnlimit numeric DEFAULT 0, maxtxncountday int DEFAULT 0, txnoperationhourfrom time DEFAULT NULL,
+    txnoperationhourto time DEFAULT NULL, dailylimitamount numeric DEFAULT 0, monthlylimitamount numeric DEFAULT 0,
+    maxlimitforaggregator numeric DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    UPDATE TransactionLimit l
+    SET MinTxnAmount = coalesce(solranex_TransactionLimitUpdate.mintxnamount, 0),
+        MaxTxnLimit = coalesce(solranex_TransactionLimitUpdate.maxtxnlimit, 0),
+        MaxTxnCountDay = coalesce(solranex_TransactionLimitUpdate.maxtxncountday, 0),
+        TxnOperationHourFrom = solranex_TransactionLimitUpdate.txnoperationhourfrom,
+        TxnOperationHourTo = solranex_TransactionLimitUpdate.txnoperationhourto,
+        DailyLimitAmount = coalesce(solranex_TransactionLimitUpdate.dailylimitamount, 0),
+        MonthlyLimitAmount = coalesce(solranex_TransactionLimitUpdate.monthlylimitamount, 0),
+        MaxLimitForAggregator = solranex_TransactionLimitUpdate.maxlimitforaggregator
+    WHERE l.Id = solranex_TransactionLimitUpdate.id
+    RETURNING l.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantSettlementSelect(id bigint DEFAULT NULL)
+RETURNS SETOF MerchantSettlement AS $$
+    SELECT * FROM MerchantSettlement s WHERE s.Id = solranex_MerchantSettlementSelect.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantSettlementInsert(merchantrefid bigint DEFAULT NULL, settcurrency varchar DEFAULT NULL,
+    settcountry varchar DEFAULT NULL, settbankaccnumber varchar DEFAULT NULL, settduration int DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO MerchantSettlement (MerchantRefId, SettCurrency, SettCountry, SettBankAccNumber, SettDuration)
+    VALUES (merchantrefid, settcurrency, settcountry, settbankaccnumber, settduration)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantSettlementUpdate(id bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL,
+    settcurrency varchar DEFAULT NULL, settcountry varchar DEFAULT NULL, settbankaccnumber varchar DEFAULT NULL,
+    settduration int DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    UPDATE MerchantSettlement s
+    SET MerchantRefId = coalesce(solranex_MerchantSettlementUpdate.merchantrefid, s.MerchantRefId),
+        SettCurrency = solranex_MerchantSettlementUpdate.settcurrency, SettCountry = solranex_MerchantSettlementUpdate.settcountry,
+        SettBankAccNumber = solranex_MerchantSettlementUpdate.settbankaccnumber,
+        SettDuration = solranex_MerchantSettlementUpdate.settduration
+    WHERE s.Id = solranex_MerchantSettlementUpdate.id
+    RETURNING s.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION SOLRANEX_MerchantMDRByMerchantSettlementId(id int DEFAULT NULL, terminaltypeid int DEFAULT NULL)
+RETURNS SETOF MerchantMDR AS $$
+    SELECT * FROM MerchantMDR d WHERE d.MerchantSettlement_Id = SOLRANEX_MerchantMDRByMerchantSettlementId.id
+      AND (SOLRANEX_MerchantMDRByMerchantSettlementId.terminaltypeid IS NULL OR d.TerminalTypeId = SOLRANEX_MerchantMDRByMerchantSettlementId.terminaltypeid)
+    ORDER BY d.TerminalTypeId, d.MDRType
+$$ LANGUAGE sql;
+
+-- The MDR of the sub-merchants of an aggregator (by the aggregator's MerchantRefId).
+CREATE OR REPLACE FUNCTION SOLRANEX_MerchantMDRByAggregatorId(id int DEFAULT NULL)
+RETURNS SETOF MerchantMDR AS $$
+    SELECT d.* FROM MerchantMDR d JOIN Merchant m ON m.SettlementId = d.MerchantSettlement_Id
+    WHERE m.AggregatorId = SOLRANEX_MerchantMDRByAggregatorId.id AND NOT m.IsDeleted
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantMDRInsert(mdrtype int DEFAULT NULL, mdrvalue numeric DEFAULT 0,
+    maxmdrlimits numeric DEFAULT 0, minmdrlimits numeric DEFAULT 0, merchantsettlement_id int DEFAULT NULL,
+    mdrflat numeric DEFAULT 0, terminaltypeid int DEFAULT 0)
+RETURNS int AS $$
+    INSERT INTO MerchantMDR (MDRType, MDRValue, MaxMDRLimits, MinMDRLimits, MerchantSettlement_Id, MDRFlat, TerminalTypeId)
+    VALUES (mdrtype, coalesce(mdrvalue, 0), coalesce(maxmdrlimits, 0), coalesce(minmdrlimits, 0), merchantsettlement_id,
+            coalesce(mdrflat, 0), coalesce(terminaltypeid, 0))
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantMDRUpdate(id int DEFAULT NULL, mdrtype int DEFAULT NULL, mdrvalue numeric DEFAULT 0,
+    maxmdrlimits numeric DEFAULT 0, minmdrlimits numeric DEFAULT 0, merchantsettlement_id int DEFAULT NULL,
+    mdrflat numeric DEFAULT 0, terminaltypeid int DEFAULT 0)
+RETURNS SETOF int AS $$
+    UPDATE MerchantMDR d
+    SET MDRType = solranex_MerchantMDRUpdate.mdrtype, MDRValue = coalesce(solranex_MerchantMDRUpdate.mdrvalue, 0),
+        MaxMDRLimits = coalesce(solranex_MerchantMDRUpdate.maxmdrlimits, 0), MinMDRLimits = coalesce(solranex_MerchantMDRUpdate.minmdrlimits, 0),
+        MerchantSettlement_Id = solranex_MerchantMDRUpdate.merchantsettlement_id, MDRFlat = coalesce(solranex_MerchantMDRUpdate.mdrflat, 0),
+        TerminalTypeId = coalesce(solranex_MerchantMDRUpdate.terminaltypeid, 0)
+    WHERE d.Id = solranex_MerchantMDRUpdate.id
+    RETURNING d.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantDataSelectByMerchantRefId(merchantrefid bigint DEFAULT NULL)
+RETURNS SETOF MerchantData AS $$
+    SELECT * FROM MerchantData d WHERE d.MerchantRefId = solranex_MerchantDataSelectByMerchantRefId.merchantrefid
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantDataInsert(merchantrefid bigint DEFAULT NULL, islocked boolean DEFAULT false)
+RETURNS bigint AS $$
+    INSERT INTO MerchantData (MerchantRefId, IsLocked) VALUES (merchantrefid, coalesce(islocked, false))
+    ON CONFLICT (MerchantRefId) DO UPDATE SET IsLocked = excluded.IsLocked
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantDataUpdate(id bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL,
+    islocked boolean DEFAULT false)
+RETURNS SETOF bigint AS $$
+    UPDATE MerchantData d SET IsLocked = coalesce(solranex_MerchantDataUpdate.islocked, false)
+    WHERE d.Id = solranex_MerchantDataUpdate.id RETURNING d.Id
+$$ LANGUAGE sql;
+
+-- A category code by id (all of them when id is NULL or 0).
+CREATE OR REPLACE FUNCTION solranex_MerchantCategoryCodeSelect(id int DEFAULT NULL)
+RETURNS SETOF MerchantCategoryCode AS $$
+    SELECT * FROM MerchantCategoryCode c
+    WHERE coalesce(solranex_MerchantCategoryCodeSelect.id, 0) = 0 OR c.Id = solranex_MerchantCategoryCodeSelect.id
+    ORDER BY c.CatName
+$$ LANGUAGE sql;
+
+-- The rules (MerchantMDRExpTemplate, one a channel) and exceptional MDRs (MerchantMDRExceptionalVM, with the channel of
+-- their rule) of a bank MDR template, as a merchant uses them.
+CREATE OR REPLACE FUNCTION Solranex_BankMDRTemplateSelectByBankMDRTemplateId(bankmdrtemplateid bigint DEFAULT NULL)
+RETURNS SETOF MDRTemplate AS $$
+    SELECT * FROM MDRTemplate t WHERE t.BankMDRTemplateId = Solranex_BankMDRTemplateSelectByBankMDRTemplateId.bankmdrtemplateid
+    ORDER BY t.ChanelId
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION Solranex_MerchantMDRExceptionalSelectByBankMDRTemplateId(bankmdrtemplateid bigint DEFAULT NULL)
+RETURNS TABLE (Id bigint, MDRTemplateId bigint, BinFrom int, BinTo int, DateFrom timestamp, DateTo timestamp,
+    AmountFrom numeric, AmountTo numeric, MerchantId text, MerchantCatCodeId text, MDRValue numeric, MaxMDRLimits numeric,
+    MinMDRLimits numeric, IsDeleted boolean, CreateDate timestamp, MDRFlat numeric, TahweelScheme varchar,
+    InstallmentMonths int, ChanelId int) AS $$
+    SELECT e.Id, e.MDRTemplateId, e.BinFrom, e.BinTo, e.DateFrom, e.DateTo, e.AmountFrom, e.AmountTo, e.MerchantId,
+           e.MerchantCatCodeId, e.MDRValue, e.MaxMDRLimits, e.MinMDRLimits, e.IsDeleted, e.CreateDate, e.MDRFlat,
+           e.TahweelScheme, e.InstallmentMonths, t.ChanelId
+    FROM BankMDRExceptional e JOIN MDRTemplate t ON t.Id = e.MDRTemplateId
+    WHERE t.BankMDRTemplateId = Solranex_MerchantMDRExceptionalSelectByBankMDRTemplateId.bankmdrtemplateid AND NOT e.IsDeleted
+    ORDER BY t.ChanelId, e.Id
+$$ LANGUAGE sql;
+
+-- Merchants' balances (ShadowBalanceDBHelper, AMSTransactionsDBHelper): the shadow balance and the movements (AMS)
+-- behind it. solranex_UpdateShadowBalance: trxnaction 1 books the amount (BookedBalance; a debit is refused, no row,
+-- when the balance and limit can't cover it), 2 commits it (CurrentBalance gets the net amount), 3 releases it;
+-- methodid 1 credits, 2 debits.
+CREATE OR REPLACE FUNCTION solranex_GetShadowBalance(merchantrefid int DEFAULT NULL)
+RETURNS SETOF ShadowBalance AS $$
+    SELECT * FROM ShadowBalance s WHERE s.MerchantRefId = solranex_GetShadowBalance.merchantrefid
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_UpdateShadowBalance(merchantrefid bigint DEFAULT NULL, trxnamount numeric DEFAULT 0,
+    trxnaction int DEFAULT NULL, methodid int DEFAULT 1, trxnnetamount numeric DEFAULT NULL,
+    checkbalancewithwithdrawal boolean DEFAULT false, excludebalancelimit boolean DEFAULT false)
+RETURNS SETOF ShadowBalance AS $$
+DECLARE
+    sgn numeric := CASE WHEN solranex_UpdateShadowBalance.methodid = 2 THEN -1 ELSE 1 END;
+    bal ShadowBalance;
+BEGIN
+    INSERT INTO ShadowBalance (MerchantRefId) VALUES (solranex_UpdateShadowBalance.merchantrefid) ON CONFLICT DO NOTHING;
+    SELECT * INTO bal FROM ShadowBalance s WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid FOR UPDATE;
+    IF solranex_UpdateShadowBalance.trxnaction = 1 THEN
+        IF sgn < 0 AND bal.CurrentBalance + least(bal.BookedBalance, 0) - solranex_UpdateShadowBalance.trxnamount
+                < -(bal.BalanceLimit * (NOT coalesce(solranex_UpdateShadowBalance.excludebalancelimit, false))::int) THEN
+            RETURN;
+        END IF;
+        UPDATE ShadowBalance s SET BookedBalance = s.BookedBalance + sgn * solranex_UpdateShadowBalance.trxnamount WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid;
+    ELSIF solranex_UpdateShadowBalance.trxnaction = 2 THEN
+        UPDATE ShadowBalance s SET BookedBalance = s.BookedBalance - sgn * solranex_UpdateShadowBalance.trxnamount,
+            CurrentBalance = s.CurrentBalance + sgn * coalesce(solranex_UpdateShadowBalance.trxnnetamount, solranex_UpdateShadowBalance.trxnamount) WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid;
+    ELSIF solranex_UpdateShadowBalance.trxnaction = 3 THEN
+        UPDATE ShadowBalance s SET BookedBalance = s.BookedBalance - sgn * solranex_UpdateShadowBalance.trxnamount WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid;
+    END IF;
+    RETURN QUERY SELECT * FROM ShadowBalance s WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid;
+END
+$$ LANGUAGE plpgsql;
+
+CREATE OR REPLACE FUNCTION solranex_AMSTransactionInsert(txnid bigint DEFAULT 0, transactiontypeid int DEFAULT 0,
+    amount numeric DEFAULT 0, crdrtype numeric DEFAULT 1, mdrcalcvalue numeric DEFAULT 0, convfees numeric DEFAULT 0,
+    tips numeric DEFAULT 0, acqfees numeric DEFAULT 0, netamount numeric DEFAULT 0, consumeramount numeric DEFAULT 0,
+    merchantrefid int DEFAULT NULL, issettled boolean DEFAULT false, iswithdrawal boolean DEFAULT false,
+    issuspect boolean DEFAULT false, externalreferenceid varchar DEFAULT NULL, createdatetime timestamp DEFAULT NULL,
+    updatedatetime timestamp DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO AMSTransactions (TxnId, TransactionTypeId, Amount, CRDRType, MDRCalcValue, ConvFees, Tips, AcqFees, NetAmount,
+        ConsumerAmount, MerchantRefID, IsSettled, IsWithdrawal, IsSuspect, ExternalReferenceId, CreateDateTime, UpdateDateTime)
+    VALUES (coalesce(txnid, 0), coalesce(transactiontypeid, 0), coalesce(amount, 0), coalesce(crdrtype, 1),
+        coalesce(mdrcalcvalue, 0), coalesce(convfees, 0), coalesce(tips, 0), coalesce(acqfees, 0), coalesce(netamount, 0),
+        coalesce(consumeramount, 0), merchantrefid, coalesce(issettled, false), coalesce(iswithdrawal, false),
+        coalesce(issuspect, false), externalreferenceid, coalesce(createdatetime, now()), coalesce(updatedatetime, now()))
+    RETURNING Id
+$$ LANGUAGE sql;
+
+-- The merchants (one when merchantrefid is given) with their shadow balance and the sum of their AMS movements.
+CREATE OR REPLACE FUNCTION solranex_GetMerchantBalance(merchantrefid bigint DEFAULT NULL)
+RETURNS TABLE (MerchantRefId bigint, MerchantId varchar, MerchantName varchar, shadowBalance numeric, amsBalance numeric,
+    TotalCount int) AS $$
+    SELECT m.MerchantRefId::bigint, m.MerchantId::varchar, m.MerchantName, coalesce(s.CurrentBalance, 0),
+           coalesce((SELECT sum(a.NetAmount) FROM AMSTransactions a WHERE a.MerchantRefID = m.MerchantRefId), 0),
+           (count(*) OVER ())::int
+    FROM Merchant m LEFT JOIN ShadowBalance s ON s.MerchantRefId = m.MerchantRefId
+    WHERE NOT m.IsDeleted
+      AND (coalesce(solranex_GetMerchantBalance.merchantrefid, 0) = 0 OR m.MerchantRefId = solranex_GetMerchantBalance.merchantrefid)
+    ORDER BY m.MerchantName, m.MerchantRefId
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_GetMerchantNegativeBalance(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, bankid bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL)
+RETURNS TABLE (MerchantRefId bigint, MerchantId varchar, MerchantName varchar, shadowBalance numeric, amsBalance numeric,
+    TotalCount int) AS $$
+    SELECT b.MerchantRefId, b.MerchantId, b.MerchantName, b.shadowBalance, b.amsBalance, (count(*) OVER ())::int
+    FROM solranex_GetMerchantBalance(solranex_GetMerchantNegativeBalance.merchantrefid) b
+    JOIN Merchant m ON m.MerchantRefId = b.MerchantRefId
+    WHERE b.shadowBalance < 0
+      AND (coalesce(solranex_GetMerchantNegativeBalance.bankid, 0) = 0 OR m.BankId = solranex_GetMerchantNegativeBalance.bankid)
+    ORDER BY b.shadowBalance, b.MerchantRefId
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+-- A merchant's batches on its terminals (TerminalMerchantBatchDBHelper search and fetch by id).
+CREATE OR REPLACE FUNCTION solranex_TerminalMerchantBatchSelectById(id bigint DEFAULT NULL)
+RETURNS SETOF TerminalMerchantBatch AS $$
+    SELECT * FROM TerminalMerchantBatch b WHERE b.Id = solranex_TerminalMerchantBatchSelectById.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TerminalMerchantBatchSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, bankid bigint DEFAULT NULL, merchantrefid int DEFAULT NULL,
+    nodeid int DEFAULT NULL, batchid numeric DEFAULT NULL)
+RETURNS TABLE (Id bigint, MerchantId varchar, TerminalId varchar, BatchId int, Status int, OpenDate timestamp,
+    CloseDate timestamp, TotalCount int) AS $$
+    SELECT b.Id, m.MerchantId::varchar, t.TerminalId::varchar, b.BatchId::int, b.Status, b.OpenDate, b.CloseDate,
+           (count(*) OVER ())::int
+    FROM TerminalMerchantBatch b
+    JOIN Merchant m ON m.MerchantRefId = b.MerchantRefId
+    JOIN Terminal t ON t.NodeId = b.NodeId
+    WHERE b.MerchantRefId = solranex_TerminalMerchantBatchSearch.merchantrefid
+      AND (coalesce(solranex_TerminalMerchantBatchSearch.bankid, 0) = 0 OR m.BankId = solranex_TerminalMerchantBatchSearch.bankid)
+      AND (coalesce(solranex_TerminalMerchantBatchSearch.nodeid, 0) = 0 OR b.NodeId = solranex_TerminalMerchantBatchSearch.nodeid)
+      AND (coalesce(solranex_TerminalMerchantBatchSearch.batchid, 0) = 0 OR b.BatchId = solranex_TerminalMerchantBatchSearch.batchid)
+    ORDER BY CASE WHEN lower(sortdir) = 'asc' THEN b.Id ELSE -b.Id END
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+-- mVisa accounts (mVisaAccountDBHelper): the last account of a bank's merchant range (0), the last aggregator range of
+-- a bank, the last account of a range, a merchant's account.
+CREATE OR REPLACE FUNCTION solranex_mVisaAccountSelect(id bigint DEFAULT NULL)
+RETURNS SETOF mVisaAccount AS $$
+    SELECT * FROM mVisaAccount a WHERE a.Id = solranex_mVisaAccountSelect.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_LastmVisaAccountByBank(bankid bigint DEFAULT NULL)
+RETURNS SETOF mVisaAccount AS $$
+    SELECT * FROM mVisaAccount a WHERE a.BankId = solranex_LastmVisaAccountByBank.bankid AND a.mVisaRange = 0
+    ORDER BY a.mVisaSequence DESC LIMIT 1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_LastmVisaAccountAggregatorByBank(bankid bigint DEFAULT NULL)
+RETURNS SETOF mVisaAccount AS $$
+    SELECT * FROM mVisaAccount a WHERE a.BankId = solranex_LastmVisaAccountAggregatorByBank.bankid AND a.mVisaRange > 0
+    ORDER BY a.mVisaRange DESC, a.mVisaSequence DESC LIMIT 1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_LastmVisaAccountAggregatorByBankAndmVisaRange(bankid bigint DEFAULT NULL,
+    mvisarange int DEFAULT NULL)
+RETURNS SETOF mVisaAccount AS $$
+    SELECT * FROM mVisaAccount a WHERE a.BankId = solranex_LastmVisaAccountAggregatorByBankAndmVisaRange.bankid
+      AND a.mVisaRange = solranex_LastmVisaAccountAggregatorByBankAndmVisaRange.mvisarange
+    ORDER BY a.mVisaSequence DESC LIMIT 1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_mVisaAccountByMerchantRefId(merchantrefid int DEFAULT NULL)
+RETURNS SETOF mVisaAccount AS $$
+    SELECT a.* FROM mVisaAccount a JOIN Merchant m ON m.mVisaAccountId = a.Id
+    WHERE m.MerchantRefId = solranex_mVisaAccountByMerchantRefId.merchantrefid
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_mVisaAccountInsert(accountid varchar DEFAULT NULL, merchantaccountid varchar DEFAULT NULL,
+    ismerchant boolean DEFAULT true, mvisarange int DEFAULT 0, mvisasequence int DEFAULT 0, bankid bigint DEFAULT NULL,
+    merchantrefid int DEFAULT NULL, terminalnodeid int DEFAULT NULL, istemp boolean DEFAULT false)
+RETURNS bigint AS $$
+    INSERT INTO mVisaAccount (AccountId, MerchantAccountId, IsMerchant, mVisaRange, mVisaSequence, BankId, MerchantRefId,
+        TerminalNodeId, IsTemp)
+    VALUES (accountid, merchantaccountid, coalesce(ismerchant, true), coalesce(mvisarange, 0), coalesce(mvisasequence, 0), bankid,
+        merchantrefid, terminalnodeid, coalesce(istemp, false))
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_mVisaAccountUpdate(id bigint DEFAULT NULL, accountid varchar DEFAULT NULL,
+    merchantaccountid varchar DEFAULT NULL, ismerchant boolean DEFAULT true, mvisarange int DEFAULT 0, mvisasequence int DEFAULT 0,
+    bankid bigint DEFAULT NULL, merchantrefid int DEFAULT NULL, terminalnodeid int DEFAULT NULL, istemp boolean DEFAULT false)
+RETURNS SETOF bigint AS $$
+    UPDATE mVisaAccount a
+    SET AccountId = solranex_mVisaAccountUpdate.accountid, MerchantAccountId = solranex_mVisaAccountUpdate.merchantaccountid,
+        IsMerchant = coalesce(solranex_mVisaAccountUpdate.ismerchant, true), mVisaRange = coalesce(solranex_mVisaAccountUpdate.mvisarange, 0),
+        mVisaSequence = coalesce(solranex_mVisaAccountUpdate.mvisasequence, 0), BankId = solranex_mVisaAccountUpdate.bankid,
+        MerchantRefId = solranex_mVisaAccountUpdate.merchantrefid, TerminalNodeId = solranex_mVisaAccountUpdate.terminalnodeid,
+        IsTemp = coalesce(solranex_mVisaAccountUpdate.istemp, false)
+    WHERE a.Id = solranex_mVisaAccountUpdate.id
+    RETURNING a.Id
+$$ LANGUAGE sql;

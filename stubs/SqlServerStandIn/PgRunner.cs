@@ -125,6 +125,7 @@ public sealed class PgRunner
         "uuid" => Kind.Guid,
         "bytea" => Kind.Bytes,
         "date" or "timestamp without time zone" or "timestamp with time zone" => Kind.DateTime,
+        "time without time zone" => Kind.Time,
         _ when pgType.StartsWith("numeric") => Kind.Decimal,
         _ when pgType.StartsWith("timestamp") => Kind.DateTime,
         _ => Kind.String,

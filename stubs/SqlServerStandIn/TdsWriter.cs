@@ -4,7 +4,7 @@ using System.Text;
 
 namespace SqlServerStandIn;
 
-public enum Kind { Int8, Int16, Int32, Int64, Bool, Decimal, Double, Single, DateTime, Guid, Bytes, String }
+public enum Kind { Int8, Int16, Int32, Int64, Bool, Decimal, Double, Single, DateTime, Guid, Bytes, String, Time }
 
 public sealed class Column
 {
@@ -125,6 +125,7 @@ public sealed class TdsWriter
             case Kind.Double: Byte(0x6D); Byte(8); break;
             case Kind.Single: Byte(0x6D); Byte(4); break;
             case Kind.DateTime: Byte(0x6F); Byte(8); break;
+            case Kind.Time: Byte(0x29); Byte(7); break;
             case Kind.Guid: Byte(0x24); Byte(16); break;
             case Kind.Bytes: Byte(0xA5); UInt16(c.Max ? (ushort)0xFFFF : (ushort)8000); break;
             default: Byte(0xE7); UInt16(c.Max ? (ushort)0xFFFF : (ushort)8000); Bytes(Collation); break;
@@ -170,6 +171,7 @@ public sealed class TdsWriter
                 Byte(8); Int32(days); Bytes(BitConverter.GetBytes(ticks));
                 break;
             }
+            case Kind.Time: Byte(5); Bytes(BitConverter.GetBytes(value is TimeOnly time ? time.Ticks : ((TimeSpan)value).Ticks)[..5]); break;
             case Kind.Bytes: Long(c, (byte[])value); break;
             default: Long(c, Encoding.Unicode.GetBytes(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture))); break;
         }

@@ -71,10 +71,32 @@ namespace SOLRANEX.MerchantManagement
 
         protected override void ValidateRequest(T requestParameter)
         {
-            if (requestParameter.Merchant == null)
+            var merchant = requestParameter.Merchant;
+            if (merchant == null)
             {
                 throw new SOLRANEXBusinessException(BusinessExceptionConstants.InvalidRequest);
             }
+            if (PipelineAction == PipelineActions.Delete || merchant.IsDeleted)
+            {
+                return;
+            }
+            if (!merchant.BankId.HasValue || merchant.BankId <= 0)
+            {
+                throw new SOLRANEXBusinessException(string.Format(MwServerConstants.RequiredField, "Bank"));
+            }
+            if (merchant.MerchantId <= 0)
+            {
+                throw new SOLRANEXBusinessException(string.Format(MwServerConstants.RequiredField, "Merchant ID"));
+            }
+            if (string.IsNullOrWhiteSpace(merchant.MerchantName))
+            {
+                throw new SOLRANEXBusinessException(string.Format(MwServerConstants.RequiredField, "Merchant name"));
+            }
+            if (!merchant.CategoryCodeId.HasValue)
+            {
+                throw new SOLRANEXBusinessException(string.Format(MwServerConstants.RequiredField, "Category code"));
+            }
+            ValidateMerchantId.Validate(merchant.MerchantRefId, merchant.MerchantId, merchant.BankId.Value, merchant.AcquirerId, merchant.MerchantName);
         }
 
         protected override void Execute(T requestParameter, R responseParameter)
@@ -110,12 +132,30 @@ namespace SOLRANEX.MerchantManagement
                 merchant.CYDARELAccountId = CYDARELAccountDataDBHelper.SaveCYDARELAccountData(requestParameter.CYDARELAccountData);
             }
 
+            if (merchant.CreationDate == default(DateTime))
+            {
+                merchant.CreationDate = DateTime.Now;
+            }
+            merchant.LastUpdateDate = merchant.MerchantRefId > 0 ? DateTime.Now : merchant.LastUpdateDate;
+
+            if (requestParameter.MerchantSettlementData != null)
+            {
+                requestParameter.MerchantSettlementData.MerchantRefId = merchant.MerchantRefId > 0 ? merchant.MerchantRefId : (long?)null;
+                merchant.SettlementId = (int)MerchantSettlementDBHelper.SaveMerchantSettlement(requestParameter.MerchantSettlementData);
+            }
+
             var merchantRefId = MerchantDBHelper.SaveMerchant(merchant);
             if (merchantRefId <= 0)
             {
                 throw new SOLRANEXBusinessException("Merchant not saved");
             }
             merchant.MerchantRefId = (int)merchantRefId;
+            if (requestParameter.MerchantSettlementData != null && !requestParameter.MerchantSettlementData.MerchantRefId.HasValue)
+            {
+                requestParameter.MerchantSettlementData.Id = merchant.SettlementId.GetValueOrDefault();
+                requestParameter.MerchantSettlementData.MerchantRefId = merchant.MerchantRefId;
+                MerchantSettlementDBHelper.SaveMerchantSettlement(requestParameter.MerchantSettlementData);
+            }
 
             foreach (var account in requestParameter.MerchantMPGSAccount ?? new List<MPGSAccountVM>())
             {
@@ -132,13 +172,15 @@ namespace SOLRANEX.MerchantManagement
                 account.MerchantRefId = merchant.MerchantRefId;
                 CyberSourceAccountDBHelper.SaveCyberSourceAccount(account);
             }
-            foreach (var mdr in requestParameter.MerchantMDRListData ?? new List<MerchantMDR>())
+            foreach (var mdr in (requestParameter.MerchantMDRListData ?? new List<MerchantMDR>()).Where(m => m.Id > 0 || merchant.SettlementId.HasValue))
             {
+                mdr.MerchantSettlement_Id = mdr.MerchantSettlement_Id > 0 ? mdr.MerchantSettlement_Id : merchant.SettlementId.GetValueOrDefault();
                 MerchantMDRDBHelper.SaveMerchantSettlementData(mdr);
             }
             foreach (var document in requestParameter.MerchantDocuments ?? new List<MerchantDocuments>())
             {
                 document.MerchantRefID = merchant.MerchantRefId;
+                document.CreationDate = document.CreationDate == default(DateTime) ? DateTime.Now : document.CreationDate;
                 MerchantDocumentsDBHelper.SaveMerchantDocuments(document);
             }
 

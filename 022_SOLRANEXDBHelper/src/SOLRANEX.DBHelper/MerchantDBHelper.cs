@@ -1,5 +1,6 @@
 using Common.Constants;
 using Common.DbPropertyLayer;
+using Common.Message.MerchantMessages;
 using Dapper;
 using SOLRANEX.Data;
 using System;
@@ -82,6 +83,43 @@ namespace SOLRANEX.DBHelper
             parameters.Add(ActivityIsCount, activityIsCount);
             parameters.Add(ActivityTransactionThreshold, activityTransactionThreshold);
             return Convert.ToInt32(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_MerchantActiveCount.ToString(), parameters));
+        }
+        /// <summary>A page of the merchants the search names (TotalCount: all of them).</summary>
+        public static List<SearchMerchantGrid> SearchMerchants(SearchMerchantReq request)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("@DisplayLength", request.DisplayLength);
+            parameters.Add("@DisplayStart", request.DisplayStart);
+            parameters.Add("@SortCol", request.SortCol);
+            parameters.Add("@SortDir", request.SortDir);
+            parameters.Add(BankId, request.BankId);
+            parameters.Add(MerchantRefId, request.MerchantRefId);
+            parameters.Add(MerchantId, request.MerchantId);
+            parameters.Add("@Name", request.Name);
+            parameters.Add("@AcquirerId", request.AcquirerId);
+            parameters.Add("@CategoryCodeId", request.CategoryCodeId);
+            parameters.Add("@IsActive", request.IsActive);
+            parameters.Add("@IsDeleted", request.IsDeleted);
+            parameters.Add("@MerchantParentId", request.MerchantParentId);
+            parameters.Add("@AggregatorId", request.AggregatorId);
+            parameters.Add("@BulkMerchantMasterId", request.BulkMerchantMasterId);
+            parameters.Add("@NationalId", request.NationalId);
+            parameters.Add("@IsDocumentsReceived", request.IsDocumentsReceived);
+            parameters.Add("@TerminalNodeId", request.TerminalNodeId);
+            parameters.Add("@CreationDateFrom", request.CreationDateFrom);
+            parameters.Add("@CreationDateTo", request.CreationDateTo);
+            parameters.Add("@UpdatedDateFrom", request.UpdatedDateFrom);
+            parameters.Add("@UpdatedDateTo", request.UpdatedDateTo);
+            return DataAccessDapper.SelectList<SearchMerchantGrid>(true, Procedures.solranex_MerchantSearch, parameters);
+        }
+
+        /// <summary>The first merchant id of the range that no merchant has (deleted ones count), or 0 when the range is full.</summary>
+        public static decimal GetNewMerchantId(decimal rangeFrom, decimal rangeTo)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("@RangeFrom", rangeFrom);
+            parameters.Add("@RangeTo", rangeTo);
+            return Convert.ToDecimal(DataAccessDapper.ExecuteScalar(true, Procedures.solranex_MerchantSelectNewMerchantId, parameters) ?? 0m);
         }
     }
 }

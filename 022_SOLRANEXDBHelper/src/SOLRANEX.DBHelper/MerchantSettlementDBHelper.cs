@@ -1,3 +1,4 @@
+using System;
 using Dapper;
 using SOLRANEX.Data;
 using Common.DbPropertyLayer;
@@ -16,6 +17,13 @@ namespace SOLRANEX.DBHelper
             var parameters = new DynamicParameters();
             parameters.Add(Id, id);
             return DataAccessDapper.SelectSingleObject<MerchantSettlement>(true, Procedures.solranex_MerchantSettlementSelect.ToString(), parameters);
+        }
+        /// <summary>Inserts a merchant's settlement account (Id 0) or updates it; returns its id.</summary>
+        public static long SaveMerchantSettlement(MerchantSettlement entity)
+        {
+            var parameters = new DynamicParameters(entity);
+            return Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, entity.Id > 0
+                ? Procedures.solranex_MerchantSettlementUpdate : Procedures.solranex_MerchantSettlementInsert, parameters));
         }
     }
 }

@@ -3,6 +3,8 @@ using Common.DbPropertyLayer;
 using Dapper;
 using SOLRANEX.Data;
 using System;
+using System.Collections.Generic;
+using Common.Message.MerchantMessages;
 
 namespace SOLRANEX.DBHelper
 {
@@ -53,6 +55,28 @@ namespace SOLRANEX.DBHelper
                 isSuccess = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_TerminalMerchantBatchSave, param));
             }
             return isSuccess;
+        }
+        /// <summary>A batch by its id, or null.</summary>
+        public static TerminalMerchantBatch GetTerminalMerchantBatch(long id)
+        {
+            DynamicParameters param = new DynamicParameters();
+            param.Add("@Id", id);
+            return DataAccessDapper.SelectSingleObject<TerminalMerchantBatch>(true, Procedures.solranex_TerminalMerchantBatchSelectById, param);
+        }
+
+        /// <summary>A page of the merchant's batches (on one terminal, of one number, of one bank when given).</summary>
+        public static List<SearchMerchantBatch> SearchTerminalMerchantBatches(SearchMerchantBatchsReq request)
+        {
+            DynamicParameters param = new DynamicParameters();
+            param.Add("@DisplayLength", request.DisplayLength);
+            param.Add("@DisplayStart", request.DisplayStart);
+            param.Add("@SortCol", request.SortCol);
+            param.Add("@SortDir", request.SortDir);
+            param.Add("@BankId", request.BankId);
+            param.Add(MerchantRefId, request.MerchantRefId);
+            param.Add(NodeId, request.NodeId);
+            param.Add(BatchId, request.BatchId);
+            return DataAccessDapper.SelectList<SearchMerchantBatch>(true, Procedures.solranex_TerminalMerchantBatchSearch, param);
         }
     }
 }

@@ -43,6 +43,8 @@ namespace Common.Constants
         public const string MaxNumberOfExportRecords = "MaxNumberOfExportRecords";
         public const string MaxRecordsInCommunicationLogFile = "MaxRecordsInCommunicationLogFile";
         public const string MerchantAppName = "MerchantAppName";
+        public const string MerchantIdsRangeFrom = "MerchantIdsRangeFrom";
+        public const string MerchantIdsRangeTo = "MerchantIdsRangeTo";
         public const string MerchantTerminalGroups = "MerchantTerminalGroups";
         public const string NotAllowedForPts = "NotAllowedForPts";
         public const string NPSField127 = "NPSField127";

@@ -8,6 +8,7 @@ namespace Common.Constants
     {
         public const string _3DSHostNotExist = "3-D Secure host does not exist";
         public const string AccountId = "AccountId";
+        public const string AcquirerIdAlreadyExist = "This acquirer ID already exists with this bank";
         public const string Amount = "Amount";
         public const string AmountNotValid = "Amount not valid";
         public const string ApplicationJson = "application/json";
@@ -40,6 +41,7 @@ namespace Common.Constants
         public const string InvalidGroupId = "Invalid group id";
         public const string InvalidMerchant = "Invalid merchant";
         public const string InvalidMerchantBank = "Invalid merchant bank";
+        public const string InvalidMobileNumber = "Invalid mobile number (11 digits starting with 01)";
         public const string InvalidMomoPayAccountData = "Invalid momo pay account data";
         public const string InvalidMotoFlag = "Invalid moto flag";
         public const string InvalidmVisaBin = "Invalid mVisa BIN";
@@ -51,7 +53,12 @@ namespace Common.Constants
         public const string InvoiceId = "InvoiceId";
         public const string IssuerInoperative = "Issuer or switch inoperative";
         public const string ManualEntryMode = "012";
+        public const string MerchantBranchCodeAlreadyExist = "This merchant branch Code already exists with this merchant!";
+        public const string MerchantBranchNameAlreadyExist = "This merchant branch name already exists with this merchant!";
         public const string MerchantId = "MerchantId";
+        public const string MerchantIdAlreadyExist = "This merchant ID already exists";
+        public const string MerchantIdRangeFull = "No merchant ID is left in the range of the bank";
+        public const string MerchantNameAlreadyExist = "This merchant name already exists with this bank";
         public const string MerchantNotExistsError = "Merchant not exists error";
         public const string MerchantNotInvoice = "Merchant not invoice";
         public const string MerchantNotPM = "Merchant is not allowed for payment methods";
@@ -79,6 +86,7 @@ namespace Common.Constants
         public const string RequestAlreadyExecuted = "Request already executed";
         public const string RequestError = "Request error";
         public const string RequestFieldsRequiredError = "Required fields are missing";
+        public const string RequiredField = "{0} is required";
         public const string ResponseCodeError = "Invalid response code from the host";
         public const string RRN = "RRN";
         public const string SecureHash = "SecureHash";

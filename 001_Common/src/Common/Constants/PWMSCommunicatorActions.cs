@@ -10,6 +10,10 @@ namespace Common.Constants
         OTPConfirm,
         SaveTahweelScheme,
         TahweelSchemeDelete,
-        UpdateMaintenanceMode
+        UpdateMaintenanceMode,
+        CheckWalletNumber,
+        UnRegisterMobile,
+        Deposit,
+        ForceAdvice
     }
 }

@@ -381,12 +381,16 @@ namespace Common.Constants
         public const string solranex_MerchantRequestTypesInsert = "solranex_MerchantRequestTypesInsert";
         public const string solranex_MerchantRequestTypesSelect = "solranex_MerchantRequestTypesSelect";
         public const string solranex_MerchantRequestTypesUpdate = "solranex_MerchantRequestTypesUpdate";
+        public const string solranex_MerchantSearch = "solranex_MerchantSearch";
         public const string solranex_MerchantSelect = "solranex_MerchantSelect";
         public const string solranex_MerchantSelectAll = "solranex_MerchantSelectAll";
         public const string solranex_MerchantSelectBankCommissionMerchant = "solranex_MerchantSelectBankCommissionMerchant";
         public const string solranex_MerchantSelectByMerchantId = "solranex_MerchantSelectByMerchantId";
+        public const string solranex_MerchantSelectNewMerchantId = "solranex_MerchantSelectNewMerchantId";
         public const string solranex_MerchantSelectTerminalAllowed = "solranex_MerchantSelectTerminalAllowed";
         public const string solranex_MerchantSettlementSelect = "solranex_MerchantSettlementSelect";
+        public const string solranex_MerchantSettlementInsert = "solranex_MerchantSettlementInsert";
+        public const string solranex_MerchantSettlementUpdate = "solranex_MerchantSettlementUpdate";
         public const string solranex_MerchantSVANodeReportInsert = "solranex_MerchantSVANodeReportInsert";
         public const string solranex_MerchantUpdate = "solranex_MerchantUpdate";
         public const string solranex_MiGSAccountInsert = "solranex_MiGSAccountInsert";
@@ -516,8 +520,10 @@ namespace Common.Constants
         public const string solranex_TerminalIsExistByTerminalId = "solranex_TerminalIsExistByTerminalId";
         public const string solranex_TerminalIsExistByTerminalName = "solranex_TerminalIsExistByTerminalName";
         public const string solranex_TerminalMerchantBatchSave = "solranex_TerminalMerchantBatchSave";
+        public const string solranex_TerminalMerchantBatchSearch = "solranex_TerminalMerchantBatchSearch";
         public const string solranex_TerminalMerchantBatchSelect = "solranex_TerminalMerchantBatchSelect";
         public const string solranex_TerminalMerchantBatchSelectCurrent = "solranex_TerminalMerchantBatchSelectCurrent";
+        public const string solranex_TerminalMerchantBatchSelectById = "solranex_TerminalMerchantBatchSelectById";
         public const string solranex_TerminalMerchantHeartBeatsSelectByMerchantId = "solranex_TerminalMerchantHeartBeatsSelectByMerchantId";
         public const string solranex_TerminalMerchantInsert = "solranex_TerminalMerchantInsert";
         public const string solranex_TerminalMerchantSelectByMerchantRefID = "solranex_TerminalMerchantSelectByMerchantRefID";

@@ -11,5 +11,7 @@ namespace Common.DbPropertyLayer
         public virtual decimal shadowBalance { get; set; }
 
         public virtual decimal amsBalance { get; set; }
+
+        public virtual int TotalCount { get; set; }
     }
 }

@@ -11,5 +11,6 @@ namespace Common.DbPropertyLayer
         public virtual DateTime? OpenDate { get; set; }
         public virtual int? Status { get; set; }
         public virtual string TerminalId { get; set; }
+        public virtual int TotalCount { get; set; }
     }
 }

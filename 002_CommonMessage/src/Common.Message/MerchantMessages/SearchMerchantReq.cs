@@ -38,7 +38,7 @@ namespace Common.Message.MerchantMessages
         public bool? IsDeleted { get; set; }
 
         [DataMember]
-        public bool IsDocumentsReceived { get; set; }
+        public bool? IsDocumentsReceived { get; set; }
 
         [DataMember]
         public decimal MerchantId { get; set; }

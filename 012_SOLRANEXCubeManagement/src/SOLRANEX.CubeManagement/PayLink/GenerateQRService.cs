@@ -90,7 +90,7 @@ namespace SOLRANEX.CubeManagement
         }
 
         /// <summary>An EMV QR data object: id, two-digit length, value; nothing when the value is empty.</summary>
-        private static string Field(string id, string value)
+        internal static string Field(string id, string value)
         {
             if (string.IsNullOrEmpty(value))
             {
@@ -107,7 +107,7 @@ namespace SOLRANEX.CubeManagement
         }
 
         /// <summary>CRC-16/CCITT-FALSE (polynomial 1021, initial FFFF) the EMV QR ends with.</summary>
-        private static int Crc16(string data)
+        internal static int Crc16(string data)
         {
             int crc = 0xFFFF;
             foreach (byte b in Encoding.UTF8.GetBytes(data))
