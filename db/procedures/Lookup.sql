@@ -2,12 +2,13 @@
 -- (Framework.Definitions.LookupEntities): Currency = 24 (the currencies, by their code), MvisaBin = 45 (the bank owning
 -- an mVisa BIN, by its id); issue 14: AggregatorMerchantSpecific = 4 (a bank's aggregators), Banks = 8 and
 -- BankDisplayName = 13 (the banks), CategoryCodeList = 21 and MerchantCategoryCode = 36 (the category codes),
--- Merchants = 33 (the merchants, of the bank when given), PmltmtList = 46 (a bank's MDR templates),
+-- Merchants = 33 (the merchants, of the bank when given), BankMDRExpTemplate = 16 and PmltmtList = 46 (a bank's MDR
+-- templates, of the terminal type when given),
 -- TerminalsSearchByMerchantId = 62 (a merchant's terminals, by node id).
 
 DROP FUNCTION IF EXISTS solranex_GetLookUp;
 CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
-    mvisabin varchar DEFAULT NULL, merchantrefid int DEFAULT NULL)
+    mvisabin varchar DEFAULT NULL, merchantrefid int DEFAULT NULL, terminaltypeid int DEFAULT NULL)
 RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
     (SELECT c.Code, c.Code FROM Currency c WHERE solranex_GetLookUp.queryidentifier = 24 ORDER BY c.Code)
     UNION ALL
@@ -25,7 +26,9 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
       ORDER BY m.MerchantName)
     UNION ALL
     (SELECT t.TemplateName, t.Id::varchar FROM BankMDRTemplate t
-      WHERE solranex_GetLookUp.queryidentifier = 46 AND NOT t.IsDeleted AND t.BankId = solranex_GetLookUp.bankid ORDER BY t.TemplateName)
+      WHERE solranex_GetLookUp.queryidentifier IN (16, 46) AND NOT t.IsDeleted AND t.BankId = solranex_GetLookUp.bankid
+        AND (coalesce(solranex_GetLookUp.terminaltypeid, 0) = 0 OR t.TerminalTypeId = solranex_GetLookUp.terminaltypeid)
+      ORDER BY t.TemplateName)
     UNION ALL
     (SELECT t.TerminalId::varchar, t.NodeId::varchar FROM TerminalMerchant tm JOIN Terminal t ON t.NodeId = tm.NodeId
       WHERE solranex_GetLookUp.queryidentifier = 62 AND tm.MerchantRefId = solranex_GetLookUp.merchantrefid ORDER BY t.TerminalId)

@@ -353,6 +353,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                 model.BankList = GetBankList();
             }
             #endregion
+            model.MerchantList = GetMerchantList(bankId);
             model.NotificationMethod = new List<SelectListItem>();
             model.NotificationId = 1;
             foreach (var item in NotificationMethod.MethodData)
@@ -497,6 +498,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                     model.BankList = GetBankList();
                 }
                 #endregion
+                model.MerchantList = GetMerchantList(bankId);
 
                 #region Merchant Branch Country
 
@@ -667,6 +669,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                             model.BankList = GetBankList();
                         }
                         #endregion
+                        model.MerchantList = GetMerchantList(bankId);
                         if (res.Errors != null && res.Errors.Any())
                         {
                             foreach (string error in res.Errors)

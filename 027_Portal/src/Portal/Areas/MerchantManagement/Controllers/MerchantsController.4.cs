@@ -264,7 +264,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                     if (System.IO.File.Exists(Server.MapPath(data)))
                     {
-                        return File(Url.Content(data), type, fileName);
+                        return File(Server.MapPath(data), type, fileName);
                     }
                     else
                     {

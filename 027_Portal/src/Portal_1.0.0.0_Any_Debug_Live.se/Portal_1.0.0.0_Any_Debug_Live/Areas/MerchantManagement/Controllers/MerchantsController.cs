@@ -150,10 +150,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                     },
                     MerchantSettlementAccount = new MerchantSettlement()
                 };
-                model._MDRVisa_MasterCardWebTerminal = model._MDRVisa_MasterCardPOS = model._MDRVisa_MasterCardMPOS = model._MDRVisa_MasterCardQR = model._MDRVisa_MasterCardVPOSCardPresent = model._MDRVisa_MasterCardVPOSCardNotPresent = new MDRData();
-                model._MDRDomesticCardWebTerminal = model._MDRDomesticCardPOS = model._MDRDomesticCardMPOS = model._MDRDomesticCardQR = model._MDRDomesticCardVPOSCardPresent = model._MDRDomesticCardVPOSCardNotPresent = new MDRData();
-                model._MDRWallet_TahweelWebTerminal = model._MDRWallet_TahweelPOS = model._MDRWallet_TahweelMPOS = model._MDRWallet_TahweelQR = new MDRData();
-                model._MDRmVisaWebTerminal = model._MDRmVisaPOS = model._MDRmVisaMPOS = model._MDRmVisaQR = new MDRData();
+                GetValueMDR(model);
 
                 if (editID > -1)
                 {
@@ -272,7 +269,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                                     if (response.MerchantMDRListData.Any())
                                     {
                                         foreach (var termTypeId in new[] { (int)TerminalType.MPOS,
-                                            (int)TerminalType.Posintegrated, (int)TerminalType.Ecommerce ,
+                                            (int)TerminalType.POS, (int)TerminalType.Ecommerce ,
                                             (int)TerminalType.QR})
                                         {
                                             foreach (var termItem in response.MerchantMDRListData.Where
@@ -285,7 +282,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                                                         case (int)TerminalType.MPOS:
                                                             UpdateMDRData(model._MDRVisa_MasterCardMPOS, termItem);
                                                             break;
-                                                        case (int)TerminalType.Posintegrated:
+                                                        case (int)TerminalType.POS:
                                                             UpdateMDRData(model._MDRVisa_MasterCardPOS, termItem);
                                                             break;
                                                         case (int)TerminalType.Ecommerce:
@@ -303,7 +300,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                                                         case (int)TerminalType.MPOS:
                                                             UpdateMDRData(model._MDRDomesticCardMPOS, termItem);
                                                             break;
-                                                        case (int)TerminalType.Posintegrated:
+                                                        case (int)TerminalType.POS:
                                                             UpdateMDRData(model._MDRDomesticCardPOS, termItem);
                                                             break;
                                                         case (int)TerminalType.Ecommerce:
@@ -321,7 +318,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                                                         case (int)TerminalType.MPOS:
                                                             UpdateMDRData(model._MDRWallet_TahweelMPOS, termItem);
                                                             break;
-                                                        case (int)TerminalType.Posintegrated:
+                                                        case (int)TerminalType.POS:
                                                             UpdateMDRData(model._MDRWallet_TahweelPOS, termItem);
                                                             break;
                                                         case (int)TerminalType.Ecommerce:
@@ -339,7 +336,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                                                         case (int)TerminalType.MPOS:
                                                             UpdateMDRData(model._MDRmVisaMPOS, termItem);
                                                             break;
-                                                        case (int)TerminalType.Posintegrated:
+                                                        case (int)TerminalType.POS:
                                                             UpdateMDRData(model._MDRmVisaPOS, termItem);
                                                             break;
                                                         case (int)TerminalType.Ecommerce:

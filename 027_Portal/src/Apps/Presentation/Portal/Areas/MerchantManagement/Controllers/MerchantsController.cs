@@ -67,7 +67,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
             var res = SecureExecute(MerchantManagementHelper.Instance.DoSaveMerchantBatch, req);
 
-            return RedirectToAction("FetchMerchantBatchs", new { merchantId = merchantBatchRes.TerminalMerchantBatch.MerchantRefId });
+            return RedirectToAction("FetchMerchantBatchs", new { MerchantRefId = merchantBatchRes.TerminalMerchantBatch.MerchantRefId });
         }
 
 
