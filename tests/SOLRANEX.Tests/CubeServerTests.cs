@@ -15,14 +15,14 @@ namespace SOLRANEX.Tests
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
         private static readonly string CubeServer = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("CUBE_PORT") ?? "8081");
 
-        private static JObject Post(string path, object request)
+        internal static JObject Post(string path, object request)
         {
             var body = new StringContent(JObject.FromObject(request).ToString(), Encoding.UTF8, "application/json");
             var response = Client.PostAsync(CubeServer + path, body).Result;
             return JObject.Parse(response.Content.ReadAsStringAsync().Result);
         }
 
-        private static int AdminUserId()
+        internal static int AdminUserId()
         {
             var login = Post("/User/UserLogin", new { UserName = "admin", Password = "Solranex#Admin2024" });
             Assert.Equal(1, (int)login["Success"]);

@@ -13,12 +13,12 @@ namespace SOLRANEX.Tests
     /// </summary>
     public class PortalTests
     {
-        private static readonly string Portal = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("PORTAL_PORT") ?? "8080");
+        internal static readonly string Portal = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("PORTAL_PORT") ?? "8080");
 
-        private static HttpClient NewBrowser() =>
+        internal static HttpClient NewBrowser() =>
             new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromMinutes(2) };
 
-        private static string SignIn(HttpClient browser, string password)
+        internal static string SignIn(HttpClient browser, string password)
         {
             var page = browser.GetStringAsync(Portal + "/Account/Login").Result;
             var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
