@@ -557,24 +557,29 @@ CREATE OR REPLACE FUNCTION solranex_UpdateShadowBalance(merchantrefid bigint DEF
     checkbalancewithwithdrawal boolean DEFAULT false, excludebalancelimit boolean DEFAULT false)
 RETURNS SETOF ShadowBalance AS $$
 DECLARE
+    merchant bigint := solranex_UpdateShadowBalance.merchantrefid;
+    amount numeric := solranex_UpdateShadowBalance.trxnamount;
     sgn numeric := CASE WHEN solranex_UpdateShadowBalance.methodid = 2 THEN -1 ELSE 1 END;
+    floor numeric;
     bal ShadowBalance;
 BEGIN
-    INSERT INTO ShadowBalance (MerchantRefId) VALUES (solranex_UpdateShadowBalance.merchantrefid) ON CONFLICT DO NOTHING;
-    SELECT * INTO bal FROM ShadowBalance s WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid FOR UPDATE;
+    INSERT INTO ShadowBalance (MerchantRefId) VALUES (merchant) ON CONFLICT DO NOTHING;
+    SELECT * INTO bal FROM ShadowBalance s WHERE s.MerchantRefId = merchant FOR UPDATE;
+    floor := CASE WHEN coalesce(solranex_UpdateShadowBalance.excludebalancelimit, false) THEN 0 ELSE -bal.BalanceLimit END;
     IF solranex_UpdateShadowBalance.trxnaction = 1 THEN
-        IF sgn < 0 AND bal.CurrentBalance + least(bal.BookedBalance, 0) - solranex_UpdateShadowBalance.trxnamount
-                < -(bal.BalanceLimit * (NOT coalesce(solranex_UpdateShadowBalance.excludebalancelimit, false))::int) THEN
+        IF sgn < 0 AND bal.CurrentBalance + least(bal.BookedBalance, 0) - amount < floor THEN
             RETURN;
         END IF;
-        UPDATE ShadowBalance s SET BookedBalance = s.BookedBalance + sgn * solranex_UpdateShadowBalance.trxnamount WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid;
+        UPDATE ShadowBalance s SET BookedBalance = s.BookedBalance + sgn * amount WHERE s.MerchantRefId = merchant;
     ELSIF solranex_UpdateShadowBalance.trxnaction = 2 THEN
-        UPDATE ShadowBalance s SET BookedBalance = s.BookedBalance - sgn * solranex_UpdateShadowBalance.trxnamount,
-            CurrentBalance = s.CurrentBalance + sgn * coalesce(solranex_UpdateShadowBalance.trxnnetamount, solranex_UpdateShadowBalance.trxnamount) WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid;
+        UPDATE ShadowBalance s
+        SET BookedBalance = s.BookedBalance - sgn * amount,
+            CurrentBalance = s.CurrentBalance + sgn * coalesce(solranex_UpdateShadowBalance.trxnnetamount, amount)
+        WHERE s.MerchantRefId = merchant;
     ELSIF solranex_UpdateShadowBalance.trxnaction = 3 THEN
-        UPDATE ShadowBalance s SET BookedBalance = s.BookedBalance - sgn * solranex_UpdateShadowBalance.trxnamount WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid;
+        UPDATE ShadowBalance s SET BookedBalance = s.BookedBalance - sgn * amount WHERE s.MerchantRefId = merchant;
     END IF;
-    RETURN QUERY SELECT * FROM ShadowBalance s WHERE s.MerchantRefId = solranex_UpdateShadowBalance.merchantrefid;
+    RETURN QUERY SELECT * FROM ShadowBalance s WHERE s.MerchantRefId = merchant;
 END
 $$ LANGUAGE plpgsql;
 

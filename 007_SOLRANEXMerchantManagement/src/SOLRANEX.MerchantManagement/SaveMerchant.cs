@@ -13,7 +13,8 @@ using SOLRANEX.DBHelper;
 namespace SOLRANEX.MerchantManagement
 {
     /// <summary>
-    /// Adds, edits or deletes a merchant with the accounts, limits, MDR and documents its request carries.
+    /// Adds, edits or deletes a merchant with the accounts, limits, settlement, MDR and documents its request carries.
+    /// A merchant that is not deleted needs its bank, merchant id, name and category, and ValidateMerchantId's checks.
     /// </summary>
     public class SaveMerchant : SaveMerchant<SaveMerchantReq, SaveMerchantRes>
     {
