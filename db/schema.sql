@@ -673,7 +673,7 @@ CREATE TABLE MerchantMDR (
 );
 
 -- mVisa accounts: a bank's range (its mVisa BIN) numbered by sequence; IsTemp marks an id handed out and not yet saved.
-CREATE TABLE mVisaAccount (
+CREATE TABLE IF NOT EXISTS mVisaAccount (
     Id               bigserial PRIMARY KEY,
     AccountId        varchar(100),
     MerchantAccountId varchar(100),
