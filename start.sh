@@ -76,6 +76,8 @@ standin MessagingStandIn "$SMS_PORT" "$SMTP_PORT" "$RUN_DIR/mail"
 standin BankHostStandIn "$BANKHOST_PORT" stubs/BankHostStandIn/cards.txt
 standin BillerStandIn "$BILLER_PORT" "$BILLER_SECRET_KEY"
 standin UrlShortenerStandIn "$SHORTENER_PORT" "$SHORTENER_TOKEN"
+# The PWMS (Meeza Digital wallet) API.
+standin PWMSStandIn "$PWMS_PORT"
 [ "${1:-}" = db ] && exit 0
 
 # The web apps.

@@ -266,3 +266,16 @@ INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) 
 -- since 2024).
 INSERT INTO SystemPrefrences (ActivityTransactionThreshold, ActivityIsCount, DateFrom, DateTo, BankId)
 VALUES (1, true, '2024-01-01', '2099-12-31', NULL);
+
+-- issue 14: the PWMS (Meeza Digital wallet) service the merchant operations call (its stand-in, PWMS_PORT) with the
+-- Cube's channel at it, and the merchant category codes a merchant must have one of.
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'PWMSServiceUrl', 'http://127.0.0.1:8400', true, 'The PWMS (Meeza Digital wallet) service'),
+    (NULL, 'CubePwmsChannelId', '1', true, 'The Cube''s channel id at the PWMS'),
+    (NULL, 'CubePwmsSecretKey', 'SOLRANEXPwmsChannelSecret', true, 'Secret key of the Cube''s channel at the PWMS');
+INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
+    (5411, 'Grocery Stores, Supermarkets'),
+    (5812, 'Eating Places, Restaurants'),
+    (5999, 'Miscellaneous and Specialty Retail Stores'),
+    (7011, 'Hotels, Motels, Resorts')
+ON CONFLICT (Id) DO NOTHING;

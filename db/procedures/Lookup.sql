@@ -4,7 +4,10 @@
 -- BankMerchantUsers = 17 and BankMerchantUsersAll = 18 (the users of the bank, or all, by user id; All with the deleted),
 -- Tahweelmerchants = 53 (merchants by ref id), TidStatusReport = 67 (merchants by merchant id), Terminal = 57 and
 -- TerminalsByBank = 61 (terminals of the bank or merchant, by node id), Tahweeltids = 56 (terminals by terminal id),
--- UserRoles = 70 (the roles by name).
+-- UserRoles = 70 (the roles by name); issue 14: AggregatorMerchantSpecific = 4 (a bank's aggregators), BankDisplayName =
+-- 13 (the banks), CategoryCodeList = 21 and MerchantCategoryCode = 36 (the category codes), BankMDRExpTemplate = 16
+-- and PmltmtList = 46 (a bank's MDR templates, of the terminal type when given), TerminalsSearchByMerchantId = 62 (a
+-- merchant's terminals, by node id).
 
 -- (issue 15) Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by serial), Merchant = 33
 -- (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates and those of no
@@ -15,7 +18,7 @@ CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, 
     mvisabin varchar DEFAULT NULL, terminaltypeid int DEFAULT NULL, merchantrefid int DEFAULT NULL)
 RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
     (SELECT b.Name, b.Id::varchar FROM Bank b
-      WHERE solranex_GetLookUp.queryidentifier IN (2, 8) AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR b.Id = solranex_GetLookUp.bankid)
+      WHERE solranex_GetLookUp.queryidentifier IN (2, 8, 13) AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR b.Id = solranex_GetLookUp.bankid)
       ORDER BY b.Name)
     UNION ALL
     (SELECT p.UserName, p.UserId::varchar FROM UserProfile p
@@ -46,7 +49,8 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
         AND i.BankId = solranex_GetLookUp.bankid AND i.TerminalTypeId = solranex_GetLookUp.terminaltypeid ORDER BY i.SerialNumber)
     UNION ALL
     (SELECT (m.MerchantId::varchar || ' - ' || m.MerchantName)::varchar, m.MerchantRefId::varchar FROM Merchant m
-      WHERE solranex_GetLookUp.queryidentifier = 33 AND NOT m.IsDeleted
+      WHERE (solranex_GetLookUp.queryidentifier = 33 OR (solranex_GetLookUp.queryidentifier = 4 AND m.IsAggregator))
+        AND NOT m.IsDeleted
         AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR m.BankId = solranex_GetLookUp.bankid) ORDER BY m.MerchantName)
     UNION ALL
     (SELECT f.Name, f.Id::varchar FROM TerminalFileCategory f WHERE solranex_GetLookUp.queryidentifier = 58 ORDER BY f.Id)
@@ -56,4 +60,15 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
         AND (tt.BankId IS NULL OR tt.BankId = solranex_GetLookUp.bankid) ORDER BY tt.TemplateName)
     UNION ALL
     (SELECT ty.TypeName, ty.Id::varchar FROM TerminalType ty WHERE solranex_GetLookUp.queryidentifier = 64 ORDER BY ty.Id)
+    UNION ALL
+    (SELECT (c.Id || ' - ' || c.CatName)::varchar, c.Id::varchar FROM MerchantCategoryCode c
+      WHERE solranex_GetLookUp.queryidentifier IN (21, 36) ORDER BY c.Id)
+    UNION ALL
+    (SELECT t.TemplateName, t.Id::varchar FROM BankMDRTemplate t
+      WHERE solranex_GetLookUp.queryidentifier IN (16, 46) AND NOT t.IsDeleted AND t.BankId = solranex_GetLookUp.bankid
+        AND (coalesce(solranex_GetLookUp.terminaltypeid, 0) = 0 OR t.TerminalTypeId = solranex_GetLookUp.terminaltypeid)
+      ORDER BY t.TemplateName)
+    UNION ALL
+    (SELECT t.TerminalId::varchar, t.NodeId::varchar FROM TerminalMerchant tm JOIN Terminal t ON t.NodeId = tm.NodeId
+      WHERE solranex_GetLookUp.queryidentifier = 62 AND tm.MerchantRefId = solranex_GetLookUp.merchantrefid ORDER BY t.TerminalId)
 $$;
