@@ -612,3 +612,63 @@ CREATE TABLE Transactions (
 );
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
+
+-- issue 16: inventory of terminals, SIM cards and paper rolls; the terminal types and models, the inventory statuses.
+CREATE TABLE InventoryItemStatus (
+    Id   int PRIMARY KEY,
+    Name varchar(100) NOT NULL
+);
+
+CREATE TABLE TerminalType (
+    Id                  int PRIMARY KEY,
+    TypeName            varchar(100) NOT NULL,
+    TerminalTemplate_Id int,
+    InvetoryAllowed     boolean
+);
+
+CREATE TABLE TerminalModel (
+    Id                  serial PRIMARY KEY,
+    ModelName           varchar(100) NOT NULL,
+    TerminalTemplate_Id int,
+    TerminalTypeId      int REFERENCES TerminalType (Id)
+);
+
+CREATE TABLE InventoryTerminal_History (
+    Id               bigserial PRIMARY KEY,
+    Action           varchar(50),
+    ActionDate       timestamp NOT NULL DEFAULT now(),
+    UserId           bigint,
+    Notes            varchar(1000),
+    TerminalStatusId int,
+    InventoryId      int NOT NULL REFERENCES InventoryTerminal (Id)
+);
+
+CREATE TABLE InventorySIMCard (
+    Id             bigserial PRIMARY KEY,
+    SerialNumber   varchar(100),
+    PurchasedDate  timestamp,
+    DeployDate     timestamp,
+    StatusId       int,
+    IsDeleted      boolean NOT NULL DEFAULT false,
+    TerminalNodeId int REFERENCES Terminal (NodeId),
+    Operator       varchar(100),
+    BankId         bigint REFERENCES Bank (Id)
+);
+
+CREATE TABLE InventoryItems_PaperRoll (
+    Id        bigserial PRIMARY KEY,
+    Location  varchar(200),
+    Qty       int NOT NULL DEFAULT 0,
+    BankId    bigint REFERENCES Bank (Id),
+    IsDeleted boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE InventoryItems_PaperRollHistory (
+    Id                     bigserial PRIMARY KEY,
+    ActionDate             timestamp NOT NULL DEFAULT now(),
+    UserId                 bigint,
+    Qty                    int NOT NULL DEFAULT 0,
+    TrxType                varchar(50),
+    Reason                 varchar(500),
+    Inventory_PaperRoll_Id bigint NOT NULL REFERENCES InventoryItems_PaperRoll (Id)
+);

@@ -60,6 +60,8 @@ namespace Portal.Base
                 {
                     foreach (var error in responseBase.Errors.Where(e => !string.IsNullOrWhiteSpace(e)))
                         ModelState.AddModelError(string.Empty, error);
+                    // The controllers show ViewBag.Error, and their Index the TempData of the controller's name after a redirect.
+                    TempData[GetType().ToString()] = ViewBag.Error = string.Join(" ", responseBase.Errors.Where(e => !string.IsNullOrWhiteSpace(e)));
                 }
                 return response;
             }

@@ -71,6 +71,7 @@ namespace Common.Constants
         public const string Password = "Password";
         public const string POID = "POID";
         public const string ProcessingCode = "ProcessingCode";
+        public const string QuantityBelowZero = "The quantity in stock can't be less than zero";
         public const string ReachedMaximumOfDailyLimitEditMerchant = "Reached maximum of daily limit edit merchant";
         public const string ReceiptLongURLFormat = "{0}/Receipt?trx={1}";
         public const string ReceiptShortURLFormat = "{0}/r/{1}";
@@ -85,6 +86,7 @@ namespace Common.Constants
         public const string SecureHashError = "Secure hash error";
         public const string SenderName = "SenderName";
         public const string SendMessageError = "Send message error";
+        public const string SerialNumberAlreadyExist = "This serial number already exists";
         public const string ServerConnectionError = "Server connection error";
         public const string ServiceCode = "ServiceCode";
         public const string SignitaureData = "SignitaureData";
