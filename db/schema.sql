@@ -613,13 +613,14 @@ CREATE TABLE Transactions (
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
 
--- issue 16: inventory of terminals, SIM cards and paper rolls; the terminal types and models, the inventory statuses.
+-- issue 16: inventory of terminals, SIM cards and paper rolls; the terminal types (IF NOT EXISTS, as issue 15 has
+-- them too) and models, the inventory statuses.
 CREATE TABLE InventoryItemStatus (
     Id   int PRIMARY KEY,
     Name varchar(100) NOT NULL
 );
 
-CREATE TABLE TerminalType (
+CREATE TABLE IF NOT EXISTS TerminalType (
     Id                  int PRIMARY KEY,
     TypeName            varchar(100) NOT NULL,
     TerminalTemplate_Id int,

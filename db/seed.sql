@@ -123,9 +123,10 @@ INSERT INTO webpages_UsersInRoles (UserId, RoleId)
 SELECT p.UserId, r.RoleId FROM UserProfile p JOIN webpages_Roles r ON r.RoleName = 'Admin' WHERE p.UserName = 'admin';
 
 -- issue 16: the inventory items' statuses (Stock is a new item's) and the terminal types (TerminalTypes; the devices
--- that are kept in the inventory have InvetoryAllowed).
+-- that are kept in the inventory have InvetoryAllowed; as issue 15 has them, a type already there stays).
 INSERT INTO InventoryItemStatus (Id, Name) VALUES (1, 'Stock'), (2, 'Active'), (3, 'In Maintenance'), (4, 'Terminated'), (5, 'Lost');
 INSERT INTO TerminalType (Id, TypeName, InvetoryAllowed) VALUES
-    (101, 'POS', true), (102, 'MPOS', true), (103, 'ECOMM_TERMINAL', false), (104, 'MiniPOS', true), (105, 'MOTO', false),
-    (106, 'DigitalQR', false), (107, 'Mezanex_Digital', false), (108, 'POSBANK', true), (109, 'POSMerchant', true),
-    (110, 'VPOS', false), (111, 'MPOSSmart', true), (112, 'ECR', true), (113, 'TML', false);
+    (101, 'POS', true), (102, 'MPOS', true), (103, 'E-commerce', false), (104, 'Mini POS', true), (105, 'MOTO', false),
+    (106, 'Digital QR', false), (107, 'Meeza Digital', false), (108, 'POS bank', true), (109, 'POS merchant', true),
+    (110, 'VPOS', false), (111, 'MPOS smart', true), (112, 'ECR', false), (113, 'TML', false)
+ON CONFLICT (Id) DO NOTHING;

@@ -59,9 +59,12 @@ namespace Portal.Base
                 if (response is ResponseBase responseBase && responseBase.Errors != null)
                 {
                     foreach (var error in responseBase.Errors.Where(e => !string.IsNullOrWhiteSpace(e)))
+                    {
                         ModelState.AddModelError(string.Empty, error);
-                    // The controllers show ViewBag.Error, and their Index the TempData of the controller's name after a redirect.
-                    TempData[GetType().ToString()] = ViewBag.Error = string.Join(" ", responseBase.Errors.Where(e => !string.IsNullOrWhiteSpace(e)));
+                        ViewBag.Error = error;
+                        // After a redirect, the controller's Index shows the TempData of the controller's name.
+                        TempData[GetType().ToString()] = error;
+                    }
                 }
                 return response;
             }

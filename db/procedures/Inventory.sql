@@ -58,16 +58,18 @@ RETURNS int AS $$
     RETURNING Id
 $$ LANGUAGE sql;
 
+-- As issue 15's (deploying a terminal ties its inventory item to it), with which it must agree.
 CREATE OR REPLACE FUNCTION solranex_InventoryTerminalUpdate(id int DEFAULT NULL, serialnumber varchar DEFAULT NULL,
-    purchaseddate timestamp DEFAULT NULL, deploydate timestamp DEFAULT NULL, statusid int DEFAULT NULL, isdeleted boolean DEFAULT NULL,
-    terminalnodeid int DEFAULT NULL, terminaltypeid int DEFAULT NULL, terminalmodelid int DEFAULT NULL, bankid bigint DEFAULT NULL)
-RETURNS int AS $$
-    UPDATE InventoryTerminal i SET SerialNumber = trim(solranex_InventoryTerminalUpdate.serialnumber),
-        PurchasedDate = solranex_InventoryTerminalUpdate.purchaseddate, DeployDate = solranex_InventoryTerminalUpdate.deploydate,
-        StatusId = solranex_InventoryTerminalUpdate.statusid, IsDeleted = coalesce(solranex_InventoryTerminalUpdate.isdeleted, false),
-        TerminalNodeId = solranex_InventoryTerminalUpdate.terminalnodeid,
-        TerminalTypeId = nullif(solranex_InventoryTerminalUpdate.terminaltypeid, 0),
-        TerminalModelId = nullif(solranex_InventoryTerminalUpdate.terminalmodelid, 0), BankId = solranex_InventoryTerminalUpdate.bankid
+    purchaseddate timestamp DEFAULT NULL, deploydate timestamp DEFAULT NULL, statusid int DEFAULT NULL,
+    isdeleted boolean DEFAULT false, terminalnodeid int DEFAULT NULL, terminaltypeid int DEFAULT NULL,
+    terminalmodelid int DEFAULT NULL, bankid bigint DEFAULT NULL)
+RETURNS SETOF int AS $$
+    UPDATE InventoryTerminal i
+    SET SerialNumber = solranex_InventoryTerminalUpdate.serialnumber, PurchasedDate = solranex_InventoryTerminalUpdate.purchaseddate,
+        DeployDate = solranex_InventoryTerminalUpdate.deploydate, StatusId = solranex_InventoryTerminalUpdate.statusid,
+        IsDeleted = coalesce(solranex_InventoryTerminalUpdate.isdeleted, false),
+        TerminalNodeId = solranex_InventoryTerminalUpdate.terminalnodeid, TerminalTypeId = solranex_InventoryTerminalUpdate.terminaltypeid,
+        TerminalModelId = solranex_InventoryTerminalUpdate.terminalmodelid, BankId = solranex_InventoryTerminalUpdate.bankid
     WHERE i.Id = solranex_InventoryTerminalUpdate.id
     RETURNING i.Id
 $$ LANGUAGE sql;
@@ -89,17 +91,25 @@ RETURNS bigint AS $$
     RETURNING Id
 $$ LANGUAGE sql;
 
+-- What was done to an inventory terminal, and its deployment: the deployment (Terminal/DeployTerminal) writes the
+-- terminal's node and deploy date on the item, which shows as the line "Deploy" at that date.
 CREATE OR REPLACE FUNCTION solranex_InventoryTerminalHistorySearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
     sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, inventoryid int DEFAULT NULL)
 RETURNS TABLE (Id bigint, Action varchar, ActionDate timestamp, UserId bigint, Notes varchar, TerminalStatusId int, InventoryId int,
     Status varchar, UserName varchar, TotalCount int) AS $$
     SELECT h.Id, h.Action, h.ActionDate, h.UserId, h.Notes, h.TerminalStatusId, h.InventoryId, s.Name, u.UserName,
         (count(*) OVER ())::int
-    FROM InventoryTerminal_History h
+    FROM (SELECT l.Id, l.Action, l.ActionDate, l.UserId, l.Notes, l.TerminalStatusId, l.InventoryId FROM InventoryTerminal_History l
+          WHERE l.InventoryId = solranex_InventoryTerminalHistorySearch.inventoryid
+          UNION ALL
+          SELECT 0, 'Deploy', i.DeployDate, NULL, ('Deployed as terminal ' || t.TerminalId || coalesce(' - ' || t.Name, ''))::varchar,
+              NULL, i.Id
+          FROM InventoryTerminal i JOIN Terminal t ON t.NodeId = i.TerminalNodeId
+          WHERE i.Id = solranex_InventoryTerminalHistorySearch.inventoryid) h
     LEFT JOIN InventoryItemStatus s ON s.Id = h.TerminalStatusId
     LEFT JOIN UserProfile u ON u.UserId = h.UserId
-    WHERE h.InventoryId = solranex_InventoryTerminalHistorySearch.inventoryid
-    ORDER BY CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE h.Id END ASC, CASE WHEN lower(sortdir) = 'desc' THEN h.Id END DESC
+    ORDER BY CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE h.ActionDate END ASC, CASE WHEN lower(sortdir) = 'desc' THEN h.ActionDate END DESC,
+        CASE WHEN lower(sortdir) = 'desc' THEN -h.Id ELSE h.Id END
     OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
 $$ LANGUAGE sql;
 

@@ -5,8 +5,9 @@
 -- TerminalModel = 60 (the models of a terminal type); TerminalType = 64 (the terminal types).
 
 DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar);
+DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar, int);
 CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
-    mvisabin varchar DEFAULT NULL, merchantrefid int DEFAULT NULL, terminaltypeid int DEFAULT NULL)
+    mvisabin varchar DEFAULT NULL, terminaltypeid int DEFAULT NULL, merchantrefid int DEFAULT NULL)
 RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
     (SELECT c.Code, c.Code FROM Currency c WHERE solranex_GetLookUp.queryidentifier = 24 ORDER BY c.Code)
     UNION ALL

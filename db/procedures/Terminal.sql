@@ -218,9 +218,3 @@ CREATE OR REPLACE FUNCTION solranex_ApplicationVersionsSelect(id int DEFAULT NUL
 RETURNS SETOF ApplicationVersions AS $$
     SELECT * FROM ApplicationVersions a WHERE a.Id = solranex_ApplicationVersionsSelect.id AND NOT a.IsDeleted
 $$ LANGUAGE sql;
-
--- The highest terminal id given so far (0 when there is none): a new terminal takes the next one.
-CREATE OR REPLACE FUNCTION solranex_GetMaxTerminalId()
-RETURNS numeric AS $$
-    SELECT coalesce(max(t.TerminalId), 0) FROM Terminal t
-$$ LANGUAGE sql;

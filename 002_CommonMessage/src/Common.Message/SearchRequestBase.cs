@@ -4,7 +4,6 @@ using Framework.Definitions.Transform;
 namespace Common.Message
 {
     /// <summary>Base of the grid search requests: paging and sorting passed to the search procedures.</summary>
-    [DataContract]
     public class SearchRequestBase : TransformRequestBase
     {
         [DataMember]
