@@ -679,8 +679,7 @@ CREATE TABLE GroupCategoryCodeAccounts (
     NotifyURL            varchar(1000)
 );
 -- issue 15: terminal templates, configuration profiles' parameters and files, their change history, terminal types
--- (TerminalType is h16's table: IF NOT EXISTS lets either definition stand).
-CREATE TABLE IF NOT EXISTS TerminalType (
+CREATE TABLE TerminalType (
     Id                  int PRIMARY KEY,
     TypeName            varchar(100) NOT NULL,
     TerminalTemplate_Id int,
@@ -1197,4 +1196,58 @@ CREATE TABLE IF NOT EXISTS BankMDRExceptional (
     MDRFlat           numeric(18, 3) NOT NULL DEFAULT 0,
     TahweelScheme     varchar(200),
     InstallmentMonths int
+);
+
+-- issue 16: inventory of terminals, SIM cards and paper rolls; the terminal types (IF NOT EXISTS, as issue 15 has
+-- them too) and models, the inventory statuses.
+CREATE TABLE InventoryItemStatus (
+    Id   int PRIMARY KEY,
+    Name varchar(100) NOT NULL
+);
+
+CREATE TABLE TerminalModel (
+    Id                  serial PRIMARY KEY,
+    ModelName           varchar(100) NOT NULL,
+    TerminalTemplate_Id int,
+    TerminalTypeId      int REFERENCES TerminalType (Id)
+);
+
+CREATE TABLE InventoryTerminal_History (
+    Id               bigserial PRIMARY KEY,
+    Action           varchar(50),
+    ActionDate       timestamp NOT NULL DEFAULT now(),
+    UserId           bigint,
+    Notes            varchar(1000),
+    TerminalStatusId int,
+    InventoryId      int NOT NULL REFERENCES InventoryTerminal (Id)
+);
+
+CREATE TABLE InventorySIMCard (
+    Id             bigserial PRIMARY KEY,
+    SerialNumber   varchar(100),
+    PurchasedDate  timestamp,
+    DeployDate     timestamp,
+    StatusId       int,
+    IsDeleted      boolean NOT NULL DEFAULT false,
+    TerminalNodeId int REFERENCES Terminal (NodeId),
+    Operator       varchar(100),
+    BankId         bigint REFERENCES Bank (Id)
+);
+
+CREATE TABLE InventoryItems_PaperRoll (
+    Id        bigserial PRIMARY KEY,
+    Location  varchar(200),
+    Qty       int NOT NULL DEFAULT 0,
+    BankId    bigint REFERENCES Bank (Id),
+    IsDeleted boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE InventoryItems_PaperRollHistory (
+    Id                     bigserial PRIMARY KEY,
+    ActionDate             timestamp NOT NULL DEFAULT now(),
+    UserId                 bigint,
+    Qty                    int NOT NULL DEFAULT 0,
+    TrxType                varchar(50),
+    Reason                 varchar(500),
+    Inventory_PaperRoll_Id bigint NOT NULL REFERENCES InventoryItems_PaperRoll (Id)
 );

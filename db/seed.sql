@@ -279,3 +279,12 @@ INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
     (5999, 'Miscellaneous and Specialty Retail Stores'),
     (7011, 'Hotels, Motels, Resorts')
 ON CONFLICT (Id) DO NOTHING;
+
+-- issue 16: the inventory items' statuses (Stock is a new item's) and the terminal types (TerminalTypes; the devices
+-- that are kept in the inventory have InvetoryAllowed; as issue 15 has them, a type already there stays).
+INSERT INTO InventoryItemStatus (Id, Name) VALUES (1, 'Stock'), (2, 'Active'), (3, 'In Maintenance'), (4, 'Terminated'), (5, 'Lost');
+INSERT INTO TerminalType (Id, TypeName, InvetoryAllowed) VALUES
+    (101, 'POS', true), (102, 'MPOS', true), (103, 'E-commerce', false), (104, 'Mini POS', true), (105, 'MOTO', false),
+    (106, 'Digital QR', false), (107, 'Meeza Digital', false), (108, 'POS bank', true), (109, 'POS merchant', true),
+    (110, 'VPOS', false), (111, 'MPOS smart', true), (112, 'ECR', false), (113, 'TML', false)
+ON CONFLICT (Id) DO NOTHING;

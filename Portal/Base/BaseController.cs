@@ -63,6 +63,8 @@ namespace Portal.Base
                     {
                         ModelState.AddModelError(string.Empty, error);
                         ViewBag.Error = error;
+                        // After a redirect, the controller's Index shows the TempData of the controller's name.
+                        TempData[GetType().ToString()] = error;
                     }
                 }
                 return response;

@@ -7,7 +7,9 @@
 -- UserRoles = 70 (the roles by name); issue 14: AggregatorMerchantSpecific = 4 (a bank's aggregators), BankDisplayName =
 -- 13 (the banks), CategoryCodeList = 21 and MerchantCategoryCode = 36 (the category codes), BankMDRExpTemplate = 16
 -- and PmltmtList = 46 (a bank's MDR templates, of the terminal type when given), TerminalsSearchByMerchantId = 62 (a
--- merchant's terminals, by node id).
+-- merchant's terminals, by node id); issue 16: InvetoryItemStatus = 31 and TerminalInventoryStats = 59 (the inventory
+-- items' statuses), LookupTerminalsForBank = 32 (the terminals of a bank, or of its merchant when given), TerminalModel =
+-- 60 (the models of a terminal type).
 
 -- (issue 15) Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by serial), Merchant = 33
 -- (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates and those of no
@@ -71,4 +73,15 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
     UNION ALL
     (SELECT t.TerminalId::varchar, t.NodeId::varchar FROM TerminalMerchant tm JOIN Terminal t ON t.NodeId = tm.NodeId
       WHERE solranex_GetLookUp.queryidentifier = 62 AND tm.MerchantRefId = solranex_GetLookUp.merchantrefid ORDER BY t.TerminalId)
+    UNION ALL
+    (SELECT s.Name, s.Id::varchar FROM InventoryItemStatus s WHERE solranex_GetLookUp.queryidentifier IN (31, 59) ORDER BY s.Id)
+    UNION ALL
+    (SELECT (t.TerminalId || coalesce(' - ' || t.Name, ''))::varchar, t.NodeId::varchar FROM Terminal t
+      WHERE solranex_GetLookUp.queryidentifier = 32 AND NOT t.IsDeleted AND t.BankId = solranex_GetLookUp.bankid
+        AND (solranex_GetLookUp.merchantrefid IS NULL OR t.NodeId IN
+             (SELECT tm.NodeId FROM TerminalMerchant tm WHERE tm.MerchantRefId = solranex_GetLookUp.merchantrefid))
+      ORDER BY t.TerminalId)
+    UNION ALL
+    (SELECT m.ModelName, m.Id::varchar FROM TerminalModel m
+      WHERE solranex_GetLookUp.queryidentifier = 60 AND m.TerminalTypeId = solranex_GetLookUp.terminaltypeid ORDER BY m.ModelName)
 $$;

@@ -311,22 +311,6 @@ RETURNS void AS $$
     DELETE FROM TerminalMerchant tm WHERE tm.Id = solranex_DeleteTerminalMerchant.id
 $$ LANGUAGE sql;
 
--- Deploying a terminal ties its inventory item to it.
-CREATE OR REPLACE FUNCTION solranex_InventoryTerminalUpdate(id int DEFAULT NULL, serialnumber varchar DEFAULT NULL,
-    purchaseddate timestamp DEFAULT NULL, deploydate timestamp DEFAULT NULL, statusid int DEFAULT NULL,
-    isdeleted boolean DEFAULT false, terminalnodeid int DEFAULT NULL, terminaltypeid int DEFAULT NULL,
-    terminalmodelid int DEFAULT NULL, bankid bigint DEFAULT NULL)
-RETURNS SETOF int AS $$
-    UPDATE InventoryTerminal i
-    SET SerialNumber = solranex_InventoryTerminalUpdate.serialnumber, PurchasedDate = solranex_InventoryTerminalUpdate.purchaseddate,
-        DeployDate = solranex_InventoryTerminalUpdate.deploydate, StatusId = solranex_InventoryTerminalUpdate.statusid,
-        IsDeleted = coalesce(solranex_InventoryTerminalUpdate.isdeleted, false),
-        TerminalNodeId = solranex_InventoryTerminalUpdate.terminalnodeid, TerminalTypeId = solranex_InventoryTerminalUpdate.terminaltypeid,
-        TerminalModelId = solranex_InventoryTerminalUpdate.terminalmodelid, BankId = solranex_InventoryTerminalUpdate.bankid
-    WHERE i.Id = solranex_InventoryTerminalUpdate.id
-    RETURNING i.Id
-$$ LANGUAGE sql;
-
 -- Templates. A template by id, or (id NULL) the one of the configuration profile.
 CREATE OR REPLACE FUNCTION solranex_TerminalTemplateSelect(id int DEFAULT NULL, confprofileid int DEFAULT NULL)
 RETURNS SETOF TerminalTemplate AS $$
