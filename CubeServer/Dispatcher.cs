@@ -109,7 +109,7 @@ namespace CubeServer
         }
 
         private static string Error(string message) =>
-            JsonConvert.SerializeObject(new { Errors = new[] { message } });
+            JsonConvert.SerializeObject(new { Success = Framework.Definitions.SuccessEnum.Failure, Errors = new[] { message } });
 
         private static void Answer(HttpContext context, int status, string json)
         {

@@ -267,6 +267,9 @@ CREATE TABLE Host (
     ServerIP                        varchar(200),
     ServerPort                      int NOT NULL DEFAULT 0,
     IsSSLEnabled                    boolean NOT NULL DEFAULT false,
+    SslCertContent                  bytea,
+    SslCertFile                     varchar(260),
+    IsMaster                        boolean NOT NULL DEFAULT false,
     IsEnabled                       boolean NOT NULL DEFAULT true,
     IsMiGSEnabled                   boolean NOT NULL DEFAULT false,
     ManualCheckStatus               boolean NOT NULL DEFAULT false,
@@ -612,3 +615,81 @@ CREATE TABLE Transactions (
 );
 CREATE INDEX Transactions_Terminal ON Transactions (TerminalId, Date);
 CREATE INDEX Transactions_Merchant ON Transactions (MerchantRefId, Date);
+
+-- issue 12: transaction routes, installment BINs, bank MDR templates, host message formats and the lookups they use.
+-- A card BIN of a bank routed to one of its hosts (TransactionRoute), and a bank's BINs that may pay by installments.
+CREATE TABLE TransactionRoute (
+    Id        bigserial PRIMARY KEY,
+    BankId    bigint NOT NULL REFERENCES Bank (Id),
+    HostRefId int NOT NULL,
+    Bin       varchar(20) NOT NULL
+);
+
+CREATE TABLE InstallmentBin (
+    Id     bigserial PRIMARY KEY,
+    BankId bigint NOT NULL REFERENCES Bank (Id),
+    Bin    varchar(20) NOT NULL
+);
+
+-- A bank's MDR template: one rule (MDRTemplate) a channel, each with its exceptional MDRs (BankMDRExceptional).
+CREATE TABLE BankMDRTemplate (
+    Id             bigserial PRIMARY KEY,
+    BankId         bigint NOT NULL,
+    TemplateName   varchar(200) NOT NULL,
+    IsDeleted      boolean NOT NULL DEFAULT false,
+    CreateDate     timestamp NOT NULL DEFAULT now(),
+    UpdateDate     timestamp,
+    TerminalTypeId int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE MDRTemplate (
+    Id                bigserial PRIMARY KEY,
+    BankMDRTemplateId bigint NOT NULL REFERENCES BankMDRTemplate (Id),
+    ChanelId          int NOT NULL,
+    IsBinRule         boolean NOT NULL DEFAULT false,
+    IsSeasonalRule    boolean NOT NULL DEFAULT false,
+    IsAmountRule      boolean NOT NULL DEFAULT false,
+    IsMIDRule         boolean NOT NULL DEFAULT false,
+    IsMCCRule         boolean NOT NULL DEFAULT false,
+    RuleOrder         varchar(50),
+    IsInstallment     boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE BankMDRExceptional (
+    Id                bigserial PRIMARY KEY,
+    MDRTemplateId     bigint NOT NULL REFERENCES MDRTemplate (Id),
+    BinFrom           int,
+    BinTo             int,
+    DateFrom          timestamp,
+    DateTo            timestamp,
+    AmountFrom        numeric(18, 3),
+    AmountTo          numeric(18, 3),
+    MerchantId        text,
+    MerchantCatCodeId text,
+    MDRValue          numeric(18, 3) NOT NULL DEFAULT 0,
+    MaxMDRLimits      numeric(18, 3) NOT NULL DEFAULT 0,
+    MinMDRLimits      numeric(18, 3) NOT NULL DEFAULT 0,
+    IsDeleted         boolean NOT NULL DEFAULT false,
+    CreateDate        timestamp DEFAULT now(),
+    MDRFlat           numeric(18, 3) NOT NULL DEFAULT 0,
+    TahweelScheme     varchar(200),
+    InstallmentMonths int
+);
+
+-- The message formats a host may speak (the Acquirer lookup of the host page): Common.Constants.MessageFormat.
+CREATE TABLE CommunicationMessageFormat (
+    Id   int PRIMARY KEY,
+    Name varchar(100) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TerminalType (
+    Id                  int PRIMARY KEY,
+    TypeName            varchar(100) NOT NULL,
+    TerminalTemplate_Id int,
+    InvetoryAllowed     boolean
+);
+
+CREATE TABLE IF NOT EXISTS MerchantCategoryCode (
+    Id      int PRIMARY KEY,
+    CatName varchar(200) NOT NULL
+);

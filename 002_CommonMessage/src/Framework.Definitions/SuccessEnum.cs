@@ -1,12 +1,13 @@
 namespace Framework.Definitions
 {
     /// <summary>
-    /// Result of an operation. None is the state of a response no operation completed.
+    /// Result of an operation: Success is 0, as the portal's controllers compare it (Success == 0). None marks a
+    /// response no operation completed.
     /// </summary>
     public enum SuccessEnum
     {
-        None = 0,
-        Success = 1,
+        None = -1,
+        Success = 0,
         Successful = Success,
         SUCCESS = Success,
         SuccessfulOperation = Success,

@@ -14,6 +14,12 @@ namespace SOLRANEX.BankManagement
     }
     public class SaveInstallmentBin<T, R> : TransformOperationBase<T, R> where T : SaveInstallmentBinReq, new() where R : SaveInstallmentBinRes, new()
     {
+        protected override void ValidateRequest(T requestParameter)
+        {
+            if (requestParameter.InstallmentBin == null)
+                throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
+        }
+
         protected override void Execute(T requestParameter, R responseParameter)
         {
             var installmentBin = requestParameter.InstallmentBin;

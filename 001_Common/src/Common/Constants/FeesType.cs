@@ -1,11 +1,11 @@
 namespace Common.Constants
 {
     /// <summary>
-    /// Category of a fee (Fees.Type).
+    /// Category of a fee (Fees.Type): the fees pages ask for 0 (transaction fees) and 1 (subscription fees).
     /// </summary>
     public enum FeesType
     {
-        TransactionFee = 1,
-        SMS = 2
+        TransactionFee = 0,
+        SMS = 1
     }
 }

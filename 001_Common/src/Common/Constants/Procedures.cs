@@ -289,9 +289,15 @@ namespace Common.Constants
         public const string solranex_GroupCategoryCodeRelationUpdate = "solranex_GroupCategoryCodeRelationUpdate";
         public const string solranex_GroupCategoryCodeUpdate = "solranex_GroupCategoryCodeUpdate";
         public const string solranex_HostBINSelectByHostRefId = "solranex_HostBINSelectByHostRefId";
+        public const string solranex_HostGetAvailableHostId = "solranex_HostGetAvailableHostId";
+        public const string solranex_HostInsert = "solranex_HostInsert";
         public const string solranex_HostMasterSelectByMessageFormat = "solranex_HostMasterSelectByMessageFormat";
+        public const string solranex_HostSearch = "solranex_HostSearch";
         public const string solranex_HostSelect = "solranex_HostSelect";
         public const string solranex_HostSelectAll = "solranex_HostSelectAll";
+        public const string solranex_HostSelectByHostId = "solranex_HostSelectByHostId";
+        public const string solranex_HostUpdate = "solranex_HostUpdate";
+        public const string solranex_HostValidateWithMerchant = "solranex_HostValidateWithMerchant";
         public const string solranex_InstallmentBinDelete = "solranex_InstallmentBinDelete";
         public const string solranex_InstallmentBinInsert = "solranex_InstallmentBinInsert";
         public const string solranex_InstallmentBinSearch = "solranex_InstallmentBinSearch";
