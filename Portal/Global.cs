@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Claims;
 using System.Security.Principal;
 using System.Web;
@@ -9,7 +10,8 @@ using System.Web.Security;
 namespace Portal
 {
     /// <summary>
-    /// Starts the portal: the areas of 027, the default route, the error filter; on each request rebuilds the
+    /// Starts the portal: the areas of 027, the default route, the error filter, the form binding that takes markup where
+    /// a view model allows it (UnvalidatedFormValueProviderFactory); on each request rebuilds the
     /// signed-in user (the claims of CTMSCliamTypes kept in the forms cookie) so that controllers' User carries them.
     /// </summary>
     public class Global : HttpApplication
@@ -19,6 +21,8 @@ namespace Portal
             AreaRegistration.RegisterAllAreas();
             GlobalFilters.Filters.Add(new HandleErrorAttribute());
             RegisterRoutes(RouteTable.Routes);
+            var form = ValueProviderFactories.Factories.IndexOf(ValueProviderFactories.Factories.OfType<FormValueProviderFactory>().First());
+            ValueProviderFactories.Factories[form] = new UnvalidatedFormValueProviderFactory();
         }
 
         public static void RegisterRoutes(RouteCollection routes)

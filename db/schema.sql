@@ -676,6 +676,13 @@ CREATE TABLE BankMDRExceptional (
     InstallmentMonths int
 );
 
+-- The card BINs a host serves: a bank enabling the host gets a route for each.
+CREATE TABLE HostBIN (
+    Id        bigserial PRIMARY KEY,
+    HostRefId int NOT NULL,
+    BIN       bigint NOT NULL
+);
+
 -- The message formats a host may speak (the Acquirer lookup of the host page): Common.Constants.MessageFormat.
 CREATE TABLE CommunicationMessageFormat (
     Id   int PRIMARY KEY,

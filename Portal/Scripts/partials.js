@@ -1,6 +1,6 @@
 // The few lines the pages that load partial views share: a link with data-target loads its partial into that element;
 // a form with data-target posts by script and shows the answer there, or runs it when the controller answers script
-// (JavaScript(...)), or hands JSON to the form's onjson handler; a button with data-export downloads the export file.
+// (JavaScript(...)), or hands JSON to the form's onjson handler (an empty answer shows Saved.); a button with data-export downloads the export file.
 (function () {
     var ajax = { 'X-Requested-With': 'XMLHttpRequest' };
 
@@ -26,7 +26,7 @@
                 return r.text().then(function (text) {
                     if (type.indexOf('javascript') >= 0) new Function(text)();
                     else if (type.indexOf('json') >= 0) { if (form.onjson) form.onjson(JSON.parse(text)); }
-                    else if (targetId) document.getElementById(targetId).innerHTML = text;
+                    else if (targetId) document.getElementById(targetId).innerHTML = text || (r.ok ? 'Saved.' : 'The save failed.');
                 });
             });
     };

@@ -63,6 +63,27 @@ BEGIN
 END
 $$ LANGUAGE plpgsql;
 
+-- Editing a bank keeps its logos when none is uploaded (the portal sends only new ones).
+CREATE OR REPLACE FUNCTION solranex_BankUpdate(id bigint DEFAULT NULL, code varchar DEFAULT NULL, name varchar DEFAULT NULL,
+    logo bytea DEFAULT NULL, monologo bytea DEFAULT NULL, isactive boolean DEFAULT true, insertiondate timestamp DEFAULT NULL,
+    updatedate timestamp DEFAULT NULL)
+RETURNS bigint AS $$
+BEGIN
+    IF EXISTS (SELECT 1 FROM Bank b WHERE lower(b.Code) = lower(solranex_BankUpdate.code) AND b.Id <> solranex_BankUpdate.id) THEN
+        RAISE EXCEPTION 'This Bank Short Name already Exist';
+    END IF;
+    IF EXISTS (SELECT 1 FROM Bank b WHERE lower(b.Name) = lower(solranex_BankUpdate.name) AND b.Id <> solranex_BankUpdate.id) THEN
+        RAISE EXCEPTION 'This Bank Name already Exist';
+    END IF;
+    UPDATE Bank b
+    SET Code = solranex_BankUpdate.code, Name = solranex_BankUpdate.name, Logo = coalesce(solranex_BankUpdate.logo, b.Logo),
+        MonoLogo = coalesce(solranex_BankUpdate.monologo, b.MonoLogo), IsActive = coalesce(solranex_BankUpdate.isactive, true),
+        UpdateDate = coalesce(solranex_BankUpdate.updatedate, now())
+    WHERE b.Id = solranex_BankUpdate.id;
+    RETURN solranex_BankUpdate.id;
+END
+$$ LANGUAGE plpgsql;
+
 CREATE OR REPLACE FUNCTION solranex_BankConfigurationSelectByBankId(bankid bigint DEFAULT NULL)
 RETURNS SETOF BankConfiguration AS $$
     SELECT * FROM BankConfiguration c WHERE c.BankId = solranex_BankConfigurationSelectByBankId.bankid

@@ -1,4 +1,4 @@
--- Procedures of SOLRANEX.DBHelper.ConfParamDBHelper.
+-- Procedures of SOLRANEX.DBHelper.ConfParamDBHelper. A search for bank 0 (none chosen) finds the parameters of every bank.
 
 CREATE OR REPLACE FUNCTION solranex_ConfParameterSelect(id bigint DEFAULT NULL)
 RETURNS SETOF ConfParameter AS $$
@@ -45,7 +45,7 @@ RETURNS TABLE (Id bigint, BankId bigint, ParamKey varchar, ParamValue text, IsSy
     WHERE (nullif(solranex_ConfParameterSearch.paramkey, '') IS NULL OR c.ParamKey ILIKE '%' || solranex_ConfParameterSearch.paramkey || '%')
       AND (nullif(solranex_ConfParameterSearch.paramvalue, '') IS NULL OR (NOT c.IsEncrypted AND c.ParamValue ILIKE '%' || solranex_ConfParameterSearch.paramvalue || '%'))
       AND (systemconfig IS NULL OR c.IsSystem = systemconfig)
-      AND (solranex_ConfParameterSearch.bankid IS NULL OR c.BankId = solranex_ConfParameterSearch.bankid)
+      AND (coalesce(solranex_ConfParameterSearch.bankid, 0) = 0 OR c.BankId = solranex_ConfParameterSearch.bankid)
     ORDER BY
         CASE WHEN lower(sortdir) = 'desc' THEN NULL ELSE
             CASE lower(sortcol) WHEN 'paramkey' THEN c.ParamKey WHEN 'paramvalue' THEN c.ParamValue WHEN 'bankname' THEN b.Name END END ASC,

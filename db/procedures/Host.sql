@@ -105,3 +105,8 @@ RETURNS boolean AS $$
                    WHERE NOT a.IsDeleted AND bh.BankId = solranex_HostValidateWithMerchant.bankid
                      AND bh.HostRefId = solranex_HostValidateWithMerchant.hostrefid)
 $$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_HostBINSelectByHostRefId(hostrefid int DEFAULT NULL)
+RETURNS SETOF HostBIN AS $$
+    SELECT * FROM HostBIN b WHERE b.HostRefId = solranex_HostBINSelectByHostRefId.hostrefid ORDER BY b.BIN
+$$ LANGUAGE sql;

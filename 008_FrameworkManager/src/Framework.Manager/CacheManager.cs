@@ -89,6 +89,12 @@ namespace Framework.Manager
             bankConfigurations.Clear();
         }
 
+        /// <summary>Drops the bank's cached configuration (it was saved): its next use reads it again.</summary>
+        public void ForgetBankConfiguration(long bankId)
+        {
+            bankConfigurations.TryRemove(bankId, out _);
+        }
+
         public BankConfiguration GetBankConfiguration(long bankId)
         {
             BankConfiguration configuration;

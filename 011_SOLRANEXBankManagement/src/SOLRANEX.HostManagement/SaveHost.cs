@@ -1,4 +1,7 @@
+using System;
+using System.Linq;
 using Common.Constants;
+using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message.HostMessages;
 using Framework.Core;
@@ -7,7 +10,10 @@ using SOLRANEX.DBHelper;
 
 namespace SOLRANEX.HostManagement
 {
-    /// <summary>Host/Save: adds a host (no HostRefId) or updates the host of its HostRefId.</summary>
+    /// <summary>
+    /// Host/Save: adds a host (no HostRefId) or updates the host of its HostRefId; a host of a bank becomes one of the
+    /// bank's hosts (BankHost), which the bank's page then enables or disables.
+    /// </summary>
     public class SaveHost : SaveHost<SaveHostReq, SaveHostRes>
     {
     }
@@ -20,11 +26,16 @@ namespace SOLRANEX.HostManagement
         {
             if (requestParameter.Host == null)
                 throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
+            if (string.IsNullOrWhiteSpace(requestParameter.Host.HostName))
+                throw new SOLRANEXBusinessException("Please enter the host name");
         }
 
         protected override void Execute(T requestParameter, R responseParameter)
         {
-            HostsDBHelper.SaveHost(requestParameter.Host);
+            var hostRefId = HostsDBHelper.SaveHost(requestParameter.Host);
+            var bankId = requestParameter.Host.BankId.GetValueOrDefault();
+            if (bankId > 0 && !BankHostsDBHelper.GetBankHostByBankId(bankId).Any(h => h.HostRefId == hostRefId))
+                BankHostsDBHelper.SaveBankHost(new BankHost { BankId = (int)bankId, HostRefId = hostRefId, CreateDate = DateTime.Now });
             responseParameter.Success = SuccessEnum.Success;
         }
     }

@@ -84,6 +84,7 @@ namespace SOLRANEX.DBHelper
                 {
                     result = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_BankConfigurationInsert.ToString(), objParam));
                 }
+                Framework.Manager.CacheManager.Instance.ForgetBankConfiguration(entity.BankId);
             }
             return result;
         }
