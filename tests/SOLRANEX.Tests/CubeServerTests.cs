@@ -1,6 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Text;
+using Framework.Definitions;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -25,7 +26,7 @@ namespace SOLRANEX.Tests
         private static int AdminUserId()
         {
             var login = Post("/User/UserLogin", new { UserName = "admin", Password = "Solranex#Admin2024" });
-            Assert.Equal(1, (int)login["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)login["Success"]);
             return (int)login["UserId"];
         }
 
@@ -36,7 +37,7 @@ namespace SOLRANEX.Tests
             var code = "C" + Guid.NewGuid().ToString("N").Substring(0, 5).ToUpperInvariant();
 
             var saved = Post("/ExchangeRate/Save", new { CurrentUserId = userId, ExRate = new { CurrencyName = "Cube " + code, CurrencyCode = code, Buy = 2.5m, Sell = 2.75m } });
-            Assert.Equal(1, (int)saved["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)saved["Success"]);
 
             var found = Post("/ExchangeRate/Search", new { CurrentUserId = userId, CurrencyCode = code, DisplayLength = 10 });
             Assert.Equal(1, (int)found["TotalCount"]);
@@ -50,7 +51,7 @@ namespace SOLRANEX.Tests
         public void ConfParamater_Fetch_with_neither_id_nor_key_answers_its_error_and_an_unknown_action_is_named()
         {
             var fetched = Post("/ConfParamater/Fetch", new { CurrentUserId = AdminUserId() });
-            Assert.NotEqual(1, (int)fetched["Success"]);
+            Assert.NotEqual((int)SuccessEnum.Success, (int)fetched["Success"]);
             Assert.Equal("Invalid Request", (string)fetched["Errors"][0]);
 
             var unknown = Post("/ConfParamater/Rename", new { });
