@@ -1,6 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using Framework.Definitions;
 using Xunit;
 
 namespace SOLRANEX.Tests
@@ -14,7 +15,7 @@ namespace SOLRANEX.Tests
         private static long NewBank(int userId, string code)
         {
             var bank = CubeServerTests.Post("/Bank/Save", new { CurrentUserId = userId, Bank = new { Code = code, Name = "Merchants test bank " + code, IsActive = true }, BankConfiguration = new { IsPos = true } });
-            Assert.Equal(1, (int)bank["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)bank["Success"]);
             return (long)bank["BankId"];
         }
 
@@ -64,7 +65,7 @@ namespace SOLRANEX.Tests
             var merchantRefId = (int)merchant["MerchantRefId"];
 
             var saved = CubeServerTests.Post("/Merchant/SaveMerchantBranch", new { CurrentUserId = userId, MerchantBranch = new { MerchantRefId = merchantRefId, Code = "B1", Name = "Branch " + code } });
-            Assert.Equal(1, (int)saved["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)saved["Success"]);
             var sameCode = CubeServerTests.Post("/Merchant/SaveMerchantBranch", new { CurrentUserId = userId, MerchantBranch = new { MerchantRefId = merchantRefId, Code = "b1", Name = "Other " + code } });
             Assert.Equal("This merchant branch Code already exists with this merchant!", (string)sameCode["Errors"][0]);
 

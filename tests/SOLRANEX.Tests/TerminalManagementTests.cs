@@ -6,6 +6,7 @@ using Common.DbPropertyLayer;
 using Newtonsoft.Json.Linq;
 using SOLRANEX.DBHelper;
 using SOLRANEX.Security;
+using Framework.Definitions;
 using Xunit;
 
 namespace SOLRANEX.Tests
@@ -49,7 +50,7 @@ namespace SOLRANEX.Tests
         {
             var userId = AdminUserId();
             var (deployed, merchant, terminalId, acquirerTerminalId) = Deploy(userId);
-            Assert.Equal(1, (int)deployed["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)deployed["Success"]);
             var nodeId = (int)deployed["NodeId"];
             Assert.Equal(terminalId.ToString("0"), (string)deployed["TerminalUserName"]);
             Assert.Contains("<SD PID=\"TerminalID\">" + terminalId.ToString("0") + "</SD>", (string)deployed["ConfigurationContent"]);
@@ -59,7 +60,7 @@ namespace SOLRANEX.Tests
                 CurrentUserId = userId, PrimaryMerchantRefId = merchant.MerchantRefId,
                 Terminal = new { TerminalId = terminalId + 1000000, TerminalTypeId = 101, AcquirerTerminalId = acquirerTerminalId }
             });
-            Assert.Equal(2, (int)again["Success"]);
+            Assert.Equal((int)SuccessEnum.Failure, (int)again["Success"]);
             Assert.Contains("acquirer terminal ID is already used", (string)again["Errors"][0]);
 
             // The PIN goes to the user by SMS: the test sets its own.
@@ -81,14 +82,14 @@ namespace SOLRANEX.Tests
         {
             var userId = AdminUserId();
             var name = "Template " + Guid.NewGuid().ToString("N").Substring(0, 8);
-            Assert.Equal(1, (int)Post("/Terminal/SaveTerminalTemplate", new { CurrentUserId = userId, Template = new { TemplateName = name, TerminalType_Id = 101 } })["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("/Terminal/SaveTerminalTemplate", new { CurrentUserId = userId, Template = new { TemplateName = name, TerminalType_Id = 101 } })["Success"]);
             var twice = Post("/Terminal/SaveTerminalTemplate", new { CurrentUserId = userId, Template = new { TemplateName = name.ToUpperInvariant(), TerminalType_Id = 101 } });
             Assert.Equal("A template of this name already exists", (string)twice["Errors"][0]);
             var template = Post("/Terminal/SearchTerminalTemplate", new { CurrentUserId = userId, TerminalTypeId = 101, DisplayLength = int.MaxValue })["TerminalTemplates"]
                 .Single(t => (string)t["TemplateName"] == name);
 
             var nodeId = (int)Deploy(userId).Deployed["NodeId"];
-            Assert.Equal(1, (int)Post("/Terminal/AssignTerminalsToTemplate", new { CurrentUserId = userId, TemplateId = (int)template["Id"], AssignedTerminals = new[] { nodeId }, IsUpdateNow = true })["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("/Terminal/AssignTerminalsToTemplate", new { CurrentUserId = userId, TemplateId = (int)template["Id"], AssignedTerminals = new[] { nodeId }, IsUpdateNow = true })["Success"]);
             var terminal = TerminalDBHelper.GetTerminal(nodeId);
             Assert.Equal((int)template["Id"], terminal.TerminalTemplateId);
             var state = Post("/Terminal/SearchUpdateTerminalState", new { CurrentUserId = userId, TerminalTemplateId = (int)template["Id"], IsUpdated = false, DisplayLength = 10 });

@@ -8,6 +8,7 @@ using System.Text.RegularExpressions;
 using Common.DbPropertyLayer;
 using Newtonsoft.Json.Linq;
 using SOLRANEX.DBHelper;
+using Framework.Definitions;
 using Xunit;
 
 namespace SOLRANEX.Tests
@@ -69,7 +70,7 @@ namespace SOLRANEX.Tests
 
             // The password the portal generated goes to the user by SMS or e-mail: the test gives him a known one.
             var userId = UserProfileDBHelper.GetUserProfileByUserName("ua" + suffix).UserId;
-            Assert.Equal(1, (int)Cube("/User/ResetPassword", new { CurrentUserId = 1, UserId = userId, NewPassword = "Bank#Pass1", ConfirmPassword = "Bank#Pass1" })["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Cube("/User/ResetPassword", new { CurrentUserId = 1, UserId = userId, NewPassword = "Bank#Pass1", ConfirmPassword = "Bank#Pass1" })["Success"]);
 
             var bankUser = SignedIn("ua" + suffix, "Bank#Pass1");
             var users = bankUser.GetStringAsync(Portal + "/UserManagement/User/ViewUsers?UserName=" + suffix).Result;

@@ -8,7 +8,7 @@ namespace Framework.Definitions.Transform
     public class TransformResponseBase : ResponseBase
     {
         [JsonProperty]
-        public SuccessEnum Success { get; set; }
+        public SuccessEnum Success { get; set; } = SuccessEnum.None;
 
         [JsonProperty]
         public int TotalCount { get; set; }
