@@ -892,3 +892,62 @@ CREATE TABLE mVisaAccount (
     TerminalNodeId    int,
     IsTemp            boolean NOT NULL DEFAULT false
 );
+
+-- issue 19: approval batches of AMS transactions to settle (or hold as suspect), refund reasons, MoMo transfers after
+-- delivery (MomoPayTransferAfterDeliveryStatus is h18's table: IF NOT EXISTS lets either definition stand)
+CREATE TABLE ApprovalBatch (
+    ID           serial PRIMARY KEY,
+    Status       int NOT NULL DEFAULT 0,
+    CreateDate   timestamp NOT NULL DEFAULT now(),
+    UpdateDate   timestamp,
+    MakerId      int NOT NULL,
+    CheckerId    int,
+    Count        int NOT NULL DEFAULT 0,
+    BatchNo      varchar(50),
+    IsSettle     boolean NOT NULL DEFAULT true,
+    RejectReason varchar(500),
+    ParentId     int,
+    AMSId        bigint
+);
+
+CREATE TABLE ApprovalBatchDetail (
+    Id       serial PRIMARY KEY,
+    BatchId  int NOT NULL REFERENCES ApprovalBatch (ID),
+    TxnId    bigint NOT NULL,
+    StatusId int,
+    Message  varchar(500)
+);
+CREATE INDEX ApprovalBatchDetail_Txn ON ApprovalBatchDetail (TxnId);
+
+-- Why and by whom a transaction (OriginalTxnId) was refunded; RefundSource is TransactionRefundSourceLookup.
+CREATE TABLE RefundTransactionDetails (
+    Id                  bigserial PRIMARY KEY,
+    RefundReason        varchar(500),
+    RefundSource        int NOT NULL DEFAULT 0,
+    RefundUserCreatorId int,
+    OriginalTxnId       bigint
+);
+
+CREATE TABLE IF NOT EXISTS MomoPayTransferAfterDeliveryStatus (
+    Id                       bigserial PRIMARY KEY,
+    TransactionId            bigint NOT NULL,
+    TransferDateTime         timestamp,
+    Status                   int NOT NULL DEFAULT 0,
+    CallBackRequestURL       varchar(1000),
+    CurrencyId               int,
+    MerchantRefId            bigint,
+    BankId                   bigint,
+    IsSettled                boolean NOT NULL DEFAULT false,
+    NetAmount                bigint NOT NULL DEFAULT 0,
+    RefundAmount             bigint NOT NULL DEFAULT 0,
+    RefundDeliveryAmount     bigint NOT NULL DEFAULT 0,
+    SettelmentDateTime       timestamp,
+    HoldReason               int,
+    SettlementTransactionId  bigint,
+    HoldRequestRefId         uuid,
+    RefundedLogisticFees     bigint NOT NULL DEFAULT 0,
+    RetryId                  int,
+    Source                   int,
+    RefundedCommissionAmount bigint NOT NULL DEFAULT 0,
+    RefundedDiscountAmount   bigint NOT NULL DEFAULT 0
+);

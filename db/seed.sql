@@ -216,3 +216,9 @@ SELECT 'pos_demo', 'Demo Cashier', 1, 'Terminal', false, false, 'en', NodeId FRO
 INSERT INTO webpages_Membership (UserId, CreateDate, IsConfirmed, Password, PasswordSalt, PasswordChangedDate)
 SELECT UserId, now(), true, 'APJG7Hmifz2SOLgFhunxxTi+jkWvy6cl4X67D1IiFtghU/1b/uMIRbHZ6B2JeNKl+Q==', '', now()
 FROM UserProfile WHERE UserName = 'pos_demo';
+-- issue 19: the folder of the settlement reports (the Cube writes them, the portal hands them out) and the types of the
+-- manual transactions on a merchant's balance (IsRefund: it debits the merchant).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
+VALUES (NULL, 'PathToSaveManualSettlementReports', '/tmp/solranex/settlements', true, 'Folder of the merchants'' settlement reports');
+INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, TransactionChannel, IsRefund) VALUES
+    (31, 'Dispute Debit', 0, true), (32, 'Dispute Credit', 0, false), (1000, 'Manual Withdrawal', 0, true);

@@ -80,6 +80,12 @@ namespace CommunicationHelper
             return Post<Common.Message.TransactionMessages.MerchantWithdrawalAMSRes>(Services.Transaction, TransactionServiceActions.MerchantSVAWithdrawal, request);
         }
 
+        /// <summary>A refund (or void) of a transaction from its details page, through the Cube to the transaction's host.</summary>
+        public Common.Message.TransactionMessages.RefundTransactionRes RefundTransaction(Common.Message.TransactionMessages.RefundTransactionReq request)
+        {
+            return Post<Common.Message.TransactionMessages.RefundTransactionRes>(Services.Transaction, TransactionServiceActions.RefundTransaction, request);
+        }
+
         public Common.Message.TransactionMessages.SaveBulkDisputeRes SaveBulkDispute(Common.Message.TransactionMessages.SaveBulkDisputeReq request)
         {
             return Post<Common.Message.TransactionMessages.SaveBulkDisputeRes>(Services.Transaction, TransactionServiceActions.SaveBulkDispute, request);

@@ -56,4 +56,13 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
         AND (tt.BankId IS NULL OR tt.BankId = solranex_GetLookUp.bankid) ORDER BY tt.TemplateName)
     UNION ALL
     (SELECT ty.TypeName, ty.Id::varchar FROM TerminalType ty WHERE solranex_GetLookUp.queryidentifier = 64 ORDER BY ty.Id)
+    UNION ALL
+    (SELECT (rc.Code::varchar || ' - ' || rc.Description)::varchar, rc.Code::varchar FROM TransactionResponseCode rc
+      WHERE solranex_GetLookUp.queryidentifier = 68 ORDER BY rc.Code)
+    UNION ALL
+    (SELECT (m.MerchantId::varchar || ' - ' || m.MerchantName)::varchar, m.MerchantRefId::varchar FROM Merchant m
+      WHERE solranex_GetLookUp.queryidentifier IN (38, 43) AND NOT m.IsDeleted
+        AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR m.BankId = solranex_GetLookUp.bankid)
+        AND (solranex_GetLookUp.merchantrefid IS NULL OR m.MerchantRefId = solranex_GetLookUp.merchantrefid)
+      ORDER BY m.MerchantName)
 $$;

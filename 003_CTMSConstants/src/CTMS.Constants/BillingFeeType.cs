@@ -1,11 +1,12 @@
 namespace CTMS.Constants
 {
     /// <summary>
-    /// The fees a billing report covers (FetchBillingReportReq.FeesType): the fee categories of Common.Constants.FeesType.
+    /// The fees a billing report covers (FetchBillingReportReq.FeesType), as the billing report page asks for them:
+    /// 1 the transactions' fees, 2 the subscriptions' fees.
     /// </summary>
     public enum BillingFeeType
     {
-        Transactional = Common.Constants.FeesType.TransactionFee,
-        Subscription = Common.Constants.FeesType.SMS
+        Transactional = 1,
+        Subscription = 2
     }
 }

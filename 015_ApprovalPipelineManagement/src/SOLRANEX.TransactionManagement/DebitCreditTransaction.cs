@@ -4,16 +4,19 @@ using Common.Constants;
 using Common.Constants.Resources;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
+using Common.Message.Framework.core;
 using Common.Message.TransactionMessages;
 using Framework.Core;
 using Framework.Definitions;
+using Framework.Manager;
 using SOLRANEX.DBHelper;
 using SOLRANEX.Utilities;
 
 namespace SOLRANEX.TransactionManagement
 {
     /// <summary>
-    /// Debits or credits a merchant's balance by a manual (dispute) transaction: the transaction and its balance movement.
+    /// Debits or credits a merchant's balance by a manual (dispute) transaction of an amount in major units: the transaction
+    /// and its balance movement (in minor units, a debit negative), committed to the merchant's shadow balance.
     /// </summary>
     public class DebitCreditTransaction : DebitCreditTransaction<DebitCreditTransactionReq, DebitCreditTransactionRes>
     {
@@ -55,11 +58,14 @@ namespace SOLRANEX.TransactionManagement
         {
             var now = DateTime.Now;
             var isCredit = requestParameter.TransactionAction == TransactionAction.Credit;
+            var fraction = CurrencyManagement.GetDecimalFraction(SysConfigurationManager.GetDefaultCurrency(merchant.BankId.GetValueOrDefault())?.ParamValue);
+            var amount = AmountConverter.ConvertToPiaster(requestParameter.AmountTxn, fraction);
             var transaction = new Transaction
             {
                 Date = now,
                 HostDate = now,
-                Amount = requestParameter.AmountTxn,
+                Amount = amount,
+                ResponseCode = 0,
                 MerchantRefId = merchant.MerchantRefId,
                 MerchantId = merchant.MerchantId,
                 MerchantName = merchant.MerchantName,
@@ -72,15 +78,26 @@ namespace SOLRANEX.TransactionManagement
             {
                 TxnId = transactionId,
                 TransactionTypeId = transaction.TxnTypeId,
-                Amount = requestParameter.AmountTxn,
-                NetAmount = requestParameter.AmountTxn,
-                ConsumerAmount = requestParameter.AmountTxn,
+                Amount = isCredit ? amount : -amount,
+                NetAmount = isCredit ? amount : -amount,
+                ConsumerAmount = amount,
                 CRDRType = (int)requestParameter.TransactionAction,
                 MerchantRefID = merchant.MerchantRefId,
                 CreateDateTime = now,
                 UpdateDateTime = now
             });
 
+            ShadowBalanceDBHelper.UpdateShadowBalance(new ShadowBalanceReq
+            {
+                MerchantRefId = merchant.MerchantRefId,
+                TrxnAmount = amount,
+                TrxnNetAmount = amount,
+                TrxnAction = ValidateShadowBalance.CommitAction,
+                MethodId = isCredit ? ValidateShadowBalance.CreditMethod : ValidateShadowBalance.DebitMethod,
+                TransactionType = transaction.TxnTypeId,
+                DecimalPlace = fraction,
+                BankId = merchant.BankId
+            });
             responseParameter.TransactionId = transactionId;
             responseParameter.Success = SuccessEnum.Success;
         }

@@ -2,7 +2,9 @@ using Common.Constants;
 using Common.DbPropertyLayer;
 using Dapper;
 using SOLRANEX.Data;
+using Common.Message.TransactionMessages;
 using System;
+using System.Collections.Generic;
 
 namespace SOLRANEX.DBHelper
 {
@@ -34,6 +36,35 @@ namespace SOLRANEX.DBHelper
             var parameters = new DynamicParameters();
             parameters.Add(TxnId, txnId);
             return DataAccessDapper.SelectSingleObject<AMSTransactions>(false, Procedures.solranex_AMSTransactionSelectByTxnId.ToString(), parameters);
+        }
+
+        /// <summary>A page of the balance movements of the Portal's AMS search, each row carrying the count and totals of all of them.</summary>
+        public static List<AMSTransactionSearch> SearchAMSTransactions(SearchAMSTransactionReq request)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("@DisplayLength", request.DisplayLength);
+            parameters.Add("@DisplayStart", request.DisplayStart);
+            parameters.Add("@BankId", request.BankId);
+            parameters.Add("@MerchantRefId", request.MerchantRefID);
+            parameters.Add("@SelectedMerchantRefId", request.SelectedMerchantRefId);
+            parameters.Add("@ParentId", request.ParentId);
+            parameters.Add("@AggregatorId", request.AggregatorId);
+            parameters.Add("@StartDate", request.startDate);
+            parameters.Add("@EndDate", request.endDate);
+            parameters.Add("@TrxnId", request.TrxnID);
+            parameters.Add("@TransactionTypeId", request.TransactionTypeId);
+            parameters.Add("@TypeId", request.TypeId);
+            parameters.Add("@URN", request.URN);
+            return DataAccessDapper.SelectList<AMSTransactionSearch>(false, Procedures.solranex_AMSTransactionSearch, parameters);
+        }
+
+        /// <summary>What each merchant of the bank (or the one given) may withdraw, in minor units.</summary>
+        public static List<MerchantAMSBalance> GetMerchantsAvailableWithdrawalBalance(long bankId, long? merchantRefId = null)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("@BankId", bankId);
+            parameters.Add("@MerchantRefId", merchantRefId);
+            return DataAccessDapper.SelectList<MerchantAMSBalance>(false, Procedures.solranex_MerchantsAvailableWithdrawalBalance, parameters);
         }
     }
 }

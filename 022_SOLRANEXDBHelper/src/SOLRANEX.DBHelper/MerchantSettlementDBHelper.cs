@@ -2,6 +2,8 @@ using Dapper;
 using SOLRANEX.Data;
 using Common.DbPropertyLayer;
 using Common.Constants;
+using Common.Message.TransactionMessages;
+using System.Collections.Generic;
 
 namespace SOLRANEX.DBHelper
 {
@@ -16,6 +18,18 @@ namespace SOLRANEX.DBHelper
             var parameters = new DynamicParameters();
             parameters.Add(Id, id);
             return DataAccessDapper.SelectSingleObject<MerchantSettlement>(true, Procedures.solranex_MerchantSettlementSelect.ToString(), parameters);
+        }
+
+        /// <summary>The settlement report of the request's bank (or merchant) and period, per merchant and transaction type.</summary>
+        public static List<TransctionTotalAmount> GetMerchantSettlementReport(FetchMerchantSettlementReq request)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("@BankId", request.BankId);
+            parameters.Add("@MerchantRefId", request.MerchantRefId);
+            parameters.Add("@DateFrom", request.DateFrom);
+            parameters.Add("@DateTo", request.DateTo);
+            parameters.Add("@SettlementType", request.SettlementType);
+            return DataAccessDapper.SelectList<TransctionTotalAmount>(false, Procedures.solranex_MerchantSettlementReport, parameters);
         }
     }
 }

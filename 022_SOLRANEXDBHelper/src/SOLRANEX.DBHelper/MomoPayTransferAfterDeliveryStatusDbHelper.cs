@@ -4,6 +4,7 @@ using SOLRANEX.Data;
 using System;
 using System.Collections.Generic;
 using Common.Constants;
+using Common.Message.TransactionMessages;
 
 namespace SOLRANEX.DBHelper
 {
@@ -171,5 +172,18 @@ namespace SOLRANEX.DBHelper
                 _params);
         }
 
+        /// <summary>A page of the transfers after delivery of the Portal's search, each row carrying the count of all of them.</summary>
+        public static List<TransferAfterDeliveryTransaction> SearchTransferAfterDeliveryTransaction(SearchTransferAfterDeliveryTransactionReq request)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("@DisplayLength", request.DisplayLength);
+            parameters.Add("@DisplayStart", request.DisplayStart);
+            parameters.Add("@BankId", request.BankId);
+            parameters.Add("@StartDate", request.startDate);
+            parameters.Add("@EndDate", request.endDate);
+            parameters.Add("@URN", request.URN);
+            parameters.Add("@MobileNumber", request.MobileNumber);
+            return DataAccessDapper.SelectList<TransferAfterDeliveryTransaction>(false, Procedures.solranex_MomoPayTransferAfterDeliverySearch, parameters);
+        }
     }
 }

@@ -187,6 +187,52 @@ namespace SOLRANEX.DBHelper
             return DataAccessDapper.SelectList<SearchTransactionForDashBoard>(false, Procedures.solranex_TransactionSearchForDashBoard.ToString(), parameters);
         }
 
+        /// <summary>A page of the transactions of the Portal's search, each row carrying the count and amount of all of them.</summary>
+        public static List<SearchTransactionGrid> SearchTransactions(SearchTransactionReq request)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add(DisplayLength, request.DisplayLength);
+            parameters.Add(DisplayStart, request.DisplayStart);
+            parameters.Add(BankId, request.BankId);
+            parameters.Add(MerchantRefId, request.MerchantRefID);
+            parameters.Add("@SelectedMerchantRefId", request.SelectedMerchantRefId);
+            parameters.Add("@ParentId", request.ParentId);
+            parameters.Add("@AggregatorId", request.AggregatorId);
+            parameters.Add(MerchantBranchId, request.MerchantBranchId);
+            parameters.Add(TerminalId, request.TerminalID);
+            parameters.Add(StartDate, request.startDate);
+            parameters.Add(EndDate, request.endDate == DateTime.MinValue ? (DateTime?)null : request.endDate);
+            parameters.Add(ResponseCode, request.ResponseCode);
+            parameters.Add("@TransactionTypeId", request.TransactionTypeId);
+            parameters.Add("@CardNumber", request.CardNumber);
+            parameters.Add(STAN, request.STAN);
+            parameters.Add("@TransId", request.TransId);
+            parameters.Add("@MinAmount", request.minAmount);
+            parameters.Add("@MaxAmount", request.maxAmount);
+            parameters.Add("@MerchantName", request.MerchantName);
+            parameters.Add("@BatchNumber", request.BatchNumber);
+            return DataAccessDapper.SelectList<SearchTransactionGrid>(false, Procedures.solranex_TransactionSearch, parameters);
+        }
+
+        /// <summary>
+        /// The names the details of a transaction show beside it (bank, merchant, branch, host and its message format,
+        /// terminal type, response, type), in the response that carries them.
+        /// </summary>
+        public static FetchTransactionRes GetTransactionDetails(long id)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add(ID, id);
+            return DataAccessDapper.SelectSingleObject<FetchTransactionRes>(false, Procedures.solranex_TransactionDetailsSelect, parameters);
+        }
+
+        /// <summary>A transaction as its receipt prints it.</summary>
+        public static TransactionReceipt GetTransactionReceipt(long id)
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add(ID, id);
+            return DataAccessDapper.SelectSingleObject<TransactionReceipt>(false, Procedures.solranex_TransactionReceiptSelect, parameters);
+        }
+
         private static List<FetchDashboardVM> DashboardList(string procedure, DateTime dateFrom, DateTime dateTo, bool approvedOnly, long? bankId, int? merchantRefId, int? merchantBranchId)
         {
             var parameters = new DynamicParameters();

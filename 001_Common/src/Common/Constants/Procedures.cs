@@ -25,6 +25,7 @@ namespace Common.Constants
         public const string solranex_AMSBalanceUpdate = "solranex_AMSBalanceUpdate";
         public const string solranex_AMSTransactionAuditInsert = "solranex_AMSTransactionAuditInsert";
         public const string solranex_AMSTransactionInsert = "solranex_AMSTransactionInsert";
+        public const string solranex_AMSTransactionSearch = "solranex_AMSTransactionSearch";
         public const string solranex_AMSTransactionSelectByTxnId = "solranex_AMSTransactionSelectByTxnId";
         public const string solranex_AMSTransactionUpdate = "solranex_AMSTransactionUpdate";
         public const string solranex_ApplePayAccountInsert = "solranex_ApplePayAccountInsert";
@@ -386,11 +387,13 @@ namespace Common.Constants
         public const string solranex_MerchantRequestTypesInsert = "solranex_MerchantRequestTypesInsert";
         public const string solranex_MerchantRequestTypesSelect = "solranex_MerchantRequestTypesSelect";
         public const string solranex_MerchantRequestTypesUpdate = "solranex_MerchantRequestTypesUpdate";
+        public const string solranex_MerchantsAvailableWithdrawalBalance = "solranex_MerchantsAvailableWithdrawalBalance";
         public const string solranex_MerchantSelect = "solranex_MerchantSelect";
         public const string solranex_MerchantSelectAll = "solranex_MerchantSelectAll";
         public const string solranex_MerchantSelectBankCommissionMerchant = "solranex_MerchantSelectBankCommissionMerchant";
         public const string solranex_MerchantSelectByMerchantId = "solranex_MerchantSelectByMerchantId";
         public const string solranex_MerchantSelectTerminalAllowed = "solranex_MerchantSelectTerminalAllowed";
+        public const string solranex_MerchantSettlementReport = "solranex_MerchantSettlementReport";
         public const string solranex_MerchantSettlementSelect = "solranex_MerchantSettlementSelect";
         public const string solranex_MerchantSVANodeReportInsert = "solranex_MerchantSVANodeReportInsert";
         public const string solranex_MerchantUpdate = "solranex_MerchantUpdate";
@@ -421,6 +424,7 @@ namespace Common.Constants
         public const string solranex_MomoPayTransactionCommissionInsert = "solranex_MomoPayTransactionCommissionInsert";
         public const string solranex_MomoPayTransactionCommissionSelect = "solranex_MomoPayTransactionCommissionSelect";
         public const string solranex_MomoPayTransactionCommissionUpdate = "solranex_MomoPayTransactionCommissionUpdate";
+        public const string solranex_MomoPayTransferAfterDeliverySearch = "solranex_MomoPayTransferAfterDeliverySearch";
         public const string solranex_MomoPayTransferAfterDeliveryStatusGetById = "solranex_MomoPayTransferAfterDeliveryStatusGetById";
         public const string solranex_MomoPayTransferAfterDeliveryStatusGetByTransactionId = "solranex_MomoPayTransferAfterDeliveryStatusGetByTransactionId";
         public const string solranex_MomoPayTransferAfterDeliveryStatusInitialNonSettledRequests = "solranex_MomoPayTransferAfterDeliveryStatusInitialNonSettledRequests";
@@ -563,6 +567,7 @@ namespace Common.Constants
         public const string solranex_TransactionDashboardByTerminalType = "solranex_TransactionDashboardByTerminalType";
         public const string solranex_TransactionDashboardForMerchant = "solranex_TransactionDashboardForMerchant";
         public const string solranex_TransactionDashboardForMerchantTerminal = "solranex_TransactionDashboardForMerchantTerminal";
+        public const string solranex_TransactionDetailsSelect = "solranex_TransactionDetailsSelect";
         public const string solranex_TransactionInsert = "solranex_TransactionInsert";
         public const string solranex_TransactionLimitInsert = "solranex_TransactionLimitInsert";
         public const string solranex_TransactionLimitSelect = "solranex_TransactionLimitSelect";
@@ -571,6 +576,7 @@ namespace Common.Constants
         public const string solranex_TransactionMethodInsert = "solranex_TransactionMethodInsert";
         public const string solranex_TransactionMethodSelect = "solranex_TransactionMethodSelect";
         public const string solranex_TransactionMethodUpdate = "solranex_TransactionMethodUpdate";
+        public const string solranex_TransactionReceiptSelect = "solranex_TransactionReceiptSelect";
         public const string solranex_TransactionResponseCodeInsert = "solranex_TransactionResponseCodeInsert";
         public const string solranex_TransactionResponseCodeSelect = "solranex_TransactionResponseCodeSelect";
         public const string solranex_TransactionResponseCodeUpdate = "solranex_TransactionResponseCodeUpdate";
@@ -580,6 +586,7 @@ namespace Common.Constants
         public const string solranex_TransactionRouteSearch = "solranex_TransactionRouteSearch";
         public const string solranex_TransactionRouteSelect = "solranex_TransactionRouteSelect";
         public const string solranex_TransactionRouteUpdate = "solranex_TransactionRouteUpdate";
+        public const string solranex_TransactionSearch = "solranex_TransactionSearch";
         public const string solranex_TransactionSearchByDate = "solranex_TransactionSearchByDate";
         public const string solranex_TransactionSearchForDashBoard = "solranex_TransactionSearchForDashBoard";
         public const string solranex_TransactionSelect = "solranex_TransactionSelect";

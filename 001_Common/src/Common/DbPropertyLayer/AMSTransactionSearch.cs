@@ -14,6 +14,8 @@ namespace Common.DbPropertyLayer
         public virtual string MerchantName { get; set; }
         public virtual long NetAmount { get; set; }
         public virtual decimal Tips { get; set; }
+        public virtual int TotalCount { get; set; }
+
         public virtual decimal TotalAmount { get; set; }
         public virtual decimal TotalNetAmount { get; set; }
         public virtual string TransactionType { get; set; }

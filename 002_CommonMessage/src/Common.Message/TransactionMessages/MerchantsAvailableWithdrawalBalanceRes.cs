@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
@@ -11,6 +12,6 @@ namespace Common.Message.TransactionMessages
         public int DecimalFraction { get; set; }
 
         [DataMember]
-        public Merchant Merchant { get; set; }
+        public List<MerchantAMSBalance> Merchant { get; set; }
     }
 }

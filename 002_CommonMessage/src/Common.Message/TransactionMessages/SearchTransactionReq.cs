@@ -67,8 +67,9 @@ namespace Common.Message.TransactionMessages
         [DataMember]
         public int? ParentId { get; set; }
 
+        /// <summary>The response code searched for; negative (the default) for any.</summary>
         [DataMember]
-        public int ResponseCode { get; set; }
+        public int ResponseCode { get; set; } = -1;
 
         [DataMember]
         public string STAN { get; set; }

@@ -110,6 +110,7 @@ namespace Portal.Controllers
                         if (response != null && string.IsNullOrEmpty(response.GenerateFilePath) == false)
                         {
                             ViewBag.Info = "The requested export file is going to be generated, you can download it from downloads page";
+                            ViewBag.SettlementFile = response.GenerateFilePath;
                         }
                     }
 
@@ -159,6 +160,7 @@ namespace Portal.Controllers
                     if (response != null && string.IsNullOrEmpty(response.GenerateFilePath) == false)
                     {
                         ViewBag.Info = "The requested export file is going to be generated, you can download it from downloads page";
+                        ViewBag.SettlementFile = response.GenerateFilePath;
                     }
                 }
 
