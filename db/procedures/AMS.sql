@@ -89,9 +89,9 @@ $$ LANGUAGE sql;
 -- of no amount), 4 the declined transactions.
 CREATE OR REPLACE FUNCTION solranex_MerchantSettlementReport(bankid bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL,
     datefrom timestamp DEFAULT NULL, dateto timestamp DEFAULT NULL, settlementtype int DEFAULT 1)
-RETURNS TABLE (MerchantId numeric, MerchantName varchar, TxnTypeId int, TransactionCount int, TotalAmount numeric,
+RETURNS TABLE (MerchantId bigint, MerchantName varchar, TxnTypeId int, TransactionCount int, TotalAmount numeric,
     NetAmount numeric, FeeAmount numeric) AS $$
-    SELECT m.MerchantId, m.MerchantName, t.TxnTypeId, count(*)::int,
+    SELECT m.MerchantId::bigint, m.MerchantName, t.TxnTypeId, count(*)::int,
            coalesce(sum(CASE WHEN settlementtype = 1 THEN a.Amount ELSE t.Amount END), 0),
            coalesce(sum(CASE WHEN settlementtype = 1 THEN a.NetAmount ELSE 0 END), 0), 0::numeric
     FROM Transactions t
@@ -106,5 +106,5 @@ RETURNS TABLE (MerchantId numeric, MerchantName varchar, TxnTypeId int, Transact
                               WHEN 4 THEN t.ResponseCode <> 0
                               ELSE false END
     GROUP BY m.MerchantId, m.MerchantName, t.TxnTypeId
-    ORDER BY m.MerchantId, t.TxnTypeId
+    ORDER BY 1, t.TxnTypeId
 $$ LANGUAGE sql;

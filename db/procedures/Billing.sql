@@ -7,13 +7,13 @@
 -- system's fee of their kind (a percentage of the amount kept between its minimum and maximum, plus a flat fee).
 CREATE OR REPLACE FUNCTION solranex_TransactionTotalAmountFees(bankid bigint DEFAULT NULL, startdate timestamp DEFAULT NULL,
     enddate timestamp DEFAULT NULL)
-RETURNS TABLE (MerchantId numeric, MerchantName varchar, TxnTypeId int, TransactionCount int, TotalAmount numeric,
+RETURNS TABLE (MerchantId bigint, MerchantName varchar, TxnTypeId int, TransactionCount int, TotalAmount numeric,
     FeeAmount numeric) AS $$
-    SELECT m.MerchantId, m.MerchantName, t.TxnTypeId, count(*)::int, coalesce(sum(t.Amount), 0),
+    SELECT m.MerchantId::bigint, m.MerchantName, t.TxnTypeId, count(*)::int, coalesce(sum(t.Amount), 0),
            coalesce(sum(round((coalesce(f.FlatFee, 0)
                + greatest(coalesce(f.PercentMin, 0), least(coalesce(nullif(f.PercentMax, 0), 'Infinity'::numeric),
-                   t.Amount / power(10, coalesce(c.DecimalPlace, 2)) * coalesce(f.Percentage, 0) / 100)))
-               * power(10, coalesce(c.DecimalPlace, 2)))) FILTER (WHERE f.Id IS NOT NULL), 0)
+                   t.Amount / power(10::numeric, coalesce(c.DecimalPlace, 2)) * coalesce(f.Percentage, 0) / 100)))
+               * power(10::numeric, coalesce(c.DecimalPlace, 2)))) FILTER (WHERE f.Id IS NOT NULL), 0)
     FROM Transactions t
     JOIN Merchant m ON m.MerchantRefId = t.MerchantRefId
     LEFT JOIN Currency c ON c.NumericCode = t.CurrencyId
@@ -30,7 +30,7 @@ CREATE OR REPLACE FUNCTION solranex_GetSubscriptionFeesAmount(bankid bigint DEFA
     bydate timestamp DEFAULT NULL)
 RETURNS TABLE (MerchantRefId int, MerchantName varchar, SubscriptionDate timestamp, FeeAmount numeric) AS $$
     SELECT m.MerchantRefId, m.MerchantName, date_trunc('month', bydate),
-           round(coalesce(f.FlatFee, 0) * power(10, coalesce(c.DecimalPlace, 2)))
+           round(coalesce(f.FlatFee, 0) * power(10::numeric, coalesce(c.DecimalPlace, 2)))
     FROM Merchant m
     JOIN Fees f ON f.BankId = m.BankId AND f.IsSystem = coalesce(solranex_GetSubscriptionFeesAmount.issystem, true)
         AND f.TypeValue = 51

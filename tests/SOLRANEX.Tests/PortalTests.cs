@@ -18,13 +18,13 @@ namespace SOLRANEX.Tests
         internal static HttpClient NewBrowser() =>
             new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromMinutes(2) };
 
-        internal static string SignIn(HttpClient browser, string password)
+        internal static string SignIn(HttpClient browser, string password, string userName = "admin")
         {
             var page = browser.GetStringAsync(Portal + "/Account/Login").Result;
             var token = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
             var form = new FormUrlEncodedContent(new Dictionary<string, string>
             {
-                ["__RequestVerificationToken"] = token, ["UserName"] = "admin", ["Password"] = password
+                ["__RequestVerificationToken"] = token, ["UserName"] = userName, ["Password"] = password
             });
             return browser.PostAsync(Portal + "/Account/Login", form).Result.Content.ReadAsStringAsync().Result;
         }

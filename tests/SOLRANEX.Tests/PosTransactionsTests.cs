@@ -30,7 +30,7 @@ namespace SOLRANEX.Tests
             return JObject.Parse(response.Content.ReadAsStringAsync().Result);
         }
 
-        private static object Sql(string sql)
+        internal static object Sql(string sql)
         {
             using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["Cube2"].ConnectionString))
             using (var command = new SqlCommand(sql, connection))
@@ -41,7 +41,7 @@ namespace SOLRANEX.Tests
         }
 
         /// <summary>A merchant of the demo bank (with an MPGS account on its HTTP host), its terminal and the terminal's user.</summary>
-        private static (Merchant Merchant, decimal TerminalId, int NodeId, string UserName) NewTerminal()
+        internal static (Merchant Merchant, decimal TerminalId, int NodeId, string UserName) NewTerminal()
         {
             var suffix = Random.Next(100000, 999999);
             var merchant = new Merchant
@@ -63,7 +63,7 @@ namespace SOLRANEX.Tests
         }
 
         /// <summary>A transaction of the terminal with its secure hash (the Cube's terminal key: the merchant has none).</summary>
-        private static JObject Transaction((Merchant Merchant, decimal TerminalId, int NodeId, string UserName) terminal, string pan, string pc, long amount, int stan, object extra = null)
+        internal static JObject Transaction((Merchant Merchant, decimal TerminalId, int NodeId, string UserName) terminal, string pan, string pc, long amount, int stan, object extra = null)
         {
             var request = JObject.FromObject(new
             {
@@ -79,7 +79,7 @@ namespace SOLRANEX.Tests
             return Post("ExecuteTransaction", request);
         }
 
-        private static void SignIn((Merchant Merchant, decimal TerminalId, int NodeId, string UserName) terminal)
+        internal static void SignIn((Merchant Merchant, decimal TerminalId, int NodeId, string UserName) terminal)
         {
             var login = Post("TerminalLogin", JObject.FromObject(new { nodeID = terminal.NodeId.ToString(), UserId = terminal.UserName, Password = "Pos#Pass9", ConfigVer = "1" }));
             Assert.Equal("00", (string)login["RespCode"]);

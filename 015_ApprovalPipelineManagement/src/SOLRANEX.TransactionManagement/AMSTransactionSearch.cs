@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using Common.DbPropertyLayer;
@@ -31,6 +33,7 @@ namespace SOLRANEX.TransactionManagement
 
         protected override void Execute(T requestParameter, R responseParameter)
         {
+            requestParameter.BankId = profile.BankId ?? requestParameter.BankId; // a bank's user sees his bank's only
             responseParameter.DecimalFraction = requestParameter.BankId > 0
                 ? CurrencyManagement.GetDecimalFraction(SysConfigurationManager.GetDefaultCurrency(requestParameter.BankId)?.ParamValue)
                 : CurrencyManagement.GetDecimalFraction((int?)null);
@@ -81,13 +84,13 @@ namespace SOLRANEX.TransactionManagement
         {
             var file = new StringBuilder();
             file.AppendLine("Transaction,Date,Merchant ID,Merchant,Type,CR_DR,Amount,MDR,Net amount");
-            var fraction = responseParameter.DecimalFraction;
+            Func<decimal?, string> amount = a => AmountConverter.ConvertFromPiaster(a, responseParameter.DecimalFraction)
+                .ToString("F" + responseParameter.DecimalFraction, CultureInfo.InvariantCulture);
             foreach (var a in responseParameter.TransactionlList ?? new List<Common.DbPropertyLayer.AMSTransactionSearch>())
             {
                 file.AppendLine(string.Join(",", a.TxnId, a.TrxnDate.HasValue ? a.TrxnDate.Value.ToString("yyyy-MM-dd HH:mm:ss") : string.Empty,
                     a.MerchantID, (a.MerchantName ?? string.Empty).UnicodeSpecialCharacters(), a.TransactionType,
-                    a.Amount < 0 ? "DR" : "CR", AmountConverter.ConvertFromPiaster(a.Amount, fraction),
-                    AmountConverter.ConvertFromPiaster(a.MDRCalcValue, fraction), AmountConverter.ConvertFromPiaster(a.NetAmount, fraction)));
+                    a.Amount < 0 ? "DR" : "CR", amount(a.Amount), amount(a.MDRCalcValue), amount(a.NetAmount)));
             }
             return file;
         }

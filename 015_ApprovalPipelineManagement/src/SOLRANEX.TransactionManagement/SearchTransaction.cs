@@ -13,7 +13,8 @@ namespace SOLRANEX.TransactionManagement
 {
     /// <summary>
     /// Transaction/Search: the Portal's transactions search, a page of it or (IsForExport) all of it as a CSV file, with
-    /// the count and amount of all the transactions found and the digits of the bank's currency.
+    /// the count and amount of all the transactions found and the digits of the bank's currency (a bank's user searches
+    /// his bank's transactions only).
     /// </summary>
     public class SearchTransaction : SearchTransaction<SearchTransactionReq, SearchTransactionRes>
     {
@@ -32,6 +33,7 @@ namespace SOLRANEX.TransactionManagement
 
         protected override void Execute(T requestParameter, R responseParameter)
         {
+            requestParameter.BankId = profile.BankId ?? requestParameter.BankId; // a bank's user sees his bank's only
             responseParameter.DecimalFraction = requestParameter.BankId > 0
                 ? CurrencyManagement.GetDecimalFraction(SysConfigurationManager.GetDefaultCurrency(requestParameter.BankId)?.ParamValue)
                 : CurrencyManagement.GetDecimalFraction((int?)null);
