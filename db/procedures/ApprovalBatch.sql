@@ -17,7 +17,8 @@ CREATE OR REPLACE FUNCTION solranex_ApprovalBatchUpdate(id int DEFAULT NULL, sta
     amsid bigint DEFAULT NULL)
 RETURNS int AS $$
     UPDATE ApprovalBatch b SET Status = solranex_ApprovalBatchUpdate.status, CheckerId = solranex_ApprovalBatchUpdate.checkerid,
-        UpdateDate = coalesce(solranex_ApprovalBatchUpdate.updatedate, now()), RejectReason = solranex_ApprovalBatchUpdate.rejectreason, AMSId = solranex_ApprovalBatchUpdate.amsid
+        UpdateDate = coalesce(solranex_ApprovalBatchUpdate.updatedate, now()), RejectReason = solranex_ApprovalBatchUpdate.rejectreason,
+        AMSId = solranex_ApprovalBatchUpdate.amsid
     WHERE b.ID = solranex_ApprovalBatchUpdate.id
     RETURNING b.ID
 $$ LANGUAGE sql;

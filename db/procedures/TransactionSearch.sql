@@ -99,8 +99,8 @@ CREATE OR REPLACE FUNCTION solranex_RefundTransactionDetailsUpdate(id bigint DEF
     refundsource int DEFAULT NULL, refundusercreatorid int DEFAULT NULL, originaltxnid bigint DEFAULT NULL)
 RETURNS bigint AS $$
     UPDATE RefundTransactionDetails d SET RefundReason = solranex_RefundTransactionDetailsUpdate.refundreason,
-        RefundSource = coalesce(solranex_RefundTransactionDetailsUpdate.refundsource, 0), RefundUserCreatorId = solranex_RefundTransactionDetailsUpdate.refundusercreatorid,
-        OriginalTxnId = solranex_RefundTransactionDetailsUpdate.originaltxnid
+        RefundSource = coalesce(solranex_RefundTransactionDetailsUpdate.refundsource, 0),
+        RefundUserCreatorId = solranex_RefundTransactionDetailsUpdate.refundusercreatorid, OriginalTxnId = solranex_RefundTransactionDetailsUpdate.originaltxnid
     WHERE d.Id = solranex_RefundTransactionDetailsUpdate.id
     RETURNING d.Id
 $$ LANGUAGE sql;
