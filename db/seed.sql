@@ -366,3 +366,9 @@ INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
     (5812, 'Eating Places, Restaurants'),
     (5999, 'Miscellaneous Retail Stores')
 ON CONFLICT (Id) DO NOTHING;
+-- issue 19: the folder of the settlement reports (the Cube writes them, the portal hands them out) and the types of the
+-- manual transactions on a merchant's balance (IsRefund: it debits the merchant).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
+VALUES (NULL, 'PathToSaveManualSettlementReports', '/tmp/solranex/settlements', true, 'Folder of the merchants'' settlement reports');
+INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, TransactionChannel, IsRefund) VALUES
+    (31, 'Dispute Debit', 0, true), (32, 'Dispute Credit', 0, false), (1000, 'Manual Withdrawal', 0, true);

@@ -10,7 +10,8 @@
 -- merchant's terminals, by node id); issue 16: InvetoryItemStatus = 31 and TerminalInventoryStats = 59 (the inventory
 -- items' statuses), LookupTerminalsForBank = 32 (the terminals of a bank, or of its merchant when given), TerminalModel =
 -- 60 (the models of a terminal type); issue 12: Acquirer = 1 (the host message formats), Host = 29 (the hosts of a bank,
--- or all for bank 0, by HostRefId), MerchantCategory = 35 (the merchant category codes).
+-- or all for bank 0, by HostRefId), MerchantCategory = 35 (the merchant category codes); issue 19: 68 (the hosts'
+-- response codes), 38 and 43 (the bank's merchants, or one, by MerchantRefId).
 
 -- (issue 15) Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by serial), Merchant = 33
 -- (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates and those of no
@@ -94,6 +95,15 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
       ORDER BY h.HostName)
     UNION ALL
     (SELECT c.CatName, c.Id::varchar FROM MerchantCategoryCode c WHERE solranex_GetLookUp.queryidentifier = 35 ORDER BY c.CatName)
+    UNION ALL
+    (SELECT (rc.Code::varchar || ' - ' || rc.Description)::varchar, rc.Code::varchar FROM TransactionResponseCode rc
+      WHERE solranex_GetLookUp.queryidentifier = 68 ORDER BY rc.Code)
+    UNION ALL
+    (SELECT (m.MerchantId::varchar || ' - ' || m.MerchantName)::varchar, m.MerchantRefId::varchar FROM Merchant m
+      WHERE solranex_GetLookUp.queryidentifier IN (38, 43) AND NOT m.IsDeleted
+        AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR m.BankId = solranex_GetLookUp.bankid)
+        AND (solranex_GetLookUp.merchantrefid IS NULL OR m.MerchantRefId = solranex_GetLookUp.merchantrefid)
+      ORDER BY m.MerchantName)
 $$;
 
 -- The lists of LookupDBHelper.GetLookupWithSearch (Lookup/FetchWithSearch) that match searchtxt, by queryidentifier
