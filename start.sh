@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, and the web apps
+# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, the outside hosts' stand-ins and the web apps
 # (CubeServer, and as they come PayInterface, INVCHost, Portal) under fastcgi-mono-server4 behind nginx.
 # Ports come from settings.env. Installs PostgreSQL, Mono's FastCGI server, nginx and ClamAV from Debian when missing.
 # `bash start.sh db` brings up only PostgreSQL and the stand-in (what the tests need);
@@ -59,6 +59,17 @@ fi
 echo "PostgreSQL on 127.0.0.1:$PG_PORT, SQL Server stand-in on 127.0.0.1:$STANDIN_PORT"
 [ "${1:-}" = db ] && exit 0
 
+# The outside hosts' stand-ins: the MTN MoMo API and the PWMS wallet service.
+standin() { # folder, port
+  dotnet build "stubs/$1" -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
+  if ! (exec 3<>"/dev/tcp/127.0.0.1/$2") 2>/dev/null; then
+    nohup dotnet "stubs/$1/bin/Release/net10.0/$1.dll" "$2" > "/tmp/solranex-$1.log" 2>&1 &
+    for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$2") 2>/dev/null && break; sleep 0.2; done
+  fi
+  echo "$1 on 127.0.0.1:$2"
+}
+standin MomoApiStandIn "$MOMO_PORT"
+
 # The web apps.
 dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
 mkdir -p "$RUN_DIR"
@@ -104,3 +115,8 @@ if [ -f "$RUN_DIR/nginx.pid" ] && kill -0 "$(cat "$RUN_DIR/nginx.pid")" 2>/dev/n
 else
   nginx -c "$RUN_DIR/nginx.conf" </dev/null >/dev/null 2>&1
 fi
+# The CubeServer's application (and with it Hangfire's jobs and the MoMo poller) starts with its first request.
+for _ in $(seq 120); do
+  [ "$(curl -s -o /dev/null -w '%{http_code}' -m 120 -X POST "http://127.0.0.1:$CUBE_PORT/Cube/Start")" = 502 ] || break
+  sleep 1
+done

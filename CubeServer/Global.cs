@@ -2,6 +2,7 @@ using System;
 using System.Web;
 using System.Web.Hosting;
 using Framework.Core;
+using Framework.Core.BackgroundJobs;
 using Hangfire;
 using Hangfire.InMemory;
 using SOLRANEX.BulkManager;
@@ -10,7 +11,7 @@ namespace CubeServer
 {
     /// <summary>
     /// Starts the middleware: the Cube server's caches and hosts, Hangfire's background jobs on in-memory storage,
-    /// the bulk workers and the MoMo callback poller.
+    /// the bulk workers, the MoMo callback poller and the MoMo recurring jobs.
     /// MonoTransactionScope lets the TransactionScope blocks of the operations end cleanly on Mono.
     /// </summary>
     public class Global : HttpApplication
@@ -24,6 +25,7 @@ namespace CubeServer
             MoMoPayCallBackManager.Start();
             GlobalConfiguration.Configuration.UseInMemoryStorage();
             backgroundJobServer = new BackgroundJobServer();
+            MomoPayRecurringJobs.Schedule();
             BulkWorkerProcess.Init();
         }
 

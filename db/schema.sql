@@ -752,3 +752,161 @@ CREATE TABLE ConfigHistory (
     NewValue               text
 );
 CREATE INDEX ConfigHistory_Profile ON ConfigHistory (ConfigurationProfileId, ActionDate);
+
+-- issue 18: MoMo Pay: merchants' MoMo wallets, the MoMo requests whose result is checked later, the shares of the
+-- paid orders to settle (transfer) to the merchants, refunds and their steps, merchants' balance movements (AMS) and
+-- shadow balances.
+CREATE TABLE MomoPayAccount (
+    Id                            bigserial PRIMARY KEY,
+    BankId                        bigint,
+    MomoPayMobileNumber           varchar(50) NOT NULL,
+    IsMaster                      boolean NOT NULL DEFAULT false,
+    IsDelivery                    boolean NOT NULL DEFAULT false,
+    IsCommission                  boolean NOT NULL DEFAULT false,
+    IsLogisticFees                boolean NOT NULL DEFAULT false,
+    IsDiscount                    boolean NOT NULL DEFAULT false,
+    EnableMomoQRGenerator         boolean NOT NULL DEFAULT false,
+    AllowSettle                   boolean NOT NULL DEFAULT false,
+    AllowTransferCommissionAmount boolean NOT NULL DEFAULT false,
+    USSD                          varchar(50)
+);
+
+CREATE TABLE MomoPayCallBackRequest (
+    Id                          bigserial PRIMARY KEY,
+    IdGuid                      uuid NOT NULL UNIQUE,
+    CallBackType                bigint NOT NULL,
+    CallBackStatus              bigint NOT NULL,
+    MerchantRefId               int,
+    TerminalNodeId              bigint,
+    MobileNumber                varchar(50),
+    TransactionId               bigint,
+    MasterTransactionId         bigint,
+    HostRefId                   int,
+    TransactionAmount           bigint NOT NULL DEFAULT 0,
+    TransactionDeliveryAmount   bigint,
+    TransactionLogisticFees     bigint,
+    TransactionCommissionAmount bigint,
+    TransactionDiscountAmount   bigint,
+    MerchantBalance             bigint NOT NULL DEFAULT 0,
+    MerchantDebt                bigint NOT NULL DEFAULT 0,
+    MerchantReference           varchar(500),
+    MomoPayApiUser              varchar(200),
+    MomoPayApiPassword          varchar(500),
+    RequestStr                  text,
+    ResponseStr                 text,
+    IsProcessing                boolean NOT NULL DEFAULT false,
+    CreateDateTime              timestamp NOT NULL DEFAULT now(),
+    UpdateDateTime              timestamp
+);
+CREATE INDEX MomoPayCallBackRequest_Merchant ON MomoPayCallBackRequest (MerchantRefId);
+
+CREATE TABLE MomoPayTransferAfterDeliveryStatus (
+    Id                       bigserial PRIMARY KEY,
+    TransactionId            bigint NOT NULL,
+    TransferDateTime         timestamp,
+    Status                   int NOT NULL DEFAULT 0,
+    CallBackRequestURL       varchar(1000),
+    CurrencyId               int,
+    MerchantRefId            bigint,
+    BankId                   bigint,
+    IsSettled                boolean NOT NULL DEFAULT false,
+    NetAmount                bigint NOT NULL DEFAULT 0,
+    RefundAmount             bigint NOT NULL DEFAULT 0,
+    RefundDeliveryAmount     bigint NOT NULL DEFAULT 0,
+    SettelmentDateTime       timestamp,
+    HoldReason               int,
+    SettlementTransactionId  bigint,
+    HoldRequestRefId         uuid,
+    RefundedLogisticFees     bigint NOT NULL DEFAULT 0,
+    RetryId                  int,
+    Source                   int,
+    RefundedCommissionAmount bigint NOT NULL DEFAULT 0,
+    RefundedDiscountAmount   bigint NOT NULL DEFAULT 0
+);
+CREATE INDEX MomoPayTransferAfterDeliveryStatus_Merchant ON MomoPayTransferAfterDeliveryStatus (MerchantRefId, Status);
+
+CREATE TABLE MomoPaySettelmentAfterDelivery (
+    Id                     bigserial PRIMARY KEY,
+    OriginalId             bigint,
+    TransactionId          bigint,
+    MasterTransactionId    bigint NOT NULL,
+    MerchantRefId          int NOT NULL,
+    TerminalNodeId         bigint NOT NULL DEFAULT 0,
+    Amount                 bigint NOT NULL DEFAULT 0,
+    DeliveryAmount         bigint NOT NULL DEFAULT 0,
+    IsSettled              boolean NOT NULL DEFAULT false,
+    IsRefund               boolean NOT NULL DEFAULT false,
+    DeliveryOriginalId     bigint,
+    CommissionOriginalId   bigint,
+    CommissionAmount       bigint NOT NULL DEFAULT 0,
+    LogisticFeesOriginalId bigint,
+    LogisticFeesAmount     bigint,
+    DiscountOriginalId     bigint,
+    DiscountAmount         bigint,
+    Source                 int
+);
+CREATE INDEX MomoPaySettelmentAfterDelivery_Master ON MomoPaySettelmentAfterDelivery (MasterTransactionId);
+
+CREATE TABLE MomoPayRefundTxnDetails (
+    Id                          bigserial PRIMARY KEY,
+    Stage                       int NOT NULL,
+    Status                      int,
+    Reason                      text,
+    MerchantRefId               bigint NOT NULL,
+    TerminalNodeId              bigint NOT NULL,
+    TransactionId               bigint,
+    MasterTransactionId         bigint,
+    DateTime                    timestamp NOT NULL DEFAULT now(),
+    TransactionAmount           bigint NOT NULL DEFAULT 0,
+    TransactionDeliveryAmount   bigint,
+    TransactionLogisticFees     bigint,
+    TransactionCommissionAmount bigint
+);
+
+CREATE TABLE MomoPayHoldRefundRequest (
+    Id                      bigserial PRIMARY KEY,
+    MerchantRefID           bigint NOT NULL,
+    TerminalNodeId          bigint NOT NULL,
+    MasterTransactionId     bigint,
+    RefundTransactionAmount bigint NOT NULL,
+    TransactionID           bigint NOT NULL,
+    Status                  int NOT NULL
+);
+
+CREATE TABLE AMSTransactions (
+    Id                  bigserial PRIMARY KEY,
+    TxnId               bigint NOT NULL,
+    TransactionTypeId   int NOT NULL DEFAULT 0,
+    Amount              numeric(18, 2) NOT NULL DEFAULT 0,
+    CRDRType            numeric(18, 2) NOT NULL DEFAULT 0,
+    MDRCalcValue        numeric(18, 2) NOT NULL DEFAULT 0,
+    ConvFees            numeric(18, 2) NOT NULL DEFAULT 0,
+    Tips                numeric(18, 2) NOT NULL DEFAULT 0,
+    AcqFees             numeric(18, 2) NOT NULL DEFAULT 0,
+    NetAmount           numeric(18, 2) NOT NULL DEFAULT 0,
+    ConsumerAmount      numeric(18, 2) NOT NULL DEFAULT 0,
+    MerchantRefID       int,
+    IsSettled           boolean NOT NULL DEFAULT false,
+    IsWithdrawal        boolean NOT NULL DEFAULT false,
+    IsSuspect           boolean NOT NULL DEFAULT false,
+    ExternalReferenceId varchar(200),
+    CreateDateTime      timestamp NOT NULL DEFAULT now(),
+    UpdateDateTime      timestamp NOT NULL DEFAULT now()
+);
+CREATE INDEX AMSTransactions_Txn ON AMSTransactions (TxnId);
+
+CREATE TABLE ShadowBalance (
+    MerchantRefId  int PRIMARY KEY,
+    AccType        int NOT NULL DEFAULT 0,
+    BalanceLimit   numeric(18, 2) NOT NULL DEFAULT 0,
+    CurrentBalance numeric(18, 2) NOT NULL DEFAULT 0,
+    BookedBalance  numeric(18, 2) NOT NULL DEFAULT 0
+);
+
+-- The transaction types (TransactionTypeUtility.TransactionTypeLookupList): which ones take money back (IsRefund).
+CREATE TABLE TransactionTypeLookup (
+    TransactionTypeId   int PRIMARY KEY,
+    TransactionTypeName varchar(100) NOT NULL,
+    TransactionChannel  int NOT NULL DEFAULT 0,
+    IsRefund            boolean NOT NULL DEFAULT false
+);

@@ -164,3 +164,24 @@ INSERT INTO Parameters (ParamterId, Name, Type, IsMulti, DefaultValue) VALUES
     (6, 'Files', 'file', true, NULL);
 
 INSERT INTO TerminalFileCategory (Id, Name) VALUES (1, 'Keys'), (2, 'Card ranges'), (3, 'Other');
+-- issue 18: where MoMo posts the result of a request to pay (the CubeServer's MomoPayCallBack; empty: the poller checks
+-- it), how often the merchants' MoMo shares are transferred from the OVA, and the PWMS wallet service (stubs/PwmsStandIn)
+-- with the Cube's channel id and secret key there.
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'MomoPayCallBackUrl', 'http://127.0.0.1:8081/Cube/MomoPayCallBack', true, 'The Cube''s address MoMo posts the result of a request to pay to'),
+    (NULL, 'MomoPayTransferToMerchantsSeconds', '30', true, 'Seconds between the transfers of the merchants'' MoMo shares from the OVA'),
+    (NULL, 'PWMSServiceUrl', 'http://127.0.0.1:8801', true, 'The PWMS wallet service (fees, OTP transfers)'),
+    (NULL, 'CubePwmsChannelId', '1', true, 'The Cube''s channel id at the PWMS service'),
+    (NULL, 'CubePwmsSecretKey', 'SOLRANEXPwmsSecret', true, 'The secret the Cube''s requests to the PWMS service are hashed with');
+-- The transaction types of TransactionTypeUtility.TransactionTypeLookupList (balances count the refunding ones as debits).
+INSERT INTO TransactionTypeLookup (TransactionTypeId, TransactionTypeName, IsRefund) VALUES
+    (1, 'Sale', false), (2, 'Refund', true), (3, 'Void Sale', true), (4, 'Void Refund', false), (6, 'Meeza Digital Receive (P)', false),
+    (7, 'Meeza Digital Send', false), (8, 'Meeza Digital Receive (M)', false), (9, 'Deposit Send', false), (10, 'Deposit Receive', false),
+    (11, 'Reversal', true), (12, 'Meeza Digital Refund', true), (13, 'Meeza Digital Refund(M)', true), (14, 'M2M Refund Receive', false),
+    (15, 'mVisa P2M', false), (16, 'mVisa P2M Refund', true), (17, 'Sale meeza', false), (18, 'Refund meeza', true),
+    (19, 'Offline Refund meeza', true), (20, 'Cash', false), (23, 'Authorize Sale', false), (24, 'Capture Sale', false),
+    (25, 'Void Authorize', true), (26, 'Authorize Capture', false), (27, 'ATM CashOut', false), (28, 'ATM CashIn', false),
+    (29, 'ATM CashOut Reversal', true), (31, 'Dispute Debit', true), (32, 'Dispute Credit', false), (33, 'Meeza Authorization', false),
+    (34, 'Meeza Completion', false), (35, 'Sale with Installments', false), (36, 'Cash Collection', false), (37, 'Sale Point', false),
+    (38, 'Void Point', true), (39, 'mVisa P2M Reversal', true), (40, 'Benefit Sale', false), (998, 'Aggregator Commission', false),
+    (1001, 'Sale MOTO', false);

@@ -1,19 +1,23 @@
 using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
+using Common.Message.BalanceManagement;
 using Common.Message.Framework.core;
 using Newtonsoft.Json;
 using SOLRANEX.DBHelper;
 using SOLRANEX.Utilities;
 using System;
 using System.Linq;
+using TransactionType = Common.Constants.TransactionType;
 
 namespace Framework.Core
 {
     /// <summary>
-    /// Records the sub merchants of an approved MoMo Pay master transaction: one settlement-after-delivery row per sub
-    /// merchant (its amount and its delivery, logistic, commission and discount shares, in minor units) and the transfer
-    /// status of the master transaction, from which the shares are transferred once the order is delivered.
+    /// Records the shares of a paid MoMo Pay master transaction (amounts of the sub merchants' data in major units):
+    /// each sub merchant's share less its commission becomes an approved transaction of the sub merchant, credited to its
+    /// balance, with a settlement-after-delivery row and a transfer status (Created) from which the OVA transfers it to
+    /// the merchant's wallet. The row points at the delivery share (the master merchant's, 0 without delivery) and at the
+    /// commission share, a transaction of the bank's commission merchant transferred to its wallet with the merchant's.
     /// </summary>
     public class AddMomoPayMasterTransactions<T, R> : SOLRANEXOperationBase<T, R>
         where T : AddMomoPayMasterTransactionsServiceReq, new()
@@ -28,56 +32,71 @@ namespace Framework.Core
             try
             {
                 var subMerchants = requestParameter.MomoPaySubMerchantsData?.SubMerchantsData;
-                if (subMerchants == null || !subMerchants.Any())
+                var master = TransactionDBHelper.GetTransaction(requestParameter.MasterTransactionId);
+                if (subMerchants == null || !subMerchants.Any() || master == null)
                 {
                     throw new SOLRANEXBusinessException(MwServerConstants.InvalidRequest);
                 }
 
                 int decimalFraction = CurrencyManagement.GetDecimalFraction(requestParameter.CurrencyId);
-                long totalNetAmount = 0;
+                var commissionMerchant = MerchantDBHelper.GetBankCommissionMerchant(requestParameter.BankId);
                 foreach (var subMerchantData in subMerchants)
                 {
                     Merchant subMerchant = MerchantDBHelper.GetMerchantByMerchantId(decimal.Parse(subMerchantData.MerchantId), false);
-                    if (subMerchant == null)
-                    {
-                        throw new SOLRANEXBusinessException(MwServerConstants.InvalidMerchant);
-                    }
-
-                    Terminal subTerminal = string.IsNullOrWhiteSpace(subMerchantData.TerminalId)
+                    Terminal subTerminal = subMerchant == null ? null : string.IsNullOrWhiteSpace(subMerchantData.TerminalId)
                         ? TerminalDBHelper.GetOneDefaultTerminalByMerchantRefId(subMerchant.MerchantRefId)
                         : TerminalDBHelper.GetTerminalByTerminalId(decimal.Parse(subMerchantData.TerminalId));
-                    if (subTerminal == null)
+                    if (subMerchant == null || subTerminal == null)
                     {
-                        throw new SOLRANEXBusinessException(MwServerConstants.InvalidTerminal);
+                        throw new SOLRANEXBusinessException(subMerchant == null ? MwServerConstants.InvalidMerchant : MwServerConstants.InvalidTerminal);
                     }
 
-                    var amount = AmountConverter.ConvertToLongPiaster(subMerchantData.Amount, decimalFraction);
-                    MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(new MomoPaySettelmentAfterDelivery
+                    long commission = commissionMerchant == null ? 0 : AmountConverter.ConvertToLongPiaster(subMerchantData.CommissionAmount, decimalFraction);
+                    long net = AmountConverter.ConvertToLongPiaster(subMerchantData.Amount, decimalFraction) - commission;
+                    var share = new MomoPaySettelmentAfterDelivery
                     {
-                        MasterTransactionId = requestParameter.MasterTransactionId,
-                        TransactionId = requestParameter.MasterTransactionId,
+                        MasterTransactionId = master.ID,
+                        TransactionId = StoreShare(master, subMerchant, subTerminal, net, decimalFraction),
                         MerchantRefId = subMerchant.MerchantRefId,
                         TerminalNodeId = subTerminal.NodeId,
-                        Amount = amount,
+                        Amount = net,
                         DeliveryAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.DeliveryAmount, decimalFraction),
+                        CommissionAmount = commission,
                         LogisticFeesAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.LogisticFeesAmount, decimalFraction),
-                        CommissionAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.CommissionAmount, decimalFraction),
-                        DiscountAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.DiscountAmount, decimalFraction),
-                        ServiceName = nameof(AddMomoPayMasterTransactions<T, R>)
+                        DiscountAmount = AmountConverter.ConvertToLongPiaster(subMerchantData.DiscountAmount, decimalFraction)
+                    };
+                    share.DeliveryOriginalId = MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(new MomoPaySettelmentAfterDelivery
+                    {
+                        MasterTransactionId = master.ID,
+                        TransactionId = master.ID,
+                        MerchantRefId = requestParameter.MerchantRefId,
+                        TerminalNodeId = requestParameter.TerminalNodeId,
+                        Amount = share.DeliveryAmount
                     });
-                    totalNetAmount += amount;
+                    if (commission > 0)
+                    {
+                        var commissionTerminal = TerminalDBHelper.GetOneDefaultTerminalByMerchantRefId(commissionMerchant.MerchantRefId);
+                        share.CommissionOriginalId = MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(new MomoPaySettelmentAfterDelivery
+                        {
+                            MasterTransactionId = master.ID,
+                            TransactionId = StoreShare(master, commissionMerchant, commissionTerminal, commission, decimalFraction),
+                            MerchantRefId = commissionMerchant.MerchantRefId,
+                            TerminalNodeId = commissionTerminal.NodeId,
+                            Amount = commission
+                        });
+                    }
+                    MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(share);
+                    MomoPayTransferAfterDeliveryStatusDbHelper.SaveMomoPayTransfetAfterDeliveryStatus(new MomoPayTransferAfterDeliveryStatus
+                    {
+                        TransactionId = share.TransactionId.Value,
+                        TransferDateTime = DateTime.Now,
+                        Status = MomoPayTransferAfterDeliveryStatusEum.Created,
+                        CurrencyId = requestParameter.CurrencyId,
+                        MerchantRefId = subMerchant.MerchantRefId,
+                        BankId = requestParameter.BankId,
+                        NetAmount = net
+                    });
                 }
-
-                MomoPayTransferAfterDeliveryStatusDbHelper.SaveMomoPayTransfetAfterDeliveryStatus(new MomoPayTransferAfterDeliveryStatus
-                {
-                    TransactionId = requestParameter.MasterTransactionId,
-                    TransferDateTime = DateTime.Now,
-                    Status = MomoPayTransferAfterDeliveryStatusEum.Created,
-                    CurrencyId = requestParameter.CurrencyId,
-                    MerchantRefId = requestParameter.MerchantRefId,
-                    BankId = requestParameter.BankId,
-                    NetAmount = totalNetAmount
-                });
 
                 response.Success = Framework.Definitions.SuccessEnum.Success;
             }
@@ -94,6 +113,44 @@ namespace Framework.Core
             }
 
             return response;
+        }
+
+        /// <summary>A share of the master transaction as an approved sale of the merchant, credited to its balance; answers its id.</summary>
+        private static long StoreShare(Transaction master, Merchant merchant, Terminal terminal, long amount, int decimalFraction)
+        {
+            var transaction = new Transaction
+            {
+                Date = DateTime.Now,
+                Amount = AmountConverter.ConvertFromPiaster(amount, decimalFraction),
+                CurrencyId = master.CurrencyId,
+                MerchantId = merchant.MerchantId,
+                MerchantRefId = merchant.MerchantRefId,
+                MerchantName = merchant.MerchantName,
+                AggregatorId = merchant.AggregatorId,
+                TerminalId = terminal.TerminalId,
+                TerminalNodeId = terminal.NodeId,
+                ResponseCode = (int)ResponseCode.Done,
+                TxnTypeId = (int)TransactionType.Sale,
+                HostRefId = master.HostRefId,
+                Mobile = master.Mobile,
+                URN = master.URN,
+                ExternalReceiptNo = master.ExternalReceiptNo
+            };
+            TransactionDBHelper.SaveTransaction(transaction);
+            var balanceRequest = new ValidateShadowBalanceReq
+            {
+                CurrencyId = transaction.CurrencyId,
+                CurrentMerchant = merchant,
+                TerminalId = terminal.TerminalId.ToString("0"),
+                TrxnId = transaction.ID,
+                TxnTypeId = transaction.TxnTypeId,
+                TxnAmount = amount.ToString(),
+                Transaction = transaction
+            };
+            var shadowBalance = new ValidateShadowBalance();
+            shadowBalance.ShadowBalanceCheckLimit(balanceRequest);
+            shadowBalance.ShadowBalanceSuccess(balanceRequest);
+            return transaction.ID;
         }
     }
 }

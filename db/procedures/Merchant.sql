@@ -230,3 +230,11 @@ RETURNS SETOF int AS $$
     WHERE m.MerchantRefId = solranex_MerchantUpdate.merchantrefid
     RETURNING m.MerchantRefId
 $$ LANGUAGE sql;
+
+-- issue 18: the bank's commission merchant: its merchant whose MoMo wallet takes the commissions.
+CREATE OR REPLACE FUNCTION solranex_MerchantSelectBankCommissionMerchant(bankid bigint DEFAULT NULL)
+RETURNS SETOF Merchant AS $$
+    SELECT m.* FROM Merchant m JOIN MomoPayAccount a ON a.Id = m.MomoPayAccountId
+    WHERE m.BankId = solranex_MerchantSelectBankCommissionMerchant.bankid AND a.IsCommission AND NOT m.IsDeleted
+    ORDER BY m.MerchantRefId LIMIT 1
+$$ LANGUAGE sql;

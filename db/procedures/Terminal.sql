@@ -556,3 +556,11 @@ CREATE OR REPLACE FUNCTION solranex_TerminalIsExistByTerminalId(terminalid numer
 RETURNS SETOF int AS $$
     SELECT t.NodeId FROM Terminal t WHERE t.TerminalId = solranex_TerminalIsExistByTerminalId.terminalid
 $$ LANGUAGE sql;
+
+-- issue 18: a merchant's default terminal (else its primary, else its first one).
+CREATE OR REPLACE FUNCTION solranex_SelectOneDefaultTerminalByMerchantRefId(merchantrefid numeric DEFAULT NULL)
+RETURNS SETOF Terminal AS $$
+    SELECT t.* FROM Terminal t JOIN TerminalMerchant tm ON tm.NodeId = t.NodeId
+    WHERE tm.MerchantRefId = solranex_SelectOneDefaultTerminalByMerchantRefId.merchantrefid AND NOT t.IsDeleted
+    ORDER BY t.IsDefaultTerminal DESC, tm.IsPrimary DESC, t.NodeId LIMIT 1
+$$ LANGUAGE sql;

@@ -210,3 +210,15 @@ RETURNS SETOF bigint AS $$
     WHERE t.ID = solranex_TransactionUpdate.id
     RETURNING t.ID
 $$ LANGUAGE sql;
+
+-- issue 18: a transaction by its id (MoMo payments, refunds and status checks).
+CREATE OR REPLACE FUNCTION solranex_TransactionSelect(id bigint DEFAULT NULL)
+RETURNS SETOF TransactionDataView AS $$
+    SELECT * FROM TransactionDataView t WHERE t.ID = solranex_TransactionSelect.id
+$$ LANGUAGE sql;
+
+-- issue 18: the transaction types (TransactionTypeLookupDBHelper).
+CREATE OR REPLACE FUNCTION solranex_GetTransactionTypes()
+RETURNS SETOF TransactionTypeLookup AS $$
+    SELECT * FROM TransactionTypeLookup ORDER BY TransactionTypeId
+$$ LANGUAGE sql;

@@ -25,6 +25,7 @@ public sealed class PgRunner
     {
         var name = procName.Replace("[", "").Replace("]", "");
         name = name.Substring(name.LastIndexOf('.') + 1).ToLowerInvariant();
+        if (name.Length > 63) name = name[..63]; // PostgreSQL keeps an identifier's first 63 characters
         var arguments = await ArgumentsAsync(name);
         using var command = new NpgsqlCommand { Connection = pg, Transaction = transaction };
         var named = new List<string>();

@@ -17,6 +17,8 @@ using SOLRANEX.HostsCommunicatorEngine;
 
 namespace Framework.Core
 {
+    public class MTNR2PMerchantToOVAStatusService : MTNR2PMerchantToOVAStatusService<MTNR2PMerchantToOVAStatusReq, MTNR2PMerchantToOVAStatusRes> { }
+
     public class MTNR2PMerchantToOVAStatusService<T, R> : SOLRANEXOperationBase<T, R>
                          where T : MTNR2PMerchantToOVAStatusReq, new()
         where R : MTNR2PMerchantToOVAStatusRes, new()

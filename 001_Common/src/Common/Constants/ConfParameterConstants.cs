@@ -28,6 +28,10 @@ namespace Common.Constants
         public const string InvoiceCloudURL = "InvoiceCloudURL";
         public const string IsMDRExceptional = "IsMDRExceptional";
         public const string IsSettlementMode = "IsSettlementMode";
+        /// <summary>The Cube's address that MoMo posts the result of a request to pay to (X-Callback-Url); none: the poller checks it.</summary>
+        public const string MomoPayCallBackUrl = "MomoPayCallBackUrl";
+        /// <summary>Seconds between the runs of the job that transfers the merchants' MoMo balances from the OVA.</summary>
+        public const string MomoPayTransferToMerchantsSeconds = "MomoPayTransferToMerchantsSeconds";
         public const string IvasServiceUrl = "IvasServiceUrl";
         public const string IvasSMSEmail = "IvasSMSEmail";
         public const string IvasSMSpassword = "IvasSMSpassword";

@@ -2,7 +2,8 @@ namespace Common.Constants
 {
     /// <summary>
     /// State of a MoMo call-back request (MomoPayCallBackRequest.CallBackStatus); Pending and Successful share the
-    /// values of MOMOPayConstants.CallBackStatusType.
+    /// values of MOMOPayConstants.CallBackStatusType. A request sent and waiting for its result is Pending (WaitingConfirmation)
+    /// or Processing (Initiated, ReadyToRun): the transfers are saved as Processing or Initiated and checked as ReadyToRun.
     /// </summary>
     public enum MomoPayCallBackStatus
     {
@@ -13,11 +14,11 @@ namespace Common.Constants
         Failure = Failed,
         Processing = 5,
         Inprocess = Processing,
-        Initiated = 6,
-        ReadyToRun = 7,
+        Initiated = Processing,
+        ReadyToRun = Processing,
         RanSuccessfully = 8,
         Submitted = 9,
-        WaitingConfirmation = 10,
+        WaitingConfirmation = Pending,
         NonRecoverableErrors = 11
     }
 }

@@ -24,6 +24,8 @@ namespace Common.Constants
         FullRefund = 19,
         CheckOVABalanceForRefundToMerchant = 20,
         RefundBalanceToCustomers = 21,
-        AutoSettleCommission = 22
+        AutoSettleCommission = 22,
+        /// <summary>A merchant's order paid by request to pay (Cube/RequestToPay), checked by CheckRequestToPayStatus.</summary>
+        RequestToPay = 23
     }
 }

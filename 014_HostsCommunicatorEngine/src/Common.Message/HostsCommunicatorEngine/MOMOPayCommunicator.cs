@@ -60,16 +60,15 @@ namespace SOLRANEX.HostsCommunicatorEngine
             switch (config.TransactionType)
             {
                 case MOMOPayConstants.MOMOPayTransactionType.Sale:
-                case MOMOPayConstants.MOMOPayTransactionType.PullPayment:
                 case MOMOPayConstants.MOMOPayTransactionType.WalletPay:
                     product = Collection; method = HttpMethod.Post; path = "/v1_0/requesttopay";
                     break;
+                case MOMOPayConstants.MOMOPayTransactionType.PullPayment: // the result of a request to pay (MOMOPayMessagesAdapter)
                 case MOMOPayConstants.MOMOPayTransactionType.GetR2PStatus:
                 case MOMOPayConstants.MOMOPayTransactionType.RetrieveR2pTransactionInfo:
                     product = Collection; method = HttpMethod.Get; path = "/v1_0/requesttopay/" + reference;
                     break;
                 case MOMOPayConstants.MOMOPayTransactionType.Refund:
-                case MOMOPayConstants.MOMOPayTransactionType.RefundFromOVAToMerchant:
                     product = Disbursement; method = HttpMethod.Post; path = "/v2_0/refund";
                     break;
                 case MOMOPayConstants.MOMOPayTransactionType.CheckRefund:
@@ -79,6 +78,7 @@ namespace SOLRANEX.HostsCommunicatorEngine
                 case MOMOPayConstants.MOMOPayTransactionType.TransferDelivery:
                 case MOMOPayConstants.MOMOPayTransactionType.TransferToConsumer:
                 case MOMOPayConstants.MOMOPayTransactionType.Logistics:
+                case MOMOPayConstants.MOMOPayTransactionType.RefundFromOVAToMerchant: // a TransferReq (MomoPayTransferFromOVAToMerchant)
                     product = Disbursement; method = HttpMethod.Post; path = "/v1_0/transfer";
                     break;
                 case MOMOPayConstants.MOMOPayTransactionType.GetTransferStatus:

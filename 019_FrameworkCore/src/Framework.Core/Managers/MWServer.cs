@@ -8,7 +8,8 @@ namespace Framework.Core
 {
     /// <summary>
     /// The middleware (Cube) server: the hosts it routes transactions to and the banks with their host orders.
-    /// InitMWServer builds both from the database at start-up and again when banks or hosts change.
+    /// InitMWServer builds both from the database at start-up and again when banks or hosts change, dropping the lookups
+    /// cached from the database (merchants, currencies, ...) with them.
     /// </summary>
     public sealed class MWServer
     {
@@ -39,6 +40,7 @@ namespace Framework.Core
             lock (initLock)
             {
                 ApplicationPath = path;
+                CacheManager.Instance.Reload();
 
                 var hostsFactory = new HostsFactory();
                 hostsFactory.LoadHosts();

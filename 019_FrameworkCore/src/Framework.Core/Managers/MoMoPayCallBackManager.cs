@@ -135,13 +135,13 @@ namespace Framework.Core
                     new CheckTransferLogisticStatus().ExecuteOperation(Fill(new CheckTransferLogisticReq(), referenceId, pendingRequest));
                     break;
                 case MomoPayCallBackType.RetriveR2p:
-                    new CheckRefundUsingR2pService<CheckRefundUsingR2pReq, CheckRefundUsingR2pRes>().ExecuteOperation(Fill(new CheckRefundUsingR2pReq(), referenceId, pendingRequest));
+                    new CheckRefundUsingR2pService().ExecuteOperation(Fill(new CheckRefundUsingR2pReq(), referenceId, pendingRequest));
                     break;
                 case MomoPayCallBackType.RefundFromMerchantToMOMO:
                     new CheckTransferFromOVAToMerchantService().ExecuteOperation(Fill(new ChkTransferFromOVAToMerchantReq(), referenceId, pendingRequest));
                     break;
                 case MomoPayCallBackType.TransferCommission:
-                    new ChkTransferCommissionAmtStatus<MomoPayCheckTransferCommissionAmountStatusReq, MomoPayCheckTransferCommissionAmountStatusRes>().ExecuteOperation(Fill(new MomoPayCheckTransferCommissionAmountStatusReq(), referenceId, pendingRequest));
+                    new ChkTransferCommissionAmtStatus().ExecuteOperation(Fill(new MomoPayCheckTransferCommissionAmountStatusReq(), referenceId, pendingRequest));
                     break;
                 case MomoPayCallBackType.AutoSettleCommission:
                     new Framework.core.CheckTransferAutoSettleCommission().ExecuteOperation(Fill(new CheckTransferAutoSettlementCommissionStatusReq(), referenceId, pendingRequest));
@@ -150,7 +150,10 @@ namespace Framework.Core
                     new ChkTransferStatusAfterDelivery().ExecuteOperation(Fill(new MoMoPayCheckTransferStatusAndSettleTransactionAfterDeliveryReq(), referenceId, pendingRequest));
                     break;
                 case MomoPayCallBackType.R2PMerchantToOVA:
-                    new MTNR2PMerchantToOVAStatusService<MTNR2PMerchantToOVAStatusReq, MTNR2PMerchantToOVAStatusRes>().ExecuteOperation(Fill(new MTNR2PMerchantToOVAStatusReq(), referenceId, pendingRequest));
+                    new MTNR2PMerchantToOVAStatusService().ExecuteOperation(Fill(new MTNR2PMerchantToOVAStatusReq(), referenceId, pendingRequest));
+                    break;
+                case MomoPayCallBackType.RequestToPay:
+                    new MomoPayCheckStatus().ExecuteOperation(Fill(new MomoPayCheckStatusReq(), referenceId, pendingRequest));
                     break;
                 case MomoPayCallBackType.RefundBalanceToCustomers:
                     new CheckRefundCustomerByTransferService().ExecuteOperation(Fill(new CheckRefundCustomerByTransferReq(), referenceId, pendingRequest));

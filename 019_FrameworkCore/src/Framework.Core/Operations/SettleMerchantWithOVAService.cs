@@ -8,31 +8,32 @@ using System;
 namespace Framework.Core
 {
     /// <summary>
-    /// Settles a merchant's MoMo debt (a refund it owes) with the OVA: when the transfers still held for the merchant
-    /// (MerchantBalance) cover the debt they are settled and the rest is transferred to the merchant; otherwise the
-    /// missing amount is requested from the merchant's wallet (request-to-pay from the merchant to the OVA).
+    /// Settles a merchant's MoMo balance at the OVA (the shares held for it, MerchantBalance) with what it owes
+    /// (MerchantDebt, its refunds): when the balance covers the debt, the rest is transferred to the merchant's wallet,
+    /// which settles the shares once MoMo has done it (CheckTransferFromOVAToMerchantService), or, with nothing left, the
+    /// shares are settled at once (SettleTransferTransactionsService); otherwise the missing amount is requested from the
+    /// merchant's wallet (request to pay from the merchant to the OVA).
     /// </summary>
     public class SettleMerchantWithOVAService : SOLRANEXOperationBase<SettleMerchantWithOVAReq, SettleMerchantWithOVARes>
     {
         protected override void Execute(SettleMerchantWithOVAReq requestParameter, SettleMerchantWithOVARes responseParameter)
         {
             InternalRequest = JsonConvert.SerializeObject(requestParameter);
-            if (requestParameter.MerchantBalance >= requestParameter.MerchantDebt)
+            long remainder = requestParameter.MerchantBalance - requestParameter.MerchantDebt;
+            if (remainder > 0)
+            {
+                BackgroundJob.Enqueue(() => MomoPayTransferFromOVAToMerchant.TransferFromOVAToMerchant(requestParameter.MerchantRefId, requestParameter.TerminalNodeId, requestParameter.MasterTransactionId, requestParameter.TransactionId, remainder, requestParameter.MerchantTransferNonSettleRequests));
+            }
+            else if (remainder == 0)
             {
                 if (requestParameter.MerchantTransferNonSettleRequests != null && requestParameter.MerchantTransferNonSettleRequests.Count > 0)
                 {
-                    new SettleTransferTransactionsService<SettleTransferTransactionReq, SettleTransferTransactionRes>().ExecuteOperation(new SettleTransferTransactionReq
+                    new SettleTransferTransactionsService().ExecuteOperation(new SettleTransferTransactionReq
                     {
                         MerchantRefId = requestParameter.MerchantRefId,
                         TerminalNodeId = requestParameter.TerminalNodeId,
                         MerchantTransferNonSettleRequests = requestParameter.MerchantTransferNonSettleRequests
                     });
-                }
-
-                long remainder = requestParameter.MerchantBalance - requestParameter.MerchantDebt;
-                if (remainder > 0)
-                {
-                    BackgroundJob.Enqueue(() => MomoPayTransferFromOVAToMerchant.TransferFromOVAToMerchant(requestParameter.MerchantRefId, requestParameter.TerminalNodeId, requestParameter.MasterTransactionId, requestParameter.TransactionId, remainder, requestParameter.MerchantTransferNonSettleRequests));
                 }
             }
             else

@@ -12,6 +12,8 @@ using System.Linq;
 
 namespace Framework.Core
 {
+    public class SettleTransferTransactionsService : SettleTransferTransactionsService<Common.Message.MoMoPayManagement.SettleTransferTransactionReq, Common.Message.MoMoPayManagement.SettleTransferTransactionRes> { }
+
     public class SettleTransferTransactionsService<T, R> : SOLRANEXOperationBase<T, R>
         where T : Common.Message.MoMoPayManagement.SettleTransferTransactionReq, new()
         where R : Common.Message.MoMoPayManagement.SettleTransferTransactionRes, new()

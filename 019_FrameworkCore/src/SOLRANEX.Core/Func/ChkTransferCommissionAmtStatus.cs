@@ -12,6 +12,8 @@ using System.Net;
 
 namespace Framework.Core
 {
+    public class ChkTransferCommissionAmtStatus : ChkTransferCommissionAmtStatus<MomoPayCheckTransferCommissionAmountStatusReq, MomoPayCheckTransferCommissionAmountStatusRes> { }
+
     public class ChkTransferCommissionAmtStatus<T, R> : SOLRANEXOperationBase<T, R>
         where T : MomoPayCheckTransferCommissionAmountStatusReq, new()
         where R : MomoPayCheckTransferCommissionAmountStatusRes, new()

@@ -4,6 +4,8 @@ using System.Linq;
 
 namespace Framework.Core
 {
+    public class CheckRefundUsingR2pService : CheckRefundUsingR2pService<Common.Message.MoMoPayManagement.CheckRefundUsingR2pReq, Common.Message.MoMoPayManagement.CheckRefundUsingR2pRes> { }
+
     public class CheckRefundUsingR2pService<T, R> : SOLRANEXOperationBase<T, R>
         where T : Common.Message.MoMoPayManagement.CheckRefundUsingR2pReq, new()
         where R : Common.Message.MoMoPayManagement.CheckRefundUsingR2pRes, new()

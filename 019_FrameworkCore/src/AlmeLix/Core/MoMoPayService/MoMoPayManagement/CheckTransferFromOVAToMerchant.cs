@@ -42,7 +42,7 @@ namespace Framework.Core
             {
                 InternalRequest = JsonConvert.SerializeObject(requestParameter);
                 var callBackRequest = MomoPayCallBackRequestDBHelper.GetMomoPayCallBackRequest(requestParameter.ReferenceId);
-                if (callBackRequest != null && callBackRequest.CallBackType == (long)MOMOPayTransactionType.Refund && callBackRequest.CallBackStatus == (long)MomoPayApiCallStatus.Pending)
+                if (callBackRequest != null && callBackRequest.CallBackType == (long)MOMOPayCallBackType.TransactionRefundFromMerchantToMOMO && callBackRequest.CallBackStatus == (long)MomoPayApiCallStatus.Pending)
                 {
                     host = MWServer.Instance.HostsFactory.HostsList.FirstOrDefault(x => x.HostRefId == callBackRequest.HostRefId);
                     if (host != null)
