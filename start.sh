@@ -69,6 +69,7 @@ standin() { # folder, port
   echo "$1 on 127.0.0.1:$2"
 }
 standin MomoApiStandIn "$MOMO_PORT"
+standin PwmsStandIn "$PWMS_PORT"
 
 # The web apps.
 dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null

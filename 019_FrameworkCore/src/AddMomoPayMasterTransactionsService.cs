@@ -68,7 +68,6 @@ namespace Framework.Core
                     share.DeliveryOriginalId = MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(new MomoPaySettelmentAfterDelivery
                     {
                         MasterTransactionId = master.ID,
-                        TransactionId = master.ID,
                         MerchantRefId = requestParameter.MerchantRefId,
                         TerminalNodeId = requestParameter.TerminalNodeId,
                         Amount = share.DeliveryAmount

@@ -22,6 +22,7 @@ var requests = new ConcurrentDictionary<string, MomoRequest>();
 var books = new object();
 var callbacks = new HttpClient();
 
+Environment.SetEnvironmentVariable("DOTNET_hostBuilder__reloadConfigOnChange", "false"); // no file watcher (inotify)
 var builder = WebApplication.CreateSlimBuilder();
 builder.WebHost.UseUrls($"http://127.0.0.1:{port}");
 builder.Logging.ClearProviders();
