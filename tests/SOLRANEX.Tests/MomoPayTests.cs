@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using Common.Constants;
+using Newtonsoft.Json.Linq;
+using SOLRANEX.Security;
+using Xunit;
+
+namespace SOLRANEX.Tests
+{
+    /// <summary>
+    /// A MoMo order paid, transferred and refunded through the started CubeServer and the MoMo API stand-in
+    /// (stubs/MomoApiStandIn): a bank with its MoMo hosts, a MoMo merchant and the bank's commission merchant with their
+    /// wallets of the stand-in's wallets.json. A request to pay from an unknown wallet ends failed with MoMo's message; a
+    /// paid one is refunded by the refund status service, and the recurring job transfers the merchant's share from the
+    /// OVA to its wallet and the commission to the commission merchant's.
+    /// </summary>
+    public class MomoPayTests
+    {
+        private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
+        private static readonly string CubeServer = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("CUBE_PORT") ?? "8081");
+        private static readonly string MomoPort = Environment.GetEnvironmentVariable("MOMO_PORT") ?? "8800";
+
+        private readonly int suffix = new Random().Next(10000, 99999);
+        private readonly string merchantId, terminalId;
+        private readonly long merchantRefId, commissionMerchantRefId;
+
+        public MomoPayTests()
+        {
+            merchantId = "18" + suffix;
+            terminalId = "180" + suffix;
+            var bankId = Scalar("INSERT INTO Bank (Code, Name) VALUES ('M" + suffix + "', 'MoMo bank " + suffix + "') RETURNING Id");
+            Scalar("INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommuncationMessageTypeId, ServerIP, ServerPort, ManualCheckStatus, APIUserId, APIUserPassword) VALUES "
+                + "(" + suffix + ", 'MoMo collection', " + bankId + ", " + (int)MessageFormat.MOMOPay + ", 2, '127.0.0.1', " + MomoPort + ", true, '0d1f6f3c-5b7e-4c2a-9a41-7d0e2b8c1a01', 'collection-key-1'), "
+                + "(" + (suffix + 100000) + ", 'MoMo disbursement', " + bankId + ", " + (int)MessageFormat.MOMPayREST + ", 2, '127.0.0.1', " + MomoPort + ", true, '0d1f6f3c-5b7e-4c2a-9a41-7d0e2b8c1a02', 'disbursement-key-1') RETURNING HostId");
+            merchantRefId = AddMerchant(bankId, merchantId, terminalId, "INSERT INTO MomoPayAccount (BankId, MomoPayMobileNumber) VALUES (" + bankId + ", '233240000101') RETURNING Id");
+            commissionMerchantRefId = AddMerchant(bankId, "19" + suffix, "190" + suffix,
+                "INSERT INTO MomoPayAccount (BankId, MomoPayMobileNumber, IsCommission, AllowTransferCommissionAmount) VALUES (" + bankId + ", '233240000102', true, true) RETURNING Id");
+            Post("/Cube/ReloadCaching", new { LoadMWServer = true });
+        }
+
+        private static long AddMerchant(object bankId, string merchantId, string terminalId, string accountSql)
+        {
+            var merchantRefId = Convert.ToInt64(Scalar("INSERT INTO Merchant (MerchantId, MerchantName, BankId, IsMoMoPay, MomoPayAccountId) VALUES ("
+                + merchantId + ", 'MoMo merchant " + merchantId + "', " + bankId + ", true, " + Scalar(accountSql) + ") RETURNING MerchantRefId"));
+            Scalar("INSERT INTO Terminal (TerminalId, Name, BankId, Status, IsDefaultTerminal) VALUES (" + terminalId + ", 'MoMo', " + bankId + ", 1, true) RETURNING NodeId");
+            Scalar("INSERT INTO TerminalMerchant (MerchantRefId, NodeId, IsPrimary) SELECT " + merchantRefId + ", NodeId, true FROM Terminal WHERE TerminalId = " + terminalId + " RETURNING Id");
+            return merchantRefId;
+        }
+
+        private static object Scalar(string sql)
+        {
+            using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["Cube2"].ConnectionString))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                connection.Open();
+                var value = command.ExecuteScalar();
+                return value == DBNull.Value ? null : value;
+            }
+        }
+
+        private static JObject Post(string path, object request)
+        {
+            var body = new StringContent(JObject.FromObject(request).ToString(), Encoding.UTF8, "application/json");
+            return JObject.Parse(Client.PostAsync(CubeServer + path, body).Result.Content.ReadAsStringAsync().Result);
+        }
+
+        /// <summary>Asks until the answer is there (MoMo settles requests a few seconds after taking them; jobs run every 30 s).</summary>
+        private static T WaitFor<T>(Func<T> ask, Func<T, bool> done, int seconds)
+        {
+            var answer = ask();
+            for (int waited = 0; !done(answer) && waited < seconds; waited++)
+            {
+                Thread.Sleep(1000);
+                answer = ask();
+            }
+            return answer;
+        }
+
+        private JObject RequestToPay(string mobileNumber, string subMerchants)
+        {
+            string time = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
+            var hash = SecureHash.GenerateSecureHash(string.Join("&", new SortedDictionary<string, string>(StringComparer.Ordinal)
+            {
+                { "DateTimeLocalTrxn", time }, { "MerchantId", merchantId }, { "TerminalId", terminalId }
+            }.Select(p => p.Key + "=" + p.Value)), MwServerConstants.TerminalSecretKey);
+            var requested = Post("/Cube/RequestToPay", new
+            {
+                MerchantId = merchantId, TerminalId = terminalId, DateTimeLocalTrxn = time, SecureHash = hash, MobileNumber = mobileNumber,
+                Amount = "100.00", Currency = "818", MerchantReference = "ORD-" + time, MomoPaySubMerchantsDataStr = subMerchants
+            });
+            Assert.True((bool)requested["Success"], (string)requested["Message"]);
+            return WaitFor(() => Post("/Cube/MomoPayCheckStatus", new { ReferenceId = (string)requested["MoMoPayR2PRef"] }),
+                status => (bool)status["Success"] || status["Message"].Type == JTokenType.String, 30);
+        }
+
+        private static long CallBackStatus(string where) =>
+            Convert.ToInt64(Scalar("SELECT coalesce(max(CallBackStatus), 0) FROM MomoPayCallBackRequest WHERE " + where));
+
+        [Fact]
+        public void An_order_paid_by_request_to_pay_is_refunded_and_transferred_from_the_OVA_with_its_commission_and_an_unknown_wallet_fails()
+        {
+            var unknownWallet = RequestToPay("233249" + suffix, null);
+            Assert.False((bool)unknownWallet["Success"]);
+            Assert.Equal("The payer's wallet does not exist", (string)unknownWallet["Message"]);
+
+            var paid = RequestToPay("233240000201", "{\"SubMerchantsData\":[{\"MerchantId\":\"" + merchantId + "\",\"Amount\":100,\"CommissionAmount\":2.5}]}");
+            Assert.True((bool)paid["Success"], (string)paid["Message"]);
+            var masterTransactionId = Convert.ToInt64(JObject.Parse((string)paid["ResponseStr"])["externalId"]);
+            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT ResponseCode FROM Transactions WHERE ID = " + masterTransactionId)));
+            var shareTransactionId = Convert.ToInt64(Scalar("SELECT TransactionId FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = " + merchantRefId));
+            Assert.Equal(9750L, Convert.ToInt64(Scalar("SELECT NetAmount FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = " + merchantRefId)));
+
+            var refund = Post("/Cube/MomoPayRefundService", new
+            {
+                ReferenceForR2P = Scalar("SELECT IdGuid::text FROM MomoPayCallBackRequest WHERE TransactionId = " + masterTransactionId + " AND CallBackType = " + (int)MomoPayCallBackType.RequestToPay),
+                TransactionAmount = 9750, TransactionCommissionAmount = 250, TransactionId = shareTransactionId, MasterTransactionId = masterTransactionId,
+                MerchantRefId = merchantRefId, TerminalNodeId = Scalar("SELECT TerminalNodeId FROM Transactions WHERE ID = " + masterTransactionId)
+            });
+            Assert.True((bool)refund["Success"]);
+            Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() => CallBackStatus("IdGuid = '" + refund["ReferenceId"] + "'"), s => s > 1, 60));
+            Assert.Equal(9750L, Convert.ToInt64(Scalar("SELECT RefundAmount FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = " + merchantRefId)));
+
+            Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() => CallBackStatus("MerchantRefId = " + merchantRefId
+                + " AND CallBackType = " + (int)MOMOPayCallBackType.TransactionRefundFromMerchantToMOMO), s => s > 1, 90));
+            Assert.Equal((long)MomoPayCallBackStatus.RanSuccessfully, WaitFor(() => CallBackStatus("MerchantRefId = " + commissionMerchantRefId
+                + " AND CallBackType = " + (int)MomoPayCallBackType.TransferCommission), s => s > (long)MomoPayCallBackStatus.Processing, 60));
+            Assert.Equal(true, Scalar("SELECT IsSettled FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = " + merchantRefId));
+        }
+    }
+}
