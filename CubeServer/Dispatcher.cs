@@ -62,7 +62,16 @@ namespace CubeServer
             }
 
             var operation = Activator.CreateInstance(operationType);
-            var response = execute.Invoke(operation, new[] { request });
+            object response;
+            try
+            {
+                response = execute.Invoke(operation, new[] { request });
+            }
+            catch (TargetInvocationException e) // an operation that lets its failure out (MoMo services)
+            {
+                Answer(context, 500, Error(e.InnerException?.Message ?? e.Message));
+                return;
+            }
             Answer(context, 200, JsonConvert.SerializeObject(response));
         }
 
