@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, the SMS/SMTP stand-in, and the web apps
+# Starts SOLRANEX on 127.0.0.1: PostgreSQL with db/ applied, the SQL Server stand-in, the outside hosts' stand-ins and the web apps
 # (CubeServer, and as they come PayInterface, INVCHost, Portal) under fastcgi-mono-server4 behind nginx.
 # Ports come from settings.env. Installs PostgreSQL, Mono's FastCGI server, nginx and ClamAV from Debian when missing.
 # `bash start.sh db` brings up only PostgreSQL and the stand-in (what the tests need);
@@ -76,8 +76,10 @@ standin MessagingStandIn "$SMS_PORT" "$SMTP_PORT" "$RUN_DIR/mail"
 standin BankHostStandIn "$BANKHOST_PORT" stubs/BankHostStandIn/cards.txt
 standin BillerStandIn "$BILLER_PORT" "$BILLER_SECRET_KEY"
 standin UrlShortenerStandIn "$SHORTENER_PORT" "$SHORTENER_TOKEN"
-# The PWMS (Meeza Digital wallet) API.
-standin PWMSStandIn "$PWMS_PORT"
+# The PWMS (Meeza Digital wallet) API: wallets (some with a PIN and balance in wallets.json), deposits, OTP transfers.
+standin PWMSStandIn "$PWMS_PORT" stubs/PWMSStandIn/wallets.json
+# The MTN MoMo API: collection and disbursement, its API users and wallets in wallets.json.
+standin MomoApiStandIn "$MOMO_PORT" stubs/MomoApiStandIn/wallets.json
 [ "${1:-}" = db ] && exit 0
 
 # The web apps.
@@ -125,3 +127,8 @@ if [ -f "$RUN_DIR/nginx.pid" ] && kill -0 "$(cat "$RUN_DIR/nginx.pid")" 2>/dev/n
 else
   nginx -c "$RUN_DIR/nginx.conf" </dev/null >/dev/null 2>&1
 fi
+# The CubeServer's application (and with it Hangfire's jobs and the MoMo poller) starts with its first request.
+for _ in $(seq 120); do
+  [ "$(curl -s -o /dev/null -w '%{http_code}' -m 120 -X POST "http://127.0.0.1:$CUBE_PORT/Cube/Start")" = 502 ] || break
+  sleep 1
+done

@@ -1277,8 +1277,8 @@ CREATE TABLE CommunicationMessageFormat (
 );
 
 
--- issue 19: approval batches of AMS transactions to settle (or hold as suspect), refund reasons, MoMo transfers after
--- delivery (MomoPayTransferAfterDeliveryStatus is h18's table: IF NOT EXISTS lets either definition stand)
+-- issue 19: approval batches of AMS transactions to settle (or hold as suspect), refund reasons (MoMo transfers after
+-- delivery: issue 18's MomoPayTransferAfterDeliveryStatus)
 CREATE TABLE ApprovalBatch (
     ID           serial PRIMARY KEY,
     Status       int NOT NULL DEFAULT 0,
@@ -1312,7 +1312,53 @@ CREATE TABLE RefundTransactionDetails (
     OriginalTxnId       bigint
 );
 
-CREATE TABLE IF NOT EXISTS MomoPayTransferAfterDeliveryStatus (
+-- issue 18: MoMo Pay: merchants' MoMo wallets, the MoMo requests whose result is checked later, the shares of the
+-- paid orders to settle (transfer) to the merchants, refunds and their steps.
+CREATE TABLE MomoPayAccount (
+    Id                            bigserial PRIMARY KEY,
+    BankId                        bigint,
+    MomoPayMobileNumber           varchar(50) NOT NULL,
+    IsMaster                      boolean NOT NULL DEFAULT false,
+    IsDelivery                    boolean NOT NULL DEFAULT false,
+    IsCommission                  boolean NOT NULL DEFAULT false,
+    IsLogisticFees                boolean NOT NULL DEFAULT false,
+    IsDiscount                    boolean NOT NULL DEFAULT false,
+    EnableMomoQRGenerator         boolean NOT NULL DEFAULT false,
+    AllowSettle                   boolean NOT NULL DEFAULT false,
+    AllowTransferCommissionAmount boolean NOT NULL DEFAULT false,
+    USSD                          varchar(50)
+);
+
+CREATE TABLE MomoPayCallBackRequest (
+    Id                          bigserial PRIMARY KEY,
+    IdGuid                      uuid NOT NULL UNIQUE,
+    CallBackType                bigint NOT NULL,
+    CallBackStatus              bigint NOT NULL,
+    MerchantRefId               int,
+    TerminalNodeId              bigint,
+    MobileNumber                varchar(50),
+    TransactionId               bigint,
+    MasterTransactionId         bigint,
+    HostRefId                   int,
+    TransactionAmount           bigint NOT NULL DEFAULT 0,
+    TransactionDeliveryAmount   bigint,
+    TransactionLogisticFees     bigint,
+    TransactionCommissionAmount bigint,
+    TransactionDiscountAmount   bigint,
+    MerchantBalance             bigint NOT NULL DEFAULT 0,
+    MerchantDebt                bigint NOT NULL DEFAULT 0,
+    MerchantReference           varchar(500),
+    MomoPayApiUser              varchar(200),
+    MomoPayApiPassword          varchar(500),
+    RequestStr                  text,
+    ResponseStr                 text,
+    IsProcessing                boolean NOT NULL DEFAULT false,
+    CreateDateTime              timestamp NOT NULL DEFAULT now(),
+    UpdateDateTime              timestamp
+);
+CREATE INDEX MomoPayCallBackRequest_Merchant ON MomoPayCallBackRequest (MerchantRefId);
+
+CREATE TABLE MomoPayTransferAfterDeliveryStatus (
     Id                       bigserial PRIMARY KEY,
     TransactionId            bigint NOT NULL,
     TransferDateTime         timestamp,
@@ -1334,4 +1380,53 @@ CREATE TABLE IF NOT EXISTS MomoPayTransferAfterDeliveryStatus (
     Source                   int,
     RefundedCommissionAmount bigint NOT NULL DEFAULT 0,
     RefundedDiscountAmount   bigint NOT NULL DEFAULT 0
+);
+CREATE INDEX MomoPayTransferAfterDeliveryStatus_Merchant ON MomoPayTransferAfterDeliveryStatus (MerchantRefId, Status);
+
+CREATE TABLE MomoPaySettelmentAfterDelivery (
+    Id                     bigserial PRIMARY KEY,
+    OriginalId             bigint,
+    TransactionId          bigint,
+    MasterTransactionId    bigint NOT NULL,
+    MerchantRefId          int NOT NULL,
+    TerminalNodeId         bigint NOT NULL DEFAULT 0,
+    Amount                 bigint NOT NULL DEFAULT 0,
+    DeliveryAmount         bigint NOT NULL DEFAULT 0,
+    IsSettled              boolean NOT NULL DEFAULT false,
+    IsRefund               boolean NOT NULL DEFAULT false,
+    DeliveryOriginalId     bigint,
+    CommissionOriginalId   bigint,
+    CommissionAmount       bigint NOT NULL DEFAULT 0,
+    LogisticFeesOriginalId bigint,
+    LogisticFeesAmount     bigint,
+    DiscountOriginalId     bigint,
+    DiscountAmount         bigint,
+    Source                 int
+);
+CREATE INDEX MomoPaySettelmentAfterDelivery_Master ON MomoPaySettelmentAfterDelivery (MasterTransactionId);
+
+CREATE TABLE MomoPayRefundTxnDetails (
+    Id                          bigserial PRIMARY KEY,
+    Stage                       int NOT NULL,
+    Status                      int,
+    Reason                      text,
+    MerchantRefId               bigint NOT NULL,
+    TerminalNodeId              bigint NOT NULL,
+    TransactionId               bigint,
+    MasterTransactionId         bigint,
+    DateTime                    timestamp NOT NULL DEFAULT now(),
+    TransactionAmount           bigint NOT NULL DEFAULT 0,
+    TransactionDeliveryAmount   bigint,
+    TransactionLogisticFees     bigint,
+    TransactionCommissionAmount bigint
+);
+
+CREATE TABLE MomoPayHoldRefundRequest (
+    Id                      bigserial PRIMARY KEY,
+    MerchantRefID           bigint NOT NULL,
+    TerminalNodeId          bigint NOT NULL,
+    MasterTransactionId     bigint,
+    RefundTransactionAmount bigint NOT NULL,
+    TransactionID           bigint NOT NULL,
+    Status                  int NOT NULL
 );

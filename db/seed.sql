@@ -270,7 +270,7 @@ VALUES (1, true, '2024-01-01', '2099-12-31', NULL);
 -- issue 14: the PWMS (Meeza Digital wallet) service the merchant operations call (its stand-in, PWMS_PORT) with the
 -- Cube's channel at it, and the merchant category codes a merchant must have one of.
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
-    (NULL, 'PWMSServiceUrl', 'http://127.0.0.1:8400', true, 'The PWMS (Meeza Digital wallet) service'),
+    (NULL, 'PWMSServiceUrl', 'http://127.0.0.1:8400', true, 'The PWMS (Meeza Digital wallet) service: wallets, deposits, fees, OTP transfers'),
     (NULL, 'CubePwmsChannelId', '1', true, 'The Cube''s channel id at the PWMS'),
     (NULL, 'CubePwmsSecretKey', 'SOLRANEXPwmsChannelSecret', true, 'Secret key of the Cube''s channel at the PWMS');
 INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
@@ -372,3 +372,21 @@ INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
 VALUES (NULL, 'PathToSaveManualSettlementReports', '/tmp/solranex/settlements', true, 'Folder of the merchants'' settlement reports');
 INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, TransactionChannel, IsRefund) VALUES
     (31, 'Dispute Debit', 0, true), (32, 'Dispute Credit', 0, false), (1000, 'Manual Withdrawal', 0, true);
+
+-- issue 18: where MoMo posts the result of a request to pay (the CubeServer's MomoPayCallBack; empty: the poller checks
+-- it) and how often the merchants' MoMo shares are transferred from the OVA (the PWMS service: issue 14's rows above).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'MomoPayCallBackUrl', 'http://127.0.0.1:8081/Cube/MomoPayCallBack', true, 'The Cube''s address MoMo posts the result of a request to pay to'),
+    (NULL, 'MomoPayTransferToMerchantsSeconds', '30', true, 'Seconds between the transfers of the merchants'' MoMo shares from the OVA');
+-- The other transaction types of TransactionTypeUtility.TransactionTypeLookupList (balances count the refunding ones as debits).
+INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, IsRefund) VALUES
+    (6, 'Meeza Digital Receive (P)', false), (7, 'Meeza Digital Send', false),
+    (8, 'Meeza Digital Receive (M)', false), (9, 'Deposit Send', false), (10, 'Deposit Receive', false),
+    (12, 'Meeza Digital Refund', true), (13, 'Meeza Digital Refund(M)', true), (14, 'M2M Refund Receive', false),
+    (15, 'mVisa P2M', false), (16, 'mVisa P2M Refund', true), (17, 'Sale meeza', false), (18, 'Refund meeza', true),
+    (19, 'Offline Refund meeza', true), (20, 'Cash', false), (23, 'Authorize Sale', false),
+    (24, 'Capture Sale', false), (25, 'Void Authorize', true), (26, 'Authorize Capture', false),
+    (27, 'ATM CashOut', false), (28, 'ATM CashIn', false), (29, 'ATM CashOut Reversal', true),
+    (33, 'Meeza Authorization', false), (34, 'Meeza Completion', false), (36, 'Cash Collection', false),
+    (37, 'Sale Point', false), (38, 'Void Point', true), (39, 'mVisa P2M Reversal', true),
+    (40, 'Benefit Sale', false), (998, 'Aggregator Commission', false), (1001, 'Sale MOTO', false);
