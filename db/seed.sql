@@ -372,3 +372,8 @@ INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
 VALUES (NULL, 'PathToSaveManualSettlementReports', '/tmp/solranex/settlements', true, 'Folder of the merchants'' settlement reports');
 INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, TransactionChannel, IsRefund) VALUES
     (31, 'Dispute Debit', 0, true), (32, 'Dispute Credit', 0, false), (1000, 'Manual Withdrawal', 0, true);
+-- integration: the demo bank (issue 17) gets the bank's own conf parameters that SaveBank gives each new bank (its
+-- MerchantAppName is what Bank/Fetch reads).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, IsEncrypted, Description)
+SELECT b.Id, c.ParamKey, c.ParamValue, c.IsSystem, c.IsEncrypted, c.Description
+FROM ConfParameter c, Bank b WHERE b.Code = 'DEMO' AND c.BankId IS NULL AND NOT c.IsSystem;

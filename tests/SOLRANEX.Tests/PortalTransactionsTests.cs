@@ -132,6 +132,7 @@ namespace SOLRANEX.Tests
             Assert.Equal(2, (int)ams["TotalCount"]);
             Assert.Equal(300m, (decimal)ams["TotalNetAmount"]);
             Assert.Equal(300L, (long)ams["MerchantBalance"]);
+            Assert.Equal(300L, (long)Cube("FetchMerchantBalance", new { CurrentUserId = financial.UserId, merchant.MerchantRefId })["MerchantBalance"]);
 
             var settlement = Cube("FetchMerchantSettlement", new
             {

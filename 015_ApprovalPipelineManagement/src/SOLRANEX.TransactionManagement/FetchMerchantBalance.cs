@@ -26,8 +26,8 @@ namespace SOLRANEX.TransactionManagement
             var currency = bankId > 0 ? SysConfigurationManager.GetDefaultCurrency(bankId) : null;
             responseParameter.DecimalFraction = CurrencyManagement.GetDecimalFraction(currency == null ? null : currency.ParamValue);
             var balance = ShadowBalanceDBHelper.GetShadowBalance((int)requestParameter.MerchantRefId);
-            responseParameter.MerchantBalance = balance == null ? 0
-                : (long)Math.Round(balance.CurrentBalance * (decimal)Math.Pow(10, responseParameter.DecimalFraction));
+            // the shadow balance is kept in the minor unit already (as the transactions' amounts)
+            responseParameter.MerchantBalance = balance == null ? 0 : (long)Math.Round(balance.CurrentBalance);
             responseParameter.Success = SuccessEnum.Success;
         }
     }
