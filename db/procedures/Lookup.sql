@@ -15,7 +15,7 @@
 
 -- (issue 15) Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by serial), Merchant = 33
 -- (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates and those of no
--- bank), TerminalType = 64.
+-- bank), TerminalType = 64 and VersionType = 72 (the terminal types an application version is for).
 DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar);
 DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar, int);
 CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
@@ -63,7 +63,7 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
       WHERE solranex_GetLookUp.queryidentifier = 63 AND NOT tt.IsDeleted
         AND (tt.BankId IS NULL OR tt.BankId = solranex_GetLookUp.bankid) ORDER BY tt.TemplateName)
     UNION ALL
-    (SELECT ty.TypeName, ty.Id::varchar FROM TerminalType ty WHERE solranex_GetLookUp.queryidentifier = 64 ORDER BY ty.Id)
+    (SELECT ty.TypeName, ty.Id::varchar FROM TerminalType ty WHERE solranex_GetLookUp.queryidentifier IN (64, 72) ORDER BY ty.Id)
     UNION ALL
     (SELECT (c.Id || ' - ' || c.CatName)::varchar, c.Id::varchar FROM MerchantCategoryCode c
       WHERE solranex_GetLookUp.queryidentifier IN (21, 36) ORDER BY c.Id)
