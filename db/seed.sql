@@ -187,7 +187,7 @@ INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, Trans
 -- stand-in (start.sh passes its ports: an ISO host of message format N listens on bankhost_port + N), routes of the
 -- stand-in's card BINs, a merchant with a terminal and its user pos_demo (password Pos#2024).
 INSERT INTO Bank (Code, Name) VALUES ('DEMO', 'Demo Bank');
-INSERT INTO BankConfiguration (BankId, IsPos) SELECT Id, true FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankConfiguration (BankId, IsPos, IsPos_ICS) SELECT Id, true, true FROM Bank WHERE Code = 'DEMO';
 INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
     CommuncationMessageTypeId, ServerIP, ServerPort)
 SELECT 17001, 'Demo ISO host (EBS)', Id, 9, 'EBS', 1, '127.0.0.1', :bankhost_port + 9 FROM Bank WHERE Code = 'DEMO'
