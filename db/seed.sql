@@ -187,7 +187,7 @@ INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, Trans
 -- stand-in (start.sh passes its ports: an ISO host of message format N listens on bankhost_port + N), routes of the
 -- stand-in's card BINs, a merchant with a terminal and its user pos_demo (password Pos#2024).
 INSERT INTO Bank (Code, Name) VALUES ('DEMO', 'Demo Bank');
-INSERT INTO BankConfiguration (BankId, IsPos) SELECT Id, true FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankConfiguration (BankId, IsPos, IsPos_ICS) SELECT Id, true, true FROM Bank WHERE Code = 'DEMO';
 INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
     CommuncationMessageTypeId, ServerIP, ServerPort)
 SELECT 17001, 'Demo ISO host (EBS)', Id, 9, 'EBS', 1, '127.0.0.1', :bankhost_port + 9 FROM Bank WHERE Code = 'DEMO'
@@ -390,3 +390,8 @@ INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, IsRef
     (33, 'Meeza Authorization', false), (34, 'Meeza Completion', false), (36, 'Cash Collection', false),
     (37, 'Sale Point', false), (38, 'Void Point', true), (39, 'mVisa P2M Reversal', true),
     (40, 'Benefit Sale', false), (998, 'Aggregator Commission', false), (1001, 'Sale MOTO', false);
+-- integration: the demo bank (issue 17) gets the bank's own conf parameters that SaveBank gives each new bank (its
+-- MerchantAppName is what Bank/Fetch reads).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, IsEncrypted, Description)
+SELECT b.Id, c.ParamKey, c.ParamValue, c.IsSystem, c.IsEncrypted, c.Description
+FROM ConfParameter c, Bank b WHERE b.Code = 'DEMO' AND c.BankId IS NULL AND NOT c.IsSystem;
