@@ -892,3 +892,65 @@ CREATE TABLE mVisaAccount (
     TerminalNodeId    int,
     IsTemp            boolean NOT NULL DEFAULT false
 );
+
+-- issue 25: surveys and their questions, support tickets (merchant requests) and their messages
+CREATE TABLE Survey (
+    Id         serial PRIMARY KEY,
+    Title      varchar(500) NOT NULL,
+    CreateDate timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE QuestionsForSurvey (
+    Id              bigserial PRIMARY KEY,
+    QuestionTitle   varchar(1000) NOT NULL,
+    QuestionTitleAr varchar(1000),
+    QuestionType    int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE QuestionsAnswerForSurvey (
+    Id                   bigserial PRIMARY KEY,
+    QuestionsForSurveyId bigint NOT NULL REFERENCES QuestionsForSurvey (Id),
+    QuestionAnswer       varchar(1000),
+    QuestionAnswerAR     varchar(1000)
+);
+
+CREATE TABLE SurveyQuestions (
+    Id            bigserial PRIMARY KEY,
+    SurveyId      int NOT NULL REFERENCES Survey (Id),
+    QuestionId    bigint NOT NULL REFERENCES QuestionsForSurvey (Id),
+    QuestionOrder int NOT NULL
+);
+
+CREATE TABLE MerchantRequestTypes (
+    Id          serial PRIMARY KEY,
+    RequestName varchar(200) NOT NULL
+);
+
+CREATE TABLE SupportTiecktSeverityTypes (
+    Id   serial PRIMARY KEY,
+    Name varchar(100) NOT NULL
+);
+
+CREATE TABLE MerchantRequests (
+    Id               bigserial PRIMARY KEY,
+    RequestTypeId    int REFERENCES MerchantRequestTypes (Id),
+    RequestDateTime  timestamp,
+    MerchantRefId    bigint,
+    MerchantBranchId bigint,
+    IsHandled        boolean,
+    Details          text,
+    CloseDate        timestamp,
+    ClosedBy         varchar(100),
+    Comments         text,
+    TerminalNodeId   bigint,
+    SeverityTypeId   int REFERENCES SupportTiecktSeverityTypes (Id),
+    CreatorId        bigint
+);
+
+CREATE TABLE MerchantRequestMessage (
+    Id                bigserial PRIMARY KEY,
+    MessageDetails    text,
+    MessageDate       timestamp NOT NULL DEFAULT now(),
+    UserId            int,
+    MerchantRequestId bigint NOT NULL REFERENCES MerchantRequests (Id)
+);

@@ -484,11 +484,15 @@ namespace Common.Constants
         public const string solranex_SupportTiecktSeverityTypesInsert = "solranex_SupportTiecktSeverityTypesInsert";
         public const string solranex_SupportTiecktSeverityTypesSelect = "solranex_SupportTiecktSeverityTypesSelect";
         public const string solranex_SupportTiecktSeverityTypesUpdate = "solranex_SupportTiecktSeverityTypesUpdate";
+        public const string solranex_SurveyInsert = "solranex_SurveyInsert";
         public const string solranex_SurveyQuestionsDelete = "solranex_SurveyQuestionsDelete";
         public const string solranex_SurveyQuestionsDeleteBySurveyId = "solranex_SurveyQuestionsDeleteBySurveyId";
         public const string solranex_SurveyQuestionsInsert = "solranex_SurveyQuestionsInsert";
         public const string solranex_SurveyQuestionsSelectAll = "solranex_SurveyQuestionsSelectAll";
         public const string solranex_SurveyQuestionsUpdate = "solranex_SurveyQuestionsUpdate";
+        public const string solranex_SurveySearch = "solranex_SurveySearch";
+        public const string solranex_SurveySelect = "solranex_SurveySelect";
+        public const string solranex_SurveyUpdate = "solranex_SurveyUpdate";
         public const string solranex_SuspendServiceDigitalQRTerminalByMerchantRefId = "solranex_SuspendServiceDigitalQRTerminalByMerchantRefId";
         public const string solranex_SystemEventLogInsert = "solranex_SystemEventLogInsert";
         public const string solranex_SystemEventLogUpdate = "solranex_SystemEventLogUpdate";

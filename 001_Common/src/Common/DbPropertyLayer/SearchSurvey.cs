@@ -1,6 +1,7 @@
 namespace Common.DbPropertyLayer
 {
-    public class SearchSurvey
+    public class SearchSurvey : Survey
     {
+        public virtual int TotalCount { get; set; }
     }
 }
