@@ -216,3 +216,7 @@ SELECT 'pos_demo', 'Demo Cashier', 1, 'Terminal', false, false, 'en', NodeId FRO
 INSERT INTO webpages_Membership (UserId, CreateDate, IsConfirmed, Password, PasswordSalt, PasswordChangedDate)
 SELECT UserId, now(), true, 'APJG7Hmifz2SOLgFhunxxTi+jkWvy6cl4X67D1IiFtghU/1b/uMIRbHZ6B2JeNKl+Q==', '', now()
 FROM UserProfile WHERE UserName = 'pos_demo';
+
+-- issue 25: the support tickets' problem types and severities
+INSERT INTO MerchantRequestTypes (RequestName) VALUES ('Terminal not working'), ('Paper rolls'), ('Settlement'), ('Other');
+INSERT INTO SupportTiecktSeverityTypes (Name) VALUES ('Low'), ('Medium'), ('High');

@@ -9,6 +9,8 @@
 -- (issue 15) Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by serial), Merchant = 33
 -- (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates and those of no
 -- bank), TerminalType = 64.
+-- (issue 25) ProblemType = 47 (the support tickets' problem types), SeverityType = 49, TerminalWithMerchantRefId = 66
+-- (as Terminal), TahweelSchemeDetails = 55 (the bank's Tahweel schemes, by scheme id).
 DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar);
 DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar, int);
 CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
@@ -28,7 +30,7 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
     UNION ALL
     (SELECT coalesce(t.Name, t.TerminalId::varchar)::varchar,
         (CASE WHEN solranex_GetLookUp.queryidentifier = 56 THEN t.TerminalId::varchar ELSE t.NodeId::varchar END)::varchar
-      FROM Terminal t WHERE solranex_GetLookUp.queryidentifier IN (56, 57, 61)
+      FROM Terminal t WHERE solranex_GetLookUp.queryidentifier IN (56, 57, 61, 66)
         AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR t.BankId = solranex_GetLookUp.bankid)
         AND (solranex_GetLookUp.merchantrefid IS NULL OR t.NodeId IN
              (SELECT tm.NodeId FROM TerminalMerchant tm WHERE tm.MerchantRefId = solranex_GetLookUp.merchantrefid))
@@ -56,4 +58,11 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
         AND (tt.BankId IS NULL OR tt.BankId = solranex_GetLookUp.bankid) ORDER BY tt.TemplateName)
     UNION ALL
     (SELECT ty.TypeName, ty.Id::varchar FROM TerminalType ty WHERE solranex_GetLookUp.queryidentifier = 64 ORDER BY ty.Id)
+    UNION ALL
+    (SELECT rt.RequestName, rt.Id::varchar FROM MerchantRequestTypes rt WHERE solranex_GetLookUp.queryidentifier = 47 ORDER BY rt.Id)
+    UNION ALL
+    (SELECT st.Name, st.Id::varchar FROM SupportTiecktSeverityTypes st WHERE solranex_GetLookUp.queryidentifier = 49 ORDER BY st.Id)
+    UNION ALL
+    (SELECT ts.TahweelSchemeName, ts.TahweelSchemeId FROM TahweelScheme ts
+      WHERE solranex_GetLookUp.queryidentifier = 55 AND ts.CubeBankId = solranex_GetLookUp.bankid ORDER BY ts.TahweelSchemeName)
 $$;

@@ -485,6 +485,10 @@ namespace Portal.Areas.SupportTicketManagement.Controllers
                 var reqReq = new SaveSupportTicketReq();
                 reqReq.MerchantRequest = mreq;
                 var resReq = SecureExecute(CommunicationHelper.SupportTicketManagementHelper.Instance.DoSaveSupportTicket, reqReq);
+                if (resReq == null || resReq.MerchantRequestId <= 0)
+                {
+                    return Requests(); // not saved: the form again, with the Cube's message
+                }
 
                 var mreqMrsg = new MerchantRequestMessage();
 
