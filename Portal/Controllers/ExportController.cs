@@ -8,7 +8,7 @@ namespace Portal.Controllers
 {
     /// <summary>
     /// Hands the signed-in user a file the Cube exported for him (the export folder of appSettings ExportFilesPath;
-    /// the Cube names each file {Report}_{UserId}_{time}.csv). The Cube writes the file while the portal already has
+    /// the Cube names each file {Report}_{UserId}_{time}.csv, or .zip for the code tags' PDFs). The Cube writes the file while the portal already has
     /// its name, so the download waits a little for it.
     /// </summary>
     public class ExportController : BaseController
@@ -19,7 +19,7 @@ namespace Portal.Controllers
             var folder = ConfigurationManager.AppSettings["ExportFilesPath"];
             var name = Path.GetFileName(id ?? string.Empty);
             var parts = name.Split('_');
-            if (string.IsNullOrWhiteSpace(folder) || name != id || parts.Length < 3 || Path.GetExtension(name) != ".csv"
+            if (string.IsNullOrWhiteSpace(folder) || name != id || parts.Length < 3 || (Path.GetExtension(name) != ".csv" && Path.GetExtension(name) != ".zip")
                 || CurrentUser.Profile == null || parts[parts.Length - 2] != CurrentUser.Profile.UserId.ToString())
                 return HttpNotFound();
 
@@ -28,7 +28,7 @@ namespace Portal.Controllers
                 Thread.Sleep(200);
             if (!System.IO.File.Exists(path))
                 return HttpNotFound();
-            return File(path, "text/csv", name);
+            return File(path, Path.GetExtension(name) == ".zip" ? "application/zip" : "text/csv", name);
         }
     }
 }

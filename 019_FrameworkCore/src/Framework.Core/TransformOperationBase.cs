@@ -191,16 +191,23 @@ namespace Framework.Core
                 request == null || !request.CurrentUserId.HasValue ? 0 : request.CurrentUserId.Value, DateTime.Now);
         }
 
-        /// <summary>Writes GetExportFile's text to a file in the export folder (conf parameter) and sets the response's ExportFileUrl.</summary>
-        protected void CallGetAndSaveExportFile(T requestParameter, R responseParameter)
+        /// <summary>The folder the exports are written to (conf parameter ExportFilesPath), made when missing.</summary>
+        protected static string ExportFolder()
         {
-            var content = GetExportFile(requestParameter, responseParameter) ?? new StringBuilder();
             var folder = SysConfigurationManager.GetConfParameterValue(ExportFilesPathKey);
             if (string.IsNullOrWhiteSpace(folder))
             {
                 folder = Path.Combine(Path.GetTempPath(), "SOLRANEXExports");
             }
             Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>Writes GetExportFile's text to a file in the export folder (conf parameter) and sets the response's ExportFileUrl.</summary>
+        protected void CallGetAndSaveExportFile(T requestParameter, R responseParameter)
+        {
+            var content = GetExportFile(requestParameter, responseParameter) ?? new StringBuilder();
+            var folder = ExportFolder();
             var request = requestParameter as RequestBase;
             var fileName = exportFileName ?? NewExportFileName(request);
             var encoding = IsApplyUnicode ? (Encoding)new UTF8Encoding(true) : new UTF8Encoding(false);

@@ -10,6 +10,8 @@ namespace Common.Constants
         public const string BulkHourEnd = "BulkHourEnd";
         public const string BulkHourStart = "BulkHourStart";
         public const string ChildMerchantCountLimit = "ChildMerchantCountLimit";
+        public const string CodeTagQRHeight = "CodeTagQRHeight";
+        public const string CodeTagQRWidth = "CodeTagQRWidth";
         public const string CutoverNPSEnvVar = "CutoverNPSEnvVar";
         public const string CutoverSYRINEXEnvVar = "CutoverSYRINEXEnvVar";
         public const string DailyLimitEditMerchant = "DailyLimitEditMerchant";

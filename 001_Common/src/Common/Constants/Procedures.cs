@@ -276,6 +276,7 @@ namespace Common.Constants
         public const string solranex_GetMomoPaySettelmentAfterDeliveryByMasterTxnIdAndMerchantRefId = "solranex_GetMomoPaySettelmentAfterDeliveryByMasterTxnIdAndMerchantRefId";
         public const string solranex_GetMomoPaySettelmentAfterDeliveryByTxnIdAndMerchantRefId = "solranex_GetMomoPaySettelmentAfterDeliveryByTxnIdAndMerchantRefId";
         public const string solranex_GetMomoPayTransferAfterDeliveryStatusByTransactionId = "solranex_GetMomoPayTransferAfterDeliveryStatusByTransactionId";
+        public const string solranex_GetParentChildWallet = "solranex_GetParentChildWallet";
         public const string solranex_GetSettelmentAfterDeliveryTransactionsByOriginalId = "solranex_GetSettelmentAfterDeliveryTransactionsByOriginalId";
         public const string solranex_GetShadowBalance = "solranex_GetShadowBalance";
         public const string solranex_GetShadowBalanceAudit = "solranex_GetShadowBalanceAudit";

@@ -90,7 +90,7 @@ namespace SOLRANEX.CubeManagement
         }
 
         /// <summary>An EMV QR data object: id, two-digit length, value; nothing when the value is empty.</summary>
-        private static string Field(string id, string value)
+        internal static string Field(string id, string value)
         {
             if (string.IsNullOrEmpty(value))
             {
@@ -100,14 +100,14 @@ namespace SOLRANEX.CubeManagement
             return id + value.Length.ToString("00", CultureInfo.InvariantCulture) + value;
         }
 
-        private static string Truncate(string value, int length)
+        internal static string Truncate(string value, int length)
         {
             value = value ?? string.Empty;
             return value.Length > length ? value.Substring(0, length) : value;
         }
 
         /// <summary>CRC-16/CCITT-FALSE (polynomial 1021, initial FFFF) the EMV QR ends with.</summary>
-        private static int Crc16(string data)
+        internal static int Crc16(string data)
         {
             int crc = 0xFFFF;
             foreach (byte b in Encoding.UTF8.GetBytes(data))
