@@ -38,6 +38,7 @@ fi
 if [ -n "${SOLRANEX_FRESH_DB:-}" ]; then # .ci/run: a new database each run
   pkill -f SqlServerStandIn.dll || true
   pkill -f BankHostStandIn.dll || true # its card balances start again too
+  pkill -f PwmsStandIn.dll || true # and the PWMS its schemes
   psql_admin "-c \"DROP DATABASE IF EXISTS $PG_DATABASE\""
 fi
 if [ -z "$(psql_admin "-c \"SELECT 1 FROM pg_database WHERE datname = '$PG_DATABASE'\"")" ]; then
@@ -47,7 +48,7 @@ fi
 pg() { psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p "$PG_PORT" -U "$PG_USER" -d "$PG_DATABASE" "$@"; }
 if [ -n "${fresh:-}" ]; then pg -f db/schema.sql; fi
 for f in db/procedures/*.sql; do pg -f "$f"; done
-if [ -n "${fresh:-}" ]; then pg -v bankhost_port="$BANKHOST_PORT" -f db/seed.sql; fi
+if [ -n "${fresh:-}" ]; then pg -v bankhost_port="$BANKHOST_PORT" -v pwms_port="$PWMS_PORT" -v pwms_secret="$PWMS_SECRET" -f db/seed.sql; fi
 
 # The SQL Server stand-in.
 dotnet build stubs/SqlServerStandIn -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
@@ -67,6 +68,14 @@ if ! (exec 3<>"/dev/tcp/127.0.0.1/$BANKHOST_PORT") 2>/dev/null; then
   for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$BANKHOST_PORT") 2>/dev/null && break; sleep 0.2; done
 fi
 echo "Bank-host stand-in on 127.0.0.1:$BANKHOST_PORT (ISO 8583 hosts on $BANKHOST_PORT + message format)"
+
+# The PWMS (Tahweel wallet) stand-in, which conf parameter PWMSServiceUrl points at.
+dotnet build stubs/PwmsStandIn -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
+if ! (exec 3<>"/dev/tcp/127.0.0.1/$PWMS_PORT") 2>/dev/null; then
+  nohup dotnet stubs/PwmsStandIn/bin/Release/net10.0/PwmsStandIn.dll "$PWMS_PORT" "$PWMS_SECRET" > /tmp/solranex-pwms-standin.log 2>&1 &
+  for _ in $(seq 50); do (exec 3<>"/dev/tcp/127.0.0.1/$PWMS_PORT") 2>/dev/null && break; sleep 0.2; done
+fi
+echo "PWMS stand-in on 127.0.0.1:$PWMS_PORT"
 [ "${1:-}" = db ] && exit 0
 
 # The web apps.

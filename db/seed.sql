@@ -220,3 +220,12 @@ FROM UserProfile WHERE UserName = 'pos_demo';
 -- issue 25: the support tickets' problem types and severities
 INSERT INTO MerchantRequestTypes (RequestName) VALUES ('Terminal not working'), ('Paper rolls'), ('Settlement'), ('Other');
 INSERT INTO SupportTiecktSeverityTypes (Name) VALUES ('Low'), ('Medium'), ('High');
+-- issue 25: the PWMS (Tahweel wallet) service on its stand-in, with the Cube's channel there; the NPS (national payment
+-- switch) on the bank-host stand-in's ISO 8583 host of message format NPS (7).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'PWMSServiceUrl', 'http://127.0.0.1:' || :'pwms_port', true, 'The PWMS (Tahweel wallet) service'),
+    (NULL, 'CubePwmsChannelId', '1', true, 'The Cube''s channel id at the PWMS service'),
+    (NULL, 'CubePwmsSecretKey', :'pwms_secret', true, 'The secret the Cube''s requests to the PWMS service are hashed with');
+INSERT INTO Host (HostRefId, HostName, CommunicationMessageFormatId, CommunicationMessageFormatName, CommuncationMessageTypeId,
+    ServerIP, ServerPort)
+VALUES (25001, 'NPS (national payment switch)', 7, 'NPS', 1, '127.0.0.1', :bankhost_port + 7);

@@ -98,7 +98,7 @@ namespace Portal.Controllers
 
             //Get selected bank Id, if empty, get it from first bank on the list.
 
-            if (model.BankId == null)
+            if (model.BankId <= 0)
             {
                 if (bankResponse != null)
                 {

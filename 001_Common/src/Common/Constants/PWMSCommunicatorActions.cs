@@ -10,6 +10,7 @@ namespace Common.Constants
         OTPConfirm,
         SaveTahweelScheme,
         TahweelSchemeDelete,
+        UnregisterMobile,
         UpdateMaintenanceMode
     }
 }

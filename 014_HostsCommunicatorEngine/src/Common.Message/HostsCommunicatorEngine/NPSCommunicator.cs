@@ -4,6 +4,9 @@ using Framework.Manager;
 using System;
 using System.Globalization;
 using System.Linq;
+using Common.Exceptions;
+using Common.Message.CubeMessages;
+using SOLRANEX.Adapters;
 
 namespace SOLRANEX.HostsCommunicatorEngine
 {
@@ -54,25 +57,57 @@ namespace SOLRANEX.HostsCommunicatorEngine
             }
         }
 
-        /// <summary>Connects (and so signs on) to the NPS host of the hosts just loaded.</summary>
+        /// <summary>Connects and signs on to the NPS host of the hosts just loaded.</summary>
         public void Refresh(HostsFactory hostsFactory)
         {
-            HostsCommunicator host = hostsFactory.HostsList.FirstOrDefault(h => h.MessageFormat == MessageFormat.NPS);
-            bool connected = false;
-            if (host != null)
+            bool loggedIn = false;
+            try
             {
-                try
-                {
-                    connected = host.Connect();
-                }
-                catch (Exception ex)
-                {
-                    LogManager.LogException(ex);
-                }
+                loggedIn = Login(hostsFactory);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogException(ex);
             }
 
-            Isconnected = connected;
-            IsLoggedIn = connected;
+            IsLoggedIn = loggedIn;
+        }
+
+        /// <summary>
+        /// Signs on to the NPS host: a network management message (0800, function code 001) through the NPS adapter;
+        /// logged in when the host answers 00. Throws when no NPS host is defined or it can't be reached.
+        /// </summary>
+        public bool Login(HostsFactory hostsFactory)
+        {
+            HostsCommunicator host = hostsFactory.HostsList.FirstOrDefault(h => h.MessageFormat == MessageFormat.NPS);
+            if (host == null)
+            {
+                Isconnected = IsLoggedIn = false;
+                throw new SOLRANEXBusinessException("No NPS host is defined");
+            }
+
+            var signOn = new ExecuteTransactionReq
+            {
+                MessageTypeID = "0800",
+                FunctionCode = "001",
+                SystemTraceNr = DateTime.Now.ToString("HHmmss", CultureInfo.InvariantCulture)
+            };
+            var adapter = MessagesAdapter.CreateAdapter(host.MessageType, host.MessageFormat);
+            adapter.Host = host;
+            var answer = new ExecuteTransactionRes();
+            try
+            {
+                Isconnected = host.Connect();
+                adapter.ConvertFromExternalResponse(host.SendMessage(adapter.ConvertToExternalRequest(signOn, host.MessageFormat)), answer);
+            }
+            catch (Exception ex)
+            {
+                Isconnected = IsLoggedIn = false;
+                throw new SOLRANEXSystemException("The NPS host can't be reached", ex);
+            }
+
+            IsLoggedIn = answer.ActionCode == "00" || answer.ActionCode == "000";
+            return IsLoggedIn;
         }
     }
 }
