@@ -487,7 +487,7 @@ namespace Portal.Areas.SupportTicketManagement.Controllers
                 var resReq = SecureExecute(CommunicationHelper.SupportTicketManagementHelper.Instance.DoSaveSupportTicket, reqReq);
                 if (resReq == null || resReq.MerchantRequestId <= 0)
                 {
-                    return Requests(); // not saved: the form again, with the Cube's message
+                    return View("Requests", ((ViewResult)Requests()).Model); // not saved: the form again, with the Cube's message
                 }
 
                 var mreqMrsg = new MerchantRequestMessage();
