@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace SOLRANEX.Tests
+{
+    /// <summary>The started Portal's Tahweel pages: a bank's scheme saved with the bank and found, a mobile unregistered, the NPS sign-in.</summary>
+    public class TahweelTests
+    {
+        [Fact]
+        public void A_banks_Tahweel_scheme_is_saved_and_found_a_mobile_unregistered_and_the_NPS_signs_in()
+        {
+            var suffix = SurveyTests.Random.Next(100000, 999999).ToString();
+            var admin = SurveyTests.SignIn("admin", "Solranex#Admin2024");
+            SurveyTests.Post(admin, "/BankManagement/Banks/Create", new Dictionary<string, string>
+            {
+                ["Bank.Id"] = "0", ["Bank.Code"] = "TW" + suffix, ["Bank.Name"] = "Tahweel " + suffix, ["Bank.IsActive"] = "true", ["CurrencyCode"] = "EGP",
+                ["BankConfiguration.Id"] = "0", ["BankConfiguration.DigQR_IsTahweel"] = "true", ["BankTahweelScheme.SchemeClientId"] = "C" + suffix,
+                ["BankTahweelScheme.TahweelBankId"] = "0170", ["BankTahweelScheme.TahweelSchemeId"] = "S" + suffix, ["BankTahweelScheme.TahweelSchemeName"] = "Scheme " + suffix
+            }, "/BankManagement/Banks/Create?editID=-1");
+            var bankId = SOLRANEX.DBHelper.BankDBHelper.GetBankByCode("TW" + suffix).Id.ToString();
+
+            var page = "/Tahweel/UnregisterMerchant";
+            var schemes = JObject.Parse(SurveyTests.Post(admin, "/Tahweel/GetBankSchemes", new Dictionary<string, string> { ["bankId"] = bankId }, page));
+            Assert.Equal("Scheme " + suffix, (string)schemes["schemesList"][1]["Text"]);
+
+            var form = new Dictionary<string, string> { ["BankId"] = bankId, ["TahweelSchemeId"] = "S" + suffix, ["MobileNumber"] = "1234" };
+            Assert.Contains("Invalid mobile number", SurveyTests.Post(admin, page, form));
+            form["MobileNumber"] = "+2010" + suffix + "00";
+            Assert.Contains("Merchant account has been unregistered from Meeza Digital", SurveyTests.Post(admin, page, form));
+            Assert.Contains("The mobile number is not registered", SurveyTests.Post(admin, page, form));
+
+            SurveyTests.Post(admin, "/Tahweel/NPSLogin", new Dictionary<string, string>(), "/Tahweel");
+            Assert.Contains("<strong id=\"npsStatus\">signed in</strong>", admin.GetStringAsync(PortalTests.Portal + "/Tahweel").Result);
+        }
+    }
+}
