@@ -1,18 +1,16 @@
 // Stand-in for the PWMS (Tahweel wallet) service (not the product): POST /{action} with the Cube's JSON request, signed
 // with the Cube's channel secret (SecureHash of the sorted name=value pairs). It keeps each bank's Tahweel scheme and
-// the mobile numbers unregistered from it, and answers {Success, Message}.
+// answers {Success, Message}.
 // Usage: PwmsStandIn <port> <the Cube's PWMS secret key>
 using System.Collections.Concurrent;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 using SOLRANEX.Security;
 
 var port = args.Length > 0 ? int.Parse(args[0]) : 8900;
 var secret = args.Length > 1 ? args[1] : "";
-var schemes = new ConcurrentDictionary<string, JsonNode>();   // by CubeBankId
-var unregistered = new ConcurrentDictionary<string, bool>();  // bank/scheme/mobile
+var schemes = new ConcurrentDictionary<string, JsonNode>(); // by CubeBankId
 
 var listener = new HttpListener();
 listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -38,8 +36,7 @@ void Serve(HttpListenerContext context)
             "SaveTahweelScheme" when Signed(request, "CubeBankId", "SchemeClientId", "ChannelId") => SaveScheme(bank, request),
             "TahweelSchemeDelete" when Signed(request, "CubeBankId", "ChannelId") => schemes.TryRemove(bank, out _)
                 ? Result(true, "The scheme was deleted") : Result(false, "The bank has no scheme"),
-            "UnregisterMobile" when Signed(request, "CubeBankId", "ChannelId") => Unregister(bank, request),
-            "SaveTahweelScheme" or "TahweelSchemeDelete" or "UnregisterMobile" => Result(false, "Invalid secure hash"),
+            "SaveTahweelScheme" or "TahweelSchemeDelete" => Result(false, "Invalid secure hash"),
             _ => null,
         };
         if (answer == null)
@@ -66,16 +63,6 @@ JsonObject SaveScheme(string bank, JsonObject request)
         if (string.IsNullOrWhiteSpace(Text(request, field))) return Result(false, field + " is required");
     schemes[bank] = request.DeepClone();
     return Result(true, "The scheme was saved");
-}
-
-JsonObject Unregister(string bank, JsonObject request)
-{
-    string scheme = Text(request, "TahweelSchemeId"), mobile = Text(request, "MobileNumber") ?? "";
-    if (!schemes.TryGetValue(bank, out var saved) || Text(saved.AsObject(), "TahweelSchemeId") != scheme)
-        return Result(false, "The bank has no scheme " + scheme);
-    if (!Regex.IsMatch(mobile, "^01[0-9]{9}$")) return Result(false, "Invalid mobile number");
-    return unregistered.TryAdd(bank + "/" + scheme + "/" + mobile, true)
-        ? Result(true, "The mobile number was unregistered") : Result(false, "The mobile number is not registered");
 }
 
 bool Signed(JsonObject request, params string[] fields)

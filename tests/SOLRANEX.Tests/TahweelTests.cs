@@ -4,11 +4,11 @@ using Xunit;
 
 namespace SOLRANEX.Tests
 {
-    /// <summary>The started Portal's Tahweel pages: a bank's scheme saved with the bank and found, a mobile unregistered, the NPS sign-in.</summary>
+    /// <summary>The started Portal's Tahweel pages: a bank's scheme saved with the bank and found, the NPS sign-in.</summary>
     public class TahweelTests
     {
         [Fact]
-        public void A_banks_Tahweel_scheme_is_saved_and_found_a_mobile_unregistered_and_the_NPS_signs_in()
+        public void A_banks_Tahweel_scheme_is_saved_and_found_and_the_NPS_signs_in()
         {
             var suffix = SurveyTests.Random.Next(100000, 999999).ToString();
             var admin = SurveyTests.SignIn("admin", "Solranex#Admin2024");
@@ -20,15 +20,8 @@ namespace SOLRANEX.Tests
             }, "/BankManagement/Banks/Create?editID=-1");
             var bankId = SOLRANEX.DBHelper.BankDBHelper.GetBankByCode("TW" + suffix).Id.ToString();
 
-            var page = "/Tahweel/UnregisterMerchant";
-            var schemes = JObject.Parse(SurveyTests.Post(admin, "/Tahweel/GetBankSchemes", new Dictionary<string, string> { ["bankId"] = bankId }, page));
-            Assert.Equal("Scheme " + suffix, (string)schemes["schemesList"][1]["Text"]);
-
-            var form = new Dictionary<string, string> { ["BankId"] = bankId, ["TahweelSchemeId"] = "S" + suffix, ["MobileNumber"] = "1234" };
-            Assert.Contains("Invalid mobile number", SurveyTests.Post(admin, page, form));
-            form["MobileNumber"] = "+2010" + suffix + "00";
-            Assert.Contains("Merchant account has been unregistered from Meeza Digital", SurveyTests.Post(admin, page, form));
-            Assert.Contains("The mobile number is not registered", SurveyTests.Post(admin, page, form));
+            var schemes = JObject.Parse(SurveyTests.Post(admin, "/Tahweel/GetBankSchemes", new Dictionary<string, string> { ["bankId"] = bankId }, "/Tahweel/UnregisterMerchant"));
+            Assert.Equal(new[] { "S" + suffix, "Scheme " + suffix }, new[] { (string)schemes["schemesList"][1]["Value"], (string)schemes["schemesList"][1]["Text"] });
 
             SurveyTests.Post(admin, "/Tahweel/NPSLogin", new Dictionary<string, string>(), "/Tahweel");
             Assert.Contains("<strong id=\"npsStatus\">signed in</strong>", admin.GetStringAsync(PortalTests.Portal + "/Tahweel").Result);

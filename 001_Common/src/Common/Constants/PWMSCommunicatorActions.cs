@@ -10,7 +10,6 @@ namespace Common.Constants
         OTPConfirm,
         SaveTahweelScheme,
         TahweelSchemeDelete,
-        UnregisterMobile,
         UpdateMaintenanceMode
     }
 }

@@ -14,6 +14,7 @@ using PdfSharp.Snippets.Font;
 using SOLRANEX.CubeManagement;
 using SOLRANEX.CubeManagement.PWMS;
 using SOLRANEX.DBHelper;
+using SOLRANEX.Security;
 
 namespace SOLRANEX.MerchantManagement
 {
@@ -49,7 +50,7 @@ namespace SOLRANEX.MerchantManagement
             response.MerchantId = wallet.MerchantId.ToString("0", CultureInfo.InvariantCulture);
             response.MerchantName = wallet.MerchantName;
             response.TahweelMerchantId = wallet.IsTahweel && wallet.WalletAccountId.HasValue ? wallet.WalletAccountId.Value.ToString(CultureInfo.InvariantCulture) : null;
-            response.mVisaMerchantId = mVisa == null ? null : mVisa.MerchantAccountId ?? mVisa.AccountId;
+            response.mVisaMerchantId = mVisa == null || string.IsNullOrWhiteSpace(mVisa.AccountId) ? null : RC4DataEncryption.DecryptData(mVisa.AccountId);
             response.ISOQR = Compose(wallet, response.mVisaMerchantId);
             response.CodeTagQRWidth = QRSize(ConfParameterConstants.CodeTagQRWidth, wallet.BankId);
             response.CodeTagQRHeight = QRSize(ConfParameterConstants.CodeTagQRHeight, wallet.BankId);
