@@ -390,3 +390,11 @@ INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, IsRef
     (33, 'Meeza Authorization', false), (34, 'Meeza Completion', false), (36, 'Cash Collection', false),
     (37, 'Sale Point', false), (38, 'Void Point', true), (39, 'mVisa P2M Reversal', true),
     (40, 'Benefit Sale', false), (998, 'Aggregator Commission', false), (1001, 'Sale MOTO', false);
+
+-- issue 25: the support tickets' problem types and severities
+INSERT INTO MerchantRequestTypes (RequestName) VALUES ('Terminal not working'), ('Paper rolls'), ('Settlement'), ('Other');
+INSERT INTO SupportTiecktSeverityTypes (Name) VALUES ('Low'), ('Medium'), ('High');
+-- issue 25: the NPS (national payment switch) on the bank-host stand-in's ISO 8583 host of message format NPS (7).
+INSERT INTO Host (HostRefId, HostName, CommunicationMessageFormatId, CommunicationMessageFormatName, CommuncationMessageTypeId,
+    ServerIP, ServerPort)
+VALUES (25001, 'NPS (national payment switch)', 7, 'NPS', 1, '127.0.0.1', :bankhost_port + 7);

@@ -100,7 +100,7 @@ namespace SOLRANEX.CubeManagement
             return id + value.Length.ToString("00", CultureInfo.InvariantCulture) + value;
         }
 
-        private static string Truncate(string value, int length)
+        internal static string Truncate(string value, int length)
         {
             value = value ?? string.Empty;
             return value.Length > length ? value.Substring(0, length) : value;
