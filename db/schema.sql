@@ -1430,3 +1430,53 @@ CREATE TABLE MomoPayHoldRefundRequest (
     TransactionID           bigint NOT NULL,
     Status                  int NOT NULL
 );
+
+-- issue 25: surveys and their questions, support tickets (merchant requests) and their messages
+CREATE TABLE Survey (
+    Id         serial PRIMARY KEY,
+    Title      varchar(500) NOT NULL,
+    CreateDate timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE QuestionsForSurvey (
+    Id              bigserial PRIMARY KEY,
+    QuestionTitle   varchar(1000) NOT NULL,
+    QuestionTitleAr varchar(1000),
+    QuestionType    int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE QuestionsAnswerForSurvey (
+    Id                   bigserial PRIMARY KEY,
+    QuestionsForSurveyId bigint NOT NULL REFERENCES QuestionsForSurvey (Id),
+    QuestionAnswer       varchar(1000),
+    QuestionAnswerAR     varchar(1000)
+);
+
+CREATE TABLE SurveyQuestions (
+    Id            bigserial PRIMARY KEY,
+    SurveyId      int NOT NULL REFERENCES Survey (Id),
+    QuestionId    bigint NOT NULL REFERENCES QuestionsForSurvey (Id),
+    QuestionOrder int NOT NULL
+);
+
+CREATE TABLE MerchantRequestTypes (
+    Id          serial PRIMARY KEY,
+    RequestName varchar(200) NOT NULL
+);
+
+CREATE TABLE SupportTiecktSeverityTypes (
+    Id   serial PRIMARY KEY,
+    Name varchar(100) NOT NULL
+);
+
+-- the tickets (MerchantRequests, issue 23's table) name a problem type and a severity of these
+ALTER TABLE MerchantRequests ADD FOREIGN KEY (RequestTypeId) REFERENCES MerchantRequestTypes (Id),
+    ADD FOREIGN KEY (SeverityTypeId) REFERENCES SupportTiecktSeverityTypes (Id);
+
+CREATE TABLE MerchantRequestMessage (
+    Id                bigserial PRIMARY KEY,
+    MessageDetails    text,
+    MessageDate       timestamp NOT NULL DEFAULT now(),
+    UserId            int,
+    MerchantRequestId bigint NOT NULL REFERENCES MerchantRequests (Id)
+);

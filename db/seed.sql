@@ -395,3 +395,11 @@ INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, IsRef
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, IsEncrypted, Description)
 SELECT b.Id, c.ParamKey, c.ParamValue, c.IsSystem, c.IsEncrypted, c.Description
 FROM ConfParameter c, Bank b WHERE b.Code = 'DEMO' AND c.BankId IS NULL AND NOT c.IsSystem;
+
+-- issue 25: the support tickets' problem types and severities
+INSERT INTO MerchantRequestTypes (RequestName) VALUES ('Terminal not working'), ('Paper rolls'), ('Settlement'), ('Other');
+INSERT INTO SupportTiecktSeverityTypes (Name) VALUES ('Low'), ('Medium'), ('High');
+-- issue 25: the NPS (national payment switch) on the bank-host stand-in's ISO 8583 host of message format NPS (7).
+INSERT INTO Host (HostRefId, HostName, CommunicationMessageFormatId, CommunicationMessageFormatName, CommuncationMessageTypeId,
+    ServerIP, ServerPort)
+VALUES (25001, 'NPS (national payment switch)', 7, 'NPS', 1, '127.0.0.1', :bankhost_port + 7);
