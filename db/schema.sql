@@ -1251,3 +1251,123 @@ CREATE TABLE InventoryItems_PaperRollHistory (
     Reason                 varchar(500),
     Inventory_PaperRoll_Id bigint NOT NULL REFERENCES InventoryItems_PaperRoll (Id)
 );
+
+-- issue 22: bulk uploads (a file's master row and one detail row per line of the file) and the bulk worker's queue
+CREATE TABLE BulkActions (
+    Id                   serial PRIMARY KEY,
+    BulkMerchantMasterId bigint,
+    BulkTerminalMasterId bigint,
+    BulkApprovalMasterId bigint,
+    CreationDate         timestamp NOT NULL DEFAULT now(),
+    UpdatedDate          timestamp,
+    StatusId             int NOT NULL,
+    OnSpot               boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE BulkMerchantMaster (
+    Id            bigserial PRIMARY KEY,
+    FileName      varchar(500),
+    FilePath      varchar(1000),
+    Status        int NOT NULL,
+    CreateDate    timestamp NOT NULL DEFAULT now(),
+    UpdateDate    timestamp,
+    UserId        bigint NOT NULL,
+    BankId        bigint REFERENCES Bank (Id),
+    MerchantCount int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE BulkMerchantDetails (
+    Id                   bigserial PRIMARY KEY,
+    BulkMerchantMasterId bigint NOT NULL REFERENCES BulkMerchantMaster (Id),
+    MerchantObj          text,
+    MerchantName         varchar(500),
+    ValidationMessage    varchar(4000),
+    InsertionMessage     varchar(4000),
+    RecordStatus         int NOT NULL,
+    CreateDate           timestamp NOT NULL DEFAULT now(),
+    UpdateDate           timestamp,
+    RowNum               int NOT NULL,
+    MerchantRefId        bigint
+);
+
+CREATE TABLE BulkTerminalMaster (
+    Id            bigserial PRIMARY KEY,
+    FileName      varchar(500),
+    FilePath      varchar(1000),
+    Status        int NOT NULL,
+    CreateDate    timestamp NOT NULL DEFAULT now(),
+    UpdateDate    timestamp,
+    UserId        bigint NOT NULL,
+    BankId        bigint REFERENCES Bank (Id),
+    TerminalCount int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE BulkTerminalDetails (
+    Id                   bigserial PRIMARY KEY,
+    BulkTerminalMasterId bigint NOT NULL REFERENCES BulkTerminalMaster (Id),
+    TerminalObj          text,
+    ValidationMessage    varchar(4000),
+    InsertionMessage     varchar(4000),
+    RecordStatus         int NOT NULL,
+    CreateDate           timestamp NOT NULL DEFAULT now(),
+    UpdateDate           timestamp,
+    RowNum               int NOT NULL,
+    TerminalID           numeric(18, 0)
+);
+
+CREATE TABLE BulkRefundMaster (
+    Id         bigserial PRIMARY KEY,
+    FileName   varchar(500),
+    FilePath   varchar(1000),
+    Status     int NOT NULL,
+    CreateDate timestamp NOT NULL DEFAULT now(),
+    UpdateDate timestamp,
+    UserId     bigint NOT NULL,
+    BankId     bigint REFERENCES Bank (Id),
+    Count      int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE BulkRefundDetails (
+    Id                 bigserial PRIMARY KEY,
+    BulkRefundMasterId bigint NOT NULL REFERENCES BulkRefundMaster (Id),
+    SystemReference    varchar(100),
+    TransactionAmount  numeric(18, 2) NOT NULL DEFAULT 0,
+    RefundReason       varchar(1000),
+    MerchantId         numeric(18, 0),
+    TerminalId         numeric(18, 0),
+    Message            varchar(4000),
+    Status             int NOT NULL,
+    CreateDate         timestamp NOT NULL DEFAULT now(),
+    UpdateDate         timestamp,
+    RowNum             int NOT NULL,
+    ExternalTxnId      varchar(100)
+);
+
+CREATE TABLE BulkDisputeMaster (
+    Id             bigserial PRIMARY KEY,
+    FileName       varchar(500),
+    FilePath       varchar(1000),
+    Status         int NOT NULL,
+    CreateDate     timestamp NOT NULL DEFAULT now(),
+    LastUpdateDate timestamp,
+    UserId         bigint NOT NULL,
+    BankId         bigint REFERENCES Bank (Id),
+    RecordsCount   int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE BulkDisputeDetails (
+    Id                  bigserial PRIMARY KEY,
+    BulkDisputeMasterId bigint NOT NULL REFERENCES BulkDisputeMaster (Id),
+    MerchantId          numeric(18, 0),
+    MerchantRefId       int,
+    Amount              numeric(18, 2) NOT NULL DEFAULT 0,
+    IsCredit            boolean NOT NULL DEFAULT false,
+    Reason              varchar(1000),
+    CreateDate          timestamp NOT NULL DEFAULT now(),
+    LastUpdateDate      timestamp,
+    Status              int NOT NULL,
+    ApprovalId          bigint,
+    ValidationMessage   varchar(4000),
+    InsertionMessage    varchar(4000),
+    RowNum              int NOT NULL
+);

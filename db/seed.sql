@@ -288,3 +288,7 @@ INSERT INTO TerminalType (Id, TypeName, InvetoryAllowed) VALUES
     (106, 'Digital QR', false), (107, 'Meeza Digital', false), (108, 'POS bank', true), (109, 'POS merchant', true),
     (110, 'VPOS', false), (111, 'MPOS smart', true), (112, 'ECR', false), (113, 'TML', false)
 ON CONFLICT (Id) DO NOTHING;
+-- issue 22: the hours (0-23, both included) in which the bulk worker processes the queued bulk terminal files
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'BulkHourStart', '0', true, 'First hour of the day in which the bulk worker processes queued bulk files'),
+    (NULL, 'BulkHourEnd', '23', true, 'Last hour of the day in which the bulk worker processes queued bulk files');

@@ -67,7 +67,7 @@ namespace Portal.Utility
 
         public static bool ValidateBulkMerchantCols(List<string> columns) => HasColumns(columns, "MerchantName", "TahweelMobile");
 
-        public static bool ValidateBulkTerminalCols(List<string> columns) => HasColumns(columns, "Name", "TerminalTypeId", "TerminalSerial");
+        public static bool ValidateBulkTerminalCols(List<string> columns) => HasColumns(columns, "TerminalName", "TerminalSerial", "CYDARELMerchantID", "MerchantAcquiringID", "TerminalAcquiringID");
 
         public static bool ValidateBulkDisputeCols(List<string> columns) => HasColumns(columns, "MerchantId", "Amount", "IsCredit", "Reason");
 

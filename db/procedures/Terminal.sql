@@ -547,3 +547,11 @@ CREATE OR REPLACE FUNCTION solranex_TerminalActivitySelect(bankid bigint DEFAULT
 RETURNS TABLE (NodeId int, TerminalId numeric) AS $$
     SELECT t.NodeId, t.TerminalId FROM Terminal t WHERE t.BankId = $1 AND NOT t.IsDeleted ORDER BY t.TerminalId
 $$ LANGUAGE sql;
+
+-- (issue 22) A terminal of the bank (not deleted) has the name.
+CREATE OR REPLACE FUNCTION solranex_TerminalIsExistByTerminalName(terminalname varchar DEFAULT NULL, bankid bigint DEFAULT NULL)
+RETURNS SETOF int AS $$
+    SELECT t.NodeId FROM Terminal t
+    WHERE NOT t.IsDeleted AND lower(t.Name) = lower(trim(terminalname))
+      AND (coalesce(solranex_TerminalIsExistByTerminalName.bankid, 0) = 0 OR t.BankId = solranex_TerminalIsExistByTerminalName.bankid)
+$$ LANGUAGE sql;

@@ -1,107 +1,116 @@
 using System;
 using System.Linq;
 using Common.Constants;
+using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message.MerchantMessages;
 using Framework.Core;
 using Framework.Definitions;
+using Framework.Manager;
+using Hangfire;
 using Newtonsoft.Json;
 using SOLRANEX.DBHelper;
 
 namespace SOLRANEX.MerchantManagement
 {
     /// <summary>
-    /// Saves the merchants of the valid records of a bulk merchant file: each record holds the merchant's save request,
-    /// run through SaveMerchant; each record's outcome and the file's final status are written back.
+    /// Saves a valid (or stopped) bulk merchant file: a background job runs each valid row not saved yet through SaveMerchant
+    /// while the file is being processed (StopSaveBulkMerchant ends it), then writes the file's final status.
     /// </summary>
     public class SaveBulkMerchant<T, R> : TransformOperationBase<T, R>
         where T : SaveBulkMerchantReq, new()
         where R : SaveBulkMerchantRes, new()
     {
+        private BulkMerchantMaster master;
+
         protected override void ValidateRequest(T requestParameter)
         {
-            if (requestParameter.BulkMerchantMasterId <= 0)
+            master = requestParameter.BulkMerchantMasterId > 0 ? BulkMerchantMasterDBHelper.GetBulkMerchantMaster(requestParameter.BulkMerchantMasterId) : null;
+            if (master == null)
             {
                 throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
+            }
+            if (master.Status != (int)BulkMerchantMasterStatusEnum.Valid && master.Status != (int)BulkMerchantMasterStatusEnum.ExcecutionStop)
+            {
+                throw new SOLRANEXBusinessException("This file is not enabled to save, Current status " + (BulkMerchantMasterStatusEnum)master.Status);
             }
         }
 
         protected override void Execute(T requestParameter, R responseParameter)
         {
-            var master = BulkMerchantMasterDBHelper.GetBulkMerchantMaster(requestParameter.BulkMerchantMasterId);
-            if (master == null)
-            {
-                throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
-            }
-            master.Status = (int)BulkApprovalMasterStatus.Saving;
+            master.Status = (int)BulkMerchantMasterStatusEnum.Processing;
             master.UpdateDate = DateTime.Now;
             BulkMerchantMasterDBHelper.SaveBulkMerchantMaster(master);
-
-            var details = BulkMerchantDetailsDBHelper.GetBulkMerchantDetails(null, master.Id);
-            foreach (var detail in details.Where(d => d.RecordStatus != (int)BulkApprovalDetailsStatus.Saved && string.IsNullOrWhiteSpace(d.ValidationMessage)))
+            long id = master.Id;
+            var userId = requestParameter.CurrentUserId;
+            if (IsBackgroundTask)
             {
-                try
-                {
-                    var saveMerchantReq = JsonConvert.DeserializeObject<SaveMerchantReq>(detail.MerchantObj);
-                    saveMerchantReq.BulkMerchantMasterId = master.Id;
-                    saveMerchantReq.CurrentUserId = requestParameter.CurrentUserId;
-                    saveMerchantReq.SessionId = requestParameter.SessionId;
-                    var saveMerchant = new SaveMerchant
-                    {
-                        IsBackgroundTask = true,
-                        AllowAnonymous = true
-                    };
-                    var saveMerchantRes = saveMerchant.ExecuteOperation(saveMerchantReq);
-                    if (saveMerchantRes != null && saveMerchantRes.Success == SuccessEnum.Success)
-                    {
-                        detail.RecordStatus = (int)BulkApprovalDetailsStatus.Saved;
-                        detail.InsertionMessage = "Saved successfully.";
-                    }
-                    else
-                    {
-                        detail.RecordStatus = (int)BulkApprovalDetailsStatus.Error;
-                        detail.InsertionMessage = saveMerchantRes != null && saveMerchantRes.Errors != null
-                            ? saveMerchantRes.Errors.FirstOrDefault()
-                            : "The merchant could not be saved.";
-                    }
-                }
-                catch (Exception ex)
-                {
-                    detail.RecordStatus = (int)BulkApprovalDetailsStatus.Error;
-                    detail.InsertionMessage = ex.Message;
-                }
-                detail.UpdateDate = DateTime.Now;
-                BulkMerchantDetailsDBHelper.SaveBulkMerchantDetails(detail);
-            }
-
-            int savedCount = details.Count(d => d.RecordStatus == (int)BulkApprovalDetailsStatus.Saved);
-            int actionStatus;
-            if (savedCount > 0 && savedCount == details.Count)
-            {
-                master.Status = (int)BulkApprovalMasterStatus.Success;
-                actionStatus = (int)BulkActionStatus.Successed;
-            }
-            else if (savedCount > 0)
-            {
-                master.Status = (int)BulkApprovalMasterStatus.SuccessWithErrors;
-                actionStatus = (int)BulkActionStatus.SuccessWithErrors;
+                SaveRows(id, userId);
             }
             else
             {
-                master.Status = (int)BulkApprovalMasterStatus.Error;
-                actionStatus = (int)BulkActionStatus.Failed;
+                BackgroundJob.Enqueue(() => SaveRows(id, userId));
+            }
+            responseParameter.Success = SuccessEnum.Success;
+        }
+        /// <summary>Saves the merchant of each valid row not saved yet while the file is being processed.</summary>
+        public static void SaveRows(long bulkMerchantMasterId, int? userId)
+        {
+            var master = BulkMerchantMasterDBHelper.GetBulkMerchantMaster(bulkMerchantMasterId);
+            var details = BulkMerchantDetailsDBHelper.GetBulkMerchantDetails(null, master.Id);
+            try
+            {
+                foreach (var detail in details.Where(d => d.RecordStatus == (int)BulkApprovalDetailsStatus.Saving && d.ValidationMessage == null))
+                {
+                    if (BulkMerchantMasterDBHelper.GetBulkMerchantMaster(master.Id).Status != (int)BulkMerchantMasterStatusEnum.Processing)
+                    {
+                        return;
+                    }
+                    SaveRow(detail, master, userId);
+                }
+                var saved = details.Count(d => d.RecordStatus == (int)BulkApprovalDetailsStatus.Saved);
+                master.Status = (int)(saved == details.Count ? BulkMerchantMasterStatusEnum.Saved
+                    : saved > 0 ? BulkMerchantMasterStatusEnum.SavedWithError : BulkMerchantMasterStatusEnum.Error);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogException(ex, 0);
+                master.Status = (int)BulkMerchantMasterStatusEnum.Error;
             }
             master.UpdateDate = DateTime.Now;
             BulkMerchantMasterDBHelper.SaveBulkMerchantMaster(master);
+        }
 
-            var bulkAction = BulkActionsDBHelper.GetBulkActions(null, master.Id, null, null);
-            if (bulkAction != null)
+        private static void SaveRow(BulkMerchantDetails detail, BulkMerchantMaster master, int? userId)
+        {
+            var saveMerchantReq = JsonConvert.DeserializeObject<SaveMerchantReq>(detail.MerchantObj);
+            saveMerchantReq.BulkMerchantMasterId = master.Id;
+            saveMerchantReq.Merchant.BulkMerchantMasterId = master.Id;
+            saveMerchantReq.CurrentUserId = userId;
+            SaveMerchantRes saveMerchantRes = null;
+            if (saveMerchantReq.Merchant.MerchantId <= 0)
             {
-                bulkAction.StatusId = actionStatus;
-                bulkAction.UpdatedDate = DateTime.Now;
-                BulkActionsDBHelper.SaveBulkActions(bulkAction);
+                var newId = new GetNewMerchantId { IsBackgroundTask = true, AllowAnonymous = true }.ExecuteOperation(new GetNewMerchantIdReq { BankId = master.BankId.GetValueOrDefault() });
+                saveMerchantReq.Merchant.MerchantId = newId.MerchantId;
+                if (newId.Success != SuccessEnum.Success)
+                {
+                    saveMerchantRes = new SaveMerchantRes { Errors = newId.Errors };
+                }
             }
-            responseParameter.Success = SuccessEnum.Success;
+            saveMerchantRes = saveMerchantRes ?? new SaveMerchant { IsBackgroundTask = true, AllowAnonymous = true }.ExecuteOperation(saveMerchantReq);
+            if (saveMerchantRes.Success == SuccessEnum.Success)
+            {
+                detail.RecordStatus = (int)BulkApprovalDetailsStatus.Saved;
+                detail.InsertionMessage = "Saved successfully.";
+                detail.MerchantRefId = saveMerchantRes.MerchantRefId;
+            }
+            else
+            {
+                detail.RecordStatus = (int)BulkApprovalDetailsStatus.Error;
+                detail.InsertionMessage = saveMerchantRes.Errors != null && saveMerchantRes.Errors.Count > 0 ? saveMerchantRes.Errors[0] : "The merchant could not be saved.";
+            }
+            detail.UpdateDate = DateTime.Now;
+            BulkMerchantDetailsDBHelper.SaveBulkMerchantDetails(detail);
         }
     }
 }

@@ -1,106 +1,145 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Common.Constants;
+using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message.TerminalMessages;
 using Framework.Core;
 using Framework.Definitions;
+using Framework.Manager;
+using Hangfire;
+using Newtonsoft.Json.Linq;
 using SOLRANEX.DBHelper;
 
 namespace SOLRANEX.TerminalManagement
 {
     public class SaveBulkTerminal : SaveBulkTerminal<SaveBulkTerminalReq, SaveBulkTerminalRes>
     {
+        /// <summary>
+        /// Deploys the terminal of each valid row not saved yet, while the file is being processed (a stop ends it), then
+        /// writes the file's and its queued bulk action's final status.
+        /// </summary>
+        public static void SaveRows(long bulkTerminalMasterId, int? userId)
+        {
+            var master = BulkTerminalMasterDBHelper.GetBulkTerminalMaster(bulkTerminalMasterId);
+            var details = BulkTerminalDetailsDBHelper.GetBulkTerminalDetails(null, master.Id);
+            try
+            {
+                foreach (var detail in details.Where(d => d.RecordStatus == (int)TerminalStatus.Saving && d.ValidationMessage == null))
+                {
+                    if (BulkTerminalMasterDBHelper.GetBulkTerminalMaster(master.Id).Status != (int)BulkApprovalMasterStatus.Saving)
+                    {
+                        return;
+                    }
+                    SaveRow(detail, master, userId);
+                }
+                var saved = details.Count(d => d.RecordStatus == (int)TerminalStatus.Saved);
+                master.Status = (int)(saved == details.Count ? BulkApprovalMasterStatus.Success
+                    : saved > 0 ? BulkApprovalMasterStatus.SuccessWithErrors : BulkApprovalMasterStatus.ErrorInSave);
+                CloseBulkAction(master.Id, saved == details.Count ? BulkActionStatus.Successed : saved > 0 ? BulkActionStatus.SuccessWithErrors : BulkActionStatus.Failed);
+            }
+            catch (Exception ex)
+            {
+                LogManager.LogException(ex, 0);
+                master.Status = (int)BulkApprovalMasterStatus.ErrorInSave;
+                CloseBulkAction(master.Id, BulkActionStatus.ErrorInSave);
+            }
+            master.UpdateDate = DateTime.Now;
+            BulkTerminalMasterDBHelper.SaveBulkTerminalMaster(master);
+        }
+
+        private static void SaveRow(BulkTerminalDetails detail, BulkTerminalMaster master, int? userId)
+        {
+            var bankId = master.BankId.GetValueOrDefault();
+            var row = JObject.Parse(detail.TerminalObj);
+            Merchant merchant;
+            InventoryTerminal item;
+            var message = ValidateBulkTerminal.ValidateRow(row, bankId, new HashSet<string>(), out merchant, out item);
+            if (message == null)
+            {
+                var typeCell = BulkManager.BulkFileRow.Cell(row, "TerminalTypeId");
+                var terminal = new Terminal
+                {
+                    TerminalId = TerminalDBHelper.GetMaxTerminalId() + 1,
+                    Name = BulkManager.BulkFileRow.Cell(row, "TerminalName"),
+                    BankId = bankId,
+                    TerminalTypeId = typeCell != null ? int.Parse(typeCell) : item.TerminalTypeId,
+                    AcquirerTerminalId = BulkManager.BulkFileRow.Cell(row, "TerminalAcquiringID"),
+                    BulkTerminalMasterId = master.Id,
+                    IsCard = true
+                };
+                var deployed = new DeployTerminal { IsBackgroundTask = true, AllowAnonymous = true }.ExecuteOperation(new DeployTerminalReq
+                {
+                    Terminal = terminal,
+                    PrimaryMerchantRefId = merchant.MerchantRefId,
+                    InventoryId = item == null ? 0 : item.Id,
+                    CurrentUserId = userId
+                });
+                if (deployed.Success == SuccessEnum.Success)
+                {
+                    detail.TerminalID = terminal.TerminalId;
+                }
+                else
+                {
+                    message = deployed.Errors != null && deployed.Errors.Count > 0 ? deployed.Errors[0] : "The terminal could not be saved.";
+                }
+            }
+            detail.RecordStatus = (int)(message == null ? TerminalStatus.Saved : TerminalStatus.NotSaved);
+            detail.InsertionMessage = message ?? "Saved successfully.";
+            detail.UpdateDate = DateTime.Now;
+            BulkTerminalDetailsDBHelper.SaveBulkTerminalDetails(detail);
+        }
+
+        private static void CloseBulkAction(long bulkTerminalMasterId, BulkActionStatus status)
+        {
+            var bulkAction = BulkActionsDBHelper.GetBulkActions(null, null, bulkTerminalMasterId, null);
+            if (bulkAction != null)
+            {
+                bulkAction.StatusId = (int)status;
+                bulkAction.UpdatedDate = DateTime.Now;
+                BulkActionsDBHelper.SaveBulkActions(bulkAction);
+            }
+        }
     }
 
     /// <summary>
-    /// Creates the terminals of the valid rows of a bulk terminal file, writes each row's outcome and the file's and
-    /// its queued bulk action's final status.
+    /// Saves a valid (or stopped) bulk terminal file: from the portal its rows are saved by a background job, from the bulk
+    /// worker at once.
     /// </summary>
     public class SaveBulkTerminal<T, R> : TransformOperationBase<T, R>
         where T : SaveBulkTerminalReq, new()
         where R : SaveBulkTerminalRes, new()
     {
+        private BulkTerminalMaster master;
+
         protected override void ValidateRequest(T requestParameter)
         {
-            if (requestParameter.BulkTerminalMasterId <= 0)
+            master = requestParameter.BulkTerminalMasterId > 0 ? BulkTerminalMasterDBHelper.GetBulkTerminalMaster(requestParameter.BulkTerminalMasterId) : null;
+            if (master == null)
             {
                 throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
+            }
+            if (master.Status != (int)BulkApprovalMasterStatus.AwaitingResult && master.Status != (int)BulkApprovalMasterStatus.Stopped)
+            {
+                throw new SOLRANEXBusinessException("This file is not enabled to save, Current status " + (CTMS.Constants.BulkTerminalStatus)master.Status);
             }
         }
 
         protected override void Execute(T requestParameter, R responseParameter)
         {
-            var master = BulkTerminalMasterDBHelper.GetBulkTerminalMaster(requestParameter.BulkTerminalMasterId);
-            if (master == null)
-            {
-                throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
-            }
             master.Status = (int)BulkApprovalMasterStatus.Saving;
             master.UpdateDate = DateTime.Now;
             BulkTerminalMasterDBHelper.SaveBulkTerminalMaster(master);
-
-            var details = BulkTerminalDetailsDBHelper.GetBulkTerminalDetails(null, master.Id);
-            foreach (var detail in details.Where(d => d.RecordStatus == (int)BulkApprovalDetailsStatus.Saving && string.IsNullOrWhiteSpace(d.ValidationMessage)))
+            if (IsBackgroundTask)
             {
-                try
-                {
-                    var terminal = BulkTerminalRow.ToTerminal(detail.TerminalObj);
-                    terminal.NodeId = 0;
-                    terminal.BankId = master.BankId;
-                    terminal.BulkTerminalMasterId = master.Id;
-                    terminal.IsDeleted = false;
-                    if (terminal.TerminalId <= 0)
-                    {
-                        terminal.TerminalId = TerminalDBHelper.GetMaxTerminalId() + 1;
-                    }
-                    if (TerminalDBHelper.SaveTerminal(terminal) > 0)
-                    {
-                        detail.RecordStatus = (int)BulkApprovalDetailsStatus.Saved;
-                        detail.TerminalID = terminal.TerminalId;
-                        detail.InsertionMessage = "Saved successfully.";
-                    }
-                    else
-                    {
-                        detail.RecordStatus = (int)BulkApprovalDetailsStatus.Error;
-                        detail.InsertionMessage = "The terminal could not be saved.";
-                    }
-                }
-                catch (Exception ex)
-                {
-                    detail.RecordStatus = (int)BulkApprovalDetailsStatus.Error;
-                    detail.InsertionMessage = ex.Message;
-                }
-                detail.UpdateDate = DateTime.Now;
-                BulkTerminalDetailsDBHelper.SaveBulkTerminalDetails(detail);
-            }
-
-            int savedCount = details.Count(d => d.RecordStatus == (int)BulkApprovalDetailsStatus.Saved);
-            int actionStatus;
-            if (savedCount > 0 && savedCount == details.Count)
-            {
-                master.Status = (int)BulkApprovalMasterStatus.Success;
-                actionStatus = (int)BulkActionStatus.Successed;
-            }
-            else if (savedCount > 0)
-            {
-                master.Status = (int)BulkApprovalMasterStatus.SuccessWithErrors;
-                actionStatus = (int)BulkActionStatus.SuccessWithErrors;
+                SaveBulkTerminal.SaveRows(master.Id, requestParameter.CurrentUserId);
             }
             else
             {
-                master.Status = (int)BulkApprovalMasterStatus.Error;
-                actionStatus = (int)BulkActionStatus.Failed;
-            }
-            master.UpdateDate = DateTime.Now;
-            BulkTerminalMasterDBHelper.SaveBulkTerminalMaster(master);
-
-            var bulkAction = BulkActionsDBHelper.GetBulkActions(null, null, master.Id, null);
-            if (bulkAction != null)
-            {
-                bulkAction.StatusId = actionStatus;
-                bulkAction.UpdatedDate = DateTime.Now;
-                BulkActionsDBHelper.SaveBulkActions(bulkAction);
+                long id = master.Id;
+                var userId = requestParameter.CurrentUserId;
+                BackgroundJob.Enqueue(() => SaveBulkTerminal.SaveRows(id, userId));
             }
             responseParameter.Success = SuccessEnum.Success;
         }

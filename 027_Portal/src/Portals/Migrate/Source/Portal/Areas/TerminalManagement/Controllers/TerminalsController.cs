@@ -114,7 +114,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                     if (HasCSvinejection)
                     {
                         ViewBag.Error = "File conatains CSV injection script.";
-                        return PartialView("_R2PFileUpload", model);
+                        return PartialView("_FileUpload", model);
                     }
 
                     if (HasEmptyRows || cols.Count == 0 || !CSVHandler.ValidateBulkTerminalCols(cols))
