@@ -6,7 +6,7 @@ namespace Common.Constants
     public enum MerchantBulkR2PDetailsStatus
     {
         Sending = BulkRefundDetailesStatusEnum.Sending,
-        NotSent = 2,
+        NotSent = BulkRefundDetailesStatusEnum.NotSent,
         Sent = BulkRefundDetailesStatusEnum.Sent,
         Error = BulkRefundDetailesStatusEnum.Error
     }
