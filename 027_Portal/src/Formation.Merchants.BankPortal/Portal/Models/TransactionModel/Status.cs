@@ -1,17 +1,19 @@
+using Common.Constants;
+
 namespace Portal.Models.TransactionModel
 {
     /// <summary>
-    /// Status of an uploaded bulk dispute file (BulkDisputeMaster.Status).
+    /// Status of an uploaded bulk dispute file (BulkDisputeMaster.Status): the values of BulkDisputeMasterStatus.
     /// </summary>
     public enum Status
     {
-        Uploading = 1,
-        Processing = 2,
-        Validated = 3,
-        PartialValidation = 4,
-        Invalid = 5,
-        SentToApproval = 6,
-        SentToApprovalwithError = 7,
-        Error = 8
+        Uploading = BulkDisputeMasterStatus.Uploading,
+        Processing = BulkDisputeMasterStatus.Processing,
+        Validated = BulkDisputeMasterStatus.Validated,
+        PartialValidation = BulkDisputeMasterStatus.PartialValidation,
+        Invalid = BulkDisputeMasterStatus.Invalid,
+        SentToApproval = BulkDisputeMasterStatus.SentToApproval,
+        SentToApprovalwithError = BulkDisputeMasterStatus.SentToApprovalwithError,
+        Error = BulkDisputeMasterStatus.Error
     }
 }
