@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Runtime.Serialization;
 using Common.DbPropertyLayer;
 using Framework.Definitions.Transform;
@@ -10,7 +11,8 @@ namespace Common.Message.TransactionMessages
         [DataMember]
         public int DecimalFraction { get; set; }
 
+        /// <summary>Each merchant's amount that may be withdrawn (the bulk withdrawal page lists them).</summary>
         [DataMember]
-        public Merchant Merchant { get; set; }
+        public List<MerchantAMSBalance> Merchant { get; set; }
     }
 }
