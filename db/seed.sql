@@ -270,7 +270,7 @@ VALUES (1, true, '2024-01-01', '2099-12-31', NULL);
 -- issue 14: the PWMS (Meeza Digital wallet) service the merchant operations call (its stand-in, PWMS_PORT) with the
 -- Cube's channel at it, and the merchant category codes a merchant must have one of.
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
-    (NULL, 'PWMSServiceUrl', 'http://127.0.0.1:8400', true, 'The PWMS (Meeza Digital wallet) service'),
+    (NULL, 'PWMSServiceUrl', 'http://127.0.0.1:8400', true, 'The PWMS (Meeza Digital wallet) service: wallets, deposits, fees, OTP transfers'),
     (NULL, 'CubePwmsChannelId', '1', true, 'The Cube''s channel id at the PWMS'),
     (NULL, 'CubePwmsSecretKey', 'SOLRANEXPwmsChannelSecret', true, 'Secret key of the Cube''s channel at the PWMS');
 INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
@@ -288,6 +288,108 @@ INSERT INTO TerminalType (Id, TypeName, InvetoryAllowed) VALUES
     (106, 'Digital QR', false), (107, 'Meeza Digital', false), (108, 'POS bank', true), (109, 'POS merchant', true),
     (110, 'VPOS', false), (111, 'MPOS smart', true), (112, 'ECR', false), (113, 'TML', false)
 ON CONFLICT (Id) DO NOTHING;
+
+-- issue 12: host message formats (Common.Constants.MessageFormat), terminal types (Common.Constants.TerminalTypes) and
+-- a few merchant category codes: the drop-downs of the host page and the MDR templates.
+INSERT INTO CommunicationMessageFormat (Id, Name) VALUES
+    (1, 'Ascii'),
+    (2, 'Ascii93'),
+    (3, 'IsoCBAxis'),
+    (4, 'SelreliaBankNew'),
+    (5, 'Iso8583v2'),
+    (6, 'MVISA'),
+    (7, 'NPS'),
+    (8, 'MADA'),
+    (9, 'EBS'),
+    (10, 'EFinance'),
+    (11, 'DRAVOLIN'),
+    (12, 'SYRINEX'),
+    (13, 'MiGS'),
+    (14, 'MIGSV2'),
+    (15, 'ICSMIGSEData'),
+    (16, 'MPGS'),
+    (17, 'CyberSource'),
+    (18, 'EPG'),
+    (19, 'ApplePay'),
+    (20, 'Samsung'),
+    (21, 'Benefit'),
+    (22, 'BEE'),
+    (23, 'FD'),
+    (24, 'CYDAREL'),
+    (25, 'CYDARELPos'),
+    (26, 'RENMETECTouchPoints'),
+    (27, 'MerchantPresented'),
+    (28, 'MerchantPresentedPush'),
+    (29, 'BankNotificationmanagement'),
+    (30, 'BankNotificationJSON'),
+    (31, 'MOMOPay'),
+    (32, 'MOMOPayNotification'),
+    (33, 'MOMPayREST'),
+    (34, 'MomoPayTransfer'),
+    (35, 'DiscountTransfer'),
+    (36, 'YellowBirdDelivery'),
+    (37, 'NTF1'),
+    (38, 'PayS2S'),
+    (39, 'Braronia_ECRTLES'),
+    (40, 'QR'),
+    (41, 'Thales'),
+    (42, 'Phone'),
+    (43, 'ECommerce'),
+    (44, 'HttpIso87Ascii'),
+    (45, 'Selrelia8583'),
+    (46, 'Coral8583'),
+    (47, 'MessageSpec'),
+    (48, 'Base1'),
+    (49, 'ALVAVEX'),
+    (50, 'Superfive'),
+    (51, 'Eichrom'),
+    (52, 'SampleTCPMessageFormat');
+INSERT INTO TerminalType (Id, TypeName) VALUES
+    (101, 'POS'),
+    (102, 'MPOS'),
+    (103, 'ECOMM_TERMINAL'),
+    (104, 'MiniPOS'),
+    (105, 'MOTO'),
+    (106, 'DigitalQR'),
+    (107, 'Mezanex_Digital'),
+    (108, 'POSBANK'),
+    (109, 'POSMerchant'),
+    (110, 'VPOS'),
+    (111, 'MPOSSmart'),
+    (112, 'ECR'),
+    (113, 'TML')
+ON CONFLICT (Id) DO NOTHING;
+INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
+    (4111, 'Transportation'),
+    (5411, 'Grocery Stores, Supermarkets'),
+    (5732, 'Electronics Stores'),
+    (5812, 'Eating Places, Restaurants'),
+    (5999, 'Miscellaneous Retail Stores')
+ON CONFLICT (Id) DO NOTHING;
+-- issue 19: the folder of the settlement reports (the Cube writes them, the portal hands them out) and the types of the
+-- manual transactions on a merchant's balance (IsRefund: it debits the merchant).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
+VALUES (NULL, 'PathToSaveManualSettlementReports', '/tmp/solranex/settlements', true, 'Folder of the merchants'' settlement reports');
+INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, TransactionChannel, IsRefund) VALUES
+    (31, 'Dispute Debit', 0, true), (32, 'Dispute Credit', 0, false), (1000, 'Manual Withdrawal', 0, true);
+
+-- issue 18: where MoMo posts the result of a request to pay (the CubeServer's MomoPayCallBack; empty: the poller checks
+-- it) and how often the merchants' MoMo shares are transferred from the OVA (the PWMS service: issue 14's rows above).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'MomoPayCallBackUrl', 'http://127.0.0.1:8081/Cube/MomoPayCallBack', true, 'The Cube''s address MoMo posts the result of a request to pay to'),
+    (NULL, 'MomoPayTransferToMerchantsSeconds', '30', true, 'Seconds between the transfers of the merchants'' MoMo shares from the OVA');
+-- The other transaction types of TransactionTypeUtility.TransactionTypeLookupList (balances count the refunding ones as debits).
+INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, IsRefund) VALUES
+    (6, 'Meeza Digital Receive (P)', false), (7, 'Meeza Digital Send', false),
+    (8, 'Meeza Digital Receive (M)', false), (9, 'Deposit Send', false), (10, 'Deposit Receive', false),
+    (12, 'Meeza Digital Refund', true), (13, 'Meeza Digital Refund(M)', true), (14, 'M2M Refund Receive', false),
+    (15, 'mVisa P2M', false), (16, 'mVisa P2M Refund', true), (17, 'Sale meeza', false), (18, 'Refund meeza', true),
+    (19, 'Offline Refund meeza', true), (20, 'Cash', false), (23, 'Authorize Sale', false),
+    (24, 'Capture Sale', false), (25, 'Void Authorize', true), (26, 'Authorize Capture', false),
+    (27, 'ATM CashOut', false), (28, 'ATM CashIn', false), (29, 'ATM CashOut Reversal', true),
+    (33, 'Meeza Authorization', false), (34, 'Meeza Completion', false), (36, 'Cash Collection', false),
+    (37, 'Sale Point', false), (38, 'Void Point', true), (39, 'mVisa P2M Reversal', true),
+    (40, 'Benefit Sale', false), (998, 'Aggregator Commission', false), (1001, 'Sale MOTO', false);
 -- issue 22: the hours (0-23, both included) in which the bulk worker processes the queued bulk terminal files
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
     (NULL, 'BulkHourStart', '0', true, 'First hour of the day in which the bulk worker processes queued bulk files'),

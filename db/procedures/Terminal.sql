@@ -555,3 +555,11 @@ RETURNS SETOF int AS $$
     WHERE NOT t.IsDeleted AND lower(t.Name) = lower(trim(terminalname))
       AND (coalesce(solranex_TerminalIsExistByTerminalName.bankid, 0) = 0 OR t.BankId = solranex_TerminalIsExistByTerminalName.bankid)
 $$ LANGUAGE sql;
+
+-- issue 18: a merchant's default terminal (else its primary, else its first one).
+CREATE OR REPLACE FUNCTION solranex_SelectOneDefaultTerminalByMerchantRefId(merchantrefid numeric DEFAULT NULL)
+RETURNS SETOF Terminal AS $$
+    SELECT t.* FROM Terminal t JOIN TerminalMerchant tm ON tm.NodeId = t.NodeId
+    WHERE tm.MerchantRefId = solranex_SelectOneDefaultTerminalByMerchantRefId.merchantrefid AND NOT t.IsDeleted
+    ORDER BY t.IsDefaultTerminal DESC, tm.IsPrimary DESC, t.NodeId LIMIT 1
+$$ LANGUAGE sql;

@@ -5,6 +5,7 @@ using System.Text;
 using Common.DbPropertyLayer;
 using Newtonsoft.Json.Linq;
 using SOLRANEX.DBHelper;
+using Framework.Definitions;
 using Xunit;
 
 namespace SOLRANEX.Tests
@@ -36,14 +37,14 @@ namespace SOLRANEX.Tests
             Assert.Equal("Group name already exist", (string)Post("SaveBankGroup", new { CurrentUserId, BankId = bankId, GroupName = "travel" })["Errors"][0]);
             Assert.Equal(new[] { "Travel", "Food" }, Post("FetchBankGroups", new { CurrentUserId, BankId = bankId })["BankGroups"].Select(g => (string)g["GroupName"]));
 
-            Assert.Equal(1, (int)Post("SaveGroupCodes", new { CurrentUserId, BankId = bankId, GroupId = travel, GroupCodesIds = new[] { 4111, 7011 } })["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("SaveGroupCodes", new { CurrentUserId, BankId = bankId, GroupId = travel, GroupCodesIds = new[] { 4111, 7011 } })["Success"]);
             Assert.Equal("Category codes must not duplicated",
                 (string)Post("SaveGroupCodes", new { CurrentUserId, BankId = bankId, GroupId = food, GroupCodesIds = new[] { 5411, 7011 } })["Errors"][0]);
             var codes = Post("FetchGroupCodes", new { CurrentUserId, BankId = bankId, GroupId = travel });
             Assert.Equal(new[] { 4111, 7011 }, codes["BankGroupCategoryCodes"].Select(c => (int)c["Id"]));
             Assert.DoesNotContain(codes["MerchantCategoryCodes"], c => (int)c["Id"] == 7011);
 
-            Assert.Equal(1, (int)Post("SaveGroupAccounts", new
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("SaveGroupAccounts", new
             {
                 CurrentUserId, BankId = bankId, GroupId = travel, SettlementCurrency = 818,
                 CyberSourceAccount = new { MerchantId = "cs-" + suffix }, MPGSAccount = new { UserName = "mpgs-" + suffix }

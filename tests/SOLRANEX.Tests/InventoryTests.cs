@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using Framework.Definitions;
 using Xunit;
 
 namespace SOLRANEX.Tests
@@ -22,7 +23,7 @@ namespace SOLRANEX.Tests
         private static long NewBank(string suffix)
         {
             var saved = Post("/Bank/Save", new { CurrentUserId = 1, Bank = new { Code = "I" + suffix, Name = "Inventory Bank " + suffix, IsActive = true }, BankConfiguration = new { IsPos = true } });
-            Assert.Equal(1, (int)saved["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)saved["Success"]);
             return (long)saved["BankId"];
         }
 
@@ -35,7 +36,7 @@ namespace SOLRANEX.Tests
             object Terminal(int id, string serialNumber, int statusId) =>
                 new { CurrentUserId = 1, UserId = 1, InventoryTerminal = new { Id = id, SerialNumber = serialNumber, TerminalTypeId = 101, BankId = bankId, StatusId = statusId } };
 
-            Assert.Equal(1, (int)Post("/Terminal/SaveInventoryTerminal", Terminal(0, serial, 1))["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("/Terminal/SaveInventoryTerminal", Terminal(0, serial, 1))["Success"]);
             Assert.Equal("This serial number already exists", (string)Post("/Terminal/SaveInventoryTerminal", Terminal(0, serial.ToLowerInvariant(), 1))["Errors"][0]);
             Assert.Equal("Required fields are missing: Serial number", (string)Post("/Terminal/SaveInventoryTerminal", Terminal(0, " ", 1))["Errors"][0]);
 
@@ -44,7 +45,7 @@ namespace SOLRANEX.Tests
             Assert.Equal(1, (int)found["TotalStock"]);
             var id = (int)found["InventoryTerminals"][0]["Id"];
 
-            Assert.Equal(1, (int)Post("/Terminal/SaveInventoryTerminal", Terminal(id, serial, 3))["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("/Terminal/SaveInventoryTerminal", Terminal(id, serial, 3))["Success"]);
             var history = Post("/Terminal/SearchInventoryTerminalHistory", new { CurrentUserId = 1, DisplayLength = 10, InventoryId = id })["InventoryTerminalHistory"];
             Assert.Equal(new[] { "Add", "Edit" }, history.Select(h => (string)h["Action"]));
             Assert.Equal("In Maintenance", (string)history[1]["Status"]);
@@ -62,9 +63,9 @@ namespace SOLRANEX.Tests
                 InventPaperRoll = new { Id = id, Location = "Store " + suffix, Qty = qty, BankId = bankId }
             };
 
-            Assert.Equal(1, (int)Post("/Terminal/SaveInventoryPaperRoll", PaperRoll(0, 50, 50, null))["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("/Terminal/SaveInventoryPaperRoll", PaperRoll(0, 50, 50, null))["Success"]);
             var id = (long)Post("/Terminal/SearchInventoryPaperRoll", new { CurrentUserId = 1, DisplayLength = 10, Location = suffix })["InventoryPaperRolls"][0]["Id"];
-            Assert.Equal(1, (int)Post("/Terminal/SaveInventoryPaperRoll", PaperRoll(id, 35, 15, "Deduct"))["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("/Terminal/SaveInventoryPaperRoll", PaperRoll(id, 35, 15, "Deduct"))["Success"]);
             Assert.Equal("The quantity in stock can't be less than zero", (string)Post("/Terminal/SaveInventoryPaperRoll", PaperRoll(id, -5, 40, "Deduct"))["Errors"][0]);
 
             Assert.Equal(35, (int)Post("/Terminal/FetchInventoryPaperRoll", new { CurrentUserId = 1, InventoryId = id })["InventPaperRoll"]["Qty"]);

@@ -7,6 +7,7 @@ using System.Text;
 using Common.DbPropertyLayer;
 using Newtonsoft.Json.Linq;
 using SOLRANEX.DBHelper;
+using Framework.Definitions;
 using Xunit;
 
 namespace SOLRANEX.Tests
@@ -61,7 +62,7 @@ namespace SOLRANEX.Tests
             var phone = "2010" + suffix + "12";
             var request = new { MerchantId = merchant.MerchantId.ToString("0"), MobileNumber = phone, TransactionId = transactionId.ToString(), NotificationData = new { NotificationType = 1 } };
 
-            Assert.Equal(1, (int)Post("/Cube/ReloadCaching", new { LoadConfParam = true })["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("/Cube/ReloadCaching", new { LoadConfParam = true })["Success"]);
             var sent = Post("/Cube/SendSms", request);
             Assert.True((bool)sent["Success"], (string)sent["Message"]);
             var sms = Received("/messages").Last(m => (string)m["To"] == phone);
@@ -86,7 +87,7 @@ namespace SOLRANEX.Tests
                 CurrentUserId = 1, UserName = "user" + suffix, Password = "Pass#" + suffix, FullName = "User " + suffix, Email = email,
                 UserRole = "BankAdmin", BankId = bankId, NotificationMethod = 2
             });
-            Assert.Equal(1, (int)registered["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)registered["Success"]);
 
             var mail = Received("/mails").Single(m => (string)m["To"] == email);
             Assert.Equal($"Welcome User {suffix}: user{suffix} / Pass#{suffix}", (string)mail["Body"]);

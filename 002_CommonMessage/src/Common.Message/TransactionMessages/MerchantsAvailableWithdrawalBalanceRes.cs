@@ -11,7 +11,6 @@ namespace Common.Message.TransactionMessages
         [DataMember]
         public int DecimalFraction { get; set; }
 
-        /// <summary>Each merchant's amount that may be withdrawn (the bulk withdrawal page lists them).</summary>
         [DataMember]
         public List<MerchantAMSBalance> Merchant { get; set; }
     }
