@@ -33,7 +33,13 @@ namespace Portal
                 Pair(CTMSCliamTypes.LoginDateTime, DateTime.Now.ToString("o"))
             };
             if (user.MerchantRefId.HasValue)
+            {
                 claims.Add(Pair(CTMSCliamTypes.MerchantRefID, user.MerchantRefId.Value.ToString()));
+                // A merchant's users may send its requests to pay in bulk when the merchant may (IsR2PBulk).
+                var merchant = CommunicationHelper.MerchantManagementHelper.Instance.GetMerchant(
+                    new Common.Message.MerchantMessages.FetchMerchantReq { MerchantRefId = user.MerchantRefId.Value, CurrentUserId = user.UserId })?.Merchant;
+                claims.Add(Pair(CTMSCliamTypes.IsBulkR2P, (merchant != null && merchant.IsR2PBulk).ToString()));
+            }
 
             var ticket = new FormsAuthenticationTicket(1, user.UserName, DateTime.Now,
                 DateTime.Now.Add(FormsAuthentication.Timeout), false,

@@ -1429,6 +1429,7 @@ CREATE TABLE MomoPayHoldRefundRequest (
     RefundTransactionAmount bigint NOT NULL,
     TransactionID           bigint NOT NULL,
     Status                  int NOT NULL
+);
 
 -- issue 22: bulk uploads (a file's master row and one detail row per line of the file) and the bulk worker's queue
 CREATE TABLE BulkActions (
@@ -1548,4 +1549,31 @@ CREATE TABLE BulkDisputeDetails (
     ValidationMessage   varchar(4000),
     InsertionMessage    varchar(4000),
     RowNum              int NOT NULL
+);
+
+CREATE TABLE BulkR2PMaster (
+    Id            bigserial PRIMARY KEY,
+    FileName      varchar(500),
+    FilePath      varchar(1000),
+    Status        int NOT NULL,
+    CreateDate    timestamp NOT NULL DEFAULT now(),
+    UpdateDate    timestamp,
+    UserId        bigint NOT NULL,
+    MerchantRefId bigint NOT NULL,
+    R2PCount      int NOT NULL DEFAULT 0,
+    ExecutionTime timestamp
+);
+
+CREATE TABLE BulkR2PDetails (
+    Id                bigserial PRIMARY KEY,
+    BulkR2PMasterId   bigint NOT NULL REFERENCES BulkR2PMaster (Id),
+    ReceiverId        varchar(50),
+    TransactionAmount bigint NOT NULL DEFAULT 0,
+    ValidationMessage varchar(4000),
+    InsertionMessage  varchar(4000),
+    RecordStatus      int NOT NULL,
+    RowNum            int NOT NULL,
+    TransactionId     bigint,
+    CreateDate        timestamp NOT NULL DEFAULT now(),
+    UpdateDate        timestamp
 );

@@ -347,3 +347,82 @@ RETURNS TABLE (Id bigint, BulkDisputeMasterId bigint, MerchantId numeric, Mercha
     ORDER BY d.RowNum
     OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
 $$ LANGUAGE sql;
+
+-- Request-to-pay files of a merchant.
+CREATE OR REPLACE FUNCTION solranex_BulkR2PMasterInsert(filename varchar DEFAULT NULL, filepath varchar DEFAULT NULL, status int DEFAULT NULL,
+    createdate timestamp DEFAULT NULL, userid bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL, r2pcount int DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO BulkR2PMaster (FileName, FilePath, Status, CreateDate, UserId, MerchantRefId, R2PCount)
+    VALUES (filename, filepath, status, coalesce(createdate, now()), userid, merchantrefid, coalesce(r2pcount, 0))
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_BulkR2PMasterUpdate(id bigint DEFAULT NULL, status int DEFAULT NULL, updatedate timestamp DEFAULT NULL,
+    executiontime timestamp DEFAULT NULL)
+RETURNS bigint AS $$
+    UPDATE BulkR2PMaster m SET Status = solranex_BulkR2PMasterUpdate.status, UpdateDate = solranex_BulkR2PMasterUpdate.updatedate,
+        ExecutionTime = solranex_BulkR2PMasterUpdate.executiontime
+    WHERE m.Id = solranex_BulkR2PMasterUpdate.id
+    RETURNING m.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_BulkR2PMasterSelect(id bigint DEFAULT NULL)
+RETURNS SETOF BulkR2PMaster AS $$
+    SELECT * FROM BulkR2PMaster m WHERE m.Id = solranex_BulkR2PMasterSelect.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_BulkR2PMasterSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0, sortcol varchar DEFAULT NULL,
+    sortdir varchar DEFAULT NULL, id bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL, status int DEFAULT NULL)
+RETURNS TABLE (Id bigint, FileName varchar, FilePath varchar, Status int, CreateDate timestamp, UpdateDate timestamp, UserId bigint,
+    MerchantRefId bigint, R2PCount int, ExecutionTime timestamp, TotalCount int) AS $$
+    SELECT m.Id, m.FileName, m.FilePath, m.Status, m.CreateDate, m.UpdateDate, m.UserId, m.MerchantRefId, m.R2PCount, m.ExecutionTime,
+        (count(*) OVER ())::int
+    FROM BulkR2PMaster m
+    WHERE (coalesce(solranex_BulkR2PMasterSearch.id, 0) = 0 OR m.Id = solranex_BulkR2PMasterSearch.id)
+      AND (coalesce(solranex_BulkR2PMasterSearch.merchantrefid, 0) = 0 OR m.MerchantRefId = solranex_BulkR2PMasterSearch.merchantrefid)
+      AND (solranex_BulkR2PMasterSearch.status IS NULL OR m.Status = solranex_BulkR2PMasterSearch.status)
+    ORDER BY m.Id DESC
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_BulkR2PDetailsInsert(bulkr2pmasterid bigint DEFAULT NULL, receiverid varchar DEFAULT NULL,
+    transactionamount bigint DEFAULT NULL, validationmessage varchar DEFAULT NULL, recordstatus int DEFAULT NULL, rownum int DEFAULT NULL,
+    createdate timestamp DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO BulkR2PDetails (BulkR2PMasterId, ReceiverId, TransactionAmount, ValidationMessage, RecordStatus, RowNum, CreateDate)
+    VALUES (bulkr2pmasterid, receiverid, coalesce(transactionamount, 0), validationmessage, recordstatus, rownum, coalesce(createdate, now()))
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_BulkR2PDetailsUpdate(id bigint DEFAULT NULL, insertionmessage varchar DEFAULT NULL, recordstatus int DEFAULT NULL,
+    transactionid bigint DEFAULT NULL, updatedate timestamp DEFAULT NULL)
+RETURNS bigint AS $$
+    UPDATE BulkR2PDetails d SET InsertionMessage = solranex_BulkR2PDetailsUpdate.insertionmessage,
+        RecordStatus = solranex_BulkR2PDetailsUpdate.recordstatus, TransactionId = solranex_BulkR2PDetailsUpdate.transactionid,
+        UpdateDate = solranex_BulkR2PDetailsUpdate.updatedate
+    WHERE d.Id = solranex_BulkR2PDetailsUpdate.id
+    RETURNING d.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_BulkR2PDetailsSelect(bulkr2pmasterid bigint DEFAULT NULL)
+RETURNS SETOF BulkR2PDetails AS $$
+    SELECT * FROM BulkR2PDetails d WHERE d.BulkR2PMasterId = solranex_BulkR2PDetailsSelect.bulkr2pmasterid ORDER BY d.RowNum
+$$ LANGUAGE sql;
+
+-- A merchant's file's rows (validrecord: those that passed validation, not NotValid).
+CREATE OR REPLACE FUNCTION solranex_BulkR2PDetailsSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0, sortcol varchar DEFAULT NULL,
+    sortdir varchar DEFAULT NULL, bulkr2pmasterid bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL, receiverid varchar DEFAULT NULL,
+    status int DEFAULT NULL, validrecord boolean DEFAULT NULL)
+RETURNS TABLE (Id bigint, BulkR2PMasterId bigint, ReceiverId varchar, TransactionAmount bigint, ValidationMessage varchar, InsertionMessage varchar,
+    RecordStatus int, RowNum int, TransactionId bigint, TotalCount int) AS $$
+    SELECT d.Id, d.BulkR2PMasterId, d.ReceiverId, d.TransactionAmount, d.ValidationMessage, d.InsertionMessage, d.RecordStatus, d.RowNum,
+        d.TransactionId, (count(*) OVER ())::int
+    FROM BulkR2PDetails d JOIN BulkR2PMaster m ON m.Id = d.BulkR2PMasterId
+    WHERE d.BulkR2PMasterId = solranex_BulkR2PDetailsSearch.bulkr2pmasterid
+      AND (coalesce(solranex_BulkR2PDetailsSearch.merchantrefid, 0) = 0 OR m.MerchantRefId = solranex_BulkR2PDetailsSearch.merchantrefid)
+      AND (nullif(solranex_BulkR2PDetailsSearch.receiverid, '') IS NULL OR d.ReceiverId = trim(solranex_BulkR2PDetailsSearch.receiverid))
+      AND (solranex_BulkR2PDetailsSearch.status IS NULL OR d.RecordStatus = solranex_BulkR2PDetailsSearch.status)
+      AND (NOT coalesce(validrecord, false) OR d.RecordStatus <> 1)
+    ORDER BY d.RowNum
+    OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
+$$ LANGUAGE sql;

@@ -70,19 +70,13 @@ namespace SOLRANEX.MerchantManagement
             var details = BulkRefundDetailsDBHelper.GetBulkRefundDetails(null, master.Id);
             try
             {
-                foreach (var detail in details.Where(d => d.Status == (int)BulkRefundDetailesStatusEnum.Sending && d.Message == null))
+                foreach (var detail in details.Where(d => d.Status == (int)BulkRefundDetailesStatusEnum.NotSent))
                 {
                     if (BulkRefundMasterDBHelper.GetBulkRefundMaster(master.Id).Status != (int)BulkRefundStatusEnum.Processing)
                     {
                         return;
                     }
                     SendRefund(detail, master, userId);
-                }
-                foreach (var detail in details.Where(d => d.Status == (int)BulkRefundDetailesStatusEnum.Sending))
-                {
-                    detail.Status = (int)BulkRefundDetailesStatusEnum.NotSent;
-                    detail.UpdateDate = DateTime.Now;
-                    BulkRefundDetailsDBHelper.SaveBulkRefundDetails(detail);
                 }
                 var sent = details.Count(d => d.Status == (int)BulkRefundDetailesStatusEnum.Sent);
                 master.Status = (int)(sent == details.Count ? BulkRefundStatusEnum.Sent : sent > 0 ? BulkRefundStatusEnum.Sent_With_Error : BulkRefundStatusEnum.Error);

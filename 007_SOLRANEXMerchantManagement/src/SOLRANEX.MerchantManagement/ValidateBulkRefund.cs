@@ -73,8 +73,8 @@ namespace SOLRANEX.MerchantManagement
     }
 
     /// <summary>
-    /// Records an uploaded bulk refund file of the bank and its rows, each validated: every row awaits its refund (Sending),
-    /// a wrong one with its message, which the validation report lists.
+    /// Records an uploaded bulk refund file of the bank and its rows, each validated: a valid row awaits its refund
+    /// (NotSent), a wrong one is NotValid with its message, which the validation report lists.
     /// </summary>
     public class ValidateBulkRefund<T, R> : TransformOperationBase<T, R>
         where T : ValidateBulkRefundReq, new()
@@ -117,7 +117,7 @@ namespace SOLRANEX.MerchantManagement
                     TransactionAmount = decimal.TryParse(BulkFileRow.Cell(rows[i], "TransactionAmount"), out amount) ? amount : 0,
                     RefundReason = BulkFileRow.Cell(rows[i], "RefundReason"),
                     Message = message,
-                    Status = (int)BulkRefundDetailesStatusEnum.Sending,
+                    Status = (int)(message == null ? BulkRefundDetailesStatusEnum.NotSent : BulkRefundDetailesStatusEnum.NotValid),
                     CreateDate = DateTime.Now,
                     RowNum = i + 1
                 });

@@ -5,6 +5,7 @@ namespace Common.Constants
     /// </summary>
     public enum MerchantBulkR2PDetailsStatus
     {
+        NotValid = BulkRefundDetailesStatusEnum.NotValid,
         Sending = BulkRefundDetailesStatusEnum.Sending,
         NotSent = BulkRefundDetailesStatusEnum.NotSent,
         Sent = BulkRefundDetailesStatusEnum.Sent,

@@ -142,7 +142,14 @@ namespace Common.Constants
         public const string solranex_BulkOrderFileSearch = "solranex_BulkOrderFileSearch";
         public const string solranex_BulkOrderFileSelect = "solranex_BulkOrderFileSelect";
         public const string solranex_BulkOrderFileUpdate = "solranex_BulkOrderFileUpdate";
+        public const string solranex_BulkR2PDetailsInsert = "solranex_BulkR2PDetailsInsert";
+        public const string solranex_BulkR2PDetailsSearch = "solranex_BulkR2PDetailsSearch";
+        public const string solranex_BulkR2PDetailsSelect = "solranex_BulkR2PDetailsSelect";
+        public const string solranex_BulkR2PDetailsUpdate = "solranex_BulkR2PDetailsUpdate";
+        public const string solranex_BulkR2PMasterInsert = "solranex_BulkR2PMasterInsert";
         public const string solranex_BulkR2PMasterSearch = "solranex_BulkR2PMasterSearch";
+        public const string solranex_BulkR2PMasterSelect = "solranex_BulkR2PMasterSelect";
+        public const string solranex_BulkR2PMasterUpdate = "solranex_BulkR2PMasterUpdate";
         public const string solranex_BulkRefundDetailsInsert = "solranex_BulkRefundDetailsInsert";
         public const string solranex_BulkRefundDetailsSearch = "solranex_BulkRefundDetailsSearch";
         public const string solranex_BulkRefundDetailsSelect = "solranex_BulkRefundDetailsSelect";

@@ -237,7 +237,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
 
             var response = SecureExecute<SaveBulkTerminalReq, SaveBulkTerminalRes>(TerminalManagementHelper.Instance.SaveBulkTerminal, message);
 
-            if (response != null && response.Success == Framework.Definitions.SuccessEnum.Success)
+            if (response != null && response.Success == 0)
             {
                 return Json(new { success = true }, JsonRequestBehavior.DenyGet);
             }
@@ -260,7 +260,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
 
             var response = SecureExecute<StopSaveBulkTerminalReq, StopSaveBulkTerminalRes>(TerminalManagementHelper.Instance.StopSaveBulkTerminal, message);
 
-            if (response != null && response.Success == Framework.Definitions.SuccessEnum.Success)
+            if (response != null && response.Success == 0)
             {
                 return Json(new { success = response.Errors == null, message = response.Errors != null ? response.Errors.FirstOrDefault() : "" }, JsonRequestBehavior.DenyGet);
             }
