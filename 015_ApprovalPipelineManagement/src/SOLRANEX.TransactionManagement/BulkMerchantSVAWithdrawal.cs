@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message.TransactionMessages;
 using Framework.Core;
 using Framework.Definitions;
+using Framework.Manager;
 using SOLRANEX.DBHelper;
-using SOLRANEX.Utilities;
 
 namespace SOLRANEX.TransactionManagement
 {
@@ -17,15 +16,14 @@ namespace SOLRANEX.TransactionManagement
     }
 
     /// <summary>
-    /// Transaction/BulkMerchantSVAWithdrawal: withdraws from the stored-value (AMS) balance of each chosen merchant of the
-    /// bank the amount the bank's list gives it: a withdrawal AMS transaction (type 999, settled) of minus that amount.
+    /// Transaction/BulkMerchantSVAWithdrawal: withdraws from each chosen merchant of the bank the amount (minor units) the
+    /// bank's list of available balances gives it, each through MerchantSVAWithdrawal; the message names each merchant
+    /// whose withdrawal was refused (the others are done).
     /// </summary>
     public class BulkMerchantSVAWithdrawal<T, R> : TransformOperationBase<T, R>
         where T : BulkMerchantWithdrawalAMSReq, new()
         where R : BulkMerchantWithdrawalAMSRes, new()
     {
-        private const int WithdrawalTransactionTypeId = 999;
-
         private List<MerchantAMSBalance> chosen;
 
         protected override void ValidateRequest(T requestParameter)
@@ -36,35 +34,31 @@ namespace SOLRANEX.TransactionManagement
             {
                 throw new SOLRANEXBusinessException("Choose the merchants to withdraw from.");
             }
-            foreach (var balance in chosen)
-            {
-                var merchant = MerchantDBHelper.GetMerchant(balance.MerchantRefID.Value);
-                if (merchant == null || merchant.BankId != requestParameter.BankId)
-                {
-                    throw new SOLRANEXBusinessException("Merchant not found");
-                }
-            }
         }
 
         protected override void Execute(T requestParameter, R responseParameter)
         {
-            var now = DateTime.Now;
+            var fraction = CurrencyManagement.GetDecimalFraction(SysConfigurationManager.GetDefaultCurrency(requestParameter.BankId)?.ParamValue);
+            var errors = new List<string>();
             foreach (var balance in chosen)
             {
-                AMSTransactionsDBHelper.SaveAMSTransaction(new AMSTransactions
+                var merchant = MerchantDBHelper.GetMerchant(balance.MerchantRefID.Value);
+                var done = merchant == null || merchant.BankId != requestParameter.BankId
+                    ? new MerchantWithdrawalAMSRes { Errors = new List<string> { "Merchant not found" } }
+                    : new MerchantSVAWithdrawal { IsBackgroundTask = true }.ExecuteOperation(new MerchantWithdrawalAMSReq
+                    {
+                        Merchant = merchant,
+                        AMSTransactionAmount = balance.Amount.Value / (decimal)Math.Pow(10, fraction),
+                        SettlementDate = DateTime.Now,
+                        CurrentUserId = requestParameter.CurrentUserId
+                    });
+                if (done.Success != SuccessEnum.Success)
                 {
-                    TransactionTypeId = WithdrawalTransactionTypeId,
-                    Amount = -balance.Amount.Value,
-                    NetAmount = -balance.Amount.Value,
-                    CRDRType = (int)TransactionAction.Debit,
-                    MerchantRefID = balance.MerchantRefID,
-                    IsSettled = true,
-                    IsWithdrawal = true,
-                    CreateDateTime = now,
-                    UpdateDateTime = now
-                });
+                    errors.Add(string.Format("{0}: {1}", merchant == null ? balance.MerchantRefID.ToString() : merchant.MerchantName, done.Errors?.FirstOrDefault()));
+                }
             }
-            responseParameter.Success = SuccessEnum.Success;
+            responseParameter.Errors = errors.Count > 0 ? new List<string> { string.Join(" ", errors) } : null;
+            responseParameter.Success = errors.Count > 0 ? SuccessEnum.Failure : SuccessEnum.Success;
         }
     }
 }
