@@ -403,3 +403,7 @@ INSERT INTO SupportTiecktSeverityTypes (Name) VALUES ('Low'), ('Medium'), ('High
 INSERT INTO Host (HostRefId, HostName, CommunicationMessageFormatId, CommunicationMessageFormatName, CommuncationMessageTypeId,
     ServerIP, ServerPort)
 VALUES (25001, 'NPS (national payment switch)', 7, 'NPS', 1, '127.0.0.1', :bankhost_port + 7);
+-- issue 22: the hours (0-23, both included) in which the bulk worker processes the queued bulk terminal files
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'BulkHourStart', '0', true, 'First hour of the day in which the bulk worker processes queued bulk files'),
+    (NULL, 'BulkHourEnd', '23', true, 'Last hour of the day in which the bulk worker processes queued bulk files');

@@ -5,8 +5,9 @@ namespace Common.Constants
     /// </summary>
     public enum MerchantBulkR2PDetailsStatus
     {
+        NotValid = BulkRefundDetailesStatusEnum.NotValid,
         Sending = BulkRefundDetailesStatusEnum.Sending,
-        NotSent = 2,
+        NotSent = BulkRefundDetailesStatusEnum.NotSent,
         Sent = BulkRefundDetailesStatusEnum.Sent,
         Error = BulkRefundDetailesStatusEnum.Error
     }
