@@ -36,8 +36,7 @@ if [ -z "$(psql_admin "-c \"SELECT 1 FROM pg_roles WHERE rolname = '$PG_USER'\""
   psql_admin "-c \"CREATE ROLE $PG_USER LOGIN PASSWORD '$PG_PASSWORD'\""
 fi
 if [ -n "${SOLRANEX_FRESH_DB:-}" ]; then # .ci/run: a new database each run
-  pkill -f SqlServerStandIn.dll || true
-  pkill -f BankHostStandIn.dll || true # its card balances start again too
+  pkill -f "StandIn.dll" || true # every stand-in starts again too (the bank host's card balances, the wallets, ...)
   psql_admin "-c \"DROP DATABASE IF EXISTS $PG_DATABASE\""
 fi
 if [ -z "$(psql_admin "-c \"SELECT 1 FROM pg_database WHERE datname = '$PG_DATABASE'\"")" ]; then
