@@ -1251,3 +1251,22 @@ CREATE TABLE InventoryItems_PaperRollHistory (
     Reason                 varchar(500),
     Inventory_PaperRoll_Id bigint NOT NULL REFERENCES InventoryItems_PaperRoll (Id)
 );
+
+-- issue 24: pay-page card payments waiting for the card holder's 3-D Secure authentication
+CREATE TABLE ThreeDSTransaction (
+    TxnId            bigserial PRIMARY KEY,
+    TxnGuid          uuid NOT NULL UNIQUE,
+    MerchantRefId    int NOT NULL,
+    TerminalId       numeric(18, 0) NOT NULL,
+    GatewayType      varchar(50),
+    ThreeDSId        varchar(200),
+    ThreeDSXID       varchar(200),
+    ThreeDSEnrolled  varchar(10),
+    PaymentServerURL varchar(1000),
+    Command          text,
+    ResponseURL      varchar(1000),
+    TxnStatus        int NOT NULL DEFAULT 0,
+    PaymentRequest   text,
+    CreateDate       timestamp NOT NULL DEFAULT now(),
+    UpdateDate       timestamp
+);

@@ -288,3 +288,20 @@ INSERT INTO TerminalType (Id, TypeName, InvetoryAllowed) VALUES
     (106, 'Digital QR', false), (107, 'Meeza Digital', false), (108, 'POS bank', true), (109, 'POS merchant', true),
     (110, 'VPOS', false), (111, 'MPOS smart', true), (112, 'ECR', false), (113, 'TML', false)
 ON CONFLICT (Id) DO NOTHING;
+
+-- issue 24: the pay page. LightboxURL is its address (PAY_PORT of settings.env; PayInterface's Web.config names the
+-- Cube's): card payments return there from 3-D Secure. The pay-page demo of the README: a web shop of the demo bank
+-- whose card payments go through the MPGS host with 3-D Secure, with a web terminal taking cards and wallets.
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
+VALUES (NULL, 'LightboxURL', 'http://127.0.0.1:8082', true, 'The pay page (PayInterface)');
+INSERT INTO Merchant (MerchantId, MerchantName, Address1, BankId, AcquirerId, IsTerminalsActive, IsMPGS, IsAuthCaptureMPGS,
+    Enforce3DSecure, IsInvoiceCloud)
+SELECT 2400001, 'Demo Web Shop', 'Cairo', Id, '2400001', true, true, false, true, true FROM Bank WHERE Code = 'DEMO';
+INSERT INTO MPGSAccount (UserName, Password, URL, MerchantName, MerchantRefId, BankHostId)
+SELECT a.UserName, a.Password, a.URL, a.MerchantName, m.MerchantRefId, a.BankHostId
+FROM MPGSAccount a JOIN Merchant o ON o.MerchantRefId = a.MerchantRefId AND o.MerchantId = 1700001, Merchant m
+WHERE m.MerchantId = 2400001;
+INSERT INTO Terminal (TerminalId, Name, BankId, Status, IsCard, IsMVisa, WT_PublicKey, TerminalEmail)
+SELECT 24000001, 'Demo Web', Id, 1, true, true, 'DEMOWEBKEY', 'shop@example.com' FROM Bank WHERE Code = 'DEMO';
+INSERT INTO TerminalMerchant (MerchantRefId, NodeId, IsPrimary)
+SELECT m.MerchantRefId, t.NodeId, true FROM Merchant m, Terminal t WHERE m.MerchantId = 2400001 AND t.TerminalId = 24000001;

@@ -9,7 +9,7 @@ using System.Text.Json.Nodes;
 
 namespace BankHostStandIn;
 
-public sealed class HttpHost(int port, Ledger ledger)
+public sealed partial class HttpHost(int port, Ledger ledger)
 {
     /// <summary>MPGS: the sale (ledger reference) of each order and transaction id.</summary>
     readonly ConcurrentDictionary<string, string> mpgsSales = new();
@@ -33,9 +33,16 @@ public sealed class HttpHost(int port, Ledger ledger)
         try
         {
             string body = new StreamReader(context.Request.InputStream).ReadToEnd();
-            var request = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body);
             var path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
-            answer = path.Length >= 8 && path[0] == "api" && path[6] == "order" ? Mpgs(path[5], path[7], path.Length > 9 ? path[9] : null, request)
+            if (path[0] == "acs")
+            {
+                Reply(context, 200, "text/html; charset=utf-8", Acs(System.Web.HttpUtility.ParseQueryString(body)));
+                return;
+            }
+            var request = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body);
+            answer = path.Length >= 8 && path[0] == "api" && path[6] == "3DSecureId" ? CheckEnrollment(path[5], path[7], request)
+                : path.Length >= 10 && path[0] == "api" && context.Request.HttpMethod == "GET" ? Authentication(path[9])
+                : path.Length >= 8 && path[0] == "api" && path[6] == "order" ? Mpgs(path[5], path[7], path.Length > 9 ? path[9] : null, request)
                 : path[0] == "UpdateServicesList" ? BeeServicesList()
                 : path[0] == "" && request["TransactionNo"] != null ? BeePayment(request)
                 : path[0] == "" && (request["Authorization"] ?? request["Refund"] ?? request["Reversal"]) != null ? Epg(request)
@@ -51,9 +58,14 @@ public sealed class HttpHost(int port, Ledger ledger)
             status = 400;
             answer = new JsonObject { ["result"] = "ERROR", ["error"] = new JsonObject { ["cause"] = "INVALID_REQUEST", ["explanation"] = e.Message } };
         }
-        var bytes = Encoding.UTF8.GetBytes(answer.ToJsonString());
+        Reply(context, status, "application/json", answer.ToJsonString());
+    }
+
+    static void Reply(HttpListenerContext context, int status, string type, string text)
+    {
+        var bytes = Encoding.UTF8.GetBytes(text);
         context.Response.StatusCode = status;
-        context.Response.ContentType = "application/json";
+        context.Response.ContentType = type;
         context.Response.OutputStream.Write(bytes);
         context.Response.Close();
     }
@@ -71,6 +83,7 @@ public sealed class HttpHost(int port, Ledger ledger)
         mpgsSales.TryGetValue(order, out var sale);
         Result result = operation switch
         {
+            "AUTHORIZE" or "PAY" when NotPresentRefusal(pan, card, request) is { } refused => new Result { Outcome = refused },
             "AUTHORIZE" or "PAY" => ledger.Purchase(pan, pin, amount, terminal, txn),
             "CAPTURE" => sale == null ? new Result { Outcome = Outcome.NotFound } : new Result { Outcome = Outcome.Approved, Rrn = sale },
             "REFUND" => sale == null ? new Result { Outcome = Outcome.NotFound } : ledger.Refund(ledger.PanOf(sale), null, amount, terminal, sale),
@@ -167,7 +180,8 @@ public sealed class HttpHost(int port, Ledger ledger)
 
     static string IsoCode(Outcome outcome) => outcome switch
     {
-        Outcome.Approved => "00", Outcome.InvalidCard => "14", Outcome.WrongPin => "55",
+        Outcome.Approved => "00", Outcome.InvalidCard => "14", Outcome.WrongPin => "55", Outcome.ExpiredCard => "54",
+        Outcome.WrongCvv => "05", Outcome.NotAuthenticated => "57",
         Outcome.InsufficientFunds => "51", Outcome.NotFound => "25", _ => "12",
     };
 

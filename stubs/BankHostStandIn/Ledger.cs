@@ -4,11 +4,14 @@ using System.Security.Cryptography;
 
 namespace BankHostStandIn;
 
-public enum Outcome { Approved, InvalidCard, WrongPin, InsufficientFunds, NotFound, InvalidTransaction, ReconcileError }
+public enum Outcome { Approved, InvalidCard, WrongPin, InsufficientFunds, NotFound, InvalidTransaction, ReconcileError, ExpiredCard, WrongCvv, NotAuthenticated }
 
+/// <summary>A card; one paid on the web also has its expiry (YYMM), CVV and whether it takes part in 3-D Secure (its
+/// PIN is then the card holder's 3-D Secure password).</summary>
 public sealed class Card
 {
-    public string Pan, Pin;
+    public string Pan, Pin, Expiry, Cvv;
+    public bool Enrolled;
     public long Balance;
 }
 
@@ -41,14 +44,35 @@ public sealed class Ledger
     readonly object sync = new();
     int sequence;
 
-    /// <summary>Cards from lines "PAN PIN BALANCE" (balance in minor units); # starts a comment.</summary>
+    /// <summary>Cards from lines "PAN PIN BALANCE [EXPIRY CVV 3DS]" (balance in minor units, expiry YYMM, 3DS Y when
+    /// the card takes part in 3-D Secure); # starts a comment.</summary>
     public Ledger(string cardsFile)
     {
         foreach (var line in File.ReadAllLines(cardsFile))
         {
             var parts = line.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length == 3) cards[parts[0]] = new Card { Pan = parts[0], Pin = parts[1], Balance = long.Parse(parts[2]) };
+            if (parts.Length == 3 || parts.Length == 6)
+                cards[parts[0]] = new Card
+                {
+                    Pan = parts[0], Pin = parts[1], Balance = long.Parse(parts[2]),
+                    Expiry = parts.Length == 6 ? parts[3] : null, Cvv = parts.Length == 6 ? parts[4] : null, Enrolled = parts.Length == 6 && parts[5] == "Y",
+                };
         }
+    }
+
+    public Card Find(string pan)
+    {
+        lock (sync) return pan != null && cards.TryGetValue(pan, out var card) ? card : null;
+    }
+
+    /// <summary>A card paid without being present: its expiry (YYMM) and CVV must be the card's when the card has them.</summary>
+    public Outcome CheckNotPresent(string pan, string expiry, string cvv)
+    {
+        var card = Find(pan);
+        if (card == null) return Outcome.InvalidCard;
+        if (card.Expiry != null && expiry != card.Expiry) return Outcome.ExpiredCard;
+        if (card.Cvv != null && cvv != card.Cvv) return Outcome.WrongCvv;
+        return Outcome.Approved;
     }
 
     public Result Purchase(string pan, string pinBlock, long amount, string terminal, string stan)

@@ -74,6 +74,8 @@ namespace Common.Constants
         public const string NPSNotConnect = "NPS host is not connected";
         public const string OnlyWaitingApprovalPipelineCanSelect = "Only waiting approval pipeline can select";
         public const string OrderId = "OrderId";
+        public const string OrderAlreadyPaid = "The payment order is already paid";
+        public const string OrderNotAvailable = "The payment order can no longer be paid";
         public const string PaidThrough = "PaidThrough";
         public const string Password = "Password";
         public const string POID = "POID";

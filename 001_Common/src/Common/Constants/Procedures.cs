@@ -598,6 +598,9 @@ namespace Common.Constants
         public const string solranex_TransactionSelectLastStan = "solranex_TransactionSelectLastStan";
         public const string solranex_TransactionsTokenInsert = "solranex_TransactionsTokenInsert";
         public const string solranex_TransactionsTokenSelect = "solranex_TransactionsTokenSelect";
+        public const string solranex_ThreeDSTransactionInsert = "solranex_ThreeDSTransactionInsert";
+        public const string solranex_ThreeDSTransactionSelectByGuid = "solranex_ThreeDSTransactionSelectByGuid";
+        public const string solranex_ThreeDSTransactionUpdateStatus = "solranex_ThreeDSTransactionUpdateStatus";
         public const string solranex_TransactionTotalAmountFees = "solranex_TransactionTotalAmountFees";
         public const string solranex_TransactionUpdate = "solranex_TransactionUpdate";
         public const string solranex_UpdateAggAMSTransactionList = "solranex_UpdateAggAMSTransactionList";

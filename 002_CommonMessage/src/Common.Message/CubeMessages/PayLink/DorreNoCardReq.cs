@@ -49,5 +49,48 @@ namespace Common.Message.CubeMessages.PayLink
         /// <summary>Where the 3-D Secure step returns to.</summary>
         [DataMember]
         public string ReturnURL { get; set; }
+
+        [DataMember]
+        public long FeeAmount { get; set; }
+
+        /// <summary>The payment order (its id) that the payment pays; NotifyOrderPayment: the order is then confirmed paid.</summary>
+        [DataMember]
+        public string OrderId { get; set; }
+
+        [DataMember]
+        public bool NotifyOrderPayment { get; set; }
+
+        /// <summary>The pay page's token of the payment that waited for the card holder's 3-D Secure authentication,
+        /// and the authentication's result (PaRes) that the ACS returned.</summary>
+        [DataMember]
+        public string ThreeDSTxnId { get; set; }
+
+        [DataMember]
+        public string ThreeDSResponseData { get; set; }
+
+        [DataMember]
+        public bool Disable3DS { get; set; }
+
+        [DataMember]
+        public string DeviceFingerPrint { get; set; }
+
+        [DataMember]
+        public string InvoiceNo { get; set; }
+
+        [DataMember]
+        public bool IsICNotify { get; set; }
+
+        /// <summary>A payment in the card's loyalty points (RENMETEC touch points), with the one-time code of its redemption.</summary>
+        [DataMember]
+        public bool IsDorreNoPoint { get; set; }
+
+        [DataMember]
+        public string OtpPoint { get; set; }
+
+        [DataMember]
+        public string OtpPointReferenceNumber { get; set; }
+
+        [DataMember]
+        public string OTPRequestId { get; set; }
     }
 }

@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using Common.Constants;
+using Common.Constants.Resources;
+using Common.DbPropertyLayer;
+using Common.Exceptions;
+using Common.Message.CubeMessages;
+using Common.Message.CubeMessages.PayLink;
+using Common.Message.IntegrationMessages.Invoice;
+using Framework.Core;
+using Framework.Manager;
+using Newtonsoft.Json;
+using PayInterface.Messages.Cube;
+using SOLRANEX.DBHelper;
+using SOLRANEX.HostsCommunicatorEngine;
+using SOLRANEX.Security;
+using SOLRANEX.Utilities;
+
+namespace SOLRANEX.CubeManagement
+{
+    /// <summary>
+    /// A card payment of the pay page (a sale on the web, ExecuteTransaction routing it to the card's host). When the
+    /// merchant enforces 3-D Secure and its gateway (MPGS or CyberSource: Check3DS) finds the card enrolled, the payment
+    /// waits (ThreeDSTransaction) and the answer sends the card holder to the pay page's 3-D Secure step
+    /// (ThreeDSChecker/Check3DS with the payment's token, whence to the ACS); the pay page then sends the token back with
+    /// the ACS's result, the gateway checks the authentication (Process3DS) and the payment is made with it, the answer
+    /// naming the page to return to (ReturnURL with the outcome). A payment of a payment order (NotifyOrderPayment) is made
+    /// only while the order can be paid, and confirms the order paid.
+    /// </summary>
+    public class DorreNoCard : PayLinkOperationBase<DorreNoCardReq, DorreNoCardResponse>
+    {
+        private const int MPGSGatewayId = 3;
+        private const int CyberSourceGatewayId = 4;
+        private const int ThreeDSWaiting = 0;
+        private const int ThreeDSCompleted = 1;
+
+        protected override string GetRequestForLog(DorreNoCardReq requestParameter)
+        {
+            string pan = requestParameter.PAN, cvv2 = requestParameter.cvv2;
+            requestParameter.PAN = pan.MaskCard();
+            requestParameter.cvv2 = string.IsNullOrEmpty(cvv2) ? cvv2 : new string('X', cvv2.Length);
+            var logged = JsonConvert.SerializeObject(requestParameter);
+            requestParameter.PAN = pan;
+            requestParameter.cvv2 = cvv2;
+            return logged;
+        }
+
+        protected override void ExecuteInternal(DorreNoCardReq requestParameter, DorreNoCardResponse responseParameter)
+        {
+            if (!string.IsNullOrWhiteSpace(requestParameter.ThreeDSTxnId))
+            {
+                CompleteAuthenticatedPayment(requestParameter, responseParameter);
+                return;
+            }
+            if (string.IsNullOrWhiteSpace(requestParameter.PAN) || string.IsNullOrWhiteSpace(requestParameter.DateExpiration)
+                || requestParameter.DateExpiration.Length != 4 || requestParameter.AmountTrxn <= 0)
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.InvalidRequest);
+            }
+            CheckOrder(requestParameter);
+
+            int gatewayId = requestMerchant.IsMPGS ? MPGSGatewayId : requestMerchant.IsCyberSource ? CyberSourceGatewayId : 0;
+            if (merchantChannel.Enforce3DSecure && !requestParameter.Disable3DS && gatewayId > 0)
+            {
+                var token = Guid.NewGuid();
+                string lightbox = SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.LightboxURL).TrimEnd('/');
+                string ids = string.Format("token={0}&MID={1}&TID={2}", token.ToString("N"), requestParameter.MerchantId, requestParameter.TerminalId);
+                string responseUrl = lightbox + "/ThreeDSChecker/Process3DS?" + ids;
+                var check = new Check3DS { AllowAnonymous = true, RequestLanguage = RequestLanguage }.ExecuteOperation(new Check3DSReq
+                {
+                    MerchantId = requestParameter.MerchantId,
+                    TerminalId = requestParameter.TerminalId,
+                    PAN = requestParameter.PAN,
+                    DateExpiration = requestParameter.DateExpiration,
+                    cvv2 = requestParameter.cvv2,
+                    CardHolderName = requestParameter.CardHolderName,
+                    Email = requestParameter.email,
+                    AmountTrxn = requestParameter.AmountTrxn + requestParameter.FeeAmount,
+                    CurrencyCodeTrxn = requestParameter.CurrencyCodeTrxn,
+                    GatewayId = gatewayId,
+                    TxnGuid = token.ToString("N"),
+                    ResponseURL = responseUrl,
+                    DeviceFingerPrint = requestParameter.DeviceFingerPrint
+                });
+                if (!check.Success)
+                {
+                    throw new SOLRANEXBusinessException(check.Message);
+                }
+                if (check.IsEnrolled)
+                {
+                    ThreeDSTransactionDBHelper.SaveThreeDSTransaction(new ThreeDSTransaction
+                    {
+                        TxnGuid = token,
+                        MerchantRefId = requestMerchant.MerchantRefId,
+                        TerminalId = requestTerminal.TerminalId,
+                        GatewayType = gatewayId == MPGSGatewayId ? "MPGS" : "CYBERSOURCE",
+                        ThreeDSId = check.ThreeDSId,
+                        ThreeDSXID = check.ThreeDSXId,
+                        ThreeDSEnrolled = check.VeResEnrolled,
+                        PaymentServerURL = check.PaymentServerURL,
+                        Command = check.Command,
+                        ResponseURL = responseUrl,
+                        PaymentRequest = RC4DataEncryption.EncryptData(JsonConvert.SerializeObject(requestParameter))
+                    });
+                    responseParameter.ChallengeRequired = true;
+                    responseParameter.ThreeDSTxnId = token.ToString("N");
+                    responseParameter.ThreeDSUrl = lightbox + "/ThreeDSChecker/Check3DS?" + ids;
+                    responseParameter.GatewayType = gatewayId == MPGSGatewayId ? "MPGS" : "CYBERSOURCE";
+                    responseParameter.Success = true;
+                    return;
+                }
+            }
+            Pay(requestParameter, responseParameter, null);
+        }
+
+        /// <summary>The payment that waited for the token's authentication: checked with the gateway, then made.</summary>
+        private void CompleteAuthenticatedPayment(DorreNoCardReq requestParameter, DorreNoCardResponse responseParameter)
+        {
+            Guid token;
+            ThreeDSTransaction waiting = Guid.TryParse(requestParameter.ThreeDSTxnId, out token) ? ThreeDSTransactionDBHelper.GetThreeDSTransaction(token) : null;
+            if (waiting == null || waiting.MerchantRefId != requestMerchant.MerchantRefId
+                || !ThreeDSTransactionDBHelper.CompleteThreeDSTransaction(waiting.TxnId, ThreeDSCompleted))
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.InvalidRequest);
+            }
+            var payment = JsonConvert.DeserializeObject<DorreNoCardReq>(RC4DataEncryption.DecryptData(waiting.PaymentRequest));
+            responseParameter.GatewayType = waiting.GatewayType;
+            try
+            {
+                var authentication = new Process3DS { AllowAnonymous = true, RequestLanguage = RequestLanguage }.ExecuteOperation(new Process3DSReq
+                {
+                    MerchantId = payment.MerchantId,
+                    TerminalId = payment.TerminalId,
+                    PAN = payment.PAN,
+                    DateExpiration = payment.DateExpiration,
+                    cvv2 = payment.cvv2,
+                    CardHolderName = payment.CardHolderName,
+                    Email = payment.email,
+                    AmountTrxn = payment.AmountTrxn + payment.FeeAmount,
+                    CurrencyCodeTrxn = payment.CurrencyCodeTrxn,
+                    GatewayId = waiting.GatewayType == "MPGS" ? MPGSGatewayId : CyberSourceGatewayId,
+                    ThreeDSId = waiting.ThreeDSId,
+                    ThreeDSXId = waiting.ThreeDSXID,
+                    TxnGuid = token.ToString("N"),
+                    PaRes = requestParameter.ThreeDSResponseData
+                });
+                if (!authentication.Success)
+                {
+                    throw new SOLRANEXBusinessException(string.IsNullOrWhiteSpace(authentication.Message) ? ErrorMessages.AuthenticationFailed : authentication.Message);
+                }
+                CheckOrder(payment);
+                Pay(payment, responseParameter, authentication);
+            }
+            catch (Exception ex)
+            {
+                OperationResult.SetFailure(responseParameter, ex, null, CurrCommunicationLog);
+            }
+            if (!string.IsNullOrWhiteSpace(payment.ReturnURL))
+            {
+                responseParameter.ReturnURL = ComposeReturnUrl(payment, responseParameter);
+            }
+        }
+
+        /// <summary>The sale through ExecuteTransaction; approved: the payment order is confirmed paid.</summary>
+        private void Pay(DorreNoCardReq payment, DorreNoCardResponse responseParameter, Process3DSRes authentication)
+        {
+            var sale = new ExecuteTransactionReq
+            {
+                CardAcceptorIDcode = payment.MerchantId,
+                CardAcceptorTerminalID = payment.TerminalId,
+                MessageTypeID = MessageTypeConstants.MT0200,
+                ProcessingCode = ProcessingCodeConstants.PC000000,
+                DateTimeLocalTrxn = DateTime.Now.ToString("yyMMddHHmmss"),
+                PAN = payment.PAN,
+                DateExpiration = payment.DateExpiration,
+                cvv2 = payment.cvv2,
+                AmountTrxn = payment.AmountTrxn.ToString(),
+                FeeAmount = payment.FeeAmount > 0 ? payment.FeeAmount.ToString() : null,
+                CurrencyCodeTrxn = payment.CurrencyCodeTrxn,
+                CardHolderName = payment.CardHolderName,
+                email = payment.email,
+                MobileNo = payment.MobileNo,
+                MerchantReference = payment.MerchantReference,
+                EComIp = payment.EComIp,
+                OrderId = payment.OrderId,
+                InvoiceNo = payment.InvoiceNo,
+                IsICNotify = payment.IsICNotify,
+                IsWebRequest = true
+            };
+            if (authentication != null)
+            {
+                sale.vpc_VerToken = authentication.AuthenticationToken;
+                sale.vpc_3DSXID = string.IsNullOrWhiteSpace(authentication.TransactionId) ? authentication.Xid : authentication.TransactionId;
+                sale.vpc_3DSECI = authentication.AcsEci;
+                sale.vpc_3DSenrolled = authentication.PaResStatus;
+            }
+            var result = new ExecuteTransaction { AllowAnonymous = true, RequestLanguage = RequestLanguage }.ExecuteOperation(sale);
+
+            responseParameter.ActionCode = result.ActionCode;
+            responseParameter.AuthCode = result.ApprovalCode ?? result.AuthCode;
+            responseParameter.TransactionNo = result.TransactionNo;
+            responseParameter.SystemReference = result.SystemReference;
+            responseParameter.NetworkReference = result.RetrievalRefNr;
+            responseParameter.MerchantReference = payment.MerchantReference;
+            responseParameter.MWActionCode = result.MWActionCode;
+            responseParameter.MWMessage = result.MWMessage;
+            responseParameter.Success = result.ActionCode == MiGSConstants.SuccessActionCode;
+            responseParameter.Message = !string.IsNullOrWhiteSpace(result.Message) ? result.Message
+                : !string.IsNullOrWhiteSpace(result.MWMessage) ? result.MWMessage : MwServerConstants.ResponseCodeError;
+            if (responseParameter.Success && payment.NotifyOrderPayment && !string.IsNullOrWhiteSpace(payment.OrderId))
+            {
+                new ConfirmPaymentOrder { AllowAnonymous = true, RequestLanguage = RequestLanguage }.ExecuteOperation(new ConfirmPaymentOrderReq
+                {
+                    MerchantId = payment.MerchantId,
+                    TerminalId = payment.TerminalId,
+                    OrderId = payment.OrderId,
+                    PaymentRefNumber = result.SystemReference.ToString(),
+                    BraroNiaTxnSource = "VisaMasterCard",
+                    PayerName = payment.CardHolderName
+                });
+            }
+        }
+
+        /// <summary>A payment of a payment order is made only while the invoice host holds the order open for payment.</summary>
+        private void CheckOrder(DorreNoCardReq payment)
+        {
+            long orderId;
+            if (!payment.NotifyOrderPayment || !long.TryParse(payment.OrderId, out orderId))
+            {
+                return;
+            }
+            var order = InvoiceCloudCommunicator.Instance.SendRequest<OrderDetailsInqExternalRes>(new OrderDetailsInqExternalReq
+            {
+                OrderId = orderId,
+                MerchantId = Convert.ToInt64(requestMerchant.MerchantId)
+            }, InvoiceCloudCommunicatorServices.Lookup_OrderDetails, RequestLanguage);
+            if (order == null)
+            {
+                throw new SOLRANEXSystemException(MwServerConstants.ServerConnectionError);
+            }
+            if (!order.Success)
+            {
+                throw new SOLRANEXBusinessException(order.Message);
+            }
+            var status = (OrderPaymentStatus)(int)order.OrderStatus;
+            if (order.IsPaid || status == OrderPaymentStatus.Paid || status == OrderPaymentStatus.Refunded)
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.OrderAlreadyPaid);
+            }
+            if (status != OrderPaymentStatus.Pending && status != OrderPaymentStatus.PartiallyPaid)
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.OrderNotAvailable);
+            }
+        }
+
+        /// <summary>The pay page to return to, with the outcome in its query (as the pay page's Check3DSecure reads it).</summary>
+        private static string ComposeReturnUrl(DorreNoCardReq payment, DorreNoCardResponse response)
+        {
+            var values = new Dictionary<string, string>
+            {
+                { "Success", response.Success.ToString() },
+                { "Message", response.Message },
+                { "SystemReference", response.SystemReference.ToString() },
+                { "NetworkReference", response.NetworkReference },
+                { "MerchantReference", response.MerchantReference ?? payment.MerchantReference }
+            };
+            string query = string.Join("&", values.Where(v => !string.IsNullOrEmpty(v.Value))
+                .Select(v => v.Key + "=" + HttpUtility.UrlEncode(v.Value)));
+            return payment.ReturnURL + (payment.ReturnURL.Contains("?") ? "&" : "?") + query;
+        }
+    }
+}
