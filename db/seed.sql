@@ -295,13 +295,13 @@ ON CONFLICT (Id) DO NOTHING;
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
 VALUES (NULL, 'LightboxURL', 'http://127.0.0.1:8082', true, 'The pay page (PayInterface)');
 INSERT INTO Merchant (MerchantId, MerchantName, Address1, BankId, AcquirerId, IsTerminalsActive, IsMPGS, IsAuthCaptureMPGS,
-    Enforce3DSecure, IsInvoiceCloud)
-SELECT 2400001, 'Demo Web Shop', 'Cairo', Id, '2400001', true, true, false, true, true FROM Bank WHERE Code = 'DEMO';
+    Enforce3DSecure, IsInvoiceCloud, YallaPay)
+SELECT 2400001, 'Demo Web Shop', 'Cairo', Id, '2400001', true, true, false, true, true, true FROM Bank WHERE Code = 'DEMO';
 INSERT INTO MPGSAccount (UserName, Password, URL, MerchantName, MerchantRefId, BankHostId)
 SELECT a.UserName, a.Password, a.URL, a.MerchantName, m.MerchantRefId, a.BankHostId
 FROM MPGSAccount a JOIN Merchant o ON o.MerchantRefId = a.MerchantRefId AND o.MerchantId = 1700001, Merchant m
 WHERE m.MerchantId = 2400001;
-INSERT INTO Terminal (TerminalId, Name, BankId, Status, IsCard, IsMVisa, WT_PublicKey, TerminalEmail)
-SELECT 24000001, 'Demo Web', Id, 1, true, true, 'DEMOWEBKEY', 'shop@example.com' FROM Bank WHERE Code = 'DEMO';
+INSERT INTO Terminal (TerminalId, Name, BankId, Status, IsCard, IsMVisa, IsPayOnDelivery, YallaPay, WT_PublicKey, TerminalEmail)
+SELECT 24000001, 'Demo Web', Id, 1, true, true, true, true, 'DEMOWEBKEY', 'shop@example.com' FROM Bank WHERE Code = 'DEMO';
 INSERT INTO TerminalMerchant (MerchantRefId, NodeId, IsPrimary)
 SELECT m.MerchantRefId, t.NodeId, true FROM Merchant m, Terminal t WHERE m.MerchantId = 2400001 AND t.TerminalId = 24000001;

@@ -46,8 +46,10 @@ namespace PayInterface.Communicators
             if (string.IsNullOrWhiteSpace(cubeUrl))
                 throw new ConfigurationErrorsException("appSettings CubeServerUrl is not set");
 
-            // the pay page's QR is the Cube's GenerateQRService (its GenerateQR is the terminals' wallet QR)
-            string operation = action == CubeCommunicatorActions.GenerateQR ? "GenerateQRService" : action.ToString();
+            // the pay page's QR and its status are the Cube's GenerateQRService and CheckTxnStatusService (its GenerateQR
+            // and CheckTxnStatus are the terminals' wallet QR)
+            string operation = action == CubeCommunicatorActions.GenerateQR || action == CubeCommunicatorActions.CheckTxnStatus
+                ? action + "Service" : action.ToString();
             string url = cubeUrl.Trim().TrimEnd('/') + "/" + CubeService + "/" + operation;
             using (var message = new HttpRequestMessage(HttpMethod.Post, url))
             {

@@ -19,6 +19,7 @@ namespace Common.Constants
         BillerNotSelected = 9,
         CantPayPartially = 10,
         ChangePasswordFirst = 11,
+        [Description("The card's 3-D Secure check failed")]
         Check3DSFailed = 96,
         CheckRequestParameters = 12,
         CubeConfigurationError = 13,
@@ -80,6 +81,7 @@ namespace Common.Constants
         PartialPayment = 61,
         PaymentOrderNotFound = 62,
         PlDetailsError = 63,
+        [Description("Card holder authentication failed")]
         Process3DSFailed = 64,
         RequestIsNull = 65,
         RequiredFieldsMissing = 66,

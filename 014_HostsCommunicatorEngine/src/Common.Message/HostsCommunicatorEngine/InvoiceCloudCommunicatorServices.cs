@@ -59,6 +59,12 @@ namespace SOLRANEX.HostsCommunicatorEngine
         PayOnDelivery = 17,
 
         [Description("GetYallaCode")]
-        GetYallaCode = 18
+        GetYallaCode = 18,
+
+        [Description("SendOTP")]
+        SendOTP = 19,
+
+        [Description("CheckOTP")]
+        CheckOTP = 20
     }
 }

@@ -11,5 +11,6 @@ namespace Common.Message.IntegrationMessages.Invoice
         public long MerchantId { get; set; }
         public string POID { get; set; }
         public string VisitorDomain { get; set; }
+        public bool IgnoreVisitLog { get; set; }
     }
 }

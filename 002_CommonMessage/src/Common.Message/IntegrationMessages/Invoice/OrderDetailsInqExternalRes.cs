@@ -24,6 +24,7 @@ namespace Common.Message.IntegrationMessages.Invoice
         public string CallBackURL { get; set; }
         public string TerminalPublicKey { get; set; }
         public int MaxNumberOfPayment { get; set; }
+        public int NumberOfPayment { get; set; }
         public string PayerAddress { get; set; }
         public string PreferredDate { get; set; }
         public string ExpiryDateTime { get; set; }
