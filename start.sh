@@ -47,7 +47,7 @@ fi
 pg() { psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p "$PG_PORT" -U "$PG_USER" -d "$PG_DATABASE" "$@"; }
 if [ -n "${fresh:-}" ]; then pg -f db/schema.sql; fi
 for f in db/procedures/*.sql; do pg -f "$f"; done
-if [ -n "${fresh:-}" ]; then pg -v bankhost_port="$BANKHOST_PORT" -f db/seed.sql; fi
+if [ -n "${fresh:-}" ]; then pg -v bankhost_port="$BANKHOST_PORT" -v payhosts_port="$PAYHOSTS_PORT" -f db/seed.sql; fi
 
 # The SQL Server stand-in.
 dotnet build stubs/SqlServerStandIn -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
@@ -78,6 +78,8 @@ standin BillerStandIn "$BILLER_PORT" "$BILLER_SECRET_KEY"
 standin UrlShortenerStandIn "$SHORTENER_PORT" "$SHORTENER_TOKEN"
 # The PWMS (Meeza Digital wallet) API.
 standin PWMSStandIn "$PWMS_PORT"
+# The pay page's delivery (YellowBird) and loyalty points (RENMETEC touch points) hosts; GET /deliveries lists the deliveries.
+standin PayHostsStandIn "$PAYHOSTS_PORT"
 [ "${1:-}" = db ] && exit 0
 
 # The web apps.

@@ -294,9 +294,9 @@ ON CONFLICT (Id) DO NOTHING;
 -- whose card payments go through the MPGS host with 3-D Secure, with a web terminal taking cards and wallets.
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
 VALUES (NULL, 'LightboxURL', 'http://127.0.0.1:8082', true, 'The pay page (PayInterface)');
-INSERT INTO Merchant (MerchantId, MerchantName, Address1, BankId, AcquirerId, IsTerminalsActive, IsMPGS, IsAuthCaptureMPGS,
-    Enforce3DSecure, IsInvoiceCloud, YallaPay)
-SELECT 2400001, 'Demo Web Shop', 'Cairo', Id, '2400001', true, true, false, true, true, true FROM Bank WHERE Code = 'DEMO';
+INSERT INTO Merchant (MerchantId, MerchantName, Address1, ContactPersonPhone, BankId, AcquirerId, IsTerminalsActive, IsMPGS,
+    IsAuthCaptureMPGS, Enforce3DSecure, IsInvoiceCloud, YallaPay)
+SELECT 2400001, 'Demo Web Shop', 'Cairo', '201001110000', Id, '2400001', true, true, false, true, true, true FROM Bank WHERE Code = 'DEMO';
 INSERT INTO MPGSAccount (UserName, Password, URL, MerchantName, MerchantRefId, BankHostId)
 SELECT a.UserName, a.Password, a.URL, a.MerchantName, m.MerchantRefId, a.BankHostId
 FROM MPGSAccount a JOIN Merchant o ON o.MerchantRefId = a.MerchantRefId AND o.MerchantId = 1700001, Merchant m
@@ -305,3 +305,9 @@ INSERT INTO Terminal (TerminalId, Name, BankId, Status, IsCard, IsMVisa, IsPayOn
 SELECT 24000001, 'Demo Web', Id, 1, true, true, true, true, 'DEMOWEBKEY', 'shop@example.com' FROM Bank WHERE Code = 'DEMO';
 INSERT INTO TerminalMerchant (MerchantRefId, NodeId, IsPrimary)
 SELECT m.MerchantRefId, t.NodeId, true FROM Merchant m, Terminal t WHERE m.MerchantId = 2400001 AND t.TerminalId = 24000001;
+-- the demo bank's delivery host (YellowBird), which orders the deliveries of the orders paid on delivery
+INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 24001, 'Demo delivery host (YellowBird)', Id, 36, 'YellowBirdDelivery', 2, 'http://127.0.0.1/yellowbird', :payhosts_port
+FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24001 FROM Bank b WHERE b.Code = 'DEMO';

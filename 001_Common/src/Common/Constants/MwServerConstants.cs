@@ -76,6 +76,7 @@ namespace Common.Constants
         public const string OrderId = "OrderId";
         public const string OrderAlreadyPaid = "The payment order is already paid";
         public const string OrderNotAvailable = "The payment order can no longer be paid";
+        public const string DeliveryNotOrdered = "The delivery could not be ordered";
         public const string PaidThrough = "PaidThrough";
         public const string Password = "Password";
         public const string POID = "POID";
