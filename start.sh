@@ -14,6 +14,7 @@ if [ "${1:-}" != db ]; then
   command -v fastcgi-mono-server4 >/dev/null 2>&1 || need="$need mono-fastcgi-server4"
   command -v nginx >/dev/null 2>&1 || need="$need nginx-light"
   command -v clamscan >/dev/null 2>&1 || need="$need clamav" # the portal's uploads are scanned (stubs/AntiVirus)
+  command -v javac >/dev/null 2>&1 || need="$need default-jdk-headless" # the touch points encryption (stubs/TouchPointsEncryption)
 fi
 if [ -n "$need" ]; then
   export DEBIAN_FRONTEND=noninteractive
@@ -38,6 +39,7 @@ fi
 if [ -n "${SOLRANEX_FRESH_DB:-}" ]; then # .ci/run: a new database each run
   pkill -f SqlServerStandIn.dll || true
   pkill -f BankHostStandIn.dll || true # its card balances start again too
+  pkill -f PayHostsStandIn.dll || true # and the touch points
   psql_admin "-c \"DROP DATABASE IF EXISTS $PG_DATABASE\""
 fi
 if [ -z "$(psql_admin "-c \"SELECT 1 FROM pg_database WHERE datname = '$PG_DATABASE'\"")" ]; then
@@ -78,9 +80,15 @@ standin BillerStandIn "$BILLER_PORT" "$BILLER_SECRET_KEY"
 standin UrlShortenerStandIn "$SHORTENER_PORT" "$SHORTENER_TOKEN"
 # The PWMS (Meeza Digital wallet) API.
 standin PWMSStandIn "$PWMS_PORT"
-# The pay page's delivery (YellowBird) and loyalty points (RENMETEC touch points) hosts; GET /deliveries lists the deliveries.
-standin PayHostsStandIn "$PAYHOSTS_PORT"
+# The pay page's delivery (YellowBird) and loyalty points (RENMETEC touch points) hosts; GET /deliveries lists the
+# deliveries, GET /touchpoints the one-time codes sent to the card holders.
+standin PayHostsStandIn "$PAYHOSTS_PORT" stubs/PayHostsStandIn/touchpoints.txt
 [ "${1:-}" = db ] && exit 0
+
+# The touch points host's encryption library, which the Cube runs from its ExternalLib folder.
+mkdir -p "$RUN_DIR/touchpoints" CubeServer/ExternalLib
+javac -d "$RUN_DIR/touchpoints" stubs/TouchPointsEncryption/EncryptionAESGCMNoPadding.java
+jar --create --file CubeServer/ExternalLib/EncryptionAESGCMNoPadding.jar --main-class EncryptionAESGCMNoPadding -C "$RUN_DIR/touchpoints" .
 
 # The web apps.
 dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null

@@ -1270,3 +1270,16 @@ CREATE TABLE ThreeDSTransaction (
     CreateDate       timestamp NOT NULL DEFAULT now(),
     UpdateDate       timestamp
 );
+-- the stores of merchants at the loyalty points host (RENMETEC touch points) and what the points of a payment paid
+CREATE TABLE TouchPointAccount (
+    Id              bigserial PRIMARY KEY,
+    SubMerchantId   varchar(100),
+    SubMerchantName varchar(200)
+);
+CREATE TABLE PointDetail (
+    PointTransactionId  bigint NOT NULL,
+    CardTransactionId   bigint NOT NULL DEFAULT 0,
+    RedeemedTouchPoints numeric(18, 2) NOT NULL DEFAULT 0,
+    TotalAmountByPoint  numeric(18, 3) NOT NULL DEFAULT 0,
+    TotalAmountByCard   numeric(18, 3) NOT NULL DEFAULT 0
+);

@@ -293,10 +293,13 @@ ON CONFLICT (Id) DO NOTHING;
 -- Cube's): card payments return there from 3-D Secure. The pay-page demo of the README: a web shop of the demo bank
 -- whose card payments go through the MPGS host with 3-D Secure, with a web terminal taking cards and wallets.
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
-VALUES (NULL, 'LightboxURL', 'http://127.0.0.1:8082', true, 'The pay page (PayInterface)');
+VALUES (NULL, 'LightboxURL', 'http://127.0.0.1:8082', true, 'The pay page (PayInterface)'),
+    (NULL, 'JavaJDKFolderPath', '/usr', true, 'The JDK (bin/java) that runs the touch points encryption library');
+INSERT INTO TouchPointAccount (SubMerchantId, SubMerchantName) VALUES ('STORE2400001', 'Demo Web Shop online');
 INSERT INTO Merchant (MerchantId, MerchantName, Address1, ContactPersonPhone, BankId, AcquirerId, IsTerminalsActive, IsMPGS,
-    IsAuthCaptureMPGS, Enforce3DSecure, IsInvoiceCloud, YallaPay)
-SELECT 2400001, 'Demo Web Shop', 'Cairo', '201001110000', Id, '2400001', true, true, false, true, true, true FROM Bank WHERE Code = 'DEMO';
+    IsAuthCaptureMPGS, Enforce3DSecure, IsInvoiceCloud, YallaPay, IsTouchPoint, TouchPointAccountId)
+SELECT 2400001, 'Demo Web Shop', 'Cairo', '201001110000', Id, '2400001', true, true, false, true, true, true, true,
+    (SELECT max(Id) FROM TouchPointAccount) FROM Bank WHERE Code = 'DEMO';
 INSERT INTO MPGSAccount (UserName, Password, URL, MerchantName, MerchantRefId, BankHostId)
 SELECT a.UserName, a.Password, a.URL, a.MerchantName, m.MerchantRefId, a.BankHostId
 FROM MPGSAccount a JOIN Merchant o ON o.MerchantRefId = a.MerchantRefId AND o.MerchantId = 1700001, Merchant m
@@ -311,3 +314,11 @@ INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, Com
 SELECT 24001, 'Demo delivery host (YellowBird)', Id, 36, 'YellowBirdDelivery', 2, 'http://127.0.0.1/yellowbird', :payhosts_port
 FROM Bank WHERE Code = 'DEMO';
 INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24001 FROM Bank b WHERE b.Code = 'DEMO';
+-- and its loyalty points host (RENMETEC touch points); cards of BIN 400555 (the pay page's touch points cards) go to its
+-- MPGS host for what their points do not pay
+INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 24002, 'Demo touch points host (RENMETEC)', Id, 26, 'RENMETECTouchPoints', 2, 'http://127.0.0.1/touchpoints', :payhosts_port
+FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24002 FROM Bank b WHERE b.Code = 'DEMO';
+INSERT INTO TransactionRoute (BankId, HostRefId, Bin) SELECT Id, 17002, '400555' FROM Bank WHERE Code = 'DEMO';

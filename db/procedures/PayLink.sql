@@ -25,3 +25,17 @@ RETURNS int AS $$
         RETURNING 1)
     SELECT count(*)::int FROM changed
 $$ LANGUAGE sql;
+
+-- The merchant's store at the loyalty points host, and the share of a payment that touch points paid.
+CREATE OR REPLACE FUNCTION solranex_TouchPointAccountSelect(id bigint)
+RETURNS SETOF TouchPointAccount AS $$
+    SELECT * FROM TouchPointAccount t WHERE t.Id = solranex_TouchPointAccountSelect.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_PointDetailInsert(pointtransactionid bigint, cardtransactionid bigint,
+    redeemedtouchpoints numeric, totalamountbypoint numeric, totalamountbycard numeric)
+RETURNS bigint AS $$
+    INSERT INTO PointDetail (PointTransactionId, CardTransactionId, RedeemedTouchPoints, TotalAmountByPoint, TotalAmountByCard)
+    VALUES (pointtransactionid, cardtransactionid, redeemedtouchpoints, totalamountbypoint, totalamountbycard)
+    RETURNING PointTransactionId
+$$ LANGUAGE sql;

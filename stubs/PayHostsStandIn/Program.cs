@@ -8,6 +8,7 @@ using PayHostsStandIn;
 
 var port = args.Length > 0 ? int.Parse(args[0]) : 8950;
 var delivery = new Delivery();
+var touchPoints = new TouchPoints(args.Length > 1 ? args[1] : null);
 var listener = new HttpListener();
 listener.Prefixes.Add($"http://127.0.0.1:{port}/");
 listener.Start();
@@ -26,6 +27,8 @@ while (true)
         {
             ("POST", "yellowbird") => delivery.Handle(request),
             ("GET", "deliveries") => delivery.List(),
+            ("POST", "touchpoints") when path.Length == 2 => touchPoints.Handle(path[1], request),
+            ("GET", "touchpoints") => touchPoints.Otps(),
             _ => null,
         };
         if (answer == null)

@@ -17,6 +17,7 @@ using SOLRANEX.DBHelper;
 using SOLRANEX.HostsCommunicatorEngine;
 using SOLRANEX.Security;
 using SOLRANEX.Utilities;
+using TransactionType = Common.Constants.TransactionType;
 
 namespace SOLRANEX.CubeManagement
 {
@@ -60,6 +61,11 @@ namespace SOLRANEX.CubeManagement
                 throw new SOLRANEXBusinessException(MwServerConstants.InvalidRequest);
             }
             CheckOrder(requestParameter);
+            if (requestParameter.IsDorreNoPoint)
+            {
+                PayWithPoints(requestParameter, responseParameter);
+                return;
+            }
 
             int gatewayId = requestMerchant.IsMPGS ? MPGSGatewayId : requestMerchant.IsCyberSource ? CyberSourceGatewayId : 0;
             if (merchantChannel.Enforce3DSecure && !requestParameter.Disable3DS && gatewayId > 0)
@@ -209,18 +215,94 @@ namespace SOLRANEX.CubeManagement
             responseParameter.Success = result.ActionCode == MiGSConstants.SuccessActionCode;
             responseParameter.Message = !string.IsNullOrWhiteSpace(result.Message) ? result.Message
                 : !string.IsNullOrWhiteSpace(result.MWMessage) ? result.MWMessage : MwServerConstants.ResponseCodeError;
-            if (responseParameter.Success && payment.NotifyOrderPayment && !string.IsNullOrWhiteSpace(payment.OrderId))
+            if (responseParameter.Success && !payWithPoints)
             {
-                new ConfirmPaymentOrder { AllowAnonymous = true, RequestLanguage = RequestLanguage }.ExecuteOperation(new ConfirmPaymentOrderReq
-                {
-                    MerchantId = payment.MerchantId,
-                    TerminalId = payment.TerminalId,
-                    OrderId = payment.OrderId,
-                    PaymentRefNumber = result.SystemReference.ToString(),
-                    BraroNiaTxnSource = "VisaMasterCard",
-                    PayerName = payment.CardHolderName
-                });
+                ConfirmOrder(payment, result.SystemReference);
             }
+        }
+
+        private bool payWithPoints;
+
+        /// <summary>
+        /// A payment by the card's touch points with the one-time code the holder got (GenerateOTPForPoint): the points pay
+        /// what they are worth (a transaction of the Cube), the card the rest (its points given back if it is declined).
+        /// </summary>
+        private void PayWithPoints(DorreNoCardReq payment, DorreNoCardResponse responseParameter)
+        {
+            var points = new TouchPointsHost(requestMerchant, requestTerminal);
+            if (!points.IsAvailable)
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.InvalidPaymentMethod);
+            }
+            var card = new ExecuteTransactionReq { PAN = payment.PAN, DateExpiration = payment.DateExpiration, CardHolderName = payment.CardHolderName };
+            var balance = points.Send(TransactionType.BALANCE_ENQ, card);
+            decimal worth;
+            if (balance == null || !decimal.TryParse(balance.balance, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out worth))
+            {
+                throw new SOLRANEXBusinessException(balance == null ? MwServerConstants.ServerConnectionError : balance.errorDesc);
+            }
+            long amount = payment.AmountTrxn + payment.FeeAmount;
+            long byPoints = Math.Min((long)(worth * 100), amount);
+            card.AmountTrxn = byPoints.ToString();
+            card.OtpPoint = payment.OtpPoint;
+            card.OtpPointReferenceNumber = payment.OtpPointReferenceNumber;
+            card.OTPRequestId = payment.OTPRequestId;
+            var redemption = new ExecuteTransactionRes();
+            var redeemed = points.Send(TransactionType.REDEM, card, redemption);
+            if (redeemed == null || redemption.ActionCode != MiGSConstants.SuccessActionCode)
+            {
+                throw new SOLRANEXBusinessException(redeemed == null ? MwServerConstants.ServerConnectionError : redemption.Message);
+            }
+            long pointsTransaction = StoreCashTransaction(byPoints / 100m, requestMerchant, requestTerminal, redeemed.requestId,
+                extraInformation: "TouchPoints " + redeemed.redeemedTouchPoints, orderId: payment.OrderId).GetValueOrDefault();
+
+            long cardTransaction = 0;
+            responseParameter.Success = true;
+            if (amount > byPoints)
+            {
+                payWithPoints = true;
+                var rest = JsonConvert.DeserializeObject<DorreNoCardReq>(JsonConvert.SerializeObject(payment));
+                rest.AmountTrxn = amount - byPoints;
+                rest.FeeAmount = 0;
+                Pay(rest, responseParameter, null);
+                cardTransaction = responseParameter.SystemReference;
+                if (!responseParameter.Success)
+                {
+                    card.TransactionNo = redeemed.requestId;
+                    points.Send(TransactionType.REV, card);
+                    return;
+                }
+            }
+            PointDetailDBHelper.SavePointDetail(new PointDetail
+            {
+                PointTransactionId = pointsTransaction,
+                CardTransactionId = cardTransaction,
+                RedeemedTouchPoints = decimal.Parse(redeemed.redeemedTouchPoints ?? "0", System.Globalization.CultureInfo.InvariantCulture),
+                TotalAmountByPoint = byPoints / 100m,
+                TotalAmountByCard = (amount - byPoints) / 100m
+            });
+            responseParameter.SystemReference = pointsTransaction;
+            responseParameter.NetworkReference = redemption.ApprovalCode;
+            responseParameter.MerchantReference = payment.MerchantReference;
+            responseParameter.Message = redemption.Message;
+            ConfirmOrder(payment, pointsTransaction);
+        }
+
+        private void ConfirmOrder(DorreNoCardReq payment, long systemReference)
+        {
+            if (!payment.NotifyOrderPayment || string.IsNullOrWhiteSpace(payment.OrderId))
+            {
+                return;
+            }
+            new ConfirmPaymentOrder { AllowAnonymous = true, RequestLanguage = RequestLanguage }.ExecuteOperation(new ConfirmPaymentOrderReq
+            {
+                MerchantId = payment.MerchantId,
+                TerminalId = payment.TerminalId,
+                OrderId = payment.OrderId,
+                PaymentRefNumber = systemReference.ToString(),
+                BraroNiaTxnSource = "VisaMasterCard",
+                PayerName = payment.CardHolderName
+            });
         }
 
         /// <summary>A payment of a payment order is made only while the invoice host holds the order open for payment.</summary>

@@ -80,6 +80,8 @@ namespace SOLRANEX.CubeManagement
             response.IsCyberSource = merchant.IsCyberSource;
             response.IsEPG = merchant.IsEPG;
             response.IsLBAnonymousSecureHashVersionTwo = merchant.IsLBAnonymousSecureHashVersionTwo;
+            response.MerchantSecureKey = merchant.MerchantSecureKey;
+            response.IsAllowDorreNoPoint = merchant.IsTouchPoint && merchant.TouchPointAccountId.HasValue;
             response.TermsAndConditionsEnabled = merchant.TermsAndConditionsEnabled;
             if (!string.IsNullOrWhiteSpace(merchant.TermsAndConditions))
             {

@@ -152,6 +152,8 @@ namespace SOLRANEX.HostsCommunicatorEngine
                     return new CyberSourceCommunicator();
                 case MessageFormat.EPG:
                     return new EPGCommunicator();
+                case MessageFormat.RENMETECTouchPoints:
+                    return new RENMETECTouchPointsCommunicator();
             }
 
             switch (messageType)
