@@ -62,7 +62,16 @@ namespace CubeServer
             }
 
             var operation = Activator.CreateInstance(operationType);
-            var response = execute.Invoke(operation, new[] { request });
+            object response;
+            try
+            {
+                response = execute.Invoke(operation, new[] { request });
+            }
+            catch (TargetInvocationException e) // an operation that lets its failure out (MoMo services)
+            {
+                Answer(context, 500, Error(e.InnerException?.Message ?? e.Message));
+                return;
+            }
             Answer(context, 200, JsonConvert.SerializeObject(response));
         }
 
@@ -111,7 +120,7 @@ namespace CubeServer
         }
 
         private static string Error(string message) =>
-            JsonConvert.SerializeObject(new { Errors = new[] { message } });
+            JsonConvert.SerializeObject(new { Success = Framework.Definitions.SuccessEnum.Failure, Errors = new[] { message } });
 
         private static void Answer(HttpContext context, int status, string json)
         {

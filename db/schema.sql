@@ -267,6 +267,9 @@ CREATE TABLE Host (
     ServerIP                        varchar(200),
     ServerPort                      int NOT NULL DEFAULT 0,
     IsSSLEnabled                    boolean NOT NULL DEFAULT false,
+    SslCertContent                  bytea,
+    SslCertFile                     varchar(260),
+    IsMaster                        boolean NOT NULL DEFAULT false,
     IsEnabled                       boolean NOT NULL DEFAULT true,
     IsMiGSEnabled                   boolean NOT NULL DEFAULT false,
     ManualCheckStatus               boolean NOT NULL DEFAULT false,
@@ -811,7 +814,7 @@ CREATE TABLE TransactionRoute (
     Id        bigserial PRIMARY KEY,
     BankId    bigint NOT NULL REFERENCES Bank (Id),
     HostRefId int NOT NULL,
-    Bin       varchar(10) NOT NULL
+    Bin       varchar(20) NOT NULL
 );
 
 CREATE TABLE TransactionResponseCode (
@@ -1154,52 +1157,7 @@ CREATE TABLE MerchantData (
     IsLocked      boolean NOT NULL DEFAULT false
 );
 
-CREATE TABLE IF NOT EXISTS BankMDRTemplate (
-    Id             bigserial PRIMARY KEY,
-    BankId         bigint NOT NULL,
-    TemplateName   varchar(200) NOT NULL,
-    IsDeleted      boolean NOT NULL DEFAULT false,
-    CreateDate     timestamp NOT NULL DEFAULT now(),
-    UpdateDate     timestamp,
-    TerminalTypeId int NOT NULL DEFAULT 0
-);
-
-CREATE TABLE IF NOT EXISTS MDRTemplate (
-    Id                bigserial PRIMARY KEY,
-    BankMDRTemplateId bigint NOT NULL REFERENCES BankMDRTemplate (Id),
-    ChanelId          int NOT NULL,
-    IsBinRule         boolean NOT NULL DEFAULT false,
-    IsSeasonalRule    boolean NOT NULL DEFAULT false,
-    IsAmountRule      boolean NOT NULL DEFAULT false,
-    IsMIDRule         boolean NOT NULL DEFAULT false,
-    IsMCCRule         boolean NOT NULL DEFAULT false,
-    RuleOrder         varchar(50),
-    IsInstallment     boolean NOT NULL DEFAULT false
-);
-
-CREATE TABLE IF NOT EXISTS BankMDRExceptional (
-    Id                bigserial PRIMARY KEY,
-    MDRTemplateId     bigint NOT NULL REFERENCES MDRTemplate (Id),
-    BinFrom           int,
-    BinTo             int,
-    DateFrom          timestamp,
-    DateTo            timestamp,
-    AmountFrom        numeric(18, 3),
-    AmountTo          numeric(18, 3),
-    MerchantId        text,
-    MerchantCatCodeId text,
-    MDRValue          numeric(18, 3) NOT NULL DEFAULT 0,
-    MaxMDRLimits      numeric(18, 3) NOT NULL DEFAULT 0,
-    MinMDRLimits      numeric(18, 3) NOT NULL DEFAULT 0,
-    IsDeleted         boolean NOT NULL DEFAULT false,
-    CreateDate        timestamp DEFAULT now(),
-    MDRFlat           numeric(18, 3) NOT NULL DEFAULT 0,
-    TahweelScheme     varchar(200),
-    InstallmentMonths int
-);
-
--- issue 16: inventory of terminals, SIM cards and paper rolls; the terminal types (IF NOT EXISTS, as issue 15 has
--- them too) and models, the inventory statuses.
+-- issue 16: inventory of terminals, SIM cards and paper rolls; the terminal models, the inventory statuses.
 CREATE TABLE InventoryItemStatus (
     Id   int PRIMARY KEY,
     Name varchar(100) NOT NULL
@@ -1250,6 +1208,227 @@ CREATE TABLE InventoryItems_PaperRollHistory (
     TrxType                varchar(50),
     Reason                 varchar(500),
     Inventory_PaperRoll_Id bigint NOT NULL REFERENCES InventoryItems_PaperRoll (Id)
+);
+
+-- issue 12: transaction routes, installment BINs, bank MDR templates, host message formats and the lookups they use.
+-- A card BIN of a bank routed to one of its hosts (TransactionRoute), and a bank's BINs that may pay by installments.
+CREATE TABLE InstallmentBin (
+    Id     bigserial PRIMARY KEY,
+    BankId bigint NOT NULL REFERENCES Bank (Id),
+    Bin    varchar(20) NOT NULL
+);
+
+-- A bank's MDR template: one rule (MDRTemplate) a channel, each with its exceptional MDRs (BankMDRExceptional).
+CREATE TABLE BankMDRTemplate (
+    Id             bigserial PRIMARY KEY,
+    BankId         bigint NOT NULL,
+    TemplateName   varchar(200) NOT NULL,
+    IsDeleted      boolean NOT NULL DEFAULT false,
+    CreateDate     timestamp NOT NULL DEFAULT now(),
+    UpdateDate     timestamp,
+    TerminalTypeId int NOT NULL DEFAULT 0
+);
+
+CREATE TABLE MDRTemplate (
+    Id                bigserial PRIMARY KEY,
+    BankMDRTemplateId bigint NOT NULL REFERENCES BankMDRTemplate (Id),
+    ChanelId          int NOT NULL,
+    IsBinRule         boolean NOT NULL DEFAULT false,
+    IsSeasonalRule    boolean NOT NULL DEFAULT false,
+    IsAmountRule      boolean NOT NULL DEFAULT false,
+    IsMIDRule         boolean NOT NULL DEFAULT false,
+    IsMCCRule         boolean NOT NULL DEFAULT false,
+    RuleOrder         varchar(50),
+    IsInstallment     boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE BankMDRExceptional (
+    Id                bigserial PRIMARY KEY,
+    MDRTemplateId     bigint NOT NULL REFERENCES MDRTemplate (Id),
+    BinFrom           int,
+    BinTo             int,
+    DateFrom          timestamp,
+    DateTo            timestamp,
+    AmountFrom        numeric(18, 3),
+    AmountTo          numeric(18, 3),
+    MerchantId        text,
+    MerchantCatCodeId text,
+    MDRValue          numeric(18, 3) NOT NULL DEFAULT 0,
+    MaxMDRLimits      numeric(18, 3) NOT NULL DEFAULT 0,
+    MinMDRLimits      numeric(18, 3) NOT NULL DEFAULT 0,
+    IsDeleted         boolean NOT NULL DEFAULT false,
+    CreateDate        timestamp DEFAULT now(),
+    MDRFlat           numeric(18, 3) NOT NULL DEFAULT 0,
+    TahweelScheme     varchar(200),
+    InstallmentMonths int
+);
+
+-- The card BINs a host serves: a bank enabling the host gets a route for each.
+CREATE TABLE HostBIN (
+    Id        bigserial PRIMARY KEY,
+    HostRefId int NOT NULL,
+    BIN       bigint NOT NULL
+);
+
+-- The message formats a host may speak (the Acquirer lookup of the host page): Common.Constants.MessageFormat.
+CREATE TABLE CommunicationMessageFormat (
+    Id   int PRIMARY KEY,
+    Name varchar(100) NOT NULL
+);
+
+
+-- issue 19: approval batches of AMS transactions to settle (or hold as suspect), refund reasons (MoMo transfers after
+-- delivery: issue 18's MomoPayTransferAfterDeliveryStatus)
+CREATE TABLE ApprovalBatch (
+    ID           serial PRIMARY KEY,
+    Status       int NOT NULL DEFAULT 0,
+    CreateDate   timestamp NOT NULL DEFAULT now(),
+    UpdateDate   timestamp,
+    MakerId      int NOT NULL,
+    CheckerId    int,
+    Count        int NOT NULL DEFAULT 0,
+    BatchNo      varchar(50),
+    IsSettle     boolean NOT NULL DEFAULT true,
+    RejectReason varchar(500),
+    ParentId     int,
+    AMSId        bigint
+);
+
+CREATE TABLE ApprovalBatchDetail (
+    Id       serial PRIMARY KEY,
+    BatchId  int NOT NULL REFERENCES ApprovalBatch (ID),
+    TxnId    bigint NOT NULL,
+    StatusId int,
+    Message  varchar(500)
+);
+CREATE INDEX ApprovalBatchDetail_Txn ON ApprovalBatchDetail (TxnId);
+
+-- Why and by whom a transaction (OriginalTxnId) was refunded; RefundSource is TransactionRefundSourceLookup.
+CREATE TABLE RefundTransactionDetails (
+    Id                  bigserial PRIMARY KEY,
+    RefundReason        varchar(500),
+    RefundSource        int NOT NULL DEFAULT 0,
+    RefundUserCreatorId int,
+    OriginalTxnId       bigint
+);
+
+-- issue 18: MoMo Pay: merchants' MoMo wallets, the MoMo requests whose result is checked later, the shares of the
+-- paid orders to settle (transfer) to the merchants, refunds and their steps.
+CREATE TABLE MomoPayAccount (
+    Id                            bigserial PRIMARY KEY,
+    BankId                        bigint,
+    MomoPayMobileNumber           varchar(50) NOT NULL,
+    IsMaster                      boolean NOT NULL DEFAULT false,
+    IsDelivery                    boolean NOT NULL DEFAULT false,
+    IsCommission                  boolean NOT NULL DEFAULT false,
+    IsLogisticFees                boolean NOT NULL DEFAULT false,
+    IsDiscount                    boolean NOT NULL DEFAULT false,
+    EnableMomoQRGenerator         boolean NOT NULL DEFAULT false,
+    AllowSettle                   boolean NOT NULL DEFAULT false,
+    AllowTransferCommissionAmount boolean NOT NULL DEFAULT false,
+    USSD                          varchar(50)
+);
+
+CREATE TABLE MomoPayCallBackRequest (
+    Id                          bigserial PRIMARY KEY,
+    IdGuid                      uuid NOT NULL UNIQUE,
+    CallBackType                bigint NOT NULL,
+    CallBackStatus              bigint NOT NULL,
+    MerchantRefId               int,
+    TerminalNodeId              bigint,
+    MobileNumber                varchar(50),
+    TransactionId               bigint,
+    MasterTransactionId         bigint,
+    HostRefId                   int,
+    TransactionAmount           bigint NOT NULL DEFAULT 0,
+    TransactionDeliveryAmount   bigint,
+    TransactionLogisticFees     bigint,
+    TransactionCommissionAmount bigint,
+    TransactionDiscountAmount   bigint,
+    MerchantBalance             bigint NOT NULL DEFAULT 0,
+    MerchantDebt                bigint NOT NULL DEFAULT 0,
+    MerchantReference           varchar(500),
+    MomoPayApiUser              varchar(200),
+    MomoPayApiPassword          varchar(500),
+    RequestStr                  text,
+    ResponseStr                 text,
+    IsProcessing                boolean NOT NULL DEFAULT false,
+    CreateDateTime              timestamp NOT NULL DEFAULT now(),
+    UpdateDateTime              timestamp
+);
+CREATE INDEX MomoPayCallBackRequest_Merchant ON MomoPayCallBackRequest (MerchantRefId);
+
+CREATE TABLE MomoPayTransferAfterDeliveryStatus (
+    Id                       bigserial PRIMARY KEY,
+    TransactionId            bigint NOT NULL,
+    TransferDateTime         timestamp,
+    Status                   int NOT NULL DEFAULT 0,
+    CallBackRequestURL       varchar(1000),
+    CurrencyId               int,
+    MerchantRefId            bigint,
+    BankId                   bigint,
+    IsSettled                boolean NOT NULL DEFAULT false,
+    NetAmount                bigint NOT NULL DEFAULT 0,
+    RefundAmount             bigint NOT NULL DEFAULT 0,
+    RefundDeliveryAmount     bigint NOT NULL DEFAULT 0,
+    SettelmentDateTime       timestamp,
+    HoldReason               int,
+    SettlementTransactionId  bigint,
+    HoldRequestRefId         uuid,
+    RefundedLogisticFees     bigint NOT NULL DEFAULT 0,
+    RetryId                  int,
+    Source                   int,
+    RefundedCommissionAmount bigint NOT NULL DEFAULT 0,
+    RefundedDiscountAmount   bigint NOT NULL DEFAULT 0
+);
+CREATE INDEX MomoPayTransferAfterDeliveryStatus_Merchant ON MomoPayTransferAfterDeliveryStatus (MerchantRefId, Status);
+
+CREATE TABLE MomoPaySettelmentAfterDelivery (
+    Id                     bigserial PRIMARY KEY,
+    OriginalId             bigint,
+    TransactionId          bigint,
+    MasterTransactionId    bigint NOT NULL,
+    MerchantRefId          int NOT NULL,
+    TerminalNodeId         bigint NOT NULL DEFAULT 0,
+    Amount                 bigint NOT NULL DEFAULT 0,
+    DeliveryAmount         bigint NOT NULL DEFAULT 0,
+    IsSettled              boolean NOT NULL DEFAULT false,
+    IsRefund               boolean NOT NULL DEFAULT false,
+    DeliveryOriginalId     bigint,
+    CommissionOriginalId   bigint,
+    CommissionAmount       bigint NOT NULL DEFAULT 0,
+    LogisticFeesOriginalId bigint,
+    LogisticFeesAmount     bigint,
+    DiscountOriginalId     bigint,
+    DiscountAmount         bigint,
+    Source                 int
+);
+CREATE INDEX MomoPaySettelmentAfterDelivery_Master ON MomoPaySettelmentAfterDelivery (MasterTransactionId);
+
+CREATE TABLE MomoPayRefundTxnDetails (
+    Id                          bigserial PRIMARY KEY,
+    Stage                       int NOT NULL,
+    Status                      int,
+    Reason                      text,
+    MerchantRefId               bigint NOT NULL,
+    TerminalNodeId              bigint NOT NULL,
+    TransactionId               bigint,
+    MasterTransactionId         bigint,
+    DateTime                    timestamp NOT NULL DEFAULT now(),
+    TransactionAmount           bigint NOT NULL DEFAULT 0,
+    TransactionDeliveryAmount   bigint,
+    TransactionLogisticFees     bigint,
+    TransactionCommissionAmount bigint
+);
+
+CREATE TABLE MomoPayHoldRefundRequest (
+    Id                      bigserial PRIMARY KEY,
+    MerchantRefID           bigint NOT NULL,
+    TerminalNodeId          bigint NOT NULL,
+    MasterTransactionId     bigint,
+    RefundTransactionAmount bigint NOT NULL,
+    TransactionID           bigint NOT NULL,
+    Status                  int NOT NULL
 );
 
 -- issue 24: pay-page card payments waiting for the card holder's 3-D Secure authentication

@@ -9,7 +9,9 @@
 -- and PmltmtList = 46 (a bank's MDR templates, of the terminal type when given), TerminalsSearchByMerchantId = 62 (a
 -- merchant's terminals, by node id); issue 16: InvetoryItemStatus = 31 and TerminalInventoryStats = 59 (the inventory
 -- items' statuses), LookupTerminalsForBank = 32 (the terminals of a bank, or of its merchant when given), TerminalModel =
--- 60 (the models of a terminal type).
+-- 60 (the models of a terminal type); issue 12: Acquirer = 1 (the host message formats), Host = 29 (the hosts of a bank,
+-- or all for bank 0, by HostRefId), MerchantCategory = 35 (the merchant category codes); issue 19: 68 (the hosts'
+-- response codes), 38 and 43 (the bank's merchants, or one, by MerchantRefId).
 
 -- (issue 15) Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by serial), Merchant = 33
 -- (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates and those of no
@@ -84,4 +86,54 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
     UNION ALL
     (SELECT m.ModelName, m.Id::varchar FROM TerminalModel m
       WHERE solranex_GetLookUp.queryidentifier = 60 AND m.TerminalTypeId = solranex_GetLookUp.terminaltypeid ORDER BY m.ModelName)
+    UNION ALL
+    (SELECT f.Name, f.Id::varchar FROM CommunicationMessageFormat f WHERE solranex_GetLookUp.queryidentifier = 1 ORDER BY f.Name)
+    UNION ALL
+    (SELECT h.HostName, h.HostRefId::varchar FROM Host h
+      WHERE solranex_GetLookUp.queryidentifier = 29 AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR h.BankId = solranex_GetLookUp.bankid
+            OR EXISTS (SELECT 1 FROM BankHost bh WHERE bh.HostRefId = h.HostRefId AND bh.BankId = solranex_GetLookUp.bankid))
+      ORDER BY h.HostName)
+    UNION ALL
+    (SELECT c.CatName, c.Id::varchar FROM MerchantCategoryCode c WHERE solranex_GetLookUp.queryidentifier = 35 ORDER BY c.CatName)
+    UNION ALL
+    (SELECT (rc.Code::varchar || ' - ' || rc.Description)::varchar, rc.Code::varchar FROM TransactionResponseCode rc
+      WHERE solranex_GetLookUp.queryidentifier = 68 ORDER BY rc.Code)
+    UNION ALL
+    (SELECT (m.MerchantId::varchar || ' - ' || m.MerchantName)::varchar, m.MerchantRefId::varchar FROM Merchant m
+      WHERE solranex_GetLookUp.queryidentifier IN (38, 43) AND NOT m.IsDeleted
+        AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR m.BankId = solranex_GetLookUp.bankid)
+        AND (solranex_GetLookUp.merchantrefid IS NULL OR m.MerchantRefId = solranex_GetLookUp.merchantrefid)
+      ORDER BY m.MerchantName)
+$$;
+
+-- The lists of LookupDBHelper.GetLookupWithSearch (Lookup/FetchWithSearch) that match searchtxt, by queryidentifier
+-- (Framework.Definitions.LookupEntitiesWithSearch): the banks (BankOnly = 11); a bank's merchants (bank 0: all; a
+-- merchant: itself and its sub-merchants) by name (BankMerchants = 9, Merchant = 14, Merchants_MerchantName = 20),
+-- merchant id (19), acquirer's merchant id (18) or MerchantRefId (21), each by MerchantRefId; the terminals of a bank
+-- (TerminalsByBank = 28) or of a merchant (TerminalsByMerchant = 29) by terminal id, each by NodeId.
+CREATE OR REPLACE FUNCTION solranex_GetLookUpWithSearch(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
+    merchantrefid int DEFAULT NULL, searchtxt varchar DEFAULT NULL)
+RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
+    (SELECT b.Name, b.Id::varchar FROM Bank b
+      WHERE solranex_GetLookUpWithSearch.queryidentifier = 11 AND b.Name ILIKE '%' || coalesce(solranex_GetLookUpWithSearch.searchtxt, '') || '%'
+      ORDER BY b.Name)
+    UNION ALL
+    (SELECT x.Name, x.MerchantRefId::varchar
+     FROM (SELECT m.MerchantRefId, (CASE solranex_GetLookUpWithSearch.queryidentifier WHEN 18 THEN m.AcquirerId
+               WHEN 19 THEN m.MerchantId::varchar WHEN 21 THEN m.MerchantRefId::varchar ELSE m.MerchantName END)::varchar AS Name
+           FROM Merchant m
+           WHERE solranex_GetLookUpWithSearch.queryidentifier IN (9, 14, 18, 19, 20, 21)
+             AND (coalesce(solranex_GetLookUpWithSearch.bankid, 0) = 0 OR m.BankId = solranex_GetLookUpWithSearch.bankid)
+             AND (coalesce(solranex_GetLookUpWithSearch.merchantrefid, 0) = 0 OR solranex_GetLookUpWithSearch.merchantrefid
+                  IN (m.MerchantRefId, m.MerchantParentId, m.AggregatorId))) x
+     WHERE x.Name ILIKE '%' || coalesce(solranex_GetLookUpWithSearch.searchtxt, '') || '%'
+     ORDER BY x.Name)
+    UNION ALL
+    (SELECT t.TerminalId::varchar, t.NodeId::varchar FROM Terminal t
+      WHERE NOT t.IsDeleted AND t.TerminalId::varchar LIKE '%' || coalesce(solranex_GetLookUpWithSearch.searchtxt, '') || '%'
+        AND ((solranex_GetLookUpWithSearch.queryidentifier = 28
+              AND (coalesce(solranex_GetLookUpWithSearch.bankid, 0) = 0 OR t.BankId = solranex_GetLookUpWithSearch.bankid))
+          OR (solranex_GetLookUpWithSearch.queryidentifier = 29 AND EXISTS (SELECT 1 FROM TerminalMerchant tm
+                WHERE tm.NodeId = t.NodeId AND tm.MerchantRefId = solranex_GetLookUpWithSearch.merchantrefid)))
+      ORDER BY t.TerminalId)
 $$;

@@ -547,3 +547,11 @@ CREATE OR REPLACE FUNCTION solranex_TerminalActivitySelect(bankid bigint DEFAULT
 RETURNS TABLE (NodeId int, TerminalId numeric) AS $$
     SELECT t.NodeId, t.TerminalId FROM Terminal t WHERE t.BankId = $1 AND NOT t.IsDeleted ORDER BY t.TerminalId
 $$ LANGUAGE sql;
+
+-- issue 18: a merchant's default terminal (else its primary, else its first one).
+CREATE OR REPLACE FUNCTION solranex_SelectOneDefaultTerminalByMerchantRefId(merchantrefid numeric DEFAULT NULL)
+RETURNS SETOF Terminal AS $$
+    SELECT t.* FROM Terminal t JOIN TerminalMerchant tm ON tm.NodeId = t.NodeId
+    WHERE tm.MerchantRefId = solranex_SelectOneDefaultTerminalByMerchantRefId.merchantrefid AND NOT t.IsDeleted
+    ORDER BY t.IsDefaultTerminal DESC, tm.IsPrimary DESC, t.NodeId LIMIT 1
+$$ LANGUAGE sql;

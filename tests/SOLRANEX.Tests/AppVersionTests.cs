@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using Common.DbPropertyLayer;
 using Newtonsoft.Json.Linq;
 using SOLRANEX.DBHelper;
+using Framework.Definitions;
 using Xunit;
 
 namespace SOLRANEX.Tests
@@ -72,7 +73,7 @@ namespace SOLRANEX.Tests
             {
                 CurrentUserId = 1, AppVersionId = versionId, IsUpdateNow = true, Terminals = terminals.Select(t => new { t.NodeId }).ToArray()
             });
-            Assert.Equal(1, (int)assigned["Success"]);
+            Assert.Equal((int)SuccessEnum.Success, (int)assigned["Success"]);
 
             foreach (var terminal in terminals)
             {
