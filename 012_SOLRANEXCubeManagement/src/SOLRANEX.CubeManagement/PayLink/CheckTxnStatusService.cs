@@ -3,7 +3,10 @@ using Common.DbPropertyLayer;
 using Common.Exceptions;
 using Common.Message.CubeMessages.PayLink;
 using Common.Message.IntegrationMessages.Invoice;
+using System;
 using Framework.Core;
+using Newtonsoft.Json;
+using Common.Message.IntegrationMessages.MOMOPay;
 using PayInterface.Messages.Cube;
 using SOLRANEX.DBHelper;
 using SOLRANEX.HostsCommunicatorEngine;
@@ -15,12 +18,16 @@ namespace SOLRANEX.CubeManagement
     /// (approved: response code 0), with what the receipt shows. While it is not, the payment order it was issued for
     /// (its OrderId, the POID) is asked of the invoice host: a cancelled order, one paid otherwise and one that has had
     /// its maximum number of payments are told apart, and an order the host no longer offers gives the host's reason.
+    /// A MoMo request to pay (by its reference) is its transaction; one that MoMo failed gives MoMo's reason.
     /// </summary>
     public class CheckTxnStatusService : PayLinkOperationBase<CheckTxnStatusReq, CheckTxnStatusResponse>
     {
         protected override void ExecuteInternal(CheckTxnStatusReq requestParameter, CheckTxnStatusResponse responseParameter)
         {
-            Transaction transaction = requestParameter.TxnId > 0 ? TransactionDBHelper.GetTransaction(requestParameter.TxnId) : null;
+            Guid reference;
+            MomoPayCallBackRequest requestToPay = Guid.TryParse(requestParameter.MoMoPayR2PRef, out reference) ? MomoPayCallBackRequestDBHelper.GetMomoPayCallBackRequest(reference) : null;
+            long txnId = requestToPay != null ? requestToPay.TransactionId.GetValueOrDefault() : requestParameter.TxnId;
+            Transaction transaction = txnId > 0 ? TransactionDBHelper.GetTransaction(txnId) : null;
             if (transaction == null || transaction.MerchantRefId != requestMerchant.MerchantRefId || transaction.TerminalId != requestTerminal.TerminalId)
             {
                 throw new SOLRANEXBusinessException(MwServerConstants.TransactionNotFound);
@@ -36,7 +43,17 @@ namespace SOLRANEX.CubeManagement
             responseParameter.Payer = transaction.Mobile;
             responseParameter.PayerName = transaction.CardHolderName;
             responseParameter.PaidThrough = "QR";
-            if (!responseParameter.IsPaid && !string.IsNullOrWhiteSpace(transaction.OrderId))
+            if (requestToPay != null)
+            {
+                responseParameter.PaidThrough = "MoMo";
+                responseParameter.IsMoMoPayPaid = responseParameter.IsPaid;
+                responseParameter.ExternalTxnId = requestParameter.MoMoPayR2PRef;
+                if (requestToPay.CallBackStatus == (int)MomoPayCallBackStatus.Failed && requestToPay.ResponseStr != null)
+                {
+                    responseParameter.Reason = JsonConvert.DeserializeObject<ErrorResponseRes>(requestToPay.ResponseStr)?.message;
+                }
+            }
+            else if (!responseParameter.IsPaid && !string.IsNullOrWhiteSpace(transaction.OrderId))
             {
                 CheckOrder(transaction.OrderId, responseParameter);
             }

@@ -10,5 +10,9 @@ namespace Common.Message.CubeMessages.PayLink
     {
         [DataMember]
         public int TxnId { get; set; }
+
+        /// <summary>A MoMo request to pay's reference (RequestToPay's MoMoPayR2PRef), asked instead of a QR.</summary>
+        [DataMember]
+        public string MoMoPayR2PRef { get; set; }
     }
 }

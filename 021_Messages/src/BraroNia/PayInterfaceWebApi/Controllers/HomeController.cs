@@ -88,7 +88,7 @@ namespace PayInterface.Controllers
             {
                 model.CardModel.FormatedTotalAmountWithFees = model.FormatedAmount;
                 model.CardModel.MerchantReference = orderRes.BillerRefNumber;
-                model.CardModel.IsMomoPay = model.IsMoMoPay;
+                model.CardModel.IsMomoPay = model.IsMoMoPay = response.IsMoMoPay;
             }
 
             MID = orderRes.MerchantId;
