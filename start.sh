@@ -82,9 +82,9 @@ standin UrlShortenerStandIn "$SHORTENER_PORT" "$SHORTENER_TOKEN"
 standin PWMSStandIn "$PWMS_PORT" stubs/PWMSStandIn/wallets.json
 # The MTN MoMo API: collection and disbursement, its API users and wallets in wallets.json.
 standin MomoApiStandIn "$MOMO_PORT" stubs/MomoApiStandIn/wallets.json
-# The pay page's delivery (YellowBird) and loyalty points (RENMETEC touch points) hosts; GET /deliveries lists the
-# deliveries, GET /touchpoints the one-time codes sent to the card holders.
-standin PayHostsStandIn "$PAYHOSTS_PORT" stubs/PayHostsStandIn/touchpoints.txt
+# The pay page's delivery (YellowBird) and loyalty points (RENMETEC touch points) hosts and the Benefit gateway; GET
+# /deliveries lists the deliveries, GET /touchpoints the one-time codes sent to the card holders.
+standin PayHostsStandIn "$PAYHOSTS_PORT" stubs/PayHostsStandIn/touchpoints.txt stubs/PayHostsStandIn/benefit.txt
 [ "${1:-}" = db ] && exit 0
 
 # The touch points host's encryption library, which the Cube runs from its ExternalLib folder.

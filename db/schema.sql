@@ -1462,3 +1462,13 @@ CREATE TABLE PointDetail (
     TotalAmountByPoint  numeric(18, 3) NOT NULL DEFAULT 0,
     TotalAmountByCard   numeric(18, 3) NOT NULL DEFAULT 0
 );
+-- the merchants' accounts at the Benefit gateway
+CREATE TABLE BenefitAccount (
+    Id           bigserial PRIMARY KEY,
+    MerchantId   numeric(18, 0) NOT NULL,
+    TranportalID varchar(100),
+    ResourceKey  varchar(200),
+    URL          varchar(500),
+    Password     varchar(200),
+    IV           varchar(100)
+);

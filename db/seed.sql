@@ -424,3 +424,10 @@ SELECT 24002, 'Demo touch points host (RENMETEC)', Id, 26, 'RENMETECTouchPoints'
 FROM Bank WHERE Code = 'DEMO';
 INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24002 FROM Bank b WHERE b.Code = 'DEMO';
 INSERT INTO TransactionRoute (BankId, HostRefId, Bin) SELECT Id, 17002, '400555' FROM Bank WHERE Code = 'DEMO';
+-- and the Benefit gateway (its host id is BenefitConstants.BenefitHostId), with the shop's account (password RC4-encrypted)
+INSERT INTO Host (HostId, HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 21, 24003, 'Demo Benefit gateway', Id, 21, 'Benefit', 2, 'http://127.0.0.1/benefit', :payhosts_port FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24003 FROM Bank b WHERE b.Code = 'DEMO';
+UPDATE BankConfiguration SET IsBenefit = true WHERE BankId = (SELECT Id FROM Bank WHERE Code = 'DEMO');
+INSERT INTO BenefitAccount (MerchantId, TranportalID, ResourceKey, Password) VALUES (2400001, 'TP2400001', 'DEMOKEY', '9WGTpmUbHfPpoA==');

@@ -39,3 +39,9 @@ RETURNS bigint AS $$
     VALUES (pointtransactionid, cardtransactionid, redeemedtouchpoints, totalamountbypoint, totalamountbycard)
     RETURNING PointTransactionId
 $$ LANGUAGE sql;
+
+-- The merchant's account at the Benefit gateway.
+CREATE OR REPLACE FUNCTION solranex_BenefitAccountSelectByMerchantID(merchantid numeric)
+RETURNS SETOF BenefitAccount AS $$
+    SELECT * FROM BenefitAccount b WHERE b.MerchantId = solranex_BenefitAccountSelectByMerchantID.merchantid ORDER BY b.Id LIMIT 1
+$$ LANGUAGE sql;

@@ -2,6 +2,7 @@ using Common.Constants;
 using Common.Exceptions;
 using Common.Message.CubeMessages.PayLink;
 using Framework.Core;
+using SOLRANEX.DBHelper;
 using PayInterface.Messages.Cube;
 
 namespace SOLRANEX.CubeManagement
@@ -40,6 +41,8 @@ namespace SOLRANEX.CubeManagement
             responseParameter.IsPayOnDelivery = requestTerminal.IsPayOnDelivery;
             responseParameter.IsAnonymousSecureHash = requestMerchant.IsLBAnonymousSecureHash;
             responseParameter.IsAnonymousSecureHashVersionTwo = requestMerchant.IsLBAnonymousSecureHashVersionTwo;
+            var bank = requestMerchant.BankId.HasValue ? BankConfigurationDBHelper.GetBankConfigurationByBankId(requestMerchant.BankId.Value) : null;
+            responseParameter.IsBenefit = bank != null && bank.IsBenefit && new BenefitGateway(requestMerchant).IsAvailable;
             responseParameter.Success = true;
         }
     }
