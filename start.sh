@@ -92,7 +92,8 @@ mkdir -p "$RUN_DIR/touchpoints" CubeServer/ExternalLib
 javac -d "$RUN_DIR/touchpoints" stubs/TouchPointsEncryption/EncryptionAESGCMNoPadding.java
 jar --create --file CubeServer/ExternalLib/EncryptionAESGCMNoPadding.jar --main-class EncryptionAESGCMNoPadding -C "$RUN_DIR/touchpoints" .
 
-# The web apps.
+# The web apps (the pay page writes its errors to its App_Data/Logs).
+mkdir -p PayInterface/App_Data/Logs
 dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
 servers=""
 serve() { # app folder, HTTP port, FastCGI port
