@@ -14,6 +14,7 @@ if [ "${1:-}" != db ]; then
   command -v fastcgi-mono-server4 >/dev/null 2>&1 || need="$need mono-fastcgi-server4"
   command -v nginx >/dev/null 2>&1 || need="$need nginx-light"
   command -v clamscan >/dev/null 2>&1 || need="$need clamav" # the portal's uploads are scanned (stubs/AntiVirus)
+  command -v javac >/dev/null 2>&1 || need="$need default-jdk-headless" # the touch points encryption (stubs/TouchPointsEncryption)
 fi
 if [ -n "$need" ]; then
   export DEBIAN_FRONTEND=noninteractive
@@ -46,7 +47,7 @@ fi
 pg() { psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p "$PG_PORT" -U "$PG_USER" -d "$PG_DATABASE" "$@"; }
 if [ -n "${fresh:-}" ]; then pg -f db/schema.sql; fi
 for f in db/procedures/*.sql; do pg -f "$f"; done
-if [ -n "${fresh:-}" ]; then pg -v bankhost_port="$BANKHOST_PORT" -f db/seed.sql; fi
+if [ -n "${fresh:-}" ]; then pg -v bankhost_port="$BANKHOST_PORT" -v payhosts_port="$PAYHOSTS_PORT" -f db/seed.sql; fi
 
 # The SQL Server stand-in.
 dotnet build stubs/SqlServerStandIn -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
@@ -79,9 +80,18 @@ standin UrlShortenerStandIn "$SHORTENER_PORT" "$SHORTENER_TOKEN"
 standin PWMSStandIn "$PWMS_PORT" stubs/PWMSStandIn/wallets.json
 # The MTN MoMo API: collection and disbursement, its API users and wallets in wallets.json.
 standin MomoApiStandIn "$MOMO_PORT" stubs/MomoApiStandIn/wallets.json
+# The pay page's delivery (YellowBird) and loyalty points (RENMETEC touch points) hosts and the Benefit gateway; GET
+# /deliveries lists the deliveries, GET /touchpoints the one-time codes sent to the card holders.
+standin PayHostsStandIn "$PAYHOSTS_PORT" stubs/PayHostsStandIn/touchpoints.txt stubs/PayHostsStandIn/benefit.txt
 [ "${1:-}" = db ] && exit 0
 
-# The web apps.
+# The touch points host's encryption library, which the Cube runs from its ExternalLib folder.
+mkdir -p "$RUN_DIR/touchpoints" CubeServer/ExternalLib
+javac -d "$RUN_DIR/touchpoints" stubs/TouchPointsEncryption/EncryptionAESGCMNoPadding.java
+jar --create --file CubeServer/ExternalLib/EncryptionAESGCMNoPadding.jar --main-class EncryptionAESGCMNoPadding -C "$RUN_DIR/touchpoints" .
+
+# The web apps (the pay page writes its errors to its App_Data/Logs).
+mkdir -p PayInterface/App_Data/Logs
 dotnet build SOLRANEX.sln -c Release -nologo -clp:ErrorsOnly -nodeReuse:false -p:UseSharedCompilation=false >/dev/null
 servers=""
 serve() { # app folder, HTTP port, FastCGI port

@@ -1627,3 +1627,45 @@ CREATE TABLE BulkR2PDetails (
     CreateDate        timestamp NOT NULL DEFAULT now(),
     UpdateDate        timestamp
 );
+
+-- issue 24: pay-page card payments waiting for the card holder's 3-D Secure authentication
+CREATE TABLE ThreeDSTransaction (
+    TxnId            bigserial PRIMARY KEY,
+    TxnGuid          uuid NOT NULL UNIQUE,
+    MerchantRefId    int NOT NULL,
+    TerminalId       numeric(18, 0) NOT NULL,
+    GatewayType      varchar(50),
+    ThreeDSId        varchar(200),
+    ThreeDSXID       varchar(200),
+    ThreeDSEnrolled  varchar(10),
+    PaymentServerURL varchar(1000),
+    Command          text,
+    ResponseURL      varchar(1000),
+    TxnStatus        int NOT NULL DEFAULT 0,
+    PaymentRequest   text,
+    CreateDate       timestamp NOT NULL DEFAULT now(),
+    UpdateDate       timestamp
+);
+-- the stores of merchants at the loyalty points host (RENMETEC touch points) and what the points of a payment paid
+CREATE TABLE TouchPointAccount (
+    Id              bigserial PRIMARY KEY,
+    SubMerchantId   varchar(100),
+    SubMerchantName varchar(200)
+);
+CREATE TABLE PointDetail (
+    PointTransactionId  bigint NOT NULL,
+    CardTransactionId   bigint NOT NULL DEFAULT 0,
+    RedeemedTouchPoints numeric(18, 2) NOT NULL DEFAULT 0,
+    TotalAmountByPoint  numeric(18, 3) NOT NULL DEFAULT 0,
+    TotalAmountByCard   numeric(18, 3) NOT NULL DEFAULT 0
+);
+-- the merchants' accounts at the Benefit gateway
+CREATE TABLE BenefitAccount (
+    Id           bigserial PRIMARY KEY,
+    MerchantId   numeric(18, 0) NOT NULL,
+    TranportalID varchar(100),
+    ResourceKey  varchar(200),
+    URL          varchar(500),
+    Password     varchar(200),
+    IV           varchar(100)
+);

@@ -407,3 +407,44 @@ VALUES (25001, 'NPS (national payment switch)', 7, 'NPS', 1, '127.0.0.1', :bankh
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
     (NULL, 'BulkHourStart', '0', true, 'First hour of the day in which the bulk worker processes queued bulk files'),
     (NULL, 'BulkHourEnd', '23', true, 'Last hour of the day in which the bulk worker processes queued bulk files');
+
+-- issue 24: the pay page. LightboxURL is its address (PAY_PORT of settings.env; PayInterface's Web.config names the
+-- Cube's): card payments return there from 3-D Secure. The pay-page demo of the README: a web shop of the demo bank
+-- whose card payments go through the MPGS host with 3-D Secure, with a web terminal taking cards and wallets.
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
+VALUES (NULL, 'LightboxURL', 'http://127.0.0.1:8082', true, 'The pay page (PayInterface)'),
+    (NULL, 'JavaJDKFolderPath', '/usr', true, 'The JDK (bin/java) that runs the touch points encryption library');
+INSERT INTO TouchPointAccount (SubMerchantId, SubMerchantName) VALUES ('STORE2400001', 'Demo Web Shop online');
+INSERT INTO Merchant (MerchantId, MerchantName, Address1, ContactPersonPhone, BankId, AcquirerId, IsTerminalsActive, IsMPGS,
+    IsAuthCaptureMPGS, Enforce3DSecure, IsInvoiceCloud, YallaPay, IsTouchPoint, TouchPointAccountId)
+SELECT 2400001, 'Demo Web Shop', 'Cairo', '201001110000', Id, '2400001', true, true, false, true, true, true, true,
+    (SELECT max(Id) FROM TouchPointAccount) FROM Bank WHERE Code = 'DEMO';
+INSERT INTO MPGSAccount (UserName, Password, URL, MerchantName, MerchantRefId, BankHostId)
+SELECT a.UserName, a.Password, a.URL, a.MerchantName, m.MerchantRefId, a.BankHostId
+FROM MPGSAccount a JOIN Merchant o ON o.MerchantRefId = a.MerchantRefId AND o.MerchantId = 1700001, Merchant m
+WHERE m.MerchantId = 2400001;
+INSERT INTO Terminal (TerminalId, Name, BankId, Status, IsCard, IsMVisa, IsPayOnDelivery, YallaPay, WT_PublicKey, TerminalEmail)
+SELECT 24000001, 'Demo Web', Id, 1, true, true, true, true, 'DEMOWEBKEY', 'shop@example.com' FROM Bank WHERE Code = 'DEMO';
+INSERT INTO TerminalMerchant (MerchantRefId, NodeId, IsPrimary)
+SELECT m.MerchantRefId, t.NodeId, true FROM Merchant m, Terminal t WHERE m.MerchantId = 2400001 AND t.TerminalId = 24000001;
+-- the demo bank's delivery host (YellowBird), which orders the deliveries of the orders paid on delivery
+INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 24001, 'Demo delivery host (YellowBird)', Id, 36, 'YellowBirdDelivery', 2, 'http://127.0.0.1/yellowbird', :payhosts_port
+FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24001 FROM Bank b WHERE b.Code = 'DEMO';
+-- and its loyalty points host (RENMETEC touch points); cards of BIN 400555 (the pay page's touch points cards) go to its
+-- MPGS host for what their points do not pay
+INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 24002, 'Demo touch points host (RENMETEC)', Id, 26, 'RENMETECTouchPoints', 2, 'http://127.0.0.1/touchpoints', :payhosts_port
+FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24002 FROM Bank b WHERE b.Code = 'DEMO';
+INSERT INTO TransactionRoute (BankId, HostRefId, Bin) SELECT Id, 17002, '400555' FROM Bank WHERE Code = 'DEMO';
+-- and the Benefit gateway (its host id is BenefitConstants.BenefitHostId), with the shop's account (password RC4-encrypted)
+INSERT INTO Host (HostId, HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 21, 24003, 'Demo Benefit gateway', Id, 21, 'Benefit', 2, 'http://127.0.0.1/benefit', :payhosts_port FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24003 FROM Bank b WHERE b.Code = 'DEMO';
+UPDATE BankConfiguration SET IsBenefit = true WHERE BankId = (SELECT Id FROM Bank WHERE Code = 'DEMO');
+INSERT INTO BenefitAccount (MerchantId, TranportalID, ResourceKey, Password) VALUES (2400001, 'TP2400001', 'DEMOKEY', '9WGTpmUbHfPpoA==');
