@@ -856,6 +856,7 @@ CREATE TABLE AMSTransactions (
     IsWithdrawal        boolean NOT NULL DEFAULT false,
     IsSuspect           boolean NOT NULL DEFAULT false,
     ExternalReferenceId varchar(200),
+    WithdrawalAMSId     bigint,
     CreateDateTime      timestamp,
     UpdateDateTime      timestamp
 );
@@ -1277,3 +1278,122 @@ CREATE TABLE CommunicationMessageFormat (
     Name varchar(100) NOT NULL
 );
 
+
+-- issue 21: approval pipelines (a maker's request that a checker approves or rejects) and their bulk approvals;
+-- approval batches of settlement and the BulkActions queue (issues 19 and 22 define them too: IF NOT EXISTS lets either
+-- definition stand); an aggregator's withdrawals from its merchants' balances; MoMo refunds (issue 18's table)
+CREATE TABLE ApprovalPipeline (
+    Id                      bigserial PRIMARY KEY,
+    MakerId                 int NOT NULL,
+    CheckerId               int,
+    CreationDate            timestamp NOT NULL DEFAULT now(),
+    CheckingDate            timestamp,
+    BankId                  bigint,
+    ActionType              int NOT NULL,
+    Status                  int NOT NULL DEFAULT 0,
+    OperationType           int NOT NULL,
+    RejectReason            varchar(500),
+    SerializedRequest       text,
+    OldDataUpdateSerialized text,
+    ParentId                bigint,
+    MagicField              varchar(100)
+);
+
+CREATE TABLE ApprovalPipelineErrors (
+    Id           bigserial PRIMARY KEY,
+    PipelineId   bigint NOT NULL,
+    MessageError text,
+    RequestDate  timestamp NOT NULL DEFAULT now(),
+    CheckerId    int
+);
+
+CREATE TABLE BulkApprovalMaster (
+    Id             bigserial PRIMARY KEY,
+    Status         int,
+    CreateDate     timestamp NOT NULL DEFAULT now(),
+    UpdateDate     timestamp,
+    UserId         int NOT NULL,
+    ApprovalsCount int NOT NULL DEFAULT 0,
+    ActionTypeId   int
+);
+
+CREATE TABLE BulkApprovalDetails (
+    Id                   bigserial PRIMARY KEY,
+    BulkApprovalMasterId bigint NOT NULL,
+    ValidationMessage    text,
+    InsertionMessage     text,
+    RecordStatus         int NOT NULL,
+    CreateDate           timestamp NOT NULL DEFAULT now(),
+    UpdateDate           timestamp,
+    RowNum               int NOT NULL DEFAULT 0,
+    ApprovalId           numeric(18, 0) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS BulkActions (
+    Id                   serial PRIMARY KEY,
+    BulkMerchantMasterId bigint,
+    BulkTerminalMasterId bigint,
+    BulkApprovalMasterId bigint,
+    CreationDate         timestamp NOT NULL DEFAULT now(),
+    UpdatedDate          timestamp,
+    StatusId             int NOT NULL,
+    OnSpot               boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE IF NOT EXISTS ApprovalBatch (
+    ID           serial PRIMARY KEY,
+    Status       int NOT NULL DEFAULT 0,
+    CreateDate   timestamp NOT NULL DEFAULT now(),
+    UpdateDate   timestamp,
+    MakerId      int NOT NULL,
+    CheckerId    int,
+    Count        int NOT NULL DEFAULT 0,
+    BatchNo      varchar(50),
+    IsSettle     boolean NOT NULL DEFAULT true,
+    RejectReason varchar(500),
+    ParentId     int,
+    AMSId        bigint
+);
+
+CREATE TABLE IF NOT EXISTS ApprovalBatchDetail (
+    Id       serial PRIMARY KEY,
+    BatchId  int NOT NULL REFERENCES ApprovalBatch (ID),
+    TxnId    bigint NOT NULL,
+    StatusId int,
+    Message  varchar(500)
+);
+
+-- A withdrawal an aggregator made (Amount in minor units) and what it took from each of its merchants: the merchant's
+-- withdrawal movement (AMSId), which the withdrawn movements name as their WithdrawalAMSId.
+CREATE TABLE AggWithdrawalHistory (
+    Id             bigserial PRIMARY KEY,
+    AggregatorId   bigint NOT NULL,
+    Amount         numeric(18, 2) NOT NULL,
+    MerchantsCount int NOT NULL,
+    UserId         int,
+    CreateDate     timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE AggWithdrawalHistoryDetails (
+    Id                  bigserial PRIMARY KEY,
+    WithdrawalHistoryId bigint NOT NULL REFERENCES AggWithdrawalHistory (Id),
+    MerchantRefId       bigint NOT NULL,
+    Amount              numeric(18, 2) NOT NULL,
+    AMSId               bigint
+);
+
+CREATE TABLE IF NOT EXISTS MomoPayRefundTxnDetails (
+    Id                          bigserial PRIMARY KEY,
+    Stage                       int NOT NULL,
+    Status                      int,
+    Reason                      text,
+    MerchantRefId               bigint NOT NULL,
+    TerminalNodeId              bigint NOT NULL,
+    TransactionId               bigint,
+    MasterTransactionId         bigint,
+    DateTime                    timestamp NOT NULL DEFAULT now(),
+    TransactionAmount           bigint NOT NULL DEFAULT 0,
+    TransactionDeliveryAmount   bigint,
+    TransactionLogisticFees     bigint,
+    TransactionCommissionAmount bigint
+);

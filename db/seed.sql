@@ -366,3 +366,9 @@ INSERT INTO MerchantCategoryCode (Id, CatName) VALUES
     (5812, 'Eating Places, Restaurants'),
     (5999, 'Miscellaneous Retail Stores')
 ON CONFLICT (Id) DO NOTHING;
+
+-- issue 21: bulk approvals of approval pipelines: how many merchant edits a bank's checkers may approve a day, and the
+-- threads a bulk approval saves with
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'DailyLimitEditMerchant', '100', false, 'Approvals of merchant changes a bank''s checkers may make a day'),
+    (NULL, 'ThreadCountBulkApprovalSave', '1', true, 'Threads that save the pipelines of a bulk approval (20 at most)');

@@ -11,6 +11,7 @@
 -- items' statuses), LookupTerminalsForBank = 32 (the terminals of a bank, or of its merchant when given), TerminalModel =
 -- 60 (the models of a terminal type); issue 12: Acquirer = 1 (the host message formats), Host = 29 (the hosts of a bank,
 -- or all for bank 0, by HostRefId), MerchantCategory = 35 (the merchant category codes).
+-- (issue 21) ApprovalUser = 7 and User = 69: the users of the bank (all for bank 0), by user id, as 17.
 
 -- (issue 15) Inventory = 30 (the bank's inventory terminals of the type not yet deployed, by serial), Merchant = 33
 -- (the bank's merchants), TerminalFileCategory = 58, TerminalTemplates = 63 (the bank's templates and those of no
@@ -25,7 +26,7 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
       ORDER BY b.Name)
     UNION ALL
     (SELECT p.UserName, p.UserId::varchar FROM UserProfile p
-      WHERE solranex_GetLookUp.queryidentifier IN (17, 18) AND (solranex_GetLookUp.queryidentifier = 18 OR NOT p.IsDeleted)
+      WHERE solranex_GetLookUp.queryidentifier IN (7, 17, 18, 69) AND (solranex_GetLookUp.queryidentifier = 18 OR NOT p.IsDeleted)
         AND (coalesce(solranex_GetLookUp.bankid, 0) = 0 OR p.BankId = solranex_GetLookUp.bankid) ORDER BY p.UserName)
     UNION ALL
     (SELECT m.MerchantName, (CASE WHEN solranex_GetLookUp.queryidentifier = 53 THEN m.MerchantRefId::varchar ELSE m.MerchantId::varchar END)::varchar
