@@ -14,6 +14,10 @@ namespace Common.Constants
         public const string solranex_AggAMSTransactionSumNetTrxn = "solranex_AggAMSTransactionSumNetTrxn";
         public const string solranex_AggAMSTransactionUpdate = "solranex_AggAMSTransactionUpdate";
         public const string solranex_AggAMSWithdrwalTransaction = "solranex_AggAMSWithdrwalTransaction";
+        public const string solranex_AggWithdrawalHistoryDetailsInsert = "solranex_AggWithdrawalHistoryDetailsInsert";
+        public const string solranex_AggWithdrawalHistoryDetailsSearch = "solranex_AggWithdrawalHistoryDetailsSearch";
+        public const string solranex_AggWithdrawalHistoryInsert = "solranex_AggWithdrawalHistoryInsert";
+        public const string solranex_AggWithdrawalHistorySearch = "solranex_AggWithdrawalHistorySearch";
         public const string solranex_AggregatorAccountDelete = "solranex_AggregatorAccountDelete";
         public const string solranex_AggregatorAccountInsert = "solranex_AggregatorAccountInsert";
         public const string solranex_AggregatorAccountSelect = "solranex_AggregatorAccountSelect";

@@ -29,5 +29,12 @@ namespace Common.DbPropertyLayer
         public virtual long? TransactionLogisticFees { get; set; }
 
         public virtual long? TransactionCommissionAmount { get; set; }
+
+        /// <summary>The merchant's and terminal's ids and the count of the search's rows (solranex_SelectAllMomoPayRefundTxnDetails).</summary>
+        public virtual decimal? MerchantId { get; set; }
+
+        public virtual decimal? TerminalId { get; set; }
+
+        public virtual int TotalCount { get; set; }
     }
 }
