@@ -127,7 +127,7 @@ namespace Portal.Areas.ApprovalPipelineManagement.Controllers
                     PlaceHolder = "Status",
                     ControlName = "StatusId",
                     IsRequired = false,
-                    Items = Enum.GetValues(typeof(BatchStatus)).Cast<BatchStatus>().Select(v => new SelectListItem
+                    Items = Enum.GetValues(typeof(ApprovalBatchStatus)).Cast<ApprovalBatchStatus>().Select(v => new SelectListItem
                     {
                         Text = v.ToString(),
                         Value = ((int)v).ToString()
