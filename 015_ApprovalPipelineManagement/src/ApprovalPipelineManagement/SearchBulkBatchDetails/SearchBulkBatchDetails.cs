@@ -23,7 +23,7 @@ namespace SOLRANEX.ApprovalPipelineManagement
             int totalCount = 0;
             DataTable dtIds = new DataTable("MerchantIDList");
             dtIds.Columns.Add("ID", typeof(long));
-            foreach (string id in requestParameter.Ids.Split(','))
+            foreach (string id in (requestParameter.Ids ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 dtIds.Rows.Add(Convert.ToInt32(id));
             }
