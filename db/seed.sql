@@ -403,3 +403,9 @@ INSERT INTO SupportTiecktSeverityTypes (Name) VALUES ('Low'), ('Medium'), ('High
 INSERT INTO Host (HostRefId, HostName, CommunicationMessageFormatId, CommunicationMessageFormatName, CommuncationMessageTypeId,
     ServerIP, ServerPort)
 VALUES (25001, 'NPS (national payment switch)', 7, 'NPS', 1, '127.0.0.1', :bankhost_port + 7);
+
+-- issue 21: bulk approvals of approval pipelines: how many merchant edits a bank's checkers may approve a day, and the
+-- threads a bulk approval saves with
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'DailyLimitEditMerchant', '100', false, 'Approvals of merchant changes a bank''s checkers may make a day'),
+    (NULL, 'ThreadCountBulkApprovalSave', '1', true, 'Threads that save the pipelines of a bulk approval (20 at most)');
