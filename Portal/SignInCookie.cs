@@ -11,14 +11,14 @@ using Newtonsoft.Json;
 namespace Portal
 {
     /// <summary>
-    /// The forms cookie of a signed-in user: its ticket carries the claims of CTMSCliamTypes (profile, role, session)
-    /// that SystemUserModel reads; Read rebuilds them on each request.
+    /// The forms cookie of a signed-in user: its ticket carries the claims of CTMSCliamTypes (profile, role, session,
+    /// whether his merchant is an aggregator) that SystemUserModel reads; Read rebuilds them on each request.
     /// </summary>
     public static class SignInCookie
     {
         private const string AuthenticationType = "ApplicationCookie";
 
-        public static void Write(HttpContextBase context, UserProfile user, string sessionId)
+        public static void Write(HttpContextBase context, UserProfile user, string sessionId, bool isAggregator = false)
         {
             var claims = new List<KeyValuePair<string, string>>
             {
@@ -34,6 +34,8 @@ namespace Portal
             };
             if (user.MerchantRefId.HasValue)
                 claims.Add(Pair(CTMSCliamTypes.MerchantRefID, user.MerchantRefId.Value.ToString()));
+            if (isAggregator)
+                claims.Add(Pair(CTMSCliamTypes.IsAggregator, bool.TrueString));
 
             var ticket = new FormsAuthenticationTicket(1, user.UserName, DateTime.Now,
                 DateTime.Now.Add(FormsAuthentication.Timeout), false,

@@ -109,7 +109,11 @@ namespace Portal.Controllers
                 ModelState.AddModelError(string.Empty, "The sign-in failed, please try again.");
                 return View(viewName, model);
             }
-            SignInCookie.Write(HttpContext, user, sessionId);
+            var merchant = user.MerchantRefId.HasValue ? MerchantManagementHelper.Instance.GetMerchant(new Common.Message.MerchantMessages.FetchMerchantReq
+            {
+                MerchantRefId = user.MerchantRefId.Value, CurrentUserId = user.UserId, SessionId = sessionId
+            })?.Merchant : null;
+            SignInCookie.Write(HttpContext, user, sessionId, merchant != null && merchant.IsAggregator);
             return RedirectToLocal(returnUrl);
         }
 

@@ -26,8 +26,9 @@ RETURNS TABLE (TxnId bigint, TrxnDate timestamp, MerchantID varchar, MerchantNam
     WHERE (coalesce(solranex_AMSTransactionSearch.bankid, 0) = 0 OR m.BankId = solranex_AMSTransactionSearch.bankid)
       AND (solranex_AMSTransactionSearch.selectedmerchantrefid IS NULL OR a.MerchantRefID = solranex_AMSTransactionSearch.selectedmerchantrefid)
       AND (solranex_AMSTransactionSearch.merchantrefid IS NULL OR a.MerchantRefID = solranex_AMSTransactionSearch.merchantrefid
-           OR m.MerchantParentId = solranex_AMSTransactionSearch.parentid)
-      AND (coalesce(solranex_AMSTransactionSearch.aggregatorid, 0) = 0 OR m.AggregatorId = solranex_AMSTransactionSearch.aggregatorid)
+           OR m.MerchantParentId = solranex_AMSTransactionSearch.parentid OR m.AggregatorId = solranex_AMSTransactionSearch.aggregatorid)
+      AND (coalesce(solranex_AMSTransactionSearch.aggregatorid, 0) = 0 OR m.AggregatorId = solranex_AMSTransactionSearch.aggregatorid
+           OR a.MerchantRefID = solranex_AMSTransactionSearch.aggregatorid)
       AND (solranex_AMSTransactionSearch.startdate IS NULL OR coalesce(t.Date, a.CreateDateTime) >= solranex_AMSTransactionSearch.startdate)
       AND (solranex_AMSTransactionSearch.enddate IS NULL OR coalesce(t.Date, a.CreateDateTime) <= solranex_AMSTransactionSearch.enddate)
       AND (coalesce(solranex_AMSTransactionSearch.trxnid, 0) = 0 OR a.TxnId = solranex_AMSTransactionSearch.trxnid)

@@ -143,12 +143,17 @@ namespace SOLRANEX.Tests
                 "SELECT ParamValue FROM ConfParameter WHERE ParamKey = 'PathToSaveManualSettlementReports'")), (string)settlement["GenerateFilePath"]));
             Assert.Contains(merchant.MerchantId + "," + merchant.MerchantName + ",Sale,2,3.00,3.00", report);
 
-            var maker = NewUser(SystemUserType.AggregatorMerchantAdmin, merchant.MerchantRefId);
-            var open = Cube("AMSTransactionSearch", new { CurrentUserId = maker.UserId, BankId = maker.BankId, MerchantRefID = merchant.MerchantRefId, DisplayLength = 10 });
+            // The merchant's aggregator's admin puts its merchants' movements in a batch, which he may not approve himself.
+            var aggregator = Convert.ToInt32(PosTransactionsTests.Sql("INSERT INTO Merchant (MerchantId, MerchantName, BankId, IsAggregator) SELECT "
+                + Random.Next(100000000, 999999999) + ", 'Aggregator', BankId, true FROM Merchant WHERE MerchantRefId = " + merchant.MerchantRefId + " RETURNING MerchantRefId"));
+            PosTransactionsTests.Sql("UPDATE Merchant SET AggregatorId = " + aggregator + " WHERE MerchantRefId = " + merchant.MerchantRefId);
+            var maker = NewUser(SystemUserType.AggregatorMerchantAdmin, aggregator);
+            var open = Cube("AMSTransactionSearch", new { CurrentUserId = maker.UserId, BankId = maker.BankId, MerchantRefID = aggregator, AggregatorId = aggregator, DisplayLength = 10 });
             var txnList = string.Join(",", ((JArray)open["TransactionNonSettledList"]).Select(t => (long)t["TxnId"]));
             var batch = Cube("SaveApprovalBatch", new { CurrentUserId = maker.UserId, IsSettle = true, TxnList = txnList });
             Assert.True((long)batch["TicketId"] > 0);
             Assert.Equal("Transaction already setteled", (string)Cube("SaveApprovalBatch", new { CurrentUserId = maker.UserId, IsSettle = true, TxnList = txnList })["Errors"][0]);
+            Assert.Equal("Not Authorized Approval Module Access", (string)Cube("ManualSettlement", new { CurrentUserId = maker.UserId, ApprovalStatus = 1, BatchIdsList = batch["TicketId"].ToString() })["Errors"][0]);
             Assert.Equal((int)SuccessEnum.Success, (int)Cube("ManualSettlement", new { CurrentUserId = financial.UserId, ApprovalStatus = 1, BatchIdsList = batch["TicketId"].ToString() })["Success"]);
             Assert.Equal(2, (int)Cube("AMSTransactionSearch", new { CurrentUserId = financial.UserId, BankId = financial.BankId, SelectedMerchantRefId = merchant.MerchantRefId, TypeId = 1, DisplayLength = 10 })["TotalCount"]);
 

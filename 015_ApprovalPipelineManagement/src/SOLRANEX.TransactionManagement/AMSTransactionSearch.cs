@@ -15,8 +15,8 @@ namespace SOLRANEX.TransactionManagement
 {
     /// <summary>
     /// Transaction/AMSTransactionSearch: the merchants' balance movements (a page, or all as a CSV file) with their count
-    /// and totals; the balance of the merchant searched; for a merchant's own user, its movements not yet settled (which
-    /// a manual settlement puts in an approval batch).
+    /// and totals; the balance of the merchant searched; for a merchant's own user, its (and its sub-merchants') movements
+    /// not yet settled (which a manual settlement puts in an approval batch).
     /// </summary>
     public class AMSTransactionSearch : AMSTransactionSearch<SearchAMSTransactionReq, SearchAMSTransactionRes>
     {
@@ -55,7 +55,9 @@ namespace SOLRANEX.TransactionManagement
                 var nonSettled = AMSTransactionsDBHelper.SearchAMSTransactions(new SearchAMSTransactionReq
                 {
                     BankId = requestParameter.BankId,
-                    SelectedMerchantRefId = requestParameter.MerchantRefID,
+                    MerchantRefID = requestParameter.MerchantRefID,
+                    ParentId = requestParameter.ParentId,
+                    AggregatorId = requestParameter.AggregatorId,
                     TypeId = NonSettled,
                     DisplayLength = int.MaxValue
                 });

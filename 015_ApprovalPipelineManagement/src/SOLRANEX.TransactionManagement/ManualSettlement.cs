@@ -10,9 +10,9 @@ using SOLRANEX.DBHelper;
 namespace SOLRANEX.TransactionManagement
 {
     /// <summary>
-    /// Transaction/ManualSettlement: a checker's decision on waiting approval batches (BatchIdsList): approved, the
-    /// batch's balance movements are settled (or held as suspect); rejected, the batch keeps the reason and its
-    /// movements may be put in another batch.
+    /// Transaction/ManualSettlement: a checker's decision (not the maker's) on waiting approval batches (BatchIdsList):
+    /// approved, the batch's balance movements are settled (or held as suspect); rejected, the batch keeps the reason and
+    /// its movements may be put in another batch.
     /// </summary>
     public class ManualSettlement : ManualSettlement<ManualSettlementReq, ManualSettlementRes>
     {
@@ -38,6 +38,10 @@ namespace SOLRANEX.TransactionManagement
             if (batches.Count == 0 || batches.Any(b => b == null || b.Status != (int)ApprovalBatchStatus.Waiting))
             {
                 throw new SOLRANEXBusinessException(MwServerConstants.OnlyWaitingApprovalPipelineCanSelect);
+            }
+            if (batches.Any(b => b.MakerId == profile.UserId))
+            {
+                throw new SOLRANEXNotAuthorizedException("Not Authorized Approval Module Access");
             }
 
             foreach (var batch in batches)

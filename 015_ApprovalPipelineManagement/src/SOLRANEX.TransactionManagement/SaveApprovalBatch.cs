@@ -12,8 +12,9 @@ namespace SOLRANEX.TransactionManagement
 {
     /// <summary>
     /// Transaction/SaveApprovalBatch: a manual settlement's request: the listed transactions' balance movements (of the
-    /// user's merchant, neither settled nor suspect nor waiting in another batch) become a batch waiting for a checker to
-    /// approve their settlement (IsSettle) or their hold as suspect. Answers the batch's id and number.
+    /// user's merchant or the merchants it aggregates, neither settled nor suspect nor waiting in another batch) become a
+    /// batch waiting for a checker to approve their settlement (IsSettle) or their hold as suspect. Answers the batch's id
+    /// and number.
     /// </summary>
     public class SaveApprovalBatch : SaveApprovalBatch<SaveApprovalBatchReq, SaveApprovalBatchRes>
     {
@@ -41,7 +42,8 @@ namespace SOLRANEX.TransactionManagement
             var open = AMSTransactionsDBHelper.SearchAMSTransactions(new SearchAMSTransactionReq
             {
                 BankId = profile.BankId.GetValueOrDefault(),
-                SelectedMerchantRefId = profile.MerchantRefId,
+                MerchantRefID = profile.MerchantRefId,
+                AggregatorId = profile.MerchantRefId,
                 TypeId = NonSettled,
                 DisplayLength = int.MaxValue
             }).Select(a => a.TxnId);
