@@ -11,8 +11,8 @@ using Newtonsoft.Json;
 namespace Portal
 {
     /// <summary>
-    /// The forms cookie of a signed-in user: its ticket carries the claims of CTMSCliamTypes (profile, role, session)
-    /// that SystemUserModel reads; Read rebuilds them on each request.
+    /// The forms cookie of a signed-in user: its ticket carries the claims of CTMSCliamTypes (profile, role, session,
+    /// whether his merchant is an aggregator) that SystemUserModel reads; Read rebuilds them on each request.
     /// </summary>
     public static class SignInCookie
     {
@@ -37,8 +37,11 @@ namespace Portal
                 claims.Add(Pair(CTMSCliamTypes.MerchantRefID, user.MerchantRefId.Value.ToString()));
                 // A merchant's users may send its requests to pay in bulk when the merchant may (IsR2PBulk).
                 var merchant = CommunicationHelper.MerchantManagementHelper.Instance.GetMerchant(
-                    new Common.Message.MerchantMessages.FetchMerchantReq { MerchantRefId = user.MerchantRefId.Value, CurrentUserId = user.UserId })?.Merchant;
+                    new Common.Message.MerchantMessages.FetchMerchantReq { MerchantRefId = user.MerchantRefId.Value, CurrentUserId = user.UserId, SessionId = sessionId })?.Merchant;
                 claims.Add(Pair(CTMSCliamTypes.IsBulkR2P, (merchant != null && merchant.IsR2PBulk).ToString()));
+                // The users of an aggregator see the movements of its merchants (IsAggregator).
+                if (merchant != null && merchant.IsAggregator)
+                    claims.Add(Pair(CTMSCliamTypes.IsAggregator, bool.TrueString));
             }
 
             var ticket = new FormsAuthenticationTicket(1, user.UserName, DateTime.Now,

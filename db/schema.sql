@@ -856,6 +856,7 @@ CREATE TABLE AMSTransactions (
     IsWithdrawal        boolean NOT NULL DEFAULT false,
     IsSuspect           boolean NOT NULL DEFAULT false,
     ExternalReferenceId varchar(200),
+    WithdrawalAMSId     bigint,
     CreateDateTime      timestamp,
     UpdateDateTime      timestamp
 );
@@ -1668,4 +1669,72 @@ CREATE TABLE BenefitAccount (
     URL          varchar(500),
     Password     varchar(200),
     IV           varchar(100)
+);
+
+-- issue 21: approval pipelines (a maker's request that a checker approves or rejects) and their bulk approvals, the
+-- BulkActions queue of the bulk worker; an aggregator's withdrawals from its merchants' balances
+CREATE TABLE ApprovalPipeline (
+    Id                      bigserial PRIMARY KEY,
+    MakerId                 int NOT NULL,
+    CheckerId               int,
+    CreationDate            timestamp NOT NULL DEFAULT now(),
+    CheckingDate            timestamp,
+    BankId                  bigint,
+    ActionType              int NOT NULL,
+    Status                  int NOT NULL DEFAULT 0,
+    OperationType           int NOT NULL,
+    RejectReason            varchar(500),
+    SerializedRequest       text,
+    OldDataUpdateSerialized text,
+    ParentId                bigint,
+    MagicField              varchar(100)
+);
+
+CREATE TABLE ApprovalPipelineErrors (
+    Id           bigserial PRIMARY KEY,
+    PipelineId   bigint NOT NULL,
+    MessageError text,
+    RequestDate  timestamp NOT NULL DEFAULT now(),
+    CheckerId    int
+);
+
+CREATE TABLE BulkApprovalMaster (
+    Id             bigserial PRIMARY KEY,
+    Status         int,
+    CreateDate     timestamp NOT NULL DEFAULT now(),
+    UpdateDate     timestamp,
+    UserId         int NOT NULL,
+    ApprovalsCount int NOT NULL DEFAULT 0,
+    ActionTypeId   int
+);
+
+CREATE TABLE BulkApprovalDetails (
+    Id                   bigserial PRIMARY KEY,
+    BulkApprovalMasterId bigint NOT NULL,
+    ValidationMessage    text,
+    InsertionMessage     text,
+    RecordStatus         int NOT NULL,
+    CreateDate           timestamp NOT NULL DEFAULT now(),
+    UpdateDate           timestamp,
+    RowNum               int NOT NULL DEFAULT 0,
+    ApprovalId           numeric(18, 0) NOT NULL
+);
+
+-- A withdrawal an aggregator made (Amount in minor units) and what it took from each of its merchants: the merchant's
+-- withdrawal movement (AMSId), which the withdrawn movements name as their WithdrawalAMSId.
+CREATE TABLE AggWithdrawalHistory (
+    Id             bigserial PRIMARY KEY,
+    AggregatorId   bigint NOT NULL,
+    Amount         numeric(18, 2) NOT NULL,
+    MerchantsCount int NOT NULL,
+    UserId         int,
+    CreateDate     timestamp NOT NULL DEFAULT now()
+);
+
+CREATE TABLE AggWithdrawalHistoryDetails (
+    Id                  bigserial PRIMARY KEY,
+    WithdrawalHistoryId bigint NOT NULL REFERENCES AggWithdrawalHistory (Id),
+    MerchantRefId       bigint NOT NULL,
+    Amount              numeric(18, 2) NOT NULL,
+    AMSId               bigint
 );

@@ -390,11 +390,6 @@ INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, IsRef
     (33, 'Meeza Authorization', false), (34, 'Meeza Completion', false), (36, 'Cash Collection', false),
     (37, 'Sale Point', false), (38, 'Void Point', true), (39, 'mVisa P2M Reversal', true),
     (40, 'Benefit Sale', false), (998, 'Aggregator Commission', false), (1001, 'Sale MOTO', false);
--- integration: the demo bank (issue 17) gets the bank's own conf parameters that SaveBank gives each new bank (its
--- MerchantAppName is what Bank/Fetch reads).
-INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, IsEncrypted, Description)
-SELECT b.Id, c.ParamKey, c.ParamValue, c.IsSystem, c.IsEncrypted, c.Description
-FROM ConfParameter c, Bank b WHERE b.Code = 'DEMO' AND c.BankId IS NULL AND NOT c.IsSystem;
 
 -- issue 25: the support tickets' problem types and severities
 INSERT INTO MerchantRequestTypes (RequestName) VALUES ('Terminal not working'), ('Paper rolls'), ('Settlement'), ('Other');
@@ -448,3 +443,15 @@ SELECT 21, 24003, 'Demo Benefit gateway', Id, 21, 'Benefit', 2, 'http://127.0.0.
 INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, 24003 FROM Bank b WHERE b.Code = 'DEMO';
 UPDATE BankConfiguration SET IsBenefit = true WHERE BankId = (SELECT Id FROM Bank WHERE Code = 'DEMO');
 INSERT INTO BenefitAccount (MerchantId, TranportalID, ResourceKey, Password) VALUES (2400001, 'TP2400001', 'DEMOKEY', '9WGTpmUbHfPpoA==');
+
+-- issue 21: bulk approvals of approval pipelines: how many merchant edits a bank's checkers may approve a day, and the
+-- threads a bulk approval saves with
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) VALUES
+    (NULL, 'DailyLimitEditMerchant', '100', false, 'Approvals of merchant changes a bank''s checkers may make a day'),
+    (NULL, 'ThreadCountBulkApprovalSave', '1', true, 'Threads that save the pipelines of a bulk approval (20 at most)');
+
+-- Last: the demo bank (issue 17) gets the bank's own conf parameters that SaveBank gives each new bank (its
+-- MerchantAppName is what Bank/Fetch reads).
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, IsEncrypted, Description)
+SELECT b.Id, c.ParamKey, c.ParamValue, c.IsSystem, c.IsEncrypted, c.Description
+FROM ConfParameter c, Bank b WHERE b.Code = 'DEMO' AND c.BankId IS NULL AND NOT c.IsSystem;
