@@ -38,6 +38,7 @@ fi
 if [ -n "${SOLRANEX_FRESH_DB:-}" ]; then # .ci/run: a new database each run
   pkill -f "StandIn.dll" || true # every stand-in starts again too (the bank host's card balances, the wallets, ...)
   psql_admin "-c \"DROP DATABASE IF EXISTS $PG_DATABASE\""
+  rm -rf /tmp/solranex/logs # the log files (PathToSaveLogs, db/seed.sql) keep each entry under its database row's id
 fi
 if [ -z "$(psql_admin "-c \"SELECT 1 FROM pg_database WHERE datname = '$PG_DATABASE'\"")" ]; then
   psql_admin "-c \"CREATE DATABASE $PG_DATABASE OWNER $PG_USER\""

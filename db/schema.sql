@@ -1627,3 +1627,17 @@ CREATE TABLE BulkR2PDetails (
     CreateDate        timestamp NOT NULL DEFAULT now(),
     UpdateDate        timestamp
 );
+
+-- issue 17: the notifications of a merchant's and terminal's users about their approved transactions
+CREATE TABLE UserNotification (
+    Id            bigserial PRIMARY KEY,
+    Date          timestamp NOT NULL DEFAULT now(),
+    TransId       bigint,
+    "To"          varchar(100),
+    ToName        varchar(200),
+    "From"        varchar(100),
+    FromName      varchar(200),
+    MerchantRefId int,
+    Message       varchar(1000),
+    MessageAr     varchar(1000)
+);

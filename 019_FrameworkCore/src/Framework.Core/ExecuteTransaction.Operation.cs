@@ -532,7 +532,9 @@ namespace Framework.Core
                 SaveNPSTransactionDetails(requestParameter, responseParameter, transaction.ID, merchantChannel.Enforce3DSecure);
             }
 
-            if (approved && transactionMerchant != null && transactionTerminal != null)
+            // the users are told of a transaction of a lookup type (a balance inquiry has none and moves no money)
+            if (approved && transactionMerchant != null && transactionTerminal != null
+                && CacheManager.Instance.TransactionTypesList.Any(t => t.TransactionTypeId == TxnTypeId))
             {
                 braroNiaRefNo = transaction.ID;
                 try
