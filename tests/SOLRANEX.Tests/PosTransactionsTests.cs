@@ -100,6 +100,9 @@ namespace SOLRANEX.Tests
             Assert.Equal(1L, Convert.ToInt64(Sql("SELECT count(*) FROM Transactions WHERE IsRefunded AND TotalAmountRefunded = 50 AND ID = " + (long)sale["SystemReference"])));
             Assert.Equal(2L, Convert.ToInt64(Sql("SELECT count(DISTINCT TransactionLogId) FROM CommunicationLog WHERE TransactionLogId IN ("
                 + (long)sale["SystemReference"] + ", " + (long)refund["SystemReference"] + ")")));
+            // the merchant's and terminal's users are told of the sale and of the refund, not of the declined sale
+            Assert.Equal(2L, Convert.ToInt64(Sql("SELECT count(*) FROM UserNotification WHERE TransId IN ("
+                + (long)sale["SystemReference"] + ", " + (long)over["SystemReference"] + ", " + (long)refund["SystemReference"] + ")")));
         }
 
         [Fact]
@@ -112,6 +115,36 @@ namespace SOLRANEX.Tests
 
             SignIn(terminal);
             SaleDeclineRefund(terminal, "4761730000000029", "044336CFFFFFFFFD");
+        }
+
+        /// <summary>The terminal's TransactionFilter request of a kind (FetchType) with its fields; the key is the Cube's terminal key.</summary>
+        private static JObject Filter((Merchant Merchant, decimal TerminalId, int NodeId, string UserName) terminal, int fetchType, string time, object extra = null)
+        {
+            var request = JObject.FromObject(new { CardAcceptorIDcode = terminal.Merchant.MerchantId, CardAcceptorTerminalID = terminal.TerminalId, DateTimeLocalTrxn = time, FetchType = fetchType });
+            if (extra != null) request.Merge(JObject.FromObject(extra));
+            request["SecureHash"] = SecureHash.GenerateSecureHash("DateTimeLocalTrxn=" + time + "&FetchType=" + fetchType, MwServerConstants.TerminalSecretKey);
+            return Post("TransactionFilter", request);
+        }
+
+        [Fact]
+        public void TransactionFilter_finds_a_terminals_sale_by_reference_last_and_by_dates_and_refuses_a_replay_or_missing_dates()
+        {
+            var terminal = NewTerminal();
+            SignIn(terminal);
+            var sale = Transaction(terminal, "4761730000000029", "000000", 250, 1, new { PinBlock = "044336CFFFFFFFFD" });
+            var time = DateTime.Now.ToString("yyMMddHHmmssfff");
+
+            var byReference = Filter(terminal, 1, time + "1", new { RetrievalRefNr = (string)sale["RetrievalRefNr"] });
+            Assert.Equal("Approved", (string)Assert.Single(byReference["Transactions"])["Status"]);
+            Assert.Equal("1", (string)Filter(terminal, 1, time + "2", new { RetrievalRefNr = "999999999999" })["RespCode"]);
+            Assert.Equal((string)sale["RetrievalRefNr"], (string)Assert.Single(Filter(terminal, 2, time + "3")["Transactions"])["RRN"]);
+
+            var byDates = Filter(terminal, 0, time + "4", new { DateFrom = DateTime.Now.AddHours(-1).ToString("yyyyMMddHHmm"), DateTo = DateTime.Now.AddHours(1).ToString("yyyyMMddHHmm"), DisplayLength = 10 });
+            Assert.Equal("0", (string)byDates["RespCode"]);
+            Assert.Equal(new[] { "1", "2.50" }, new[] { (string)byDates["TotalCountApprovedSale"], (string)byDates["TotalAmntApprovedSale"] });
+
+            Assert.Equal("1", (string)Filter(terminal, 0, time + "5")["RespCode"]);             // no dates
+            Assert.Equal("1", (string)Filter(terminal, 2, time + "3")["RespCode"]);             // a request already executed
         }
 
         [Fact]
