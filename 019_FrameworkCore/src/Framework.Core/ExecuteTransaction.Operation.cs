@@ -203,8 +203,7 @@ namespace Framework.Core
             }
             catch (Exception ex)
             {
-                validationEx = ex;
-                ListExceptionDetails.Add(new ExceptionDetails(ex));
+                validationEx = ex; // Execute logs it (once) when it refuses the request
                 return false;
             }
         }
