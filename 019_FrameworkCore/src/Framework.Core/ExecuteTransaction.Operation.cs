@@ -203,8 +203,7 @@ namespace Framework.Core
             }
             catch (Exception ex)
             {
-                validationEx = ex;
-                ListExceptionDetails.Add(new ExceptionDetails(ex));
+                validationEx = ex; // Execute logs it (once) when it refuses the request
                 return false;
             }
         }
@@ -532,7 +531,9 @@ namespace Framework.Core
                 SaveNPSTransactionDetails(requestParameter, responseParameter, transaction.ID, merchantChannel.Enforce3DSecure);
             }
 
-            if (approved && transactionMerchant != null && transactionTerminal != null)
+            // the users are told of a transaction of a lookup type (a balance inquiry has none and moves no money)
+            if (approved && transactionMerchant != null && transactionTerminal != null
+                && CacheManager.Instance.TransactionTypesList.Any(t => t.TransactionTypeId == TxnTypeId))
             {
                 braroNiaRefNo = transaction.ID;
                 try
