@@ -12,7 +12,8 @@ namespace Portal
 {
     /// <summary>
     /// The forms cookie of a signed-in user: its ticket carries the claims of CTMSCliamTypes (profile, role, session,
-    /// whether his merchant is an aggregator) that SystemUserModel reads; Read rebuilds them on each request.
+    /// whether his merchant is an aggregator, his bank currency's digits) that SystemUserModel reads; Read rebuilds them on each
+    /// request.
     /// </summary>
     public static class SignInCookie
     {
@@ -32,17 +33,23 @@ namespace Portal
                 Pair(CTMSCliamTypes.AuditId, sessionId),
                 Pair(CTMSCliamTypes.LoginDateTime, DateTime.Now.ToString("o"))
             };
+            Merchant merchant = null;
             if (user.MerchantRefId.HasValue)
             {
                 claims.Add(Pair(CTMSCliamTypes.MerchantRefID, user.MerchantRefId.Value.ToString()));
                 // A merchant's users may send its requests to pay in bulk when the merchant may (IsR2PBulk).
-                var merchant = CommunicationHelper.MerchantManagementHelper.Instance.GetMerchant(
+                merchant = CommunicationHelper.MerchantManagementHelper.Instance.GetMerchant(
                     new Common.Message.MerchantMessages.FetchMerchantReq { MerchantRefId = user.MerchantRefId.Value, CurrentUserId = user.UserId, SessionId = sessionId })?.Merchant;
                 claims.Add(Pair(CTMSCliamTypes.IsBulkR2P, (merchant != null && merchant.IsR2PBulk).ToString()));
                 // The users of an aggregator see the movements of its merchants (IsAggregator).
                 if (merchant != null && merchant.IsAggregator)
                     claims.Add(Pair(CTMSCliamTypes.IsAggregator, bool.TrueString));
             }
+            // The digits of the user's bank's default currency (BankCurrency), which Transaction/FetchFees answers.
+            var fees = CommunicationHelper.TransactionManagementHelper.Instance.FetchFees(new Common.Message.TransactionMessages.FetchFeesReq
+                { BankId = user.BankId ?? merchant?.BankId, CurrentUserId = user.UserId, SessionId = sessionId });
+            if (fees != null && fees.Success == Framework.Definitions.SuccessEnum.Success)
+                claims.Add(Pair(CTMSCliamTypes.BankCurrency, fees.DecimalFraction.ToString()));
 
             var ticket = new FormsAuthenticationTicket(1, user.UserName, DateTime.Now,
                 DateTime.Now.Add(FormsAuthentication.Timeout), false,

@@ -450,6 +450,13 @@ INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) 
     (NULL, 'DailyLimitEditMerchant', '100', false, 'Approvals of merchant changes a bank''s checkers may make a day'),
     (NULL, 'ThreadCountBulkApprovalSave', '1', true, 'Threads that save the pipelines of a bulk approval (20 at most)');
 
+-- issue 25: the Portal's Vpos takes cards for an e-commerce bank's pay-link merchant with a settlement currency: the
+-- demo web shop (issue 24) is one, paid in Egyptian pounds.
+UPDATE BankConfiguration SET IsEcommerce = true WHERE BankId = (SELECT Id FROM Bank WHERE Code = 'DEMO');
+INSERT INTO MerchantSettlement (MerchantRefId, SettCurrency) SELECT MerchantRefId, '818' FROM Merchant WHERE MerchantId = 2400001;
+UPDATE Merchant m SET IsPayLink = true, SettlementId = s.Id FROM MerchantSettlement s
+WHERE s.MerchantRefId = m.MerchantRefId AND m.MerchantId = 2400001;
+
 -- Last: the demo bank (issue 17) gets the bank's own conf parameters that SaveBank gives each new bank (its
 -- MerchantAppName is what Bank/Fetch reads).
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, IsEncrypted, Description)

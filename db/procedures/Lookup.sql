@@ -19,6 +19,7 @@
 -- bank), TerminalType = 64 and VersionType = 72 (the terminal types an application version is for).
 -- (issue 25) ProblemType = 47 (the support tickets' problem types), SeverityType = 49, TerminalWithMerchantRefId = 66
 -- (as Terminal), TahweelSchemeDetails = 55 (the bank's Tahweel schemes, by scheme id).
+-- (issue 25, Vpos) MerchantsTerminals = 42: as 62 (the merchant's terminals, named by terminal id).
 DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar);
 DROP FUNCTION IF EXISTS solranex_GetLookUp(int, bigint, varchar, int);
 CREATE OR REPLACE FUNCTION solranex_GetLookUp(queryidentifier int DEFAULT NULL, bankid bigint DEFAULT NULL,
@@ -77,7 +78,7 @@ RETURNS TABLE (DisplayName varchar, Value varchar) LANGUAGE sql STABLE AS $$
       ORDER BY t.TemplateName)
     UNION ALL
     (SELECT t.TerminalId::varchar, t.NodeId::varchar FROM TerminalMerchant tm JOIN Terminal t ON t.NodeId = tm.NodeId
-      WHERE solranex_GetLookUp.queryidentifier = 62 AND tm.MerchantRefId = solranex_GetLookUp.merchantrefid ORDER BY t.TerminalId)
+      WHERE solranex_GetLookUp.queryidentifier IN (42, 62) AND tm.MerchantRefId = solranex_GetLookUp.merchantrefid ORDER BY t.TerminalId)
     UNION ALL
     (SELECT s.Name, s.Id::varchar FROM InventoryItemStatus s WHERE solranex_GetLookUp.queryidentifier IN (31, 59) ORDER BY s.Id)
     UNION ALL

@@ -165,7 +165,7 @@ namespace SOLRANEX.CubeManagement
             }
             if (!string.IsNullOrWhiteSpace(payment.ReturnURL))
             {
-                responseParameter.ReturnURL = ComposeReturnUrl(payment, responseParameter);
+                responseParameter.ReturnURL = ComposeReturnUrl(payment, responseParameter, RC4DataEncryption.DecryptData(requestMerchant.MerchantSecureKey));
             }
         }
 
@@ -337,8 +337,9 @@ namespace SOLRANEX.CubeManagement
             }
         }
 
-        /// <summary>The pay page to return to, with the outcome in its query (as the pay page's Check3DSecure reads it).</summary>
-        private static string ComposeReturnUrl(DorreNoCardReq payment, DorreNoCardResponse response)
+        /// <summary>The pay page to return to, with the outcome in its query (as the pay page's Check3DSecure reads it) and its
+        /// SecureHash with the merchant's secure key (the portal's Vpos/Check3DSecure checks it).</summary>
+        private static string ComposeReturnUrl(DorreNoCardReq payment, DorreNoCardResponse response, string secureKey)
         {
             var values = new Dictionary<string, string>
             {
@@ -348,6 +349,7 @@ namespace SOLRANEX.CubeManagement
                 { "NetworkReference", response.NetworkReference },
                 { "MerchantReference", response.MerchantReference ?? payment.MerchantReference }
             };
+            values.Add("SecureHash", SecureHash.GenerateSecureHash(SecureHashGenerator.ComposeData(values), secureKey));
             string query = string.Join("&", values.Where(v => !string.IsNullOrEmpty(v.Value))
                 .Select(v => v.Key + "=" + HttpUtility.UrlEncode(v.Value)));
             return payment.ReturnURL + (payment.ReturnURL.Contains("?") ? "&" : "?") + query;
