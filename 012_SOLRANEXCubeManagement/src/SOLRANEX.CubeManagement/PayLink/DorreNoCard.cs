@@ -36,6 +36,9 @@ namespace SOLRANEX.CubeManagement
         private const int CyberSourceGatewayId = 4;
         private const int ThreeDSWaiting = 0;
         private const int ThreeDSCompleted = 1;
+        private const int LocalInvoiceUnpaid = 0;
+        private const int LocalInvoicePaid = 1;
+        private const int LocalInvoicePartiallyPaid = 2;
 
         protected override string GetRequestForLog(DorreNoCardReq requestParameter)
         {
@@ -192,7 +195,7 @@ namespace SOLRANEX.CubeManagement
                 EComIp = payment.EComIp,
                 OrderId = payment.OrderId,
                 InvoiceNo = payment.InvoiceNo,
-                IsICNotify = payment.IsICNotify,
+                IsICNotify = payment.IsICNotify && !payment.IsLocalInvoice,
                 IsWebRequest = true
             };
             if (authentication != null)
@@ -218,6 +221,45 @@ namespace SOLRANEX.CubeManagement
             if (responseParameter.Success && !payWithPoints)
             {
                 ConfirmOrder(payment, result.SystemReference);
+            }
+            if (responseParameter.Success && payment.IsLocalInvoice)
+            {
+                PayLocalInvoice(payment, result);
+            }
+        }
+
+        /// <summary>The local invoice (the invoice cloud's, as GetLocalInvoice reads it) takes the approved payment: paid, or
+        /// partly paid while some of it is left.</summary>
+        private void PayLocalInvoice(DorreNoCardReq payment, ExecuteTransactionRes result)
+        {
+            long number;
+            long.TryParse(payment.InvoiceNo, out number);
+            using (var context = new DAL.InvoiceCloudEntities())
+            {
+                var invoice = context.Invoices.FirstOrDefault(i => i.Number == number && i.BillerId == payment.BillerId && !i.IsDeleted
+                                                                   && (i.Status == LocalInvoiceUnpaid || i.Status == LocalInvoicePartiallyPaid));
+                if (invoice == null)
+                {
+                    return;
+                }
+                decimal amount = AmountConverter.ConvertFromPiaster(payment.AmountTrxn, invoice.Currency.DecimalPlace);
+                invoice.Status = amount >= invoice.TotalAmount() ? LocalInvoicePaid : LocalInvoicePartiallyPaid;
+                invoice.AmountPaid += amount;
+                invoice.LastModificationTime = DateTime.Now;
+                int card = (int)InvoicePaymentMethod.Card;
+                invoice.Payments.Add(new DAL.Payment
+                {
+                    Amount = amount,
+                    PaidDate = DateTime.Now,
+                    CreationTime = DateTime.Now,
+                    CurrencyId = invoice.CurrencyId,
+                    PaymentMethod = context.PaymentMethods.FirstOrDefault(m => m.Type == card),
+                    SystemReferenceNumber = result.SystemReference.ToString(),
+                    NetworkReferenceNumber = result.RetrievalRefNr,
+                    TerminalId = payment.TerminalId,
+                    TenantId = invoice.TenantId
+                });
+                context.SaveChanges();
             }
         }
 

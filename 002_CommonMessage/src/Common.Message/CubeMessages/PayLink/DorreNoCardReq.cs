@@ -80,6 +80,13 @@ namespace Common.Message.CubeMessages.PayLink
         [DataMember]
         public bool IsICNotify { get; set; }
 
+        /// <summary>A local invoice of the invoice cloud (InvoiceNo its number, BillerId its biller) that the payment pays.</summary>
+        [DataMember]
+        public bool IsLocalInvoice { get; set; }
+
+        [DataMember]
+        public long BillerId { get; set; }
+
         /// <summary>A payment in the card's loyalty points (RENMETEC touch points), with the one-time code of its redemption.</summary>
         [DataMember]
         public bool IsDorreNoPoint { get; set; }
