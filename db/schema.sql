@@ -427,6 +427,7 @@ CREATE TABLE Merchant (
     IsTouchPoint              boolean NOT NULL DEFAULT false,
     TouchPointAccountId       bigint,
     TokenizationAccountId     bigint,
+    ApplePayAccountId         bigint,
     IsCYDAREL                 boolean NOT NULL DEFAULT false,
     CYDARELAccountId          bigint,
     IsmVisa                   boolean NOT NULL DEFAULT false,
@@ -651,7 +652,10 @@ CREATE TABLE CyberSourceAccount (
     SamsungPayServiceId varchar(200),
     Is3ds2              boolean NOT NULL DEFAULT false,
     IsIgnoreDM          boolean NOT NULL DEFAULT false,
-    IsCallDMwithTxn     boolean NOT NULL DEFAULT false
+    IsCallDMwithTxn     boolean NOT NULL DEFAULT false,
+    MerchantRefId       bigint REFERENCES Merchant (MerchantRefId),
+    IsDeleted           boolean NOT NULL DEFAULT false,
+    BankHostId          bigint
 );
 
 CREATE TABLE MiGSAccount (
@@ -1737,4 +1741,32 @@ CREATE TABLE AggWithdrawalHistoryDetails (
     MerchantRefId       bigint NOT NULL,
     Amount              numeric(18, 2) NOT NULL,
     AMSId               bigint
+);
+
+-- issue 24 (h24b): the merchants' EPG, Apple Pay and tokenization accounts, and the cards saved as a customer's tokens
+-- (Token: the RC4-encrypted customer, card, expiry, account and name of the card; OriginalTrxnId: the payment that saved it)
+CREATE TABLE EPGAccount (
+    Id              bigserial PRIMARY KEY,
+    MerchantRefId   bigint,
+    UserName        varchar(200),
+    Password        varchar(500),
+    Customer        varchar(200),
+    SSLCertPassword varchar(500)
+);
+CREATE TABLE ApplePayAccount (
+    Id                         bigserial PRIMARY KEY,
+    InternalMerchantIdentifier varchar(200)
+);
+CREATE TABLE TokenizationAccount (
+    Id               bigserial PRIMARY KEY,
+    OperatorId       varchar(200),
+    SecretKey        varchar(500),
+    ApiKey           varchar(500),
+    TokenizationType int NOT NULL DEFAULT 0,
+    TokenId          int
+);
+CREATE TABLE TransactionsToken (
+    OriginalTrxnId bigint PRIMARY KEY,
+    Token          text NOT NULL,
+    CreateDate     timestamp NOT NULL DEFAULT now()
 );

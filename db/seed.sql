@@ -455,3 +455,33 @@ INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description) 
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, IsEncrypted, Description)
 SELECT b.Id, c.ParamKey, c.ParamValue, c.IsSystem, c.IsEncrypted, c.Description
 FROM ConfParameter c, Bank b WHERE b.Code = 'DEMO' AND c.BankId IS NULL AND NOT c.IsSystem;
+
+-- issue 24 (h24b): the demo bank's other e-commerce gateways on the bank-host stand-in: CyberSource (cards of BIN 411111)
+-- and EPG (BIN 400056), each card authenticated by the gateway its route leads to, and Samsung Pay's server (its payments
+-- go through the card's route); Apple Pay's session service (ApplePaySessionURL) for the bank's domain. The web shop takes
+-- them: its CyberSource account (names Samsung Pay's service; keys RC4-encrypted), EPG and Apple Pay accounts, and the
+-- tokenization (MiGS) that saves its customers' cards.
+UPDATE BankConfiguration SET IsEcommerce_ICS = true, Ecommerce_ICS_IsMiGS = true, IsApplePay = true, DomainNames = '127.0.0.1',
+    EncryptTo = 'merchant.local.solranex.demo', PartnerMerchantName = 'Demo Bank payments'
+WHERE BankId = (SELECT Id FROM Bank WHERE Code = 'DEMO');
+INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
+    CommuncationMessageTypeId, ServerIP, ServerPort)
+SELECT 24004, 'Demo CyberSource gateway', Id, 17, 'CyberSource', 2, '127.0.0.1', :bankhost_port FROM Bank WHERE Code = 'DEMO'
+UNION ALL SELECT 24005, 'Demo EPG gateway', Id, 18, 'EPG', 2, '127.0.0.1', :bankhost_port FROM Bank WHERE Code = 'DEMO'
+UNION ALL SELECT 24006, 'Demo Samsung Pay', Id, 20, 'Samsung', 2, 'http://127.0.0.1/samsung', :bankhost_port FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, h.HostRefId FROM Bank b JOIN Host h ON h.BankId = b.Id
+WHERE b.Code = 'DEMO' AND h.HostRefId IN (24004, 24005, 24006);
+INSERT INTO TransactionRoute (BankId, HostRefId, Bin) SELECT Id, 24004, '411111' FROM Bank WHERE Code = 'DEMO'
+UNION ALL SELECT Id, 24005, '400056' FROM Bank WHERE Code = 'DEMO';
+INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)
+VALUES (NULL, 'ApplePaySessionURL', format('http://127.0.0.1:%s/applepay/paymentSession', :bankhost_port), true, 'Apple Pay''s payment session service');
+INSERT INTO EPGAccount (MerchantRefId, UserName, Password, Customer) SELECT MerchantRefId, 'shop2400001', '1HSZuSclHg==', 'Demo'
+FROM Merchant WHERE MerchantId = 2400001;
+INSERT INTO ApplePayAccount (InternalMerchantIdentifier) VALUES ('merchant.local.solranex.demo.2400001');
+INSERT INTO TokenizationAccount (OperatorId, TokenizationType) VALUES ('2400001', 3);
+UPDATE Merchant SET IsCyberSource = true, IsEPG = true, EPGAccountId = (SELECT max(Id) FROM EPGAccount),
+    ApplePayAccountId = (SELECT max(Id) FROM ApplePayAccount), TokenizationAccountId = (SELECT max(Id) FROM TokenizationAccount)
+WHERE MerchantId = 2400001;
+INSERT INTO CyberSourceAccount (MerchantId, KeyId, SecretKey, SamsungPayServiceId, MerchantRefId, BankHostId)
+SELECT 'gzDO+XZmXA==', '0nfToiMvQKauobXy7qo=', '0jaooyU7O6TWxvGuu8gadVG2tGBbj2Nj5xrzeMZuv+reqBpx', 'SPAY2400001', m.MerchantRefId, bh.Id
+FROM Merchant m JOIN BankHost bh ON bh.BankId = m.BankId AND bh.HostRefId = 24004 WHERE m.MerchantId = 2400001;

@@ -59,7 +59,7 @@ CREATE OR REPLACE FUNCTION solranex_MerchantInsert(merchantid numeric DEFAULT NU
     ismigs boolean DEFAULT NULL, ismpgs boolean DEFAULT NULL, ismeeza boolean DEFAULT NULL,
     ismeezapreauth boolean DEFAULT NULL, issinglemessageformeeza boolean DEFAULT NULL,
     isdravolin boolean DEFAULT NULL, istouchpoint boolean DEFAULT NULL, touchpointaccountid bigint DEFAULT NULL,
-    tokenizationaccountid bigint DEFAULT NULL, iscydarel boolean DEFAULT NULL, cydarelaccountid bigint DEFAULT NULL,
+    tokenizationaccountid bigint DEFAULT NULL, applepayaccountid bigint DEFAULT NULL, iscydarel boolean DEFAULT NULL, cydarelaccountid bigint DEFAULT NULL,
     ismvisa boolean DEFAULT NULL, mvisaaccountid bigint DEFAULT NULL, issetmvisabinrange boolean DEFAULT NULL,
     masterpathaccountid bigint DEFAULT NULL, istahweel boolean DEFAULT NULL, walletaccountid bigint DEFAULT NULL,
     ismomopay boolean DEFAULT NULL, momopayaccountid bigint DEFAULT NULL, isinvoicecloud boolean DEFAULT NULL,
@@ -80,7 +80,7 @@ RETURNS int AS $$
     MerchantPayLinkUrl, TermsAndConditions, TermsAndConditionsEnabled, Enforce3DSecure, AmountEnforce3DS,
     IsDeclineNot3DS, IsAuthCapture, IsAuthCaptureCyberSource, IsAuthCaptureEPG, IsAuthCaptureMPGS,
     IsAuthCaptureOneShotMPGS, IsCyberSource, IsEPG, EPGAccountId, IsMIGS, IsMPGS, IsMeeza, IsMeezaPreAuth,
-    IsSingleMessageForMeeza, IsDRAVOLIN, IsTouchPoint, TouchPointAccountId, TokenizationAccountId, IsCYDAREL,
+    IsSingleMessageForMeeza, IsDRAVOLIN, IsTouchPoint, TouchPointAccountId, TokenizationAccountId, ApplePayAccountId, IsCYDAREL,
     CYDARELAccountId, IsmVisa, mVisaAccountId, IsSetmVisaBinRange, MasterPathAccountId, IsTahweel, WalletAccountId,
     IsMoMoPay, MomoPayAccountId, IsInvoiceCloud, IsPayLink, IsPayMobEnabled, IsPresentment, IsMerchantApp,
     IsMobileSDK, IsR2PBulk, VPOSEnabled, YallaPay, IsSVAAccount, IsManualSettlement, CreditorAccountNumber,
@@ -98,7 +98,7 @@ RETURNS int AS $$
     false), coalesce(isauthcaptureoneshotmpgs, false), coalesce(iscybersource, false), coalesce(isepg, false),
     epgaccountid, coalesce(ismigs, false), coalesce(ismpgs, false), coalesce(ismeeza, false),
     coalesce(ismeezapreauth, false), coalesce(issinglemessageformeeza, false), coalesce(isdravolin, false),
-    coalesce(istouchpoint, false), touchpointaccountid, tokenizationaccountid, coalesce(iscydarel, false),
+    coalesce(istouchpoint, false), touchpointaccountid, tokenizationaccountid, applepayaccountid, coalesce(iscydarel, false),
     cydarelaccountid, coalesce(ismvisa, false), mvisaaccountid, coalesce(issetmvisabinrange, false),
     masterpathaccountid, coalesce(istahweel, false), walletaccountid, coalesce(ismomopay, false), momopayaccountid,
     coalesce(isinvoicecloud, false), coalesce(ispaylink, false), coalesce(ispaymobenabled, false),
@@ -133,7 +133,7 @@ CREATE OR REPLACE FUNCTION solranex_MerchantUpdate(merchantrefid int DEFAULT NUL
     ismigs boolean DEFAULT NULL, ismpgs boolean DEFAULT NULL, ismeeza boolean DEFAULT NULL,
     ismeezapreauth boolean DEFAULT NULL, issinglemessageformeeza boolean DEFAULT NULL,
     isdravolin boolean DEFAULT NULL, istouchpoint boolean DEFAULT NULL, touchpointaccountid bigint DEFAULT NULL,
-    tokenizationaccountid bigint DEFAULT NULL, iscydarel boolean DEFAULT NULL, cydarelaccountid bigint DEFAULT NULL,
+    tokenizationaccountid bigint DEFAULT NULL, applepayaccountid bigint DEFAULT NULL, iscydarel boolean DEFAULT NULL, cydarelaccountid bigint DEFAULT NULL,
     ismvisa boolean DEFAULT NULL, mvisaaccountid bigint DEFAULT NULL, issetmvisabinrange boolean DEFAULT NULL,
     masterpathaccountid bigint DEFAULT NULL, istahweel boolean DEFAULT NULL, walletaccountid bigint DEFAULT NULL,
     ismomopay boolean DEFAULT NULL, momopayaccountid bigint DEFAULT NULL, isinvoicecloud boolean DEFAULT NULL,
@@ -195,6 +195,7 @@ RETURNS SETOF int AS $$
         IsTouchPoint = coalesce(solranex_MerchantUpdate.istouchpoint, false),
         TouchPointAccountId = solranex_MerchantUpdate.touchpointaccountid,
         TokenizationAccountId = solranex_MerchantUpdate.tokenizationaccountid,
+        ApplePayAccountId = solranex_MerchantUpdate.applepayaccountid,
         IsCYDAREL = coalesce(solranex_MerchantUpdate.iscydarel, false),
         CYDARELAccountId = solranex_MerchantUpdate.cydarelaccountid,
         IsmVisa = coalesce(solranex_MerchantUpdate.ismvisa, false),
@@ -682,4 +683,52 @@ RETURNS SETOF Merchant AS $$
     SELECT m.* FROM Merchant m JOIN MomoPayAccount a ON a.Id = m.MomoPayAccountId
     WHERE m.BankId = solranex_MerchantSelectBankCommissionMerchant.bankid AND a.IsCommission AND NOT m.IsDeleted
     ORDER BY m.MerchantRefId LIMIT 1
+$$ LANGUAGE sql;
+
+-- issue 24 (h24b): a merchant's CyberSource accounts with their bank's hosts (CyberSourceAccountVM), its EPG account
+CREATE OR REPLACE FUNCTION solranex_CyberSourceAccountSelectByMerchantRefId(merchantrefid bigint DEFAULT NULL, bankid bigint DEFAULT NULL)
+RETURNS TABLE (Id bigint, MerchantId varchar, KeyId varchar, SecretKey varchar, APIKey varchar, APIKeyIdentifier varchar,
+    OrgUnitId varchar, FingerPrintOrgId varchar, SamsungPayServiceId varchar, Is3ds2 boolean, IsIgnoreDM boolean,
+    IsCallDMwithTxn boolean, MerchantRefId bigint, IsDeleted boolean, BankHostId bigint, BankId bigint, HostRefId bigint,
+    HostName varchar) AS $$
+    SELECT a.Id, a.MerchantId, a.KeyId, a.SecretKey, a.APIKey, a.APIKeyIdentifier, a.OrgUnitId, a.FingerPrintOrgId,
+        a.SamsungPayServiceId, a.Is3ds2, a.IsIgnoreDM, a.IsCallDMwithTxn, a.MerchantRefId, a.IsDeleted, a.BankHostId,
+        bh.BankId, bh.HostRefId::bigint, h.HostName
+    FROM CyberSourceAccount a JOIN BankHost bh ON bh.Id = a.BankHostId LEFT JOIN Host h ON h.HostRefId = bh.HostRefId
+    WHERE a.MerchantRefId = $1 AND NOT a.IsDeleted AND (coalesce($2, 0) = 0 OR bh.BankId = $2)
+    ORDER BY a.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_EPGAccountSelect(id bigint DEFAULT NULL)
+RETURNS SETOF EPGAccount AS $$
+    SELECT * FROM EPGAccount a WHERE a.Id = $1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_ApplePayAccountSelect(id bigint DEFAULT NULL)
+RETURNS SETOF ApplePayAccount AS $$
+    SELECT * FROM ApplePayAccount a WHERE a.Id = $1
+$$ LANGUAGE sql;
+
+-- the tokenization account of a merchant, the cards saved as its customers' tokens (TransactionsTokenDBHelper)
+CREATE OR REPLACE FUNCTION solranex_TokenizationAccountSelect(id bigint DEFAULT NULL)
+RETURNS SETOF TokenizationAccount AS $$
+    SELECT * FROM TokenizationAccount a WHERE a.Id = $1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionsTokenInsert(originaltrxnid bigint DEFAULT NULL, token text DEFAULT NULL,
+    createdate timestamp DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO TransactionsToken (OriginalTrxnId, Token, CreateDate) VALUES ($1, $2, coalesce($3, now()))
+    ON CONFLICT (OriginalTrxnId) DO UPDATE SET Token = excluded.Token
+    RETURNING OriginalTrxnId
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionsTokenSelect(originaltxnid bigint DEFAULT NULL)
+RETURNS SETOF TransactionsToken AS $$
+    SELECT * FROM TransactionsToken t WHERE t.OriginalTrxnId = $1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TransactionsTokenSelectAll()
+RETURNS SETOF TransactionsToken AS $$
+    SELECT * FROM TransactionsToken t ORDER BY t.OriginalTrxnId
 $$ LANGUAGE sql;

@@ -34,17 +34,39 @@ public sealed partial class HttpHost(int port, Ledger ledger)
         {
             string body = new StreamReader(context.Request.InputStream).ReadToEnd();
             var path = context.Request.Url.AbsolutePath.Trim('/').Split('/');
-            if (path[0] == "acs")
+            if (path[0] == "acs" || path[0] == "epg")
             {
-                Reply(context, 200, "text/html; charset=utf-8", Acs(System.Web.HttpUtility.ParseQueryString(body)));
+                var form = System.Web.HttpUtility.ParseQueryString(body);
+                Reply(context, 200, "text/html; charset=utf-8", path[0] == "acs" ? Acs(form) : EpgPortal(form));
+                return;
+            }
+            if (path[0] == "samsung" && path.Length > 1 && path[1] is "sdk.js" or "sheet")
+            {
+                var (code, text, html) = path[1] == "sdk.js" ? (200, "text/javascript", SamsungSdk())
+                    : SamsungSheet(path[^1], context.Request.QueryString, System.Web.HttpUtility.ParseQueryString(body));
+                if (code == 302)
+                    context.Response.RedirectLocation = text;
+                Reply(context, code, code == 302 ? "text/plain" : text, html ?? "");
                 return;
             }
             var request = string.IsNullOrWhiteSpace(body) ? new JsonObject() : JsonNode.Parse(body);
-            answer = path.Length >= 8 && path[0] == "api" && path[6] == "3DSecureId" ? CheckEnrollment(path[5], path[7], request)
+            if (path[0] is "risk" or "pts")
+            {
+                answer = CyberSource(path, request, body, context.Request.Headers["Digest"]);
+                status = answer == null ? 404 : (string)answer["status"] == "INVALID_REQUEST" ? 400 : 201;
+                Reply(context, status, "application/json", (answer ?? new JsonObject()).ToJsonString());
+                return;
+            }
+            answer = path[0] == "samsung" && path.Length > 2 && path[^2] == "paymentCredential" ? SamsungCredential(path[^1], context.Request.QueryString["serviceId"])
+                : path[0] == "samsung" ? SamsungCreate(request)
+                : path[0] == "applepay" ? ApplePaySession(request)
+                : path.Length >= 8 && path[0] == "api" && path[6] == "3DSecureId" ? CheckEnrollment(path[5], path[7], request)
                 : path.Length >= 10 && path[0] == "api" && context.Request.HttpMethod == "GET" ? Authentication(path[9])
                 : path.Length >= 8 && path[0] == "api" && path[6] == "order" ? Mpgs(path[5], path[7], path.Length > 9 ? path[9] : null, request)
                 : path[0] == "UpdateServicesList" ? BeeServicesList()
                 : path[0] == "" && request["TransactionNo"] != null ? BeePayment(request)
+                : path[0] == "" && request["Registration"] != null ? EpgRegistration(request["Registration"])
+                : path[0] == "" && request["Finalization"] != null ? EpgFinalization(request["Finalization"])
                 : path[0] == "" && (request["Authorization"] ?? request["Refund"] ?? request["Reversal"]) != null ? Epg(request)
                 : null;
             if (answer == null)

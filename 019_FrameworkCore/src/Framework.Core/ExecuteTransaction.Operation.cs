@@ -336,6 +336,12 @@ namespace Framework.Core
 
                 configurations = ComposeMPGSConfg(requestParameter, transactionMerchant.MerchantRefId, bankId, host.HostRefId);
             }
+            else if (host.MessageFormat == MessageFormat.CyberSource)
+            {
+                adapter.CyberSourceTxnTypeId = TxnTypeId == (int)TransactionType.REFUND ? CyberSourceConstants.TrasnactionType.Refund
+                    : TxnTypeId == (int)TransactionType.VOID_SALE ? CyberSourceConstants.TrasnactionType.VoidSale : CyberSourceConstants.TrasnactionType.Sale;
+                configurations = ComposeCyberSourceConfg(host.HostRefId, adapter.CyberSourceTxnTypeId);
+            }
 
             if (!adapter.CheckTerminalWithMerchant(requestParameter))
             {
@@ -367,6 +373,26 @@ namespace Framework.Core
 
             receiptToken = !string.IsNullOrWhiteSpace(responseParameter.ExternalReceiptToken) ? responseParameter.ExternalReceiptToken : responseParameter.RetrievalRefNr;
             return receiptToken;
+        }
+
+        /// <summary>The merchant's CyberSource account on the host (decrypted) and the call to make; a refund or void names the
+        /// CyberSource id of its original payment.</summary>
+        private CybersourceConfigurations ComposeCyberSourceConfg(int hostRefId, CyberSourceConstants.TrasnactionType txnType)
+        {
+            var account = merchantChannel.CyberSourceAccountId.FirstOrDefault(a => a.HostRefId == hostRefId);
+            if (account == null)
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.CyberSourceNotExist);
+            }
+            return new CybersourceConfigurations
+            {
+                CyberMerchantId = RC4DataEncryption.DecryptData(account.MerchantId),
+                CyberSourceKeyId = RC4DataEncryption.DecryptData(account.KeyId),
+                CyberSourceSecretKey = RC4DataEncryption.DecryptData(account.SecretKey),
+                IsWebRequest = true,
+                TxnTypeId = txnType,
+                TranactionNo = originalTrxn == null ? null : originalTrxn.ExternalReceiptNo
+            };
         }
 
         /// <summary>A void or refund goes to the host of its original transaction.</summary>
@@ -802,7 +828,14 @@ namespace Framework.Core
             TransactionsTokenDBHelper.SaveTransactionsToken(new TransactionsToken
             {
                 OriginalTrxnId = braroNiaRefNo,
-                Token = RC4DataEncryption.EncryptData(string.Join("|", requestParameter.TokenCustomerId, requestParameter.PAN, requestParameter.DateExpiration, TokenizationAccount.Id)),
+                Token = new SavedCard
+                {
+                    CustomerId = requestParameter.TokenCustomerId,
+                    PAN = requestParameter.PAN,
+                    DateExpiration = requestParameter.DateExpiration,
+                    AccountId = TokenizationAccount.Id,
+                    AliasName = requestParameter.TokenCardAliasName
+                }.Write(),
                 CreateDate = DateTime.Now
             });
         }

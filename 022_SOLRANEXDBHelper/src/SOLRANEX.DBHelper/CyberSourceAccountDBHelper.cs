@@ -3,6 +3,7 @@ using Common.DbPropertyLayer;
 using Dapper;
 using SOLRANEX.Data;
 using System;
+using System.Collections.Generic;
 
 namespace SOLRANEX.DBHelper
 {
@@ -26,6 +27,15 @@ namespace SOLRANEX.DBHelper
             var p = new DynamicParameters();
             p.Add(Id, id);
             return DataAccessDapper.SelectSingleObject<CyberSourceAccount>(true, Procedures.solranex_CyberSourceAccountSelect.ToString(), p);
+        }
+
+        /// <summary>A merchant's CyberSource accounts, each with the host of the bank it is for.</summary>
+        public static List<CyberSourceAccountVM> GetCyberSourceAccountByMerchantRefId(long merchantRefId, long bankId)
+        {
+            var p = new DynamicParameters();
+            p.Add("@MerchantRefId", merchantRefId);
+            p.Add("@BankId", bankId);
+            return DataAccessDapper.SelectList<CyberSourceAccountVM>(true, Procedures.solranex_CyberSourceAccountSelectByMerchantRefId, p);
         }
 
         public static long SaveCyberSourceAccount(CyberSourceAccount entity)

@@ -39,6 +39,7 @@ namespace Common.Constants
         public const string IvasSMSpassword = "IvasSMSpassword";
         public const string JavaJDKFolderPath = "JavaJDKFolderPath";
         public const string LightboxURL = "LightboxURL";
+        public const string ApplePaySessionURL = "ApplePaySessionURL";
         public const string LinkedAppName = "LinkedAppName";
         public const string M2MDailyMaximumLimit = "M2MDailyMaximumLimit";
         public const string M2MMonthlyMaximumLimit = "M2MMonthlyMaximumLimit";

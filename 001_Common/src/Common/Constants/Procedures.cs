@@ -207,6 +207,7 @@ namespace Common.Constants
         public const string solranex_CurrencySelect = "solranex_CurrencySelect";
         public const string solranex_CyberSourceAccountInsert = "solranex_CyberSourceAccountInsert";
         public const string solranex_CyberSourceAccountSelect = "solranex_CyberSourceAccountSelect";
+        public const string solranex_CyberSourceAccountSelectByMerchantRefId = "solranex_CyberSourceAccountSelectByMerchantRefId";
         public const string solranex_CyberSourceAccountUpdate = "solranex_CyberSourceAccountUpdate";
         public const string solranex_CYDARELAccountDataInsert = "solranex_CYDARELAccountDataInsert";
         public const string solranex_CYDARELAccountDataSelectById = "solranex_CYDARELAccountDataSelectById";
@@ -627,6 +628,7 @@ namespace Common.Constants
         public const string solranex_TransactionSelectLastStan = "solranex_TransactionSelectLastStan";
         public const string solranex_TransactionsTokenInsert = "solranex_TransactionsTokenInsert";
         public const string solranex_TransactionsTokenSelect = "solranex_TransactionsTokenSelect";
+        public const string solranex_TransactionsTokenSelectAll = "solranex_TransactionsTokenSelectAll";
         public const string solranex_ThreeDSTransactionInsert = "solranex_ThreeDSTransactionInsert";
         public const string solranex_ThreeDSTransactionSelectByGuid = "solranex_ThreeDSTransactionSelectByGuid";
         public const string solranex_ThreeDSTransactionUpdateStatus = "solranex_ThreeDSTransactionUpdateStatus";

@@ -129,6 +129,8 @@ namespace Common.DbPropertyLayer
 
         public virtual long? TokenizationAccountId { get; set; }
 
+        public virtual long? ApplePayAccountId { get; set; }
+
         public virtual bool IsCYDAREL { get; set; }
 
         public virtual long? CYDARELAccountId { get; set; }

@@ -58,6 +58,10 @@ namespace SOLRANEX.CubeManagement
                 CompleteAuthenticatedPayment(requestParameter, responseParameter);
                 return;
             }
+            if (requestParameter.TokenCardId > 0)
+            {
+                UseSavedCard(requestParameter);
+            }
             if (string.IsNullOrWhiteSpace(requestParameter.PAN) || string.IsNullOrWhiteSpace(requestParameter.DateExpiration)
                 || requestParameter.DateExpiration.Length != 4 || requestParameter.AmountTrxn <= 0)
             {
@@ -70,8 +74,8 @@ namespace SOLRANEX.CubeManagement
                 return;
             }
 
-            int gatewayId = requestMerchant.IsMPGS ? MPGSGatewayId : requestMerchant.IsCyberSource ? CyberSourceGatewayId : 0;
-            if (merchantChannel.Enforce3DSecure && !requestParameter.Disable3DS && gatewayId > 0)
+            var gateway = ThreeDSGateway(requestParameter.PAN);
+            if (merchantChannel.Enforce3DSecure && !requestParameter.Disable3DS && gateway != null)
             {
                 var token = Guid.NewGuid();
                 string lightbox = SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.LightboxURL).TrimEnd('/');
@@ -88,7 +92,8 @@ namespace SOLRANEX.CubeManagement
                     Email = requestParameter.email,
                     AmountTrxn = requestParameter.AmountTrxn + requestParameter.FeeAmount,
                     CurrencyCodeTrxn = requestParameter.CurrencyCodeTrxn,
-                    GatewayId = gatewayId,
+                    GatewayId = GatewayId(gateway),
+                    _3dHostId = gateway.HostID,
                     TxnGuid = token.ToString("N"),
                     ResponseURL = responseUrl,
                     DeviceFingerPrint = requestParameter.DeviceFingerPrint
@@ -104,7 +109,7 @@ namespace SOLRANEX.CubeManagement
                         TxnGuid = token,
                         MerchantRefId = requestMerchant.MerchantRefId,
                         TerminalId = requestTerminal.TerminalId,
-                        GatewayType = gatewayId == MPGSGatewayId ? "MPGS" : "CYBERSOURCE",
+                        GatewayType = gateway.MessageFormat.ToString().ToUpper(),
                         ThreeDSId = check.ThreeDSId,
                         ThreeDSXID = check.ThreeDSXId,
                         ThreeDSEnrolled = check.VeResEnrolled,
@@ -116,7 +121,7 @@ namespace SOLRANEX.CubeManagement
                     responseParameter.ChallengeRequired = true;
                     responseParameter.ThreeDSTxnId = token.ToString("N");
                     responseParameter.ThreeDSUrl = lightbox + "/ThreeDSChecker/Check3DS?" + ids;
-                    responseParameter.GatewayType = gatewayId == MPGSGatewayId ? "MPGS" : "CYBERSOURCE";
+                    responseParameter.GatewayType = gateway.MessageFormat.ToString().ToUpper();
                     responseParameter.Success = true;
                     return;
                 }
@@ -138,6 +143,19 @@ namespace SOLRANEX.CubeManagement
             responseParameter.GatewayType = waiting.GatewayType;
             try
             {
+                if (waiting.GatewayType == InitiateSamsungPay.GatewayType)
+                {
+                    PayWithSamsungPay(payment, waiting, requestParameter.ThreeDSResponseData, responseParameter);
+                    return;
+                }
+                if (waiting.GatewayType == MessageFormat.EPG.ToString().ToUpper())
+                {
+                    // the holder paid at EPG's payment portal: its finalization (by EPG's transaction id) is the payment
+                    CheckOrder(payment);
+                    Pay(payment, responseParameter, new Process3DSRes { Xid = waiting.ThreeDSXID });
+                    return;
+                }
+                var gateway = ThreeDSGateway(payment.PAN);
                 var authentication = new Process3DS { AllowAnonymous = true, RequestLanguage = RequestLanguage }.ExecuteOperation(new Process3DSReq
                 {
                     MerchantId = payment.MerchantId,
@@ -150,6 +168,7 @@ namespace SOLRANEX.CubeManagement
                     AmountTrxn = payment.AmountTrxn + payment.FeeAmount,
                     CurrencyCodeTrxn = payment.CurrencyCodeTrxn,
                     GatewayId = waiting.GatewayType == "MPGS" ? MPGSGatewayId : CyberSourceGatewayId,
+                    _3dHostId = gateway == null ? 0 : gateway.HostID,
                     ThreeDSId = waiting.ThreeDSId,
                     ThreeDSXId = waiting.ThreeDSXID,
                     TxnGuid = token.ToString("N"),
@@ -166,9 +185,12 @@ namespace SOLRANEX.CubeManagement
             {
                 OperationResult.SetFailure(responseParameter, ex, null, CurrCommunicationLog);
             }
-            if (!string.IsNullOrWhiteSpace(payment.ReturnURL))
+            finally
             {
-                responseParameter.ReturnURL = ComposeReturnUrl(payment, responseParameter);
+                if (!string.IsNullOrWhiteSpace(payment.ReturnURL))
+                {
+                    responseParameter.ReturnURL = ComposeReturnUrl(payment, responseParameter, waiting.GatewayType == InitiateSamsungPay.GatewayType);
+                }
             }
         }
 
@@ -196,6 +218,9 @@ namespace SOLRANEX.CubeManagement
                 OrderId = payment.OrderId,
                 InvoiceNo = payment.InvoiceNo,
                 IsICNotify = payment.IsICNotify && !payment.IsLocalInvoice,
+                IsSaveCard = payment.IsSaveCard && payment.TokenCardId <= 0,
+                TokenCustomerId = payment.TokenCustomerId,
+                TokenCardAliasName = payment.TokenCardAliasName,
                 IsWebRequest = true
             };
             if (authentication != null)
@@ -204,6 +229,19 @@ namespace SOLRANEX.CubeManagement
                 sale.vpc_3DSXID = string.IsNullOrWhiteSpace(authentication.TransactionId) ? authentication.Xid : authentication.TransactionId;
                 sale.vpc_3DSECI = authentication.AcsEci;
                 sale.vpc_3DSenrolled = authentication.PaResStatus;
+                if (!string.IsNullOrWhiteSpace(authentication.ThreeDScavv) || !string.IsNullOrWhiteSpace(authentication.ucafAuthenticationData))
+                {
+                    // CyberSource's authentication result travels with the payment
+                    sale.vpc_3DSenrolled = authentication.VeResEnrolled;
+                    sale.vpc_3DSstatus = authentication.PaResStatus;
+                    sale.vpc_3DScavv = authentication.ThreeDScavv;
+                    sale.vpc_cavvAlgorithm = authentication.cavvAlgorithm;
+                    sale.vpc_indicator = authentication.indicator;
+                    sale.vpc_specificationVersion = authentication.specificationVersion;
+                    sale.vpc_ucafCollectionIndicator = authentication.ucafCollectionIndicator;
+                    sale.vpc_3DSucafAuthenticationData = authentication.ucafAuthenticationData;
+                    sale.vpc_directoryServerTransactionId = authentication.directoryServerTransactionId;
+                }
             }
             var result = new ExecuteTransaction { AllowAnonymous = true, RequestLanguage = RequestLanguage }.ExecuteOperation(sale);
 
@@ -211,11 +249,16 @@ namespace SOLRANEX.CubeManagement
             responseParameter.AuthCode = result.ApprovalCode ?? result.AuthCode;
             responseParameter.TransactionNo = result.TransactionNo;
             responseParameter.SystemReference = result.SystemReference;
-            responseParameter.NetworkReference = result.RetrievalRefNr;
+            responseParameter.NetworkReference = result.RetrievalRefNr ?? result.TransactionNo;
             responseParameter.MerchantReference = payment.MerchantReference;
             responseParameter.MWActionCode = result.MWActionCode;
             responseParameter.MWMessage = result.MWMessage;
             responseParameter.Success = result.ActionCode == MiGSConstants.SuccessActionCode;
+            if (responseParameter.Success && sale.IsSaveCard)
+            {
+                responseParameter.TokenCustomerId = sale.TokenCustomerId;
+                responseParameter.TokenCard = payment.PAN.MaskCard();
+            }
             responseParameter.Message = !string.IsNullOrWhiteSpace(result.Message) ? result.Message
                 : !string.IsNullOrWhiteSpace(result.MWMessage) ? result.MWMessage : MwServerConstants.ResponseCodeError;
             if (responseParameter.Success && !payWithPoints)
@@ -379,18 +422,90 @@ namespace SOLRANEX.CubeManagement
             }
         }
 
+        /// <summary>The customer's saved card (its token, of the merchant's tokenization account) is the card paid.</summary>
+        private void UseSavedCard(DorreNoCardReq payment)
+        {
+            var token = TransactionsTokenDBHelper.GetTransactionsToken(payment.TokenCardId);
+            var card = token == null ? null : SavedCard.Read(token.Token);
+            if (card == null || card.CustomerId != payment.TokenCustomerId || card.AccountId != requestMerchant.TokenizationAccountId.GetValueOrDefault())
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.InvalidRequest);
+            }
+            payment.PAN = card.PAN;
+            payment.DateExpiration = card.DateExpiration;
+        }
+
+        /// <summary>
+        /// Samsung Pay returned the payer with ref_id (in the query that the pay page passes on): its payment credential (the
+        /// card, expiry and 3-D Secure cryptogram) pays through the card's route.
+        /// </summary>
+        private void PayWithSamsungPay(DorreNoCardReq payment, ThreeDSTransaction waiting, string returned, DorreNoCardResponse responseParameter)
+        {
+            var query = string.IsNullOrWhiteSpace(returned) ? null
+                : JsonConvert.DeserializeObject<Dictionary<string, string>>(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(returned)));
+            string referenceId;
+            var host = InitiateSamsungPay.Host(requestMerchant);
+            if (query == null || !query.TryGetValue("ref_id", out referenceId) || referenceId != waiting.ThreeDSXID || host == null)
+            {
+                throw new SOLRANEXBusinessException(ErrorMessages.AuthenticationFailed);
+            }
+            var credential = Newtonsoft.Json.Linq.JObject.Parse(host.PaymentCredential(referenceId, waiting.ThreeDSId));
+            if ((string)credential["resultCode"] != "0")
+            {
+                throw new SOLRANEXBusinessException((string)credential["resultMessage"]);
+            }
+            var card = Newtonsoft.Json.Linq.JObject.Parse(System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)credential["3DS"]["data"])));
+            payment.PAN = (string)card["dpan"];
+            payment.DateExpiration = (string)card["expiry"];
+            CheckOrder(payment);
+            Pay(payment, responseParameter, new Process3DSRes
+            {
+                Xid = referenceId,
+                AcsEci = (string)card["eci"],
+                ThreeDScavv = (string)card["cryptogram"],
+                PaResStatus = "Y",
+                VeResEnrolled = "Y"
+            });
+        }
+
+        /// <summary>
+        /// The gateway that authenticates the card holder: the host that the card's route leads to (the merchant's routes
+        /// first) when it is a 3-D Secure gateway that the merchant uses (MPGS, CyberSource, EPG), else the merchant's MPGS or
+        /// CyberSource host.
+        /// </summary>
+        private HostsCommunicator ThreeDSGateway(string pan)
+        {
+            var hosts = MWServer.Instance.HostsFactory.HostsList;
+            var route = string.IsNullOrWhiteSpace(pan) || pan.Length < 6 ? null
+                : TransactionRouteDBHelper.GetTransactionRoutes(pan.Substring(0, 6), requestMerchant.BankId, merchantChannel.MerchantRefIdForSupportServices)?.FirstOrDefault();
+            var host = route == null ? null : hosts.FirstOrDefault(h => h.HostRefId == route.HostRefId);
+            if (host != null && (host.MessageFormat == MessageFormat.MPGS && requestMerchant.IsMPGS
+                || host.MessageFormat == MessageFormat.CyberSource && requestMerchant.IsCyberSource || host.MessageFormat == MessageFormat.EPG && requestMerchant.IsEPG))
+            {
+                return host;
+            }
+            MessageFormat? format = requestMerchant.IsMPGS ? MessageFormat.MPGS : requestMerchant.IsCyberSource ? MessageFormat.CyberSource : (MessageFormat?)null;
+            return format == null ? null : hosts.FirstOrDefault(h => h.MessageFormat == format.Value);
+        }
+
+        private static int GatewayId(HostsCommunicator gateway)
+        {
+            return gateway.MessageFormat == MessageFormat.MPGS ? MPGSGatewayId : gateway.MessageFormat == MessageFormat.CyberSource ? CyberSourceGatewayId : 0;
+        }
+
         /// <summary>The pay page to return to, with the outcome in its query (as the pay page's Check3DSecure reads it).</summary>
-        private static string ComposeReturnUrl(DorreNoCardReq payment, DorreNoCardResponse response)
+        private static string ComposeReturnUrl(DorreNoCardReq payment, DorreNoCardResponse response, bool isSamsungPay)
         {
             var values = new Dictionary<string, string>
             {
+                { "IsSamsungPay", isSamsungPay ? bool.TrueString : null },
                 { "Success", response.Success.ToString() },
                 { "Message", response.Message },
                 { "SystemReference", response.SystemReference.ToString() },
-                { "NetworkReference", response.NetworkReference },
-                { "MerchantReference", response.MerchantReference ?? payment.MerchantReference }
+                { "NetworkReference", response.NetworkReference ?? string.Empty },
+                { "MerchantReference", response.MerchantReference ?? payment.MerchantReference ?? string.Empty }
             };
-            string query = string.Join("&", values.Where(v => !string.IsNullOrEmpty(v.Value))
+            string query = string.Join("&", values.Where(v => v.Value != null)
                 .Select(v => v.Key + "=" + HttpUtility.UrlEncode(v.Value)));
             return payment.ReturnURL + (payment.ReturnURL.Contains("?") ? "&" : "?") + query;
         }

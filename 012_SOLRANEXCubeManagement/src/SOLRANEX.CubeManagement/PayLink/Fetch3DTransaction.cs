@@ -52,6 +52,8 @@ namespace SOLRANEX.CubeManagement
                 GatewayType = waiting.GatewayType,
                 MerchantName = requestMerchant.MerchantName,
                 Amount = payment.AmountTrxn + payment.FeeAmount,
+                OrderInfo = waiting.GatewayType == InitiateSamsungPay.GatewayType && requestMerchant.CountryId.HasValue
+                    ? CacheManager.Instance.CountryList.Where(c => c.Id == requestMerchant.CountryId).Select(c => c.Iso).FirstOrDefault() : null,
                 Currency = payment.CurrencyCodeTrxn
             };
             responseParameter.IsoCurrency = currency == null ? payment.CurrencyCodeTrxn : currency.Describtion;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Common.Constants;
 using Common.DbPropertyLayer;
 using Common.Exceptions;
@@ -87,6 +88,14 @@ namespace SOLRANEX.CubeManagement
             {
                 response.TermsAndConditions = RC5DataEncryption.EncryptData(merchant.TermsAndConditions);
             }
+
+            response.IsAllowSamsungPay = merchant.IsCyberSource && CyberSourceAccountDBHelper.GetCyberSourceAccountByMerchantRefId(merchant.MerchantRefId, merchant.BankId.GetValueOrDefault())
+                .Any(a => !string.IsNullOrWhiteSpace(a.SamsungPayServiceId));
+            var applePay = merchant.ApplePayAccountId.HasValue ? ApplePayAccountDBHelper.GetApplePayAccount(merchant.ApplePayAccountId.Value) : null;
+            response.IsApplePay = applePay != null && !string.IsNullOrWhiteSpace(applePay.InternalMerchantIdentifier);
+            response.ApplePayInternalMerchantIdentifier = applePay == null ? null : applePay.InternalMerchantIdentifier;
+            response.CountryCode = merchant.CountryId.HasValue ? CacheManager.Instance.CountryList.Where(c => c.Id == merchant.CountryId).Select(c => c.Iso).FirstOrDefault() : null;
+            response.IsTokenized = merchant.TokenizationAccountId.HasValue;
 
             Common.DbPropertyLayer.BankConfiguration bank = merchant.BankId.HasValue ? BankConfigurationDBHelper.GetBankConfigurationByBankId(merchant.BankId.Value) : null;
             if (bank != null)

@@ -154,6 +154,8 @@ namespace SOLRANEX.HostsCommunicatorEngine
                     return new EPGCommunicator();
                 case MessageFormat.RENMETECTouchPoints:
                     return new RENMETECTouchPointsCommunicator();
+                case MessageFormat.Samsung:
+                    return new SamsungCommunicator();
             }
 
             switch (messageType)

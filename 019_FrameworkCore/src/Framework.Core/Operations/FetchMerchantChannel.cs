@@ -36,7 +36,7 @@ namespace Framework.Core
             responseParameter.StateId = supportMerchant.StateId;
             responseParameter.EPGAccountId = supportMerchant.EPGAccountId;
             responseParameter.MPGSAccountId = MPGSAccountDBHelper.GetMPGSAccountByMerchantRefId(supportMerchant.MerchantRefId, supportMerchant.BankId.GetValueOrDefault()) ?? new List<MPGSAccountVM>();
-            responseParameter.CyberSourceAccountId = new List<CyberSourceAccountVM>();
+            responseParameter.CyberSourceAccountId = CyberSourceAccountDBHelper.GetCyberSourceAccountByMerchantRefId(supportMerchant.MerchantRefId, supportMerchant.BankId.GetValueOrDefault()) ?? new List<CyberSourceAccountVM>();
 
             responseParameter.Enforce3DSecure = merchant.Enforce3DSecure;
             responseParameter.IsAuthCaptureMPGS = merchant.IsAuthCaptureMPGS;

@@ -24,6 +24,12 @@ namespace SOLRANEX.DBHelper
             return DataAccessDapper.SelectSingleObject<TransactionsToken>(true, Procedures.solranex_TransactionsTokenSelect.ToString(), proc);
         }
 
+        /// <summary>Every saved card token (their customers are within the encrypted tokens).</summary>
+        public static System.Collections.Generic.List<TransactionsToken> GetAllTransactionsTokens()
+        {
+            return DataAccessDapper.SelectList<TransactionsToken>(true, Procedures.solranex_TransactionsTokenSelectAll, new DynamicParameters());
+        }
+
         public static long SaveTransactionsToken(TransactionsToken entity)
         {
             var parameters = WrapeObjectInsert(entity);

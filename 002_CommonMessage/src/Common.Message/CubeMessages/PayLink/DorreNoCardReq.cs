@@ -87,6 +87,23 @@ namespace Common.Message.CubeMessages.PayLink
         [DataMember]
         public long BillerId { get; set; }
 
+        /// <summary>Tokenization: the card is saved as the customer's (a new customer without TokenCustomerId) under its name,
+        /// or the customer's saved card TokenCardId (with its cvv2) is paid.</summary>
+        [DataMember]
+        public bool IsSaveCard { get; set; }
+
+        [DataMember]
+        public string TokenCustomerId { get; set; }
+
+        [DataMember]
+        public string TokenCustomerSession { get; set; }
+
+        [DataMember]
+        public long TokenCardId { get; set; }
+
+        [DataMember]
+        public string TokenCardAliasName { get; set; }
+
         /// <summary>A payment in the card's loyalty points (RENMETEC touch points), with the one-time code of its redemption.</summary>
         [DataMember]
         public bool IsDorreNoPoint { get; set; }

@@ -370,6 +370,10 @@ namespace Common.Message.CubeMessages
         [DataMember]
         public string TokenCustomerId { get; set; }
 
+        /// <summary>The name the customer gives the card it saves (IsSaveCard).</summary>
+        [DataMember]
+        public string TokenCardAliasName { get; set; }
+
         [DataMember]
         public string Track2Data { get; set; }
 

@@ -22,5 +22,7 @@ namespace Common.Message.IntegrationMessages.CyberSource
         public string referenceId { get; set; }
         public string authenticationTransactionId { get; set; }
         public string signedPares { get; set; }
+        public string acsUrl { get; set; }
+        public string pareq { get; set; }
     }
 }

@@ -12,6 +12,8 @@ using SOLRANEX.Security;
 using SOLRANEX.Utilities;
 using System;
 using System.Linq;
+using CyberSourceRes = Common.Message.IntegrationMessages.CyberSource.CyberSourceRes;
+using EPGRes = Common.Message.IntegrationMessages.EPG.EPGRes;
 
 namespace SOLRANEX.CubeManagement
 {
@@ -131,6 +133,35 @@ namespace SOLRANEX.CubeManagement
             {
                 this.ExternalRequest = string.Empty;
                 this.ExternalResponse = string.Empty;
+            }
+            else if (extRes is CyberSourceRes && !string.IsNullOrWhiteSpace(((CyberSourceRes)extRes).Response))
+            {
+                // CyberSource's enrollment check: the ACS and PaReq of an enrolled card
+                var enrollment = JsonConvert.DeserializeObject<Common.Message.IntegrationMessages.CyberSource.ValidateAuthenticationRes>(((CyberSourceRes)extRes).Response);
+                var authentication = enrollment.consumerAuthenticationInformation;
+                if (authentication != null)
+                {
+                    cardHolderDetails.VeResEnrolled = authentication.veresEnrolled;
+                    cardHolderDetails.AcsUrl = authentication.acsUrl;
+                    cardHolderDetails.PaReq = authentication.pareq;
+                    cardHolderDetails.Xid = authentication.xid;
+                    cardHolderDetails.ThreeDSecureId = authentication.authenticationTransactionId;
+                    cardHolderDetails.ProtocolVersion = authentication.specificationVersion;
+                }
+                cardHolderDetails.Message = enrollment.status;
+            }
+            else if (extRes is EPGRes && !string.IsNullOrWhiteSpace(((EPGRes)extRes).Response))
+            {
+                // EPG's registration: the holder pays at EPG's payment portal with the registered transaction's id
+                var registration = JsonConvert.DeserializeObject<Common.Message.IntegrationMessages.EPG.FinalizationRes>(((EPGRes)extRes).Response).Transaction;
+                if (registration == null || registration.ResponseCode != "0")
+                {
+                    responseParameter.Message = registration == null ? base.GetErrorMessage(ErrorMessagesEnum.Check3DSFailed) : registration.ResponseDescription;
+                    return;
+                }
+                cardHolderDetails.VeResEnrolled = "Y";
+                cardHolderDetails.AcsUrl = registration.PaymentPortal;
+                cardHolderDetails.Xid = registration.TransactionID;
             }
 
             if (extRes == null || cardHolderDetails.RoutingResult == RoutingResult.Failed)
