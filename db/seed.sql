@@ -458,7 +458,8 @@ FROM ConfParameter c, Bank b WHERE b.Code = 'DEMO' AND c.BankId IS NULL AND NOT 
 
 -- issue 24 (h24b): the demo bank's other e-commerce gateways on the bank-host stand-in: CyberSource (cards of BIN 411111)
 -- and EPG (BIN 400056), each card authenticated by the gateway its route leads to, and Samsung Pay's server (its payments
--- go through the card's route); Apple Pay's session service (ApplePaySessionURL) for the bank's domain. The web shop takes
+-- go through the card's route), Apple Pay (its tokens paid through the MPGS gateway) and Apple Pay's session service
+-- (ApplePaySessionURL) for the bank's domain. The web shop takes
 -- them: its CyberSource account (names Samsung Pay's service; keys RC4-encrypted), EPG and Apple Pay accounts, and the
 -- tokenization (MiGS) that saves its customers' cards.
 UPDATE BankConfiguration SET IsEcommerce_ICS = true, Ecommerce_ICS_IsMiGS = true, IsApplePay = true, DomainNames = '127.0.0.1',
@@ -468,9 +469,14 @@ INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, Com
     CommuncationMessageTypeId, ServerIP, ServerPort)
 SELECT 24004, 'Demo CyberSource gateway', Id, 17, 'CyberSource', 2, '127.0.0.1', :bankhost_port FROM Bank WHERE Code = 'DEMO'
 UNION ALL SELECT 24005, 'Demo EPG gateway', Id, 18, 'EPG', 2, '127.0.0.1', :bankhost_port FROM Bank WHERE Code = 'DEMO'
-UNION ALL SELECT 24006, 'Demo Samsung Pay', Id, 20, 'Samsung', 2, 'http://127.0.0.1/samsung', :bankhost_port FROM Bank WHERE Code = 'DEMO';
+UNION ALL SELECT 24006, 'Demo Samsung Pay', Id, 20, 'Samsung', 2, 'http://127.0.0.1/samsung', :bankhost_port FROM Bank WHERE Code = 'DEMO'
+UNION ALL SELECT 24007, 'Demo Apple Pay (MPGS gateway)', Id, 19, 'ApplePay', 2, '127.0.0.1', :bankhost_port FROM Bank WHERE Code = 'DEMO';
 INSERT INTO BankHost (BankId, HostRefId) SELECT b.Id, h.HostRefId FROM Bank b JOIN Host h ON h.BankId = b.Id
-WHERE b.Code = 'DEMO' AND h.HostRefId IN (24004, 24005, 24006);
+WHERE b.Code = 'DEMO' AND h.HostRefId IN (24004, 24005, 24006, 24007);
+INSERT INTO MPGSAccount (UserName, Password, URL, MerchantName, MerchantRefId, BankHostId)
+SELECT a.UserName, a.Password, a.URL, a.MerchantName, m.MerchantRefId, bh.Id
+FROM MPGSAccount a JOIN Merchant o ON o.MerchantRefId = a.MerchantRefId AND o.MerchantId = 1700001, Merchant m
+JOIN BankHost bh ON bh.BankId = m.BankId AND bh.HostRefId = 24007 WHERE m.MerchantId = 2400001;
 INSERT INTO TransactionRoute (BankId, HostRefId, Bin) SELECT Id, 24004, '411111' FROM Bank WHERE Code = 'DEMO'
 UNION ALL SELECT Id, 24005, '400056' FROM Bank WHERE Code = 'DEMO';
 INSERT INTO ConfParameter (BankId, ParamKey, ParamValue, IsSystem, Description)

@@ -59,7 +59,8 @@ public sealed partial class HttpHost(int port, Ledger ledger)
             }
             answer = path[0] == "samsung" && path.Length > 2 && path[^2] == "paymentCredential" ? SamsungCredential(path[^1], context.Request.QueryString["serviceId"])
                 : path[0] == "samsung" ? SamsungCreate(request)
-                : path[0] == "applepay" ? ApplePaySession(request)
+                : path[0] == "applepay" && path.Length > 1 && path[1] == "token" ? ApplePayToken(request)
+            : path[0] == "applepay" ? ApplePaySession(request)
                 : path.Length >= 8 && path[0] == "api" && path[6] == "3DSecureId" ? CheckEnrollment(path[5], path[7], request)
                 : path.Length >= 10 && path[0] == "api" && context.Request.HttpMethod == "GET" ? Authentication(path[9])
                 : path.Length >= 8 && path[0] == "api" && path[6] == "order" ? Mpgs(path[5], path[7], path.Length > 9 ? path[9] : null, request)
@@ -100,12 +101,15 @@ public sealed partial class HttpHost(int port, Ledger ledger)
         var card = request["sourceOfFunds"]?["provided"]?["card"];
         string pan = (string)card?["number"] ?? ((string)card?["track2"])?.Split('=', 'D')[0].TrimStart(';');
         string pin = (string)card?["pin"]?["payload"];
+        var wallet = WalletCard((string)card?["devicePayment"]?["paymentToken"]);
+        pan ??= wallet?.Pan;
         long amount = Minor(request["order"]?["amount"] ?? request["transaction"]?["amount"]);
         string terminal = "MPGS " + merchant;
         mpgsSales.TryGetValue(order, out var sale);
         Result result = operation switch
         {
-            "AUTHORIZE" or "PAY" when NotPresentRefusal(pan, card, request) is { } refused => new Result { Outcome = refused },
+            "AUTHORIZE" or "PAY" when card?["devicePayment"] != null && wallet == null => new Result { Outcome = Outcome.NotAuthenticated },
+            "AUTHORIZE" or "PAY" when wallet == null && NotPresentRefusal(pan, card, request) is { } refused => new Result { Outcome = refused },
             "AUTHORIZE" or "PAY" => ledger.Purchase(pan, pin, amount, terminal, txn),
             "CAPTURE" => sale == null ? new Result { Outcome = Outcome.NotFound } : new Result { Outcome = Outcome.Approved, Rrn = sale },
             "REFUND" => sale == null ? new Result { Outcome = Outcome.NotFound } : ledger.Refund(ledger.PanOf(sale), null, amount, terminal, sale),

@@ -5,7 +5,9 @@
 // ref_id (/samsung/transactions/paymentCredential/{id}) gives the card, its expiry and a 3-D Secure cryptogram that the card
 // gateways take once (sent base64 here, not encrypted with the merchant's key).
 // Apple Pay: the merchant session that Apple Pay JS validates the merchant with (/applepay/paymentSession: initiative web,
-// the domain as initiative context), signed by this stand-in.
+// the domain as initiative context), signed by this stand-in; /applepay/token plays the payer's device: the payment token
+// of a card of the ledger (its PIN confirms), which the Apple Pay host's gateway (MPGS here) takes once, by its transaction
+// id (its payment data is not encrypted here).
 using System.Collections.Concurrent;
 using System.Collections.Specialized;
 using System.Security.Cryptography;
@@ -32,7 +34,7 @@ public sealed partial class HttpHost
         var transaction = new SamsungTransaction
         {
             Id = NewId(), Callback = (string)request["callback"], Service = (string)details?["service"]?["id"],
-            Merchant = (string)details?["merchant"]?["name"], Amount = (string)details?["amount"]?["total"],
+            Merchant = (string)details?["merchant"]?["name"], Amount = details?["amount"]?["total"]?.ToString(),
             Currency = (string)details?["amount"]?["currency"],
             Brands = details?["allowedBrands"]?.AsArray().Select(b => (string)b).ToArray() ?? [],
         };
@@ -123,5 +125,39 @@ public sealed partial class HttpHost
         };
         session["signature"] = Convert.ToBase64String(HMACSHA256.HashData(AppleSigningKey, Encoding.UTF8.GetBytes(session.ToJsonString())));
         return session;
+    }
+
+    /// <summary>The payer's device: the Apple Pay payment token of a card of the ledger, confirmed by the card's PIN.</summary>
+    JsonNode ApplePayToken(JsonNode request)
+    {
+        string pan = (string)request["card"];
+        var card = ledger.Find(pan);
+        if (card == null || card.Expiry == null || (string)request["pin"] != card.Pin)
+            return new JsonObject { ["error"] = "This card can not pay with Apple Pay" };
+        string id = NewId();
+        authentications[id] = new Attempt { Id = id, Pan = pan, Status = "Y", Token = Convert.ToBase64String(RandomNumberGenerator.GetBytes(20)) };
+        return new JsonObject
+        {
+            ["paymentData"] = new JsonObject
+            {
+                ["version"] = "EC_v1", ["data"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(id)),
+                ["signature"] = Convert.ToBase64String(HMACSHA256.HashData(AppleSigningKey, Encoding.UTF8.GetBytes(id))),
+                ["header"] = new JsonObject { ["transactionId"] = id },
+            },
+            ["paymentMethod"] = new JsonObject { ["displayName"] = (pan.StartsWith('4') ? "Visa " : "MasterCard ") + pan[^4..], ["network"] = pan.StartsWith('4') ? "Visa" : "MasterCard", ["type"] = "debit" },
+            ["transactionIdentifier"] = id,
+        };
+    }
+
+    /// <summary>The card of an Apple Pay payment token issued here and not yet paid (then it is used).</summary>
+    Attempt WalletCard(string token)
+    {
+        if (string.IsNullOrEmpty(token))
+            return null;
+        string id = (string)JsonNode.Parse(token)?["paymentData"]?["header"]?["transactionId"];
+        if (id == null || !authentications.TryGetValue(id, out var auth) || auth.Used || auth.Status != "Y")
+            return null;
+        auth.Used = true;
+        return auth;
     }
 }

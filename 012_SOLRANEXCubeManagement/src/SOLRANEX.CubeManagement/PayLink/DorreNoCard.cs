@@ -58,6 +58,11 @@ namespace SOLRANEX.CubeManagement
                 CompleteAuthenticatedPayment(requestParameter, responseParameter);
                 return;
             }
+            if (!string.IsNullOrWhiteSpace(requestParameter.ApplePayPaymentToken))
+            {
+                PayWithApplePay(requestParameter, responseParameter);
+                return;
+            }
             if (requestParameter.TokenCardId > 0)
             {
                 UseSavedCard(requestParameter);
@@ -219,6 +224,9 @@ namespace SOLRANEX.CubeManagement
                 InvoiceNo = payment.InvoiceNo,
                 IsICNotify = payment.IsICNotify && !payment.IsLocalInvoice,
                 IsSaveCard = payment.IsSaveCard && payment.TokenCardId <= 0,
+                HostID = walletHostId,
+                ApplePayPaymentToken = payment.ApplePayPaymentToken,
+                vpc_Wallet3DS = string.IsNullOrWhiteSpace(payment.ApplePayPaymentToken) ? null : ThreeDSGatewayType.APPLEPAY.ToString(),
                 TokenCustomerId = payment.TokenCustomerId,
                 TokenCardAliasName = payment.TokenCardAliasName,
                 IsWebRequest = true
@@ -420,6 +428,21 @@ namespace SOLRANEX.CubeManagement
             {
                 throw new SOLRANEXBusinessException(MwServerConstants.OrderNotAvailable);
             }
+        }
+
+        private int walletHostId;
+
+        /// <summary>An Apple Pay payment: the wallet's token is paid at the Apple Pay host of the merchant's bank.</summary>
+        private void PayWithApplePay(DorreNoCardReq payment, DorreNoCardResponse responseParameter)
+        {
+            var host = MWServer.Instance.HostsFactory.HostsList.FirstOrDefault(h => h.MessageFormat == MessageFormat.ApplePay && h.BankId == requestMerchant.BankId);
+            if (host == null || payment.AmountTrxn <= 0)
+            {
+                throw new SOLRANEXBusinessException(MwServerConstants.InvalidPaymentMethod);
+            }
+            CheckOrder(payment);
+            walletHostId = host.HostID;
+            Pay(payment, responseParameter, null);
         }
 
         /// <summary>The customer's saved card (its token, of the merchant's tokenization account) is the card paid.</summary>

@@ -65,7 +65,7 @@ namespace SOLRANEX.CubeManagement
             var created = answer == null || string.IsNullOrWhiteSpace(answer.ResponseStr) ? null : JObject.Parse(answer.ResponseStr);
             if (created == null || (string)created["resultCode"] != "0")
             {
-                throw new SOLRANEXBusinessException(created == null ? MwServerConstants.ServerConnectionError : (string)created["resultMessage"]);
+                throw new SOLRANEXBusinessException((created == null ? null : (string)created["resultMessage"]) ?? MwServerConstants.ServerConnectionError);
             }
 
             ThreeDSTransactionDBHelper.SaveThreeDSTransaction(new ThreeDSTransaction

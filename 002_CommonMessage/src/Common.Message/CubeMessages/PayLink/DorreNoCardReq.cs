@@ -92,6 +92,10 @@ namespace Common.Message.CubeMessages.PayLink
         [DataMember]
         public bool IsSaveCard { get; set; }
 
+        /// <summary>A payment of the payer's Apple Pay wallet (its payment token) through the bank's Apple Pay host.</summary>
+        [DataMember]
+        public string ApplePayPaymentToken { get; set; }
+
         [DataMember]
         public string TokenCustomerId { get; set; }
 

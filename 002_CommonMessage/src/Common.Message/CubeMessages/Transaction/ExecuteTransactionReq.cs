@@ -370,6 +370,10 @@ namespace Common.Message.CubeMessages
         [DataMember]
         public string TokenCustomerId { get; set; }
 
+        /// <summary>The payment token of the payer's Apple Pay wallet (the Apple Pay host's gateway decrypts it).</summary>
+        [DataMember]
+        public string ApplePayPaymentToken { get; set; }
+
         /// <summary>The name the customer gives the card it saves (IsSaveCard).</summary>
         [DataMember]
         public string TokenCardAliasName { get; set; }

@@ -72,6 +72,7 @@ namespace Common.Message.IntegrationMessages.MPGS
         public string track2 { get; set; }
         public EmvRequest emvRequest { get; set; }
         public string sequenceNumber { get; set; }
+        public DevicePayment devicePayment { get; set; }
     }
 
     public class MPGSAuthenticationRedirect
