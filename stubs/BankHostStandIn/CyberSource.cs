@@ -2,7 +2,7 @@
 // posts it (the message's Digest header checked). Payer authentication: the enrollment check of an enrolled card answers
 // the ACS (this stand-in's /acs page, shared with MPGS) and its PaReq; the result of the holder's password answers the
 // authentication data (CAVV or UCAF, ECI, XID). A payment on the web is approved only with the expiry and CVV of the card,
-// or for an enrolled card (or a wallet's card) with the CAVV of a successful authentication of it, used once.
+// and for an enrolled card (or a wallet's card, without its CVV) with the CAVV of a successful authentication of it, used once.
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Security.Cryptography;
@@ -100,7 +100,9 @@ public sealed partial class HttpHost
         string cavv = (string)authentication?["cavv"] ?? (string)authentication?["ucafAuthenticationData"] ?? (string)card?["cryptogram"];
         long amount = Minor(request["orderInformation"]?["amountDetails"]?["totalAmount"]);
         var known = ledger.Find(pan);
-        Outcome? refused = known == null ? Outcome.InvalidCard : known.Expiry != null && expiry != known.Expiry ? Outcome.ExpiredCard : null;
+        string cvv = (string)card?["securityCode"];
+        Outcome? refused = known == null ? Outcome.InvalidCard : known.Expiry != null && expiry != known.Expiry ? Outcome.ExpiredCard
+            : cvv != null && known.Cvv != null && cvv != known.Cvv ? Outcome.WrongCvv : null;
         if (refused == null && cavv != null)
         {
             var auth = authentications.Values.FirstOrDefault(a => a.Token != null && a.Token == cavv && a.Pan == pan && !a.Used);
@@ -109,7 +111,7 @@ public sealed partial class HttpHost
         }
         else if (refused == null)
         {
-            refused = ledger.CheckNotPresent(pan, expiry, (string)card?["securityCode"]) is var o && o != Outcome.Approved ? o
+            refused = ledger.CheckNotPresent(pan, expiry, cvv) is var o && o != Outcome.Approved ? o
                 : known.Enrolled ? Outcome.NotAuthenticated : null;
         }
         var result = refused is { } r ? new Result { Outcome = r } : ledger.Purchase(pan, null, amount, "CyberSource", null);
