@@ -80,6 +80,34 @@ namespace Common.Message.CubeMessages.PayLink
         [DataMember]
         public bool IsICNotify { get; set; }
 
+        /// <summary>A local invoice of the invoice cloud (InvoiceNo its number, BillerId its biller) that the payment pays.</summary>
+        [DataMember]
+        public bool IsLocalInvoice { get; set; }
+
+        [DataMember]
+        public long BillerId { get; set; }
+
+        /// <summary>Tokenization: the card is saved as the customer's (a new customer without TokenCustomerId) under its name,
+        /// or the customer's saved card TokenCardId (with its cvv2) is paid.</summary>
+        [DataMember]
+        public bool IsSaveCard { get; set; }
+
+        /// <summary>A payment of the payer's Apple Pay wallet (its payment token) through the bank's Apple Pay host.</summary>
+        [DataMember]
+        public string ApplePayPaymentToken { get; set; }
+
+        [DataMember]
+        public string TokenCustomerId { get; set; }
+
+        [DataMember]
+        public string TokenCustomerSession { get; set; }
+
+        [DataMember]
+        public long TokenCardId { get; set; }
+
+        [DataMember]
+        public string TokenCardAliasName { get; set; }
+
         /// <summary>A payment in the card's loyalty points (RENMETEC touch points), with the one-time code of its redemption.</summary>
         [DataMember]
         public bool IsDorreNoPoint { get; set; }
