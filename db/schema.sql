@@ -1738,3 +1738,66 @@ CREATE TABLE AggWithdrawalHistoryDetails (
     Amount              numeric(18, 2) NOT NULL,
     AMSId               bigint
 );
+
+-- issue 23: what the remaining operations keep: a transaction's notification to the merchant's users, the merchants'
+-- aggregator, MasterPass and CYDAREL accounts (SaveMerchant), the NPS host's details of a transaction, the states of
+-- a merchant's address (StateId)
+CREATE TABLE UserNotification (
+    Id            bigserial PRIMARY KEY,
+    Date          timestamp NOT NULL DEFAULT now(),
+    TransId       bigint,
+    "To"          varchar(200),
+    ToName        varchar(200),
+    "From"        varchar(200),
+    FromName      varchar(200),
+    MerchantRefId int,
+    Message       text,
+    MessageAr     text
+);
+
+CREATE TABLE AggregatorAccount (
+    Id                      bigserial PRIMARY KEY,
+    ContractRefNum          varchar(100),
+    ContractDate            timestamp,
+    Currency                varchar(50),
+    MerchantServiceFee      numeric(18, 3) NOT NULL DEFAULT 0,
+    TransactionFeePOS       numeric(18, 3) NOT NULL DEFAULT 0,
+    TransactionFeeECommerce numeric(18, 3) NOT NULL DEFAULT 0,
+    AggregatorTypeId        int
+);
+
+CREATE TABLE MasterVisaAccount (
+    Id                bigserial PRIMARY KEY,
+    AccountId         varchar(100),
+    MerchantAccountId varchar(100),
+    IsMerchant        boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE CYDARELAccountData (
+    Id                    bigserial PRIMARY KEY,
+    CYDARELMerchantId     varchar(100),
+    SecretKey             varchar(500),
+    SecureKeyForCYDAREL   varchar(500),
+    WebTerminalId         varchar(50),
+    DigitalQRTerminalId   varchar(50),
+    IsmVisaEnabled        boolean NOT NULL DEFAULT false,
+    IsMeezaDigitalEnabled boolean NOT NULL DEFAULT false,
+    IsDigitalQR           boolean NOT NULL DEFAULT false,
+    IsDeleted             boolean NOT NULL DEFAULT false,
+    CreationDate          timestamp NOT NULL DEFAULT now(),
+    MerchantIdTahweel     varchar(100)
+);
+
+CREATE TABLE NPSTransactionDetails (
+    Id                   bigserial PRIMARY KEY,
+    TransactionId        bigint NOT NULL,
+    EncryptedCardNo      varchar(500),
+    CaptureDate          varchar(50),
+    ExternalReceiptToken varchar(500),
+    Token3D              varchar(500)
+);
+
+CREATE TABLE CountryState (
+    Id   bigserial PRIMARY KEY,
+    Name varchar(200) NOT NULL
+);

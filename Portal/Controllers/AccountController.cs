@@ -85,6 +85,17 @@ namespace Portal.Controllers
             return SignIn(response.User, response.SessionId, returnUrl, model, "VerifyCode");
         }
 
+        private ActionResult SignIn(Common.DbPropertyLayer.UserProfile user, string sessionId, string returnUrl, LoginViewModel model, string viewName = "Login")
+        {
+            if (user == null)
+            {
+                ModelState.AddModelError(string.Empty, "The sign-in failed, please try again.");
+                return View(viewName, model);
+            }
+            SignInCookie.Write(HttpContext, user, sessionId);
+            return RedirectToLocal(returnUrl);
+        }
+
         public ActionResult SignOut()
         {
             if (User.Identity != null && User.Identity.IsAuthenticated)
@@ -100,17 +111,6 @@ namespace Portal.Controllers
         public ActionResult LogOff()
         {
             return SignOut();
-        }
-
-        private ActionResult SignIn(Common.DbPropertyLayer.UserProfile user, string sessionId, string returnUrl, LoginViewModel model, string viewName = "Login")
-        {
-            if (user == null)
-            {
-                ModelState.AddModelError(string.Empty, "The sign-in failed, please try again.");
-                return View(viewName, model);
-            }
-            SignInCookie.Write(HttpContext, user, sessionId);
-            return RedirectToLocal(returnUrl);
         }
 
         /// <summary>Calls the Cube; its errors (e.g. a wrong password) go to the page, a failed call too.</summary>

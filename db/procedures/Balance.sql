@@ -30,3 +30,15 @@ RETURNS TABLE (AuditMessage text, CreateDate timestamp, TotalCount int) AS $$
     ORDER BY a.CreateDate DESC, a.AuditId DESC
     OFFSET greatest(displaystart, 0) LIMIT CASE WHEN displaylength > 0 THEN displaylength END
 $$ LANGUAGE sql;
+
+-- A merchant's AMS balance (the merchant's dashboard): its AMSBalance row, else the sum of its AMS movements (minor
+-- units); with parentid, the balances of that parent's merchants as well.
+CREATE OR REPLACE FUNCTION solranex_AMSBalanceSelectByMerchantRefId(merchantrefid bigint DEFAULT NULL, parentid bigint DEFAULT NULL)
+RETURNS TABLE (AMSBalanceId bigint, MerchantRefID bigint, Balance numeric, MaxBalanceLimit numeric) AS $$
+    SELECT coalesce(b.AMSBalanceId, 0), m.MerchantRefId::bigint,
+        coalesce(b.Balance, (SELECT sum(a.NetAmount) FROM AMSTransactions a WHERE a.MerchantRefID = m.MerchantRefId), 0),
+        b.MaxBalanceLimit
+    FROM Merchant m LEFT JOIN AMSBalance b ON b.MerchantRefID = m.MerchantRefId
+    WHERE m.MerchantRefId = $1 OR m.MerchantParentId = $2
+    ORDER BY m.MerchantRefId <> $1, m.MerchantRefId
+$$ LANGUAGE sql;

@@ -110,3 +110,10 @@ CREATE OR REPLACE FUNCTION solranex_HostBINSelectByHostRefId(hostrefid int DEFAU
 RETURNS SETOF HostBIN AS $$
     SELECT * FROM HostBIN b WHERE b.HostRefId = solranex_HostBINSelectByHostRefId.hostrefid ORDER BY b.BIN
 $$ LANGUAGE sql;
+
+-- The first host record of a message format (HostsDBHelper.GetHostMasterByMessageFormat).
+CREATE OR REPLACE FUNCTION solranex_HostMasterSelectByMessageFormat(communicationmessageformatid int DEFAULT NULL)
+RETURNS TABLE (HostRefId int, HostName varchar, CommunicationMessageFormatId int) AS $$
+    SELECT h.HostRefId, h.HostName, h.CommunicationMessageFormatId FROM Host h
+    WHERE h.CommunicationMessageFormatId = $1 ORDER BY h.HostRefId LIMIT 1
+$$ LANGUAGE sql;

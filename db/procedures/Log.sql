@@ -16,6 +16,20 @@ RETURNS int AS $$
     RETURNING ID
 $$ LANGUAGE sql;
 
+-- The system events kept in the table (SearchSystemEventLog; their data is in the log files), newest first.
+CREATE OR REPLACE FUNCTION solranex_SystemLogSearch(displaylength int DEFAULT 10, displaystart int DEFAULT 0,
+    sortcol varchar DEFAULT NULL, sortdir varchar DEFAULT NULL, datetimefrom timestamp DEFAULT NULL,
+    datetimeto timestamp DEFAULT NULL, eventtype int DEFAULT NULL, eventsubtype int DEFAULT NULL)
+RETURNS TABLE (ID int, DateTime timestamp, EventData text, EventType int, ParentEventLogId int, EventSubType int,
+    FileIndex int, TotalCount int) AS $$
+    SELECT l.ID, l.DateTime, l.EventData, l.EventType, l.ParentEventLogId, l.EventSubType, l.FileIndex, (count(*) OVER ())::int
+    FROM SystemEventLog l
+    WHERE ($5 IS NULL OR l.DateTime >= $5) AND ($6 IS NULL OR l.DateTime <= $6)
+      AND (coalesce($7, 0) = 0 OR l.EventType = $7) AND (coalesce($8, 0) = 0 OR l.EventSubType = $8)
+    ORDER BY l.ID DESC
+    OFFSET greatest($2, 0) LIMIT CASE WHEN $1 > 0 THEN $1 END
+$$ LANGUAGE sql;
+
 -- The audit log: an action (data: the JSON of TransformOperationBase.SaveAuditLogData, ActionDate, ActionName,
 -- ActionValue, ActionType, OperationType, BankId, IsSucceeded, OldDataUpdateSerialized) joins the session of its user
 -- (the Audits row of the same session id and user), made on its first action. Answers the session's AuditId.

@@ -140,3 +140,20 @@ RETURNS bigint AS $$
     WHERE e.Id = solranex_BankMDRExceptionalUpdate.id
     RETURNING e.Id
 $$ LANGUAGE sql;
+
+-- FetchBankMDRExceptional: one exceptional MDR by its id, or a template's of one rule (MDRExpRules: 1 BIN, 2 seasonal,
+-- 3 amounts, 4 MCC, 5 MID, 6 installment), those that carry that rule's field.
+CREATE OR REPLACE FUNCTION Solranex_BankMDRExceptionalSelect(id bigint DEFAULT NULL)
+RETURNS SETOF BankMDRExceptional AS $$
+    SELECT * FROM BankMDRExceptional e WHERE e.Id = $1
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION Solranex_BankMDRExceptionalSelectByRule(ruletypeid int DEFAULT NULL, mdrtemplateid bigint DEFAULT NULL)
+RETURNS SETOF BankMDRExceptional AS $$
+    SELECT * FROM BankMDRExceptional e
+    WHERE e.MDRTemplateId = $2 AND NOT e.IsDeleted
+      AND CASE $1 WHEN 1 THEN e.BinFrom IS NOT NULL WHEN 2 THEN e.DateFrom IS NOT NULL WHEN 3 THEN e.AmountFrom IS NOT NULL
+          WHEN 4 THEN e.MerchantCatCodeId IS NOT NULL WHEN 5 THEN e.MerchantId IS NOT NULL
+          WHEN 6 THEN e.InstallmentMonths IS NOT NULL ELSE true END
+    ORDER BY e.Id
+$$ LANGUAGE sql;

@@ -683,3 +683,88 @@ RETURNS SETOF Merchant AS $$
     WHERE m.BankId = solranex_MerchantSelectBankCommissionMerchant.bankid AND a.IsCommission AND NOT m.IsDeleted
     ORDER BY m.MerchantRefId LIMIT 1
 $$ LANGUAGE sql;
+
+-- A merchant's aggregator, MasterPass (MasterVisaAccountDBHelper), loyalty points (touch points) and CYDAREL accounts,
+-- saved by SaveMerchant when the request carries them (their ids go into the merchant's row).
+CREATE OR REPLACE FUNCTION solranex_AggregatorAccountInsert(contractrefnum varchar DEFAULT NULL, contractdate timestamp DEFAULT NULL,
+    currency varchar DEFAULT NULL, merchantservicefee numeric DEFAULT 0, transactionfeepos numeric DEFAULT 0,
+    transactionfeeecommerce numeric DEFAULT 0, aggregatortypeid int DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO AggregatorAccount (ContractRefNum, ContractDate, Currency, MerchantServiceFee, TransactionFeePOS,
+        TransactionFeeECommerce, AggregatorTypeId)
+    VALUES (contractrefnum, contractdate, currency, coalesce(merchantservicefee, 0), coalesce(transactionfeepos, 0),
+        coalesce(transactionfeeecommerce, 0), aggregatortypeid)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_AggregatorAccountUpdate(id bigint DEFAULT NULL, contractrefnum varchar DEFAULT NULL,
+    contractdate timestamp DEFAULT NULL, currency varchar DEFAULT NULL, merchantservicefee numeric DEFAULT 0,
+    transactionfeepos numeric DEFAULT 0, transactionfeeecommerce numeric DEFAULT 0, aggregatortypeid int DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    UPDATE AggregatorAccount a SET ContractRefNum = $2, ContractDate = $3, Currency = $4,
+        MerchantServiceFee = coalesce($5, 0), TransactionFeePOS = coalesce($6, 0),
+        TransactionFeeECommerce = coalesce($7, 0), AggregatorTypeId = $8
+    WHERE a.Id = $1
+    RETURNING a.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MasterVisaAccountInsert(accountid varchar DEFAULT NULL, merchantaccountid varchar DEFAULT NULL,
+    ismerchant boolean DEFAULT false)
+RETURNS bigint AS $$
+    INSERT INTO MasterVisaAccount (AccountId, MerchantAccountId, IsMerchant)
+    VALUES (accountid, merchantaccountid, coalesce(ismerchant, false))
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MasterVisaAccountUpdate(id bigint DEFAULT NULL, accountid varchar DEFAULT NULL,
+    merchantaccountid varchar DEFAULT NULL, ismerchant boolean DEFAULT false)
+RETURNS SETOF bigint AS $$
+    UPDATE MasterVisaAccount a SET AccountId = $2, MerchantAccountId = $3, IsMerchant = coalesce($4, false)
+    WHERE a.Id = $1
+    RETURNING a.Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TouchPointAccountInsert(submerchantid varchar DEFAULT NULL, submerchantname varchar DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO TouchPointAccount (SubMerchantId, SubMerchantName) VALUES (submerchantid, submerchantname) RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_TouchPointAccountUpdate(id bigint DEFAULT NULL, submerchantid varchar DEFAULT NULL,
+    submerchantname varchar DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    UPDATE TouchPointAccount a SET SubMerchantId = $2, SubMerchantName = $3
+    WHERE a.Id = $1
+    RETURNING a.Id
+$$ LANGUAGE sql;
+
+-- The CYDAREL adapter reads the merchant's account by the id in its row.
+CREATE OR REPLACE FUNCTION solranex_CYDARELAccountDataSelectById(id bigint DEFAULT NULL)
+RETURNS SETOF CYDARELAccountData AS $$
+    SELECT * FROM CYDARELAccountData a WHERE a.Id = solranex_CYDARELAccountDataSelectById.id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_CYDARELAccountDataInsert(cydarelmerchantid varchar DEFAULT NULL, secretkey varchar DEFAULT NULL,
+    securekeyforcydarel varchar DEFAULT NULL, webterminalid varchar DEFAULT NULL, digitalqrterminalid varchar DEFAULT NULL,
+    ismvisaenabled boolean DEFAULT false, ismeezadigitalenabled boolean DEFAULT false, isdigitalqr boolean DEFAULT false,
+    isdeleted boolean DEFAULT false, creationdate timestamp DEFAULT NULL, merchantidtahweel varchar DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO CYDARELAccountData (CYDARELMerchantId, SecretKey, SecureKeyForCYDAREL, WebTerminalId, DigitalQRTerminalId,
+        IsmVisaEnabled, IsMeezaDigitalEnabled, IsDigitalQR, IsDeleted, CreationDate, MerchantIdTahweel)
+    VALUES (cydarelmerchantid, secretkey, securekeyforcydarel, webterminalid, digitalqrterminalid, coalesce(ismvisaenabled, false),
+        coalesce(ismeezadigitalenabled, false), coalesce(isdigitalqr, false), coalesce(isdeleted, false),
+        CASE WHEN creationdate > '0001-01-01' THEN creationdate ELSE now() END, merchantidtahweel)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_CYDARELAccountDataUpdate(id bigint DEFAULT NULL, cydarelmerchantid varchar DEFAULT NULL,
+    secretkey varchar DEFAULT NULL, securekeyforcydarel varchar DEFAULT NULL, webterminalid varchar DEFAULT NULL,
+    digitalqrterminalid varchar DEFAULT NULL, ismvisaenabled boolean DEFAULT false, ismeezadigitalenabled boolean DEFAULT false,
+    isdigitalqr boolean DEFAULT false, isdeleted boolean DEFAULT false, merchantidtahweel varchar DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    UPDATE CYDARELAccountData a SET CYDARELMerchantId = $2, SecretKey = $3,
+        SecureKeyForCYDAREL = $4, WebTerminalId = $5, DigitalQRTerminalId = $6,
+        IsmVisaEnabled = coalesce($7, false), IsMeezaDigitalEnabled = coalesce($8, false),
+        IsDigitalQR = coalesce($9, false), IsDeleted = coalesce($10, false), MerchantIdTahweel = $11
+    WHERE a.Id = $1
+    RETURNING a.Id
+$$ LANGUAGE sql;

@@ -82,3 +82,12 @@ RETURNS bigint AS $$
     VALUES (messagedetails, coalesce(messagedate, now()), userid, merchantrequestid)
     RETURNING Id
 $$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_MerchantRequestMessageUpdate(id bigint DEFAULT NULL, messagedetails text DEFAULT NULL,
+    messagedate timestamp DEFAULT NULL, userid int DEFAULT NULL, merchantrequestid bigint DEFAULT NULL)
+RETURNS SETOF bigint AS $$
+    UPDATE MerchantRequestMessage m SET MessageDetails = $2, MessageDate = coalesce($3, m.MessageDate), UserId = $4,
+        MerchantRequestId = $5
+    WHERE m.Id = $1
+    RETURNING m.Id
+$$ LANGUAGE sql;

@@ -366,3 +366,22 @@ RETURNS TABLE (Id bigint, TxnTypeId int, TransactionMethodId int, Amount numeric
     WHERE solranex_TransactionSearchForDashBoard.responsecode IS NULL OR t.ResponseCode = solranex_TransactionSearchForDashBoard.responsecode
     ORDER BY t.ID
 $$ LANGUAGE sql;
+
+-- What an approved transaction leaves: the notification of the merchant's users (UserNotificationDBHelper) and, through
+-- an NPS host, what that host needs to refund or void it later (NPSTransactionDetailsDBHelper).
+CREATE OR REPLACE FUNCTION solranex_UserNotificationInsert(date timestamp DEFAULT NULL, transid bigint DEFAULT NULL,
+    "to" varchar DEFAULT NULL, toname varchar DEFAULT NULL, "from" varchar DEFAULT NULL, fromname varchar DEFAULT NULL,
+    merchantrefid int DEFAULT NULL, message text DEFAULT NULL, messagear text DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO UserNotification (Date, TransId, "To", ToName, "From", FromName, MerchantRefId, Message, MessageAr)
+    VALUES (coalesce($1, now()), $2, $3, $4, $5, $6, $7, $8, $9)
+    RETURNING Id
+$$ LANGUAGE sql;
+
+CREATE OR REPLACE FUNCTION solranex_NPSTransactionDetailsInsert(transactionid bigint DEFAULT NULL, encryptedcardno varchar DEFAULT NULL,
+    capturedate varchar DEFAULT NULL, externalreceipttoken varchar DEFAULT NULL, token3d varchar DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO NPSTransactionDetails (TransactionId, EncryptedCardNo, CaptureDate, ExternalReceiptToken, Token3D)
+    VALUES ($1, $2, $3, $4, $5)
+    RETURNING Id
+$$ LANGUAGE sql;

@@ -33,7 +33,7 @@ public sealed class PgRunner
         {
             var argument = p.Name.TrimStart('@').ToLowerInvariant();
             if (!arguments.Contains(argument)) continue;
-            named.Add($"{argument} => ${named.Count + 1}");
+            named.Add($"\"{argument}\" => ${named.Count + 1}"); // quoted: a parameter may be a keyword (@To, @From)
             command.Parameters.Add(Parameter(null, p.Value));
         }
         command.CommandText = $"SELECT * FROM {name}({string.Join(", ", named)})";

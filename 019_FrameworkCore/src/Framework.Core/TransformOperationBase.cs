@@ -102,7 +102,14 @@ namespace Framework.Core
                 {
                     throw new SOLRANEXBusinessException(BusinessExceptionConstants.MaintenanceMode);
                 }
-                ValidateRequest(requestParameter);
+                try
+                {
+                    ValidateRequest(requestParameter);
+                }
+                catch (NullReferenceException) // a request without the part its validation reads (Bank/Save without BankConfiguration)
+                {
+                    throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
+                }
                 BeforeExecute(requestParameter, responseParameter);
                 NameExportFile(requestParameter, responseParameter);
                 Execute(requestParameter, responseParameter);
