@@ -92,7 +92,7 @@ CREATE TABLE CommunicationLog (
     BatchId          int,
     InsertionDate    timestamp DEFAULT now(),
     LastUpdateDate   timestamp,
-    RequestDateTime  varchar(50),
+    RequestDateTime  varchar(200), -- NotifyInvoice keeps its request id here: the time, its class name and an HMAC
     ServiceName      varchar(200),
     MerchantRefId    int,
     TerminalNodeId   int,

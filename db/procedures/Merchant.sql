@@ -752,7 +752,7 @@ RETURNS bigint AS $$
         IsmVisaEnabled, IsMeezaDigitalEnabled, IsDigitalQR, IsDeleted, CreationDate, MerchantIdTahweel)
     VALUES (cydarelmerchantid, secretkey, securekeyforcydarel, webterminalid, digitalqrterminalid, coalesce(ismvisaenabled, false),
         coalesce(ismeezadigitalenabled, false), coalesce(isdigitalqr, false), coalesce(isdeleted, false),
-        CASE WHEN creationdate > '0001-01-01' THEN creationdate ELSE now() END, merchantidtahweel)
+        coalesce(creationdate, now()), merchantidtahweel)
     RETURNING Id
 $$ LANGUAGE sql;
 

@@ -148,6 +148,8 @@ public static class SqlRewriter
         sql = Regex.Replace(sql, @"\bN'", "'");
         sql = Regex.Replace(sql, @"\bCAST\s*\(\s*([01])\s+AS\s+bit\s*\)", m => m.Groups[1].Value == "1" ? "true" : "false", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bSysDateTime\s*\(\s*\)", "LOCALTIMESTAMP", RegexOptions.IgnoreCase);
+        // EF6 asks the server's edition before its first query: 3 (Enterprise; 5 would be Azure)
+        sql = Regex.Replace(sql, @"\bSERVERPROPERTY\s*\(\s*'EngineEdition'\s*\)", "3", RegexOptions.IgnoreCase);
         // T-SQL COUNT is int (PostgreSQL's is bigint), COUNT_BIG is bigint
         sql = Regex.Replace(sql, @"\bCOUNT\s*\(([^()]*)\)(?!\s*OVER\b)", "CAST(COUNT($1) AS int)", RegexOptions.IgnoreCase);
         sql = Regex.Replace(sql, @"\bCOUNT_BIG\s*\(", "COUNT(", RegexOptions.IgnoreCase);

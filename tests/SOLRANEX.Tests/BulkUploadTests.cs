@@ -208,7 +208,9 @@ namespace SOLRANEX.Tests
             var bankId = Sql("INSERT INTO Bank (Code, Name) VALUES ('R" + suffix + "', 'R2P bank " + suffix + "') RETURNING Id");
             Sql("INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommuncationMessageTypeId, ServerIP, ServerPort, ManualCheckStatus, APIUserId, APIUserPassword) VALUES ("
                 + (suffix + 200000) + ", 'MoMo collection', " + bankId + ", " + (int)MessageFormat.MOMOPay + ", 2, '127.0.0.1', " + (Environment.GetEnvironmentVariable("MOMO_PORT") ?? "8800")
-                + ", true, '0d1f6f3c-5b7e-4c2a-9a41-7d0e2b8c1a01', 'collection-key-1') RETURNING HostId");
+                + ", true, '0d1f6f3c-5b7e-4c2a-9a41-7d0e2b8c1a01', 'collection-key-1'), (" + (suffix + 300000) + ", 'MoMo disbursement', " + bankId + ", "
+                + (int)MessageFormat.MOMPayREST + ", 2, '127.0.0.1', " + (Environment.GetEnvironmentVariable("MOMO_PORT") ?? "8800")
+                + ", true, '0d1f6f3c-5b7e-4c2a-9a41-7d0e2b8c1a02', 'disbursement-key-1') RETURNING HostId"); // a MoMo bank pays its merchants' shares from the OVA
             var accountId = Sql("INSERT INTO MomoPayAccount (BankId, MomoPayMobileNumber) VALUES (" + bankId + ", '233240000101') RETURNING Id");
             var merchantRefId = Convert.ToInt64(Sql("INSERT INTO Merchant (MerchantId, MerchantName, BankId, IsMoMoPay, IsR2PBulk, MomoPayAccountId) VALUES (22" + suffix
                 + ", 'R2P shop " + suffix + "', " + bankId + ", true, true, " + accountId + ") RETURNING MerchantRefId"));

@@ -80,7 +80,8 @@ namespace SOLRANEX.Tests
     /// <summary>
     /// An online biller's invoice fetched and paid through the Cube (FetchInvoice, NotifyInvoice as a POS sends them): the
     /// invoice host asks the biller's API (the biller stand-in, whose bill the test issues) through its OnlineAdapter. An
-    /// unknown bill reference is refused and a paid bill is not fetched again. The biller's rows are made with SQL.
+    /// unknown bill reference and a payment notice sent again are refused, and a paid bill is not fetched again. The
+    /// biller's rows are made with SQL.
     /// </summary>
     public class InvoiceBillerTests : InvoiceCloudTestBase
     {
@@ -120,13 +121,17 @@ namespace SOLRANEX.Tests
             Assert.Equal("Trial customer", (string)fetched["AccountName"]);
             Assert.Equal("24575", (string)fetched["Invoices"][0]["AmountTrxn"]);
 
-            var paid = PosRequest("NotifyInvoice", service, field, reference, new { AmountTrxn = 24575, Currency = "EGP", PaymentMethod = 2, InvoiceNo = reference, CheqNum = "RRN" + MerchantId });
-            Assert.Null((string)paid["MWMessage"]);
+            var notify = PosBody(service, field, reference, new { AmountTrxn = 24575, Currency = "EGP", PaymentMethod = 2, InvoiceNo = reference, CheqNum = "RRN" + MerchantId });
+            Assert.Null((string)Post(Cube + "/Cube/NotifyInvoice", notify)["MWMessage"]);
+            Assert.EndsWith(":Invalid request", (string)Post(Cube + "/Cube/NotifyInvoice", notify)["MWMessage"]); // the same request again
             Assert.Equal("The bill is already paid", (string)PosRequest("FetchInvoice", service, field, reference, null)["MWMessage"]);
             Assert.Equal("Unknown bill reference", (string)PosRequest("FetchInvoice", service, field, reference + "X", null)["MWMessage"]);
         }
 
-        private JObject PosRequest(string action, string serviceId, string fieldId, string reference, object payment)
+        private JObject PosRequest(string action, string serviceId, string fieldId, string reference, object payment) =>
+            Post(Cube + "/Cube/" + action, PosBody(serviceId, fieldId, reference, payment));
+
+        private JObject PosBody(string serviceId, string fieldId, string reference, object payment)
         {
             var request = JObject.FromObject(new
             {
@@ -135,7 +140,7 @@ namespace SOLRANEX.Tests
             });
             if (payment != null)
                 request.Merge(JObject.FromObject(payment));
-            return Post(Cube + "/Cube/" + action, request);
+            return request;
         }
     }
 

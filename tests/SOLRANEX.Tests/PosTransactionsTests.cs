@@ -91,6 +91,7 @@ namespace SOLRANEX.Tests
             var sale = Transaction(terminal, pan, "000000", 100, 1, new { PinBlock = pinBlock });
             Assert.Equal("00", (string)sale["ActionCode"]);
             Assert.False(string.IsNullOrWhiteSpace((string)sale["ApprovalCode"]));
+            Assert.StartsWith("You have received 1.00 EGP", (string)Sql("SELECT Message FROM UserNotification WHERE TransId = " + (long)sale["SystemReference"]));
 
             var over = Transaction(terminal, pan, "000000", 999999999999, 2, new { PinBlock = pinBlock });
             Assert.Equal("51", (string)over["ActionCode"]);
