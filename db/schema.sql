@@ -92,7 +92,7 @@ CREATE TABLE CommunicationLog (
     BatchId          int,
     InsertionDate    timestamp DEFAULT now(),
     LastUpdateDate   timestamp,
-    RequestDateTime  varchar(50),
+    RequestDateTime  varchar(200), -- NotifyInvoice keeps its request id here: the time, its class name and an HMAC
     ServiceName      varchar(200),
     MerchantRefId    int,
     TerminalNodeId   int,
@@ -1743,20 +1743,6 @@ CREATE TABLE AggWithdrawalHistoryDetails (
     AMSId               bigint
 );
 
--- issue 17: the notifications of a merchant's and terminal's users about their approved transactions
-CREATE TABLE UserNotification (
-    Id            bigserial PRIMARY KEY,
-    Date          timestamp NOT NULL DEFAULT now(),
-    TransId       bigint,
-    "To"          varchar(100),
-    ToName        varchar(200),
-    "From"        varchar(100),
-    FromName      varchar(200),
-    MerchantRefId int,
-    Message       varchar(1000),
-    MessageAr     varchar(1000)
-);
-
 -- issue 24 (h24b): the merchants' EPG, Apple Pay and tokenization accounts, and the cards saved as a customer's tokens
 -- (Token: the RC4-encrypted customer, card, expiry, account and name of the card; OriginalTrxnId: the payment that saved it)
 CREATE TABLE EPGAccount (
@@ -1783,4 +1769,67 @@ CREATE TABLE TransactionsToken (
     OriginalTrxnId bigint PRIMARY KEY,
     Token          text NOT NULL,
     CreateDate     timestamp NOT NULL DEFAULT now()
+);
+
+-- issue 23: what the remaining operations keep: a transaction's notification to the merchant's users, the merchants'
+-- aggregator, MasterPass and CYDAREL accounts (SaveMerchant), the NPS host's details of a transaction, the states of
+-- a merchant's address (StateId)
+CREATE TABLE UserNotification (
+    Id            bigserial PRIMARY KEY,
+    Date          timestamp NOT NULL DEFAULT now(),
+    TransId       bigint,
+    "To"          varchar(200),
+    ToName        varchar(200),
+    "From"        varchar(200),
+    FromName      varchar(200),
+    MerchantRefId int,
+    Message       text,
+    MessageAr     text
+);
+
+CREATE TABLE AggregatorAccount (
+    Id                      bigserial PRIMARY KEY,
+    ContractRefNum          varchar(100),
+    ContractDate            timestamp,
+    Currency                varchar(50),
+    MerchantServiceFee      numeric(18, 3) NOT NULL DEFAULT 0,
+    TransactionFeePOS       numeric(18, 3) NOT NULL DEFAULT 0,
+    TransactionFeeECommerce numeric(18, 3) NOT NULL DEFAULT 0,
+    AggregatorTypeId        int
+);
+
+CREATE TABLE MasterVisaAccount (
+    Id                bigserial PRIMARY KEY,
+    AccountId         varchar(100),
+    MerchantAccountId varchar(100),
+    IsMerchant        boolean NOT NULL DEFAULT false
+);
+
+CREATE TABLE CYDARELAccountData (
+    Id                    bigserial PRIMARY KEY,
+    CYDARELMerchantId     varchar(100),
+    SecretKey             varchar(500),
+    SecureKeyForCYDAREL   varchar(500),
+    WebTerminalId         varchar(50),
+    DigitalQRTerminalId   varchar(50),
+    IsmVisaEnabled        boolean NOT NULL DEFAULT false,
+    IsMeezaDigitalEnabled boolean NOT NULL DEFAULT false,
+    IsDigitalQR           boolean NOT NULL DEFAULT false,
+    IsDeleted             boolean NOT NULL DEFAULT false,
+    CreationDate          timestamp NOT NULL DEFAULT now(),
+    MerchantIdTahweel     varchar(100)
+);
+
+CREATE TABLE NPSTransactionDetails (
+    Id                   bigserial PRIMARY KEY,
+    TransactionId        bigint NOT NULL,
+    EncryptedCardNo      varchar(500),
+    CaptureDate          varchar(50),
+    ExternalReceiptToken varchar(500),
+    Token3D              varchar(500)
+);
+
+CREATE TABLE CountryState (
+    Id   bigserial PRIMARY KEY,
+    Name varchar(200) NOT NULL
 );

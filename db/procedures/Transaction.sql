@@ -366,3 +366,13 @@ RETURNS TABLE (Id bigint, TxnTypeId int, TransactionMethodId int, Amount numeric
     WHERE solranex_TransactionSearchForDashBoard.responsecode IS NULL OR t.ResponseCode = solranex_TransactionSearchForDashBoard.responsecode
     ORDER BY t.ID
 $$ LANGUAGE sql;
+
+-- What an approved transaction leaves through an NPS host: what that host needs to refund or void it later
+-- (NPSTransactionDetailsDBHelper; the users' notification: Notification.sql).
+CREATE OR REPLACE FUNCTION solranex_NPSTransactionDetailsInsert(transactionid bigint DEFAULT NULL, encryptedcardno varchar DEFAULT NULL,
+    capturedate varchar DEFAULT NULL, externalreceipttoken varchar DEFAULT NULL, token3d varchar DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO NPSTransactionDetails (TransactionId, EncryptedCardNo, CaptureDate, ExternalReceiptToken, Token3D)
+    VALUES ($1, $2, $3, $4, $5)
+    RETURNING Id
+$$ LANGUAGE sql;
