@@ -133,15 +133,18 @@ RETURNS SETOF CyberSourceAccount AS $$
     SELECT * FROM CyberSourceAccount a WHERE a.Id = solranex_CyberSourceAccountSelect.id
 $$ LANGUAGE sql;
 
+-- a merchant's account has its merchant and bank host (a database of an earlier start has the function without them)
+DROP FUNCTION IF EXISTS solranex_CyberSourceAccountInsert(varchar, varchar, varchar, varchar, varchar, varchar, varchar, varchar, boolean, boolean, boolean);
 CREATE OR REPLACE FUNCTION solranex_CyberSourceAccountInsert(merchantid varchar DEFAULT NULL, keyid varchar DEFAULT NULL,
     secretkey varchar DEFAULT NULL, apikey varchar DEFAULT NULL, apikeyidentifier varchar DEFAULT NULL,
     orgunitid varchar DEFAULT NULL, fingerprintorgid varchar DEFAULT NULL, samsungpayserviceid varchar DEFAULT NULL,
-    is3ds2 boolean DEFAULT false, isignoredm boolean DEFAULT false, iscalldmwithtxn boolean DEFAULT false)
+    is3ds2 boolean DEFAULT false, isignoredm boolean DEFAULT false, iscalldmwithtxn boolean DEFAULT false,
+    merchantrefid bigint DEFAULT NULL, bankhostid bigint DEFAULT NULL)
 RETURNS bigint AS $$
     INSERT INTO CyberSourceAccount (MerchantId, KeyId, SecretKey, APIKey, APIKeyIdentifier, OrgUnitId, FingerPrintOrgId,
-        SamsungPayServiceId, Is3ds2, IsIgnoreDM, IsCallDMwithTxn)
+        SamsungPayServiceId, Is3ds2, IsIgnoreDM, IsCallDMwithTxn, MerchantRefId, BankHostId)
     VALUES (merchantid, keyid, secretkey, apikey, apikeyidentifier, orgunitid, fingerprintorgid, samsungpayserviceid,
-        coalesce(is3ds2, false), coalesce(isignoredm, false), coalesce(iscalldmwithtxn, false))
+        coalesce(is3ds2, false), coalesce(isignoredm, false), coalesce(iscalldmwithtxn, false), merchantrefid, bankhostid)
     RETURNING Id
 $$ LANGUAGE sql;
 

@@ -15,10 +15,15 @@ RETURNS SETOF Merchant AS $$
       AND (coalesce(solranex_MerchantSelectByMerchantId.withdeleted, false) OR NOT m.IsDeleted)
 $$ LANGUAGE sql;
 
--- The merchant's MPGS accounts that are not deleted, on the hosts of the bank (any bank when bankid is 0 or NULL).
+-- The merchant's MPGS accounts that are not deleted, on the hosts of the bank (any bank when bankid is 0 or NULL),
+-- with their hosts (MPGSAccountVM: the merchant page lists one account for each MPGS host of the bank).
+DROP FUNCTION IF EXISTS solranex_MPGSAccountSelectByMerchantRefId(bigint, bigint);
 CREATE OR REPLACE FUNCTION solranex_MPGSAccountSelectByMerchantRefId(merchantrefid bigint DEFAULT NULL, bankid bigint DEFAULT NULL)
-RETURNS SETOF MPGSAccount AS $$
-    SELECT a.* FROM MPGSAccount a LEFT JOIN BankHost h ON h.Id = a.BankHostId
+RETURNS TABLE (Id bigint, UserName varchar, Password varchar, URL varchar, MerchantName varchar, MerchantRefId bigint,
+    IsDeleted boolean, BankHostId bigint, IsSubMerchant boolean, BankId bigint, HostRefId bigint, HostName varchar) AS $$
+    SELECT a.Id, a.UserName, a.Password, a.URL, a.MerchantName, a.MerchantRefId, a.IsDeleted, a.BankHostId,
+        a.IsSubMerchant, h.BankId, h.HostRefId::bigint, x.HostName
+    FROM MPGSAccount a LEFT JOIN BankHost h ON h.Id = a.BankHostId LEFT JOIN Host x ON x.HostRefId = h.HostRefId
     WHERE a.MerchantRefId = solranex_MPGSAccountSelectByMerchantRefId.merchantrefid AND NOT a.IsDeleted
       AND (solranex_MPGSAccountSelectByMerchantRefId.bankid IS NULL OR solranex_MPGSAccountSelectByMerchantRefId.bankid = 0
            OR h.BankId = solranex_MPGSAccountSelectByMerchantRefId.bankid)

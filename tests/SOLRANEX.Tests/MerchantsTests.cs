@@ -55,6 +55,43 @@ namespace SOLRANEX.Tests
         }
 
         [Fact]
+        public void A_merchants_MPGS_account_typed_on_its_page_is_stored_encrypted_and_shown_again_in_clear_and_an_empty_host_row_adds_no_account()
+        {
+            var userId = CubeServerTests.AdminUserId();
+            var bankId = Convert.ToInt64(ApprovalPipelineTests.Scalar("SELECT Id FROM Bank WHERE Code = 'DEMO'"));
+            var merchantId = (decimal)CubeServerTests.Post("/Merchant/GetNewMerchantId", new { CurrentUserId = userId, BankId = bankId })["MerchantId"];
+            var merchantRefId = (int)CubeServerTests.Post("/Merchant/Save", new { CurrentUserId = userId, Merchant = new { BankId = bankId, MerchantId = merchantId, MerchantName = "Gateway shop " + merchantId, CategoryCodeId = 5411 } })["MerchantRefId"];
+            var admin = PortalTests.NewBrowser();
+            PortalTests.SignIn(admin, "Solranex#Admin2024");
+            var edit = PortalTests.Portal + "/MerchantManagement/Merchants/EditRecord";
+            var page = admin.GetStringAsync(edit + "?editID=" + merchantRefId).Result;
+            string Hidden(string name) => Regex.Match(page, "name=\"" + Regex.Escape(name) + "\" type=\"hidden\" value=\"([^\"]*)\"").Groups[1].Value;
+            var user = "merchant.GW" + merchantId.ToString("0");
+            var form = new MultipartFormDataContent
+            {
+                { new StringContent(Hidden("__RequestVerificationToken")), "__RequestVerificationToken" },
+                { new StringContent(merchantRefId.ToString()), "Merchant.MerchantRefId" },
+                { new StringContent(bankId.ToString()), "Merchant.BankId" },
+                { new StringContent(merchantId.ToString("0")), "Merchant.MerchantId" },
+                { new StringContent("Gateway shop " + merchantId), "Merchant.MerchantName" },
+                { new StringContent("5411"), "Merchant.CategoryCodeId" },
+                { new StringContent("0"), "MPGSAccount[0].Id" },
+                { new StringContent(Hidden("MPGSAccount[0].BankHostId")), "MPGSAccount[0].BankHostId" },
+                { new StringContent(user), "MPGSAccount[0].UserName" },
+                { new StringContent("Gw#Pass1"), "MPGSAccount[0].Password" },
+                { new StringContent("0"), "CyberSourceAccount[0].Id" },
+                { new StringContent(Hidden("CyberSourceAccount[0].BankHostId")), "CyberSourceAccount[0].BankHostId" }
+            };
+            Assert.Contains("was saved", admin.PostAsync(edit, form).Result.Content.ReadAsStringAsync().Result);
+
+            var stored = (string)ApprovalPipelineTests.Scalar("SELECT UserName FROM MPGSAccount WHERE MerchantRefId = " + merchantRefId);
+            Assert.Equal(user, SOLRANEX.Security.RC4DataEncryption.DecryptData(stored));
+            Assert.NotEqual(user, stored);
+            Assert.Equal(0L, Convert.ToInt64(ApprovalPipelineTests.Scalar("SELECT count(*) FROM CyberSourceAccount WHERE MerchantRefId = " + merchantRefId)));
+            Assert.Contains("value=\"" + user + "\"", admin.GetStringAsync(edit + "?editID=" + merchantRefId).Result);
+        }
+
+        [Fact]
         public void A_branch_saved_through_the_Cube_is_found_by_its_search_and_its_code_is_unique_within_its_merchant()
         {
             var userId = CubeServerTests.AdminUserId();

@@ -56,7 +56,7 @@ namespace SOLRANEX.MerchantManagement
             responseParameter.MerchantDocuments = MerchantDocumentsDBHelper.GetAllMerchantDocuments(merchant.MerchantRefId).Where(d => !d.IsDeleted).ToList();
             responseParameter.MerchantMPGSAccount = MPGSAccountDBHelper.GetMPGSAccountByMerchantRefId(merchant.MerchantRefId, bankId);
             responseParameter.MerchantMiGSAccount = new List<MiGSAccountVM>();
-            responseParameter.MerchantCyberSourceAccount = new List<CyberSourceAccountVM>();
+            responseParameter.MerchantCyberSourceAccount = CyberSourceAccountDBHelper.GetCyberSourceAccountByMerchantRefId(merchant.MerchantRefId, bankId);
             responseParameter.SubMerchantIds = string.Join(",", MerchantDBHelper.GetAllMerchants()
                 .Where(m => m.MerchantParentId == merchant.MerchantRefId || m.AggregatorId == merchant.MerchantRefId)
                 .Select(m => m.MerchantRefId));

@@ -52,6 +52,13 @@ namespace SOLRANEX.DBHelper
                 else
                 {
                     var p = WrapeObject(entity);
+                    // A merchant's account (from its merchant page) is for one of its bank's hosts; a group's has neither.
+                    var merchantAccount = entity as CyberSourceAccountVM;
+                    if (merchantAccount != null && merchantAccount.MerchantRefId > 0)
+                    {
+                        p.Add("@MerchantRefId", merchantAccount.MerchantRefId);
+                        p.Add("@BankHostId", merchantAccount.BankHostId);
+                    }
                     idInserted = Convert.ToInt64(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_CyberSourceAccountInsert.ToString(), p));
                 }
             }

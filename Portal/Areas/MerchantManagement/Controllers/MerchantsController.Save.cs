@@ -32,6 +32,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
         public ActionResult EditRecord([Bind(Exclude = "Merchant")] MerchantViewModel model, IEnumerable<HttpPostedFileBase> documents)
         {
             var form = PostedMerchant();
+            EncryptGatewayAccounts(model);
             model.MerchantLimits = model.MerchantLimits ?? new TransactionLimit();
             model.MerchantSettlementAccount = model.MerchantSettlementAccount ?? new MerchantSettlement();
             var defaults = new MerchantViewModel();
@@ -100,6 +101,9 @@ namespace Portal.Areas.MerchantManagement.Controllers
                     MerchantDocuments = files.Select(f => SaveMerchantDocument(merchant.MerchantId, f)).ToList()
                 };
                 ComposeMDRReg(model, saveRequest);
+                // the accounts of the bank's MPGS and CyberSource hosts; a host's row left empty adds no account
+                saveRequest.MerchantMPGSAccount = (model.MPGSAccount ?? new List<MPGSAccountVM>()).Where(a => a.Id > 0 || !string.IsNullOrEmpty(a.UserName)).ToList();
+                saveRequest.MerchantCyberSourceAccount = (model.CyberSourceAccount ?? new List<CyberSourceAccountVM>()).Where(a => a.Id > 0 || !string.IsNullOrEmpty(a.MerchantId)).ToList();
                 var response = SecureExecute(MerchantManagementHelper.Instance.DoSaveMerchant, saveRequest);
                 if (response != null && response.Success == SuccessEnum.Success)
                 {
@@ -135,6 +139,28 @@ namespace Portal.Areas.MerchantManagement.Controllers
                 }
             }
             return merchant;
+        }
+
+        /// <summary>
+        /// The MPGS and CyberSource accounts of the form, RC4-encrypted as the Cube reads them (ExecuteTranscationBase,
+        /// ExecuteTransaction's CyberSource configuration); EditRecord's GET decrypts them for the form.
+        /// </summary>
+        private static void EncryptGatewayAccounts(MerchantViewModel model)
+        {
+            Func<string, string> encrypt = value => string.IsNullOrWhiteSpace(value) ? null : RC4DataEncryption.EncryptData(value.Trim());
+            foreach (var account in model.MPGSAccount ?? new List<MPGSAccountVM>())
+            {
+                account.MerchantName = encrypt(account.MerchantName);
+                account.UserName = encrypt(account.UserName);
+                account.Password = encrypt(account.Password);
+                account.URL = encrypt(account.URL);
+            }
+            foreach (var account in model.CyberSourceAccount ?? new List<CyberSourceAccountVM>())
+            {
+                account.MerchantId = encrypt(account.MerchantId);
+                account.KeyId = encrypt(account.KeyId);
+                account.SecretKey = encrypt(account.SecretKey);
+            }
         }
 
         /// <summary>Writes an uploaded document under the merchant's folder (App_Data/MerchantDocuments/{merchant id}/).</summary>
