@@ -86,7 +86,7 @@ namespace SOLRANEX.Tests
         {
             var (terminal, ids) = Sales();
             var browser = SignIn(NewUser(SystemUserType.Bank));
-            var period = "&startDate=" + DateTime.Today.ToString("yyyy-MM-ddTHH:mm") + "&endDate=" + DateTime.Today.AddDays(1).AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm");
+            var period = "&startDate=" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-ddTHH:mm") + "&endDate=" + DateTime.Today.AddDays(1).AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm");
             var found = browser.GetStringAsync(PortalTests.Portal + "/Transactions/Index?ResponseCode=-1&MerchantRefID=" + terminal.Merchant.MerchantRefId + "&TerminalID=" + terminal.TerminalId + period).Result;
             foreach (var id in ids)
                 Assert.Contains("ShowDetails?tid=" + id + "\"", found);
