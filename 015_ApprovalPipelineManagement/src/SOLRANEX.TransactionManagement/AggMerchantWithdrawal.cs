@@ -106,33 +106,7 @@ namespace SOLRANEX.TransactionManagement
             foreach (var balanceRequest in booked)
             {
                 var merchant = withdrawals.Keys.First(m => m.MerchantRefId == balanceRequest.MerchantRefId);
-                var now = DateTime.Now;
-                var transactionId = TransactionDBHelper.SaveTransaction(new Transaction
-                {
-                    Date = now,
-                    HostDate = now,
-                    Amount = balanceRequest.TrxnAmount,
-                    MerchantRefId = merchant.MerchantRefId,
-                    MerchantId = merchant.MerchantId,
-                    MerchantName = merchant.MerchantName,
-                    ResponseCode = 0,
-                    TxnTypeId = (int)TransactionType.Withdrawal,
-                    IsRefund = true
-                });
-                balanceRequest.TrxnAction = ValidateShadowBalance.CommitAction;
-                ShadowBalanceDBHelper.UpdateShadowBalance(balanceRequest);
-                var amsId = AMSTransactionsDBHelper.SaveAMSTransaction(new AMSTransactions
-                {
-                    TxnId = transactionId,
-                    TransactionTypeId = (int)TransactionType.Withdrawal,
-                    Amount = -balanceRequest.TrxnAmount,
-                    NetAmount = -balanceRequest.TrxnAmount,
-                    CRDRType = ValidateShadowBalance.DebitMethod,
-                    MerchantRefID = merchant.MerchantRefId,
-                    IsWithdrawal = true,
-                    CreateDateTime = now,
-                    UpdateDateTime = now
-                });
+                var amsId = MerchantSVAWithdrawal.Record(merchant, balanceRequest, DateTime.Now, null);
                 var ids = new DataTable("MerchantIDList");
                 ids.Columns.Add("ID", typeof(long));
                 withdrawals[merchant].ForEach(ams => ids.Rows.Add(ams.AMSTransactionId));

@@ -21,6 +21,40 @@ namespace SOLRANEX.TransactionManagement
     /// </summary>
     public class MerchantSVAWithdrawal : MerchantSVAWithdrawal<MerchantWithdrawalAMSReq, MerchantWithdrawalAMSRes>
     {
+        /// <summary>
+        /// Records a withdrawal booked on the merchant's shadow balance: its manual withdrawal transaction, the booking's
+        /// commit and its debit balance movement, whose id it returns.
+        /// </summary>
+        internal static long Record(Merchant merchant, ShadowBalanceReq booked, DateTime date, short? currencyId)
+        {
+            var transactionId = TransactionDBHelper.SaveTransaction(new Transaction
+            {
+                Date = date,
+                HostDate = date,
+                Amount = booked.TrxnAmount,
+                CurrencyId = currencyId,
+                MerchantRefId = merchant.MerchantRefId,
+                MerchantId = merchant.MerchantId,
+                MerchantName = merchant.MerchantName,
+                ResponseCode = 0,
+                TxnTypeId = (int)TransactionType.Withdrawal,
+                IsRefund = true
+            });
+            booked.TrxnAction = ValidateShadowBalance.CommitAction;
+            ShadowBalanceDBHelper.UpdateShadowBalance(booked);
+            return AMSTransactionsDBHelper.SaveAMSTransaction(new AMSTransactions
+            {
+                TxnId = transactionId,
+                TransactionTypeId = (int)TransactionType.Withdrawal,
+                Amount = -booked.TrxnAmount,
+                NetAmount = -booked.TrxnAmount,
+                CRDRType = ValidateShadowBalance.DebitMethod,
+                MerchantRefID = merchant.MerchantRefId,
+                IsWithdrawal = true,
+                CreateDateTime = DateTime.Now,
+                UpdateDateTime = DateTime.Now
+            });
+        }
     }
 
     public class MerchantSVAWithdrawal<T, R> : TransformOperationBase<T, R>
@@ -70,33 +104,7 @@ namespace SOLRANEX.TransactionManagement
             }
 
             var date = requestParameter.SettlementDate == DateTime.MinValue ? DateTime.Now : requestParameter.SettlementDate;
-            var transactionId = TransactionDBHelper.SaveTransaction(new Transaction
-            {
-                Date = date,
-                HostDate = date,
-                Amount = amount,
-                CurrencyId = (short?)CacheManager.Instance.CurrencyList?.FirstOrDefault(c => c.Describtion == currency?.ParamValue)?.Id,
-                MerchantRefId = merchant.MerchantRefId,
-                MerchantId = merchant.MerchantId,
-                MerchantName = merchant.MerchantName,
-                ResponseCode = 0,
-                TxnTypeId = (int)TransactionType.Withdrawal,
-                IsRefund = true
-            });
-            balanceRequest.TrxnAction = ValidateShadowBalance.CommitAction;
-            ShadowBalanceDBHelper.UpdateShadowBalance(balanceRequest);
-            AMSTransactionsDBHelper.SaveAMSTransaction(new AMSTransactions
-            {
-                TxnId = transactionId,
-                TransactionTypeId = (int)TransactionType.Withdrawal,
-                Amount = -amount,
-                NetAmount = -amount,
-                CRDRType = ValidateShadowBalance.DebitMethod,
-                MerchantRefID = merchant.MerchantRefId,
-                IsWithdrawal = true,
-                CreateDateTime = DateTime.Now,
-                UpdateDateTime = DateTime.Now
-            });
+            MerchantSVAWithdrawal.Record(merchant, balanceRequest, date, (short?)CacheManager.Instance.CurrencyList?.FirstOrDefault(c => c.Describtion == currency?.ParamValue)?.Id);
             responseParameter.Success = SuccessEnum.Success;
         }
     }
