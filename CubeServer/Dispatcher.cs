@@ -72,7 +72,7 @@ namespace CubeServer
                 Answer(context, 500, Error(e.InnerException?.Message ?? e.Message));
                 return;
             }
-            Answer(context, 200, JsonConvert.SerializeObject(response));
+            Answer(context, 200, JsonConvert.SerializeObject(response, new WholeDecimalConverter()));
         }
 
         /// <summary>Checks the action against the service's actions enum when CTMS.Constants has one.</summary>

@@ -187,7 +187,7 @@ INSERT INTO LookupTransactionType (TransactionTypeId, TransactionTypeName, Trans
 -- stand-in (start.sh passes its ports: an ISO host of message format N listens on bankhost_port + N), routes of the
 -- stand-in's card BINs, a merchant with a terminal and its user pos_demo (password Pos#2024).
 INSERT INTO Bank (Code, Name) VALUES ('DEMO', 'Demo Bank');
-INSERT INTO BankConfiguration (BankId, IsPos, IsPos_ICS) SELECT Id, true, true FROM Bank WHERE Code = 'DEMO';
+INSERT INTO BankConfiguration (BankId, IsPos, IsPos_ICS, IsDisputeEnabled) SELECT Id, true, true, true FROM Bank WHERE Code = 'DEMO';
 INSERT INTO Host (HostRefId, HostName, BankId, CommunicationMessageFormatId, CommunicationMessageFormatName,
     CommuncationMessageTypeId, ServerIP, ServerPort)
 SELECT 17001, 'Demo ISO host (EBS)', Id, 9, 'EBS', 1, '127.0.0.1', :bankhost_port + 9 FROM Bank WHERE Code = 'DEMO'
@@ -498,3 +498,5 @@ WHERE MerchantId = 2400001;
 INSERT INTO CyberSourceAccount (MerchantId, KeyId, SecretKey, SamsungPayServiceId, MerchantRefId, BankHostId)
 SELECT 'gzDO+XZmXA==', '0nfToiMvQKauobXy7qo=', '0jaooyU7O6TWxvGuu8gadVG2tGBbj2Nj5xrzeMZuv+reqBpx', 'SPAY2400001', m.MerchantRefId, bh.Id
 FROM Merchant m JOIN BankHost bh ON bh.BankId = m.BankId AND bh.HostRefId = 24004 WHERE m.MerchantId = 2400001;
+-- The Host ids given by hand above (21, 50): the next host added takes an id after them.
+SELECT setval(pg_get_serial_sequence('host', 'hostid'), (SELECT max(HostId) FROM Host)) AS next_host_id_after;

@@ -15,9 +15,10 @@ namespace Framework.Core
     /// <summary>
     /// Records the shares of a paid MoMo Pay master transaction (amounts of the sub merchants' data in major units):
     /// each sub merchant's share less its commission becomes an approved transaction of the sub merchant, credited to its
-    /// balance, with a settlement-after-delivery row and a transfer status (Created) from which the OVA transfers it to
-    /// the merchant's wallet. The row points at the delivery share (the master merchant's, 0 without delivery) and at the
-    /// commission share, a transaction of the bank's commission merchant transferred to its wallet with the merchant's.
+    /// balance (the master merchant's own share is the master transaction, credited when paid), with a
+    /// settlement-after-delivery row and a transfer status (Created) from which the OVA transfers it to the merchant's wallet.
+    /// The row points at the delivery share (the master merchant's, 0 without delivery) and at the commission share, a
+    /// transaction of the bank's commission merchant transferred to its wallet with the merchant's.
     /// </summary>
     public class AddMomoPayMasterTransactions<T, R> : SOLRANEXOperationBase<T, R>
         where T : AddMomoPayMasterTransactionsServiceReq, new()
@@ -56,7 +57,7 @@ namespace Framework.Core
                     var share = new MomoPaySettelmentAfterDelivery
                     {
                         MasterTransactionId = master.ID,
-                        TransactionId = StoreShare(master, subMerchant, subTerminal, net, decimalFraction),
+                        TransactionId = subMerchant.MerchantRefId == master.MerchantRefId ? master.ID : StoreShare(master, subMerchant, subTerminal, net),
                         MerchantRefId = subMerchant.MerchantRefId,
                         TerminalNodeId = subTerminal.NodeId,
                         Amount = net,
@@ -78,7 +79,7 @@ namespace Framework.Core
                         share.CommissionOriginalId = MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(new MomoPaySettelmentAfterDelivery
                         {
                             MasterTransactionId = master.ID,
-                            TransactionId = StoreShare(master, commissionMerchant, commissionTerminal, commission, decimalFraction),
+                            TransactionId = StoreShare(master, commissionMerchant, commissionTerminal, commission),
                             MerchantRefId = commissionMerchant.MerchantRefId,
                             TerminalNodeId = commissionTerminal.NodeId,
                             Amount = commission
@@ -115,12 +116,12 @@ namespace Framework.Core
         }
 
         /// <summary>A share of the master transaction as an approved sale of the merchant, credited to its balance; answers its id.</summary>
-        private static long StoreShare(Transaction master, Merchant merchant, Terminal terminal, long amount, int decimalFraction)
+        private static long StoreShare(Transaction master, Merchant merchant, Terminal terminal, long amount)
         {
             var transaction = new Transaction
             {
                 Date = DateTime.Now,
-                Amount = AmountConverter.ConvertFromPiaster(amount, decimalFraction),
+                Amount = amount,
                 CurrencyId = master.CurrencyId,
                 MerchantId = merchant.MerchantId,
                 MerchantRefId = merchant.MerchantRefId,

@@ -15,6 +15,21 @@ namespace CommunicationHelper
             return Post<Common.Message.TransactionMessages.SaveApprovalBatchRes>(Services.Transaction, TransactionServiceActions.SaveApprovalBatch, request);
         }
 
+        public Common.Message.ApprovalPipelineMessages.SearchApprovalPipelineRes SearchApprovalPipeline(Common.Message.ApprovalPipelineMessages.SearchApprovalPipelineReq request)
+        {
+            return Post<Common.Message.ApprovalPipelineMessages.SearchApprovalPipelineRes>(Services.ApprovalPipeline, ApprovalPipelineServiceActions.Search, request);
+        }
+
+        public Common.Message.ApprovalPipelineMessages.FetchApprovalPipelineRes FetchApprovalPipeline(Common.Message.ApprovalPipelineMessages.FetchApprovalPipelineReq request)
+        {
+            return Post<Common.Message.ApprovalPipelineMessages.FetchApprovalPipelineRes>(Services.ApprovalPipeline, ApprovalPipelineServiceActions.Fetch, request);
+        }
+
+        public Common.Message.ApprovalPipelineMessages.SaveApprovalPipelineRes SaveApprovalPipeline(Common.Message.ApprovalPipelineMessages.SaveApprovalPipelineReq request)
+        {
+            return Post<Common.Message.ApprovalPipelineMessages.SaveApprovalPipelineRes>(Services.ApprovalPipeline, ApprovalPipelineServiceActions.Save, request);
+        }
+
         public Common.Message.ApprovalPipelineMessages.SearchApprovalBatchRes SearchApprovalBatch(Common.Message.ApprovalPipelineMessages.SearchApprovalBatchReq request)
         {
             return Post<Common.Message.ApprovalPipelineMessages.SearchApprovalBatchRes>(Services.ApprovalPipeline, ApprovalPipelineServiceActions.SearchApprovalBatch, request);

@@ -248,5 +248,7 @@ $$ LANGUAGE sql;
 -- (issue 22) The inventory terminal (not deleted) of the serial number.
 CREATE OR REPLACE FUNCTION solranex_InventoryTerminalBySerialNumber(serialnumber varchar DEFAULT NULL)
 RETURNS SETOF InventoryTerminal AS $$
-    SELECT * FROM InventoryTerminal i WHERE NOT i.IsDeleted AND lower(i.SerialNumber) = lower(trim(serialnumber)) ORDER BY i.Id LIMIT 1
+    SELECT * FROM InventoryTerminal i
+    WHERE NOT i.IsDeleted AND lower(i.SerialNumber) = lower(trim(solranex_InventoryTerminalBySerialNumber.serialnumber))
+    ORDER BY i.Id LIMIT 1
 $$ LANGUAGE sql;

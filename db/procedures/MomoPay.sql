@@ -128,11 +128,11 @@ RETURNS SETOF MomoPayTransferAfterDeliveryStatus AS $$
     SELECT * FROM MomoPayTransferAfterDeliveryStatus s WHERE s.Id = solranex_MomoPayTransferAfterDeliveryStatusGetById.id
 $$ LANGUAGE sql;
 
--- The shares still held for merchants: created, not settled and not yet in a transfer (no hold reason).
+-- The shares still held for merchants: created, not settled, not yet in a transfer (no hold reason) and not refunded.
 CREATE OR REPLACE FUNCTION solranex_MomoPayTransferAfterDeliveryStatusInitialNonSettledRequests()
 RETURNS SETOF MomoPayTransferAfterDeliveryStatus AS $$
     SELECT * FROM MomoPayTransferAfterDeliveryStatus s
-    WHERE s.Status = 1 AND NOT s.IsSettled AND s.HoldReason IS NULL ORDER BY s.Id
+    WHERE s.Status = 1 AND NOT s.IsSettled AND s.HoldReason IS NULL AND s.RefundAmount = 0 ORDER BY s.Id
 $$ LANGUAGE sql;
 
 CREATE OR REPLACE FUNCTION solranex_MomoPayGetMerchantInitialNotSettleTransactions(merchantrefid bigint DEFAULT NULL)
@@ -236,6 +236,17 @@ RETURNS SETOF MomoPayHoldRefundRequest AS $$
     WHERE r.MerchantRefID = solranex_MomoPayGetHoldRefundByMerchantRefId.merchantrefid
       AND (solranex_MomoPayGetHoldRefundByMerchantRefId.status IS NULL OR r.Status = solranex_MomoPayGetHoldRefundByMerchantRefId.status)
     ORDER BY r.Id
+$$ LANGUAGE sql;
+
+-- A refund of a share already transferred to the merchant: the merchant's debt, settled at its next transfer.
+CREATE OR REPLACE FUNCTION solranex_MomoPayHoldRefundRequestInsert(merchantrefid bigint DEFAULT NULL,
+    terminalnodeid bigint DEFAULT NULL, mastertransactionid bigint DEFAULT NULL, refundtransactionamount bigint DEFAULT NULL,
+    transactionid bigint DEFAULT NULL, status int DEFAULT NULL)
+RETURNS bigint AS $$
+    INSERT INTO MomoPayHoldRefundRequest (MerchantRefID, TerminalNodeId, MasterTransactionId, RefundTransactionAmount,
+        TransactionID, Status)
+    VALUES (merchantrefid, terminalnodeid, mastertransactionid, refundtransactionamount, transactionid, status)
+    RETURNING Id
 $$ LANGUAGE sql;
 
 CREATE OR REPLACE FUNCTION solranex_MomoPayHoldRefundRequestUpdate(id bigint DEFAULT NULL, merchantrefid bigint DEFAULT NULL,

@@ -230,7 +230,8 @@ RETURNS SETOF LookupTransactionType AS $$
     SELECT * FROM LookupTransactionType ORDER BY TransactionTypeId
 $$ LANGUAGE sql;
 
--- The movement of a merchant's shadow balance for a transaction.
+-- The movement of a merchant's shadow balance for a transaction. Its AMS balance (the sum of its movements) changes, which
+-- leaves an audit row on the merchant's AMSBalance row (opened on first use; its Balance stays NULL: the sum stands).
 CREATE OR REPLACE FUNCTION solranex_AMSTransactionInsert(txnid bigint DEFAULT NULL, transactiontypeid int DEFAULT NULL,
     amount numeric DEFAULT NULL, crdrtype numeric DEFAULT NULL, mdrcalcvalue numeric DEFAULT NULL, convfees numeric DEFAULT NULL,
     tips numeric DEFAULT NULL, acqfees numeric DEFAULT NULL, netamount numeric DEFAULT NULL, consumeramount numeric DEFAULT NULL,
@@ -238,12 +239,24 @@ CREATE OR REPLACE FUNCTION solranex_AMSTransactionInsert(txnid bigint DEFAULT NU
     issuspect boolean DEFAULT false, externalreferenceid varchar DEFAULT NULL, createdatetime timestamp DEFAULT NULL,
     updatedatetime timestamp DEFAULT NULL)
 RETURNS bigint AS $$
-    INSERT INTO AMSTransactions (TxnId, TransactionTypeId, Amount, CRDRType, MDRCalcValue, ConvFees, Tips, AcqFees, NetAmount,
+    INSERT INTO AMSBalance (MerchantRefID) SELECT merchantrefid WHERE merchantrefid IS NOT NULL
+        AND NOT EXISTS (SELECT 1 FROM AMSBalance b WHERE b.MerchantRefID = solranex_AMSTransactionInsert.merchantrefid);
+    WITH moved AS (INSERT INTO AMSTransactions (TxnId, TransactionTypeId, Amount, CRDRType, MDRCalcValue, ConvFees, Tips, AcqFees, NetAmount,
         ConsumerAmount, MerchantRefID, IsSettled, IsWithdrawal, IsSuspect, ExternalReferenceId, CreateDateTime, UpdateDateTime)
     VALUES (txnid, transactiontypeid, amount, crdrtype, mdrcalcvalue, convfees, tips, acqfees, netamount, consumeramount,
         merchantrefid, coalesce(issettled, false), coalesce(iswithdrawal, false), coalesce(issuspect, false),
         externalreferenceid, coalesce(createdatetime, now()), coalesce(updatedatetime, now()))
-    RETURNING Id
+    RETURNING Id),
+    old AS (SELECT coalesce(sum(a.NetAmount), 0.00) AS Balance FROM AMSTransactions a
+            WHERE a.MerchantRefID = solranex_AMSTransactionInsert.merchantrefid),
+    audit AS (INSERT INTO AMSBalanceAudit (AMSBalanceId, AuditMessage)
+        SELECT min(b.AMSBalanceId), format('Merchant %s: %s of %s (net %s), transaction %s, transaction type %s: AMS balance %s -> %s',
+            m.MerchantId, CASE WHEN solranex_AMSTransactionInsert.netamount < 0 THEN 'debit' ELSE 'credit' END,
+            abs(solranex_AMSTransactionInsert.amount)::numeric(18, 2), abs(solranex_AMSTransactionInsert.netamount)::numeric(18, 2),
+            solranex_AMSTransactionInsert.txnid, solranex_AMSTransactionInsert.transactiontypeid, o.Balance, o.Balance + coalesce(solranex_AMSTransactionInsert.netamount, 0))
+        FROM AMSBalance b JOIN Merchant m ON m.MerchantRefId = b.MerchantRefID, old o
+        WHERE b.MerchantRefID = solranex_AMSTransactionInsert.merchantrefid GROUP BY m.MerchantId, o.Balance)
+    SELECT Id FROM moved
 $$ LANGUAGE sql;
 
 -- The MPGS order and transaction of a Cube transaction, which a refund or void of it names.

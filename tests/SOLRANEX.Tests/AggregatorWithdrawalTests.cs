@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using Framework.Definitions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -56,6 +59,32 @@ namespace SOLRANEX.Tests
             var above = CubeServerTests.Post("/Transaction/AggMerchantWithdrawal", new { CurrentUserId = admin, AggregatorId = aggregator, WithdrawalAmount = 5000, AggAMSMerchantBalance = new[] { row1 } });
             Assert.Equal("The withdrawal amount is more than the merchants' available balance", (string)above["Errors"][0]);
             Assert.Equal(1, (int)Search()["TotalTransactionCount"]);
+        }
+
+        [Fact]
+        public void Ticking_one_merchant_on_the_aggregators_page_selects_that_merchants_amount_only()
+        {
+            var admin = CubeServerTests.AdminUserId();
+            var code = "T" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+            var bankId = ApprovalPipelineTests.NewBank(admin, code);
+            var aggregator = ApprovalPipelineTests.NewMerchant(admin, bankId, "Aggregator " + code, isAggregator: true);
+            int first = ApprovalPipelineTests.NewMerchant(admin, bankId, "First " + code, aggregatorId: aggregator),
+                second = ApprovalPipelineTests.NewMerchant(admin, bankId, "Second " + code, aggregatorId: aggregator);
+            Movement(first, 400);
+            Movement(second, 250);
+            var user = "agg_" + code.ToLowerInvariant();
+            Assert.Equal((int)SuccessEnum.Success, (int)CubeServerTests.Post("/User/Register", new { CurrentUserId = admin, UserName = user, FullName = user, Password = "Aggr#Pass1", UserRole = "AggregatorMerchantAdmin", BankId = bankId, MerchantRefId = aggregator })["Success"]);
+
+            var browser = PortalTests.NewBrowser();
+            PortalTests.SignIn(browser, "Aggr#Pass1", user);
+            var page = browser.GetStringAsync(PortalTests.Portal + "/AggregatorMerchant/AggregatorAMSTransactions").Result;
+            var form = new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["__RequestVerificationToken"] = Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value,
+                ["amount"] = Regex.Match(page, "value=\"" + first + "\" data-amount=\"([^\"]+)\"").Groups[1].Value, ["isChecked"] = "true", ["merchantRefID"] = first.ToString()
+            });
+            var answer = JObject.Parse(browser.PostAsync(PortalTests.Portal + "/AggregatorMerchant/AggregatorAMSTransactions/UpdateWithdrawalAmount", form).Result.Content.ReadAsStringAsync().Result);
+            Assert.Equal(4m, (decimal)answer["SelectedAmount"]);
         }
     }
 }

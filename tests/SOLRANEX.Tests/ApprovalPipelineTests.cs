@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Framework.Definitions;
 using Newtonsoft.Json.Linq;
@@ -12,7 +15,8 @@ namespace SOLRANEX.Tests
     /// <summary>
     /// Maker-checker through the started CubeServer (ApprovalPipeline/Save, SaveBulkApprovalMasterDetails and the bulk
     /// worker): a maker's debit/credit requests for two merchants wait for a checker; the maker can't approve them, a
-    /// checker with the module's access approves them in bulk and the merchants are credited; another is rejected.
+    /// checker with the module's access approves them in bulk and the merchants are credited; another is rejected. On the
+    /// Portal's pipeline page a maker's request waits for the checker, who approves it; the maker's own approval is refused.
     /// </summary>
     public class ApprovalPipelineTests
     {
@@ -85,6 +89,32 @@ namespace SOLRANEX.Tests
             Assert.All(pipelines, p => Assert.Equal(checker, (int)p["CheckerId"]));
             Assert.Equal(1, Convert.ToInt32(Scalar("SELECT count(*) FROM AMSTransactions WHERE MerchantRefID = " + first)));
             Assert.Equal(1, Convert.ToInt32(Scalar("SELECT count(*) FROM AMSTransactions WHERE MerchantRefID = " + second)));
+        }
+
+        [Fact]
+        public void A_makers_request_shows_on_the_checkers_pipeline_page_where_only_the_checker_approves_it()
+        {
+            var admin = CubeServerTests.AdminUserId();
+            var code = "Q" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+            var bankId = NewBank(admin, code);
+            var merchant = NewMerchant(admin, bankId, "Shop " + code);
+            var pipeline = Credit(NewUser(admin, bankId, "mk" + code, "RALTERIXMaker"), bankId, merchant, 2500);
+            NewUser(admin, bankId, "ck" + code, "Approver", 6);
+            HttpClient maker = PortalTests.NewBrowser(), checker = PortalTests.NewBrowser();
+            Assert.Contains($"<td>{pipeline}</td>", PortalTests.SignIn(maker, "Pipe#Pass1", "mk" + code)); // his landing page
+            PortalTests.SignIn(checker, "Pipe#Pass1", "ck" + code);
+            Assert.Contains($"<td>{pipeline}</td>", checker.GetStringAsync(PortalTests.Portal + "/ApprovalPipelineManagement/ApprovalPipeline?StatusId=0").Result);
+
+            Func<HttpClient, string> approve = browser =>
+            {
+                var url = PortalTests.Portal + "/ApprovalPipelineManagement/ApprovalPipeline/Details/" + pipeline;
+                var token = Regex.Match(browser.GetStringAsync(url).Result, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+                return browser.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string> { ["__RequestVerificationToken"] = token, ["status"] = "1" })).Result.Content.ReadAsStringAsync().Result;
+            };
+            Assert.Contains("Not Authorized Approval Module Access", approve(maker));
+            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT count(*) FROM AMSTransactions WHERE MerchantRefID = " + merchant)));
+            Assert.Contains($"Request {pipeline} approved.", approve(checker));
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT count(*) FROM AMSTransactions WHERE MerchantRefID = " + merchant)));
         }
     }
 }

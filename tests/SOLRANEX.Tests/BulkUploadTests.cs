@@ -121,6 +121,28 @@ namespace SOLRANEX.Tests
         }
 
         [Fact]
+        public void A_terminal_row_naming_a_stock_serial_deploys_that_terminal_and_an_unknown_serial_is_refused()
+        {
+            var code = "BK" + Random.Next(100000, 999999);
+            var bankId = NewBank(code);
+            var merchant = NewMerchant(bankId, "Stock " + code);
+            var userId = CubeServerTests.AdminUserId();
+            Post("/Terminal/SaveBulkInventoryTerminal", new { CurrentUserId = userId, BankId = bankId, FileContent = "SerialNumber,TerminalTypeId\n" + code + "-S,101\n" });
+            var masterId = (long)Post("/Terminal/ValidateBulkTerminal", new
+            {
+                CurrentUserId = userId, BankId = bankId, IsFromPortal = true, FileName = "stock.csv", TerminalCount = 2,
+                Terminals = Rows(new[] { "TerminalName", "TerminalSerial", "CYDARELMerchantID", "TerminalTypeId" },
+                    new[] { "Stock " + code, code + "-S", merchant.Id.ToString("0"), "" }, new[] { "Other " + code, "NO-SUCH-SERIAL", merchant.Id.ToString("0"), "101" })
+            })["BulkTerminalMasterId"];
+            var rows = Post("/Terminal/SearchBulkTerminalDetails", new { CurrentUserId = userId, BulkTerminalMasterId = masterId, DisplayLength = 10 })["BulkTerminalDetails"];
+            Assert.Equal(new[] { null, "Terminal serial is not in the bank's stock." }, rows.Select(r => (string)r["ValidationMessage"]));
+
+            WaitFor("SELECT Status FROM BulkTerminalMaster WHERE Id = " + masterId, s => s == (long)CTMS.Constants.BulkTerminalStatus.SaveWithError, 150);
+            Assert.Equal(Convert.ToInt64(Sql("SELECT NodeId FROM Terminal WHERE Name = 'Stock " + code + "'")),
+                Convert.ToInt64(Sql("SELECT TerminalNodeId FROM InventoryTerminal WHERE SerialNumber = '" + code + "-S'")));
+        }
+
+        [Fact]
         public void An_inventory_file_saves_its_good_terminals_and_names_the_row_without_type()
         {
             var code = "BI" + Random.Next(100000, 999999);

@@ -15,7 +15,7 @@ namespace SOLRANEX.Tests
     /// <summary>
     /// SMS and e-mail through the started CubeServer to the SMS/SMTP stand-in (its listings /messages and /mails): a
     /// completed transaction's SMS with the bank's template, read after the configuration reload, a receiver that is no
-    /// number refused by the gateway, and a new user's e-mail with the bank's template.
+    /// number refused by the gateway, and a new user's and a reset password's e-mail with the bank's template.
     /// </summary>
     public class MessagingTests
     {
@@ -92,6 +92,28 @@ namespace SOLRANEX.Tests
             var mail = Received("/mails").Single(m => (string)m["To"] == email);
             Assert.Equal($"Welcome User {suffix}: user{suffix} / Pass#{suffix}", (string)mail["Body"]);
             Assert.Equal($"Your Message bank {suffix} portal account", (string)mail["Subject"]);
+        }
+
+        [Fact]
+        public void A_reset_password_reaches_the_user_by_e_mail_in_his_banks_template_and_signs_him_in()
+        {
+            var suffix = Random.Next(100000, 999999);
+            var (bankId, _) = BankWithTemplate(suffix, "UserResetPasswordBodyEmailTemplate", "Reset for {FullName}: {UserName} / {Password}");
+            Post("/Cube/ReloadCaching", new { LoadConfParam = true });
+            var email = $"reset{suffix}@bank.test";
+            var userId = (int)Post("/User/Register", new
+            {
+                CurrentUserId = 1, UserName = "reset" + suffix, Password = "Pass#" + suffix, FullName = "User " + suffix, Email = email,
+                UserRole = "BankAdmin", BankId = bankId, NotificationMethod = 2
+            })["UserId"];
+            var reset = Post("/User/ResetPassword", new { CurrentUserId = 1, UserId = userId, NewPassword = "New#" + suffix, ConfirmPassword = "New#" + suffix });
+            Assert.Equal((int)SuccessEnum.Success, (int)reset["Success"]);
+
+            var mail = Received("/mails").Last(m => (string)m["To"] == email);
+            Assert.Equal($"Reset for User {suffix}: reset{suffix} / New#{suffix}", (string)mail["Body"]);
+            Assert.Equal($"Your Message bank {suffix} portal password", (string)mail["Subject"]);
+            var password = ((string)mail["Body"]).Split(' ').Last();
+            Assert.Equal((int)SuccessEnum.Success, (int)Post("/User/UserLogin", new { UserName = "reset" + suffix, Password = password })["Success"]);
         }
     }
 }

@@ -17,14 +17,16 @@ namespace SOLRANEX.Tests
     /// A MoMo order paid, transferred and refunded through the started CubeServer and the MoMo API stand-in
     /// (stubs/MomoApiStandIn): a bank with its MoMo hosts, a MoMo merchant and the bank's commission merchant with their
     /// wallets of the stand-in's wallets.json. A request to pay from an unknown wallet ends failed with MoMo's message; a
-    /// paid one is refunded by the refund status service, and the recurring job transfers the merchant's share from the
-    /// OVA to its wallet and the commission to the commission merchant's.
+    /// paid one is one transaction, stored in minor units, and the recurring job transfers the merchant's share from the
+    /// OVA to its wallet and the commission to the commission merchant's; a share refunded before its transfer is not
+    /// transferred, and one refunded after it is taken back at the merchant's next transfer.
     /// </summary>
     public class MomoPayTests
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
         private static readonly string CubeServer = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("CUBE_PORT") ?? "8081");
         private static readonly string MomoPort = Environment.GetEnvironmentVariable("MOMO_PORT") ?? "8800";
+        private static readonly string SmsPort = Environment.GetEnvironmentVariable("SMS_PORT") ?? "8700";
 
         private readonly int suffix = new Random().Next(10000, 99999);
         private readonly string merchantId, terminalId;
@@ -82,7 +84,7 @@ namespace SOLRANEX.Tests
             return answer;
         }
 
-        private JObject RequestToPay(string mobileNumber, string subMerchants)
+        private JObject RequestToPay(string mobileNumber, string subMerchants, string amount = "100.00")
         {
             string time = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
             var hash = SecureHash.GenerateSecureHash(string.Join("&", new SortedDictionary<string, string>(StringComparer.Ordinal)
@@ -92,7 +94,7 @@ namespace SOLRANEX.Tests
             var requested = Post("/Cube/RequestToPay", new
             {
                 MerchantId = merchantId, TerminalId = terminalId, DateTimeLocalTrxn = time, SecureHash = hash, MobileNumber = mobileNumber,
-                Amount = "100.00", Currency = "818", MerchantReference = "ORD-" + time, MomoPaySubMerchantsDataStr = subMerchants
+                Amount = amount, Currency = "818", MerchantReference = "ORD-" + time, MomoPaySubMerchantsDataStr = subMerchants
             });
             Assert.True((bool)requested["Success"], (string)requested["Message"]);
             return WaitFor(() => Post("/Cube/MomoPayCheckStatus", new { ReferenceId = (string)requested["MoMoPayR2PRef"] }),
@@ -102,35 +104,73 @@ namespace SOLRANEX.Tests
         private static long CallBackStatus(string where) =>
             Convert.ToInt64(Scalar("SELECT coalesce(max(CallBackStatus), 0) FROM MomoPayCallBackRequest WHERE " + where));
 
+        /// <summary>The transaction of a paid request to pay (its MoMo reference's external id).</summary>
+        private static long Paid(JObject status)
+        {
+            Assert.True((bool)status["Success"], (string)status["Message"]);
+            return Convert.ToInt64(JObject.Parse((string)status["ResponseStr"])["externalId"]);
+        }
+
+        /// <summary>Refunds the merchant's own share of a paid request to pay and asks MoMo its state until it is done.</summary>
+        private void Refund(long transactionId, long amount, long commission)
+        {
+            var request = JObject.FromObject(new
+            {
+                ReferenceForR2P = Scalar("SELECT IdGuid::text FROM MomoPayCallBackRequest WHERE TransactionId = " + transactionId + " AND CallBackType = " + (int)MomoPayCallBackType.RequestToPay),
+                TransactionAmount = amount, TransactionCommissionAmount = commission, TransactionId = transactionId, MasterTransactionId = transactionId,
+                MerchantRefId = merchantRefId, TerminalNodeId = Scalar("SELECT TerminalNodeId FROM Transactions WHERE ID = " + transactionId)
+            });
+            var refund = Post("/Cube/MomoPayRefundService", request);
+            Assert.True((bool)refund["Success"]);
+            request["ReferenceId"] = refund["ReferenceId"];
+            Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() =>
+            {
+                Post("/Cube/MomoPayCheckRefundStatusService", request);
+                return CallBackStatus("IdGuid = '" + refund["ReferenceId"] + "'");
+            }, s => s > 1, 60));
+        }
+
         [Fact]
-        public void An_order_paid_by_request_to_pay_is_refunded_and_transferred_from_the_OVA_with_its_commission_and_an_unknown_wallet_fails()
+        public void A_request_to_pay_of_42_75_is_stored_in_minor_units_and_its_SMS_says_42_75()
+        {
+            var paid = Paid(RequestToPay("233240000201", null, "42.75"));
+            Assert.Equal(4275m, Convert.ToDecimal(Scalar("SELECT Amount FROM Transactions WHERE ID = " + paid)));
+            Assert.True((bool)Post("/Cube/SendSms", new
+            {
+                MerchantId = merchantId, TerminalId = terminalId, MobileNumber = "233240000201", TransactionId = paid.ToString(), NotificationData = new { NotificationType = 1 }
+            })["Success"]);
+            var sms = JArray.Parse(Client.GetStringAsync("http://127.0.0.1:" + SmsPort + "/messages").Result).Last(m => ((string)m["Text"]).Contains(merchantId));
+            Assert.Contains("42.75 EGP", (string)sms["Text"]);
+        }
+
+        [Fact]
+        public void A_paid_request_to_pay_is_one_approved_transaction_with_its_reference_and_one_credit()
+        {
+            var paid = Paid(RequestToPay("233240000201", null));
+            Assert.Equal("1 1", Scalar("SELECT count(DISTINCT t.ID) || ' ' || count(a.Id) FROM Transactions t LEFT JOIN AMSTransactions a ON a.TxnId = t.ID AND a.Amount > 0"
+                + " WHERE t.ResponseCode = 0 AND NOT t.IsRefund AND t.URN = (SELECT URN FROM Transactions WHERE ID = " + paid + ")"));
+        }
+
+        [Fact]
+        public void A_share_is_transferred_from_the_OVA_with_its_commission_a_refunded_one_is_not_and_a_refund_after_the_transfer_is_taken_back_at_the_next()
         {
             var unknownWallet = RequestToPay("233249" + suffix, null);
             Assert.False((bool)unknownWallet["Success"]);
             Assert.Equal("The payer's wallet does not exist", (string)unknownWallet["Message"]);
 
-            var paid = RequestToPay("233240000201", "{\"SubMerchantsData\":[{\"MerchantId\":\"" + merchantId + "\",\"Amount\":100,\"CommissionAmount\":2.5}]}");
-            Assert.True((bool)paid["Success"], (string)paid["Message"]);
-            var masterTransactionId = Convert.ToInt64(JObject.Parse((string)paid["ResponseStr"])["externalId"]);
-            Assert.Equal(0, Convert.ToInt32(Scalar("SELECT ResponseCode FROM Transactions WHERE ID = " + masterTransactionId)));
-            var shareTransactionId = Convert.ToInt64(Scalar("SELECT TransactionId FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = " + merchantRefId));
-            Assert.Equal(9750L, Convert.ToInt64(Scalar("SELECT NetAmount FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = " + merchantRefId)));
+            var paid = Paid(RequestToPay("233240000201", "{\"SubMerchantsData\":[{\"MerchantId\":\"" + merchantId + "\",\"Amount\":100,\"CommissionAmount\":2.5}]}"));
+            Assert.Equal(9750L, Convert.ToInt64(Scalar("SELECT NetAmount FROM MomoPayTransferAfterDeliveryStatus WHERE TransactionId = " + paid)));
+            string transfers = "MerchantRefId = " + merchantRefId + " AND CallBackType = " + (int)MOMOPayCallBackType.TransactionRefundFromMerchantToMOMO;
+            WaitFor(() => CallBackStatus(transfers), s => s > 0, 90); // the recurring job has just run: the next is at least 15 s away
+            Refund(Paid(RequestToPay("233240000201", null, "42.75")), 4275, 0);
+            Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() => CallBackStatus(transfers), s => s > 1, 60));
+            Refund(paid, 9750, 250);
 
-            var refund = Post("/Cube/MomoPayRefundService", new
-            {
-                ReferenceForR2P = Scalar("SELECT IdGuid::text FROM MomoPayCallBackRequest WHERE TransactionId = " + masterTransactionId + " AND CallBackType = " + (int)MomoPayCallBackType.RequestToPay),
-                TransactionAmount = 9750, TransactionCommissionAmount = 250, TransactionId = shareTransactionId, MasterTransactionId = masterTransactionId,
-                MerchantRefId = merchantRefId, TerminalNodeId = Scalar("SELECT TerminalNodeId FROM Transactions WHERE ID = " + masterTransactionId)
-            });
-            Assert.True((bool)refund["Success"]);
-            Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() => CallBackStatus("IdGuid = '" + refund["ReferenceId"] + "'"), s => s > 1, 60));
-            Assert.Equal(9750L, Convert.ToInt64(Scalar("SELECT RefundAmount FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = " + merchantRefId)));
-
-            Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() => CallBackStatus("MerchantRefId = " + merchantRefId
-                + " AND CallBackType = " + (int)MOMOPayCallBackType.TransactionRefundFromMerchantToMOMO), s => s > 1, 90));
+            var next = Paid(RequestToPay("233240000201", null));
+            Assert.Equal(true, WaitFor(() => Scalar("SELECT IsSettled FROM MomoPayTransferAfterDeliveryStatus WHERE TransactionId = " + next), s => true.Equals(s), 90));
+            Assert.Equal("9750 250", Scalar("SELECT string_agg(TransactionAmount::text, ' ' ORDER BY Id) FROM MomoPayCallBackRequest WHERE " + transfers));
             Assert.Equal((long)MomoPayCallBackStatus.RanSuccessfully, WaitFor(() => CallBackStatus("MerchantRefId = " + commissionMerchantRefId
                 + " AND CallBackType = " + (int)MomoPayCallBackType.TransferCommission), s => s > (long)MomoPayCallBackStatus.Processing, 60));
-            Assert.Equal(true, Scalar("SELECT IsSettled FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = " + merchantRefId));
         }
     }
 }

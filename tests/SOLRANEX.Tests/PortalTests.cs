@@ -9,7 +9,7 @@ namespace SOLRANEX.Tests
 {
     /// <summary>
     /// The started Portal (start.sh, port PORTAL_PORT of settings.env) signing in through the CubeServer and showing the
-    /// Banks page to the seeded administrator.
+    /// Banks page to the seeded administrator, and a bank user his bank's dashboard.
     /// </summary>
     public class PortalTests
     {
@@ -42,6 +42,31 @@ namespace SOLRANEX.Tests
             Assert.Equal(HttpStatusCode.OK, banks.StatusCode);
             Assert.Contains("/BankManagement/Banks", banks.RequestMessage.RequestUri.ToString());
             Assert.Contains("Bank short name", banks.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void A_bank_user_registered_on_the_Users_page_signs_in_to_the_bank_dashboard()
+        {
+            var userName = "bu" + new Random().Next(100000, 999999);
+            var bankId = Convert.ToInt64(ApprovalPipelineTests.Scalar("SELECT Id FROM Bank WHERE Code = 'DEMO'"));
+            var admin = NewBrowser();
+            SignIn(admin, "Solranex#Admin2024");
+            var register = admin.GetStringAsync(Portal + "/UserManagement/User/Register").Result;
+            admin.PostAsync(Portal + "/UserManagement/User/Register", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["__RequestVerificationToken"] = Regex.Match(register, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value,
+                ["UserRole"] = "BankUser", ["UserName"] = userName, ["FullName"] = "Bank User", ["BankId"] = bankId.ToString(), ["NotificationId"] = "0"
+            })).Wait();
+            var userId = ApprovalPipelineTests.Scalar($"SELECT UserId FROM UserProfile WHERE UserName = '{userName}'");
+            CubeServerTests.Post("/User/ResetPassword", new { CurrentUserId = 1, UserId = userId, NewPassword = "Bank#Pass1", ConfirmPassword = "Bank#Pass1" });
+
+            var bankUser = NewBrowser();
+            SignIn(bankUser, "Bank#Pass1", userName);
+            var landing = bankUser.GetAsync(Portal + "/").Result;
+            Assert.Equal(HttpStatusCode.OK, landing.StatusCode);
+            Assert.Equal("/Merchant", landing.RequestMessage.RequestUri.AbsolutePath);
+            var merchants = ApprovalPipelineTests.Scalar($"SELECT count(*) FROM Merchant WHERE BankId = {bankId} AND NOT IsDeleted");
+            Assert.Contains($"<td id=\"merchants\">{merchants}</td>", landing.Content.ReadAsStringAsync().Result);
         }
     }
 }

@@ -17,7 +17,8 @@ namespace SOLRANEX.Tests
     /// <summary>
     /// The Portal's transactions pages and the Cube's Transaction service after POS transactions of a new merchant of the
     /// demo bank (PosTransactionsTests' terminal, on the ISO host of the bank-host stand-in): search and receipt and
-    /// refund and void as a bank user of the Portal; AMS search, settlement, approval batch and withdrawal through the Cube.
+    /// refund and void as a bank user of the Portal; AMS search, settlement, approval batch and withdrawal through the Cube;
+    /// the balance audit page of the admin.
     /// </summary>
     public class PortalTransactionsTests
     {
@@ -162,6 +163,26 @@ namespace SOLRANEX.Tests
             Assert.Equal("The amount is more than the merchant's available balance", (string)Cube("MerchantSVAWithdrawal", withdrawal)["Errors"][0]);
             var balances = (JArray)Cube("FetchMerchantAvailableWithdrawalBalance", new { CurrentUserId = financial.UserId, BankId = financial.BankId })["Merchant"];
             Assert.Equal(100m, balances.Single(b => (int)b["MerchantRefID"] == merchant.MerchantRefId)["Amount"].Value<decimal>());
+        }
+
+        [Fact]
+        public void The_balance_audit_page_lists_each_change_of_the_merchants_shadow_and_AMS_balances()
+        {
+            var terminal = PosTransactionsTests.NewTerminal();
+            PosTransactionsTests.SignIn(terminal);
+            Assert.Equal("00", (string)PosTransactionsTests.Transaction(terminal, Card, "000000", 100, 1, new { PinBlock })["ActionCode"]);
+            var withdrawal = new { CurrentUserId = NewUser(SystemUserType.BankFinancial).UserId, AMSTransactionAmount = 0.4m, Merchant = new { terminal.Merchant.MerchantRefId } };
+            Assert.Equal((int)SuccessEnum.Success, (int)Cube("MerchantSVAWithdrawal", withdrawal)["Success"]);
+
+            var admin = PortalTests.NewBrowser();
+            PortalTests.SignIn(admin, "Solranex#Admin2024");
+            var page = admin.GetStringAsync(PortalTests.Portal + "/BalanceManagement/Balance/Index?BankId=" + terminal.Merchant.BankId + "&MerchantRefId=" + terminal.Merchant.MerchantRefId).Result;
+            var merchant = "Merchant " + terminal.Merchant.MerchantId.ToString("0") + ": ";
+            Assert.Contains(merchant + "credit of 100.00 committed, transaction type 1: current balance 0.00 -&gt; 100.00, booked 0.00 -&gt; 0.00", page);
+            Assert.Contains(merchant + "debit of 40.00 booked, transaction type 1000: current balance 100.00 -&gt; 100.00, booked 0.00 -&gt; 40.00", page);
+            Assert.Contains(merchant + "debit of 40.00 committed, transaction type 1000: current balance 100.00 -&gt; 60.00, booked 40.00 -&gt; 0.00", page);
+            Assert.Contains("transaction type 1: AMS balance 0.00 -&gt; 100.00", page);
+            Assert.Contains("transaction type 1000: AMS balance 100.00 -&gt; 60.00", page);
         }
     }
 }

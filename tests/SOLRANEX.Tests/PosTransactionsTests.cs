@@ -118,6 +118,30 @@ namespace SOLRANEX.Tests
             SaleDeclineRefund(terminal, "4761730000000029", "044336CFFFFFFFFD");
         }
 
+        [Fact]
+        public void The_communication_log_keeps_each_answer_once_the_days_first_file_is_full()
+        {
+            var terminal = NewTerminal();
+            SignIn(terminal);
+            var folder = System.IO.Path.Combine((string)Sql("SELECT ParamValue FROM ConfParameter WHERE ParamKey = 'PathToSaveLogs'"), "CommunicationLog", DateTime.Now.ToString("yyyyMMdd"));
+            var sales = new List<long>();
+            for (var stan = 1; stan <= 2; stan++) // each sale's record in a new file of the day, the files before it full
+            {
+                foreach (var file in System.IO.Directory.GetFiles(folder))
+                    if (new System.IO.FileInfo(file).Length < 512000) System.IO.File.AppendAllText(file, new string(' ', 512000));
+                var sale = Transaction(terminal, "4761730000000029", "000000", 100, stan, new { PinBlock = "044336CFFFFFFFFD" });
+                Assert.Equal("00", (string)sale["ActionCode"]);
+                sales.Add((long)sale["SystemReference"]);
+            }
+            foreach (var sale in sales)
+            {
+                var id = Convert.ToInt64(Sql("SELECT min(Id) FROM CommunicationLog WHERE TransactionLogId = " + sale));
+                var records = new List<JToken>();
+                foreach (var file in System.IO.Directory.GetFiles(folder)) records.AddRange(JArray.Parse("[" + System.IO.File.ReadAllText(file) + "]"));
+                Assert.Contains(records, r => r.HasValues && (long)r["Id"] == id && !string.IsNullOrEmpty((string)r["InternalRes"]));
+            }
+        }
+
         /// <summary>The terminal's TransactionFilter request of a kind (FetchType) with its fields; the key is the Cube's terminal key.</summary>
         private static JObject Filter((Merchant Merchant, decimal TerminalId, int NodeId, string UserName) terminal, int fetchType, string time, object extra = null)
         {

@@ -73,6 +73,7 @@ namespace SOLRANEX.TerminalManagement
             {
                 item.TerminalNodeId = terminal.NodeId;
                 item.DeployDate = terminal.DeployDate;
+                item.StatusId = 2; // InventoryItemStatus Active (db/seed.sql)
                 InventoryTerminalDBHelper.SaveInventoryTerminal(item);
                 responseParameter.SerialNumber = item.SerialNumber;
             }

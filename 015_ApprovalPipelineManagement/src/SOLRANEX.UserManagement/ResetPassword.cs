@@ -12,8 +12,8 @@ using SOLRANEX.Security;
 namespace SOLRANEX.UserManagement
 {
     /// <summary>
-    /// Gives a user a new password (User/ResetPassword) that he must change at his next sign-in; a user locked by
-    /// failed sign-ins is let in again.
+    /// Gives a user a new password (User/ResetPassword) that he must change at his next sign-in, sent to him with his
+    /// bank's UserResetPassword templates; a user locked by failed sign-ins is let in again.
     /// </summary>
     public class ResetPassword : ResetPassword<ResetPasswordReq, ResetPasswordRes>
     {
@@ -58,6 +58,7 @@ namespace SOLRANEX.UserManagement
             }
             UserProfileDBHelper.SaveUserProfile(user);
             LoginTrialsDetailsDBHelper.RestUserLoginTrialDetailsByUserId(user.UserId);
+            UserCredentialsNotifier.Send(user, requestParameter.NewPassword, CTMS.Constants.EmailTermplateType.UserResetPassword);
             responseParameter.Success = SuccessEnum.Success;
         }
 

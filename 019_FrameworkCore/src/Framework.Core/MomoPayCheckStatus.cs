@@ -16,6 +16,7 @@ using PayInterface.Models;
 using SOLRANEX.Adapters;
 using SOLRANEX.DBHelper;
 using SOLRANEX.HostsCommunicatorEngine;
+using SOLRANEX.Utilities;
 using TransactionType = Common.Constants.TransactionType;
 
 namespace Framework.Core
@@ -148,7 +149,8 @@ namespace Framework.Core
                 {
                     SubMerchantsData = new List<MomoPaySubMerchantData>
                     {
-                        new MomoPaySubMerchantData { MerchantId = merchant.MerchantId.ToString("0"), TerminalId = transaction.TerminalId.ToString("0"), Amount = transaction.Amount.GetValueOrDefault() }
+                        new MomoPaySubMerchantData { MerchantId = merchant.MerchantId.ToString("0"), TerminalId = transaction.TerminalId.ToString("0"),
+                            Amount = AmountConverter.ConvertFromPiaster(transaction.Amount, CurrencyManagement.GetDecimalFraction(transaction.CurrencyId)) }
                     }
                 };
             }

@@ -36,7 +36,7 @@ namespace SOLRANEX.CubeManagement
             responseParameter.CubeTxnId = transaction.ID;
             responseParameter.IsPaid = transaction.ResponseCode == (int)ResponseCode.Done;
             responseParameter.TxnDate = transaction.Date.HasValue ? transaction.Date.Value.ToString("yyyyMMddHHmmss") : null;
-            responseParameter.AmountTrxn = (int)(transaction.Amount.GetValueOrDefault() * 100);
+            responseParameter.AmountTrxn = (int)transaction.Amount.GetValueOrDefault();
             responseParameter.SystemReference = (int)transaction.ID;
             responseParameter.NetworkReference = transaction.ExternalReceiptNo;
             responseParameter.MerchantReference = transaction.InvoiceReference1;

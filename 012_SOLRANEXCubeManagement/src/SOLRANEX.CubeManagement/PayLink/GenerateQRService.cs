@@ -7,6 +7,7 @@ using Common.Exceptions;
 using Common.Message.CubeMessages.PayLink;
 using Framework.Core;
 using SOLRANEX.DBHelper;
+using SOLRANEX.Utilities;
 
 namespace SOLRANEX.CubeManagement
 {
@@ -32,7 +33,7 @@ namespace SOLRANEX.CubeManagement
             var transaction = new Transaction
             {
                 Date = DateTime.Now,
-                Amount = requestParameter.Amount,
+                Amount = AmountConverter.ConvertToPiaster(requestParameter.Amount, CurrencyManagement.GetDecimalFraction(QRConstants.TransactionCurrency)),
                 MerchantId = requestMerchant.MerchantId,
                 MerchantRefId = requestMerchant.MerchantRefId,
                 MerchantName = requestMerchant.MerchantName,

@@ -56,7 +56,7 @@ namespace SOLRANEX.CubeManagement
             Transaction transaction = requestParameter.TxnId > 0 ? TransactionDBHelper.GetTransaction(requestParameter.TxnId) : new Transaction
             {
                 Date = DateTime.Now,
-                Amount = amount,
+                Amount = AmountConverter.ConvertToPiaster(amount, currency.DecimalPlace),
                 CurrencyId = currencyId,
                 MerchantId = requestMerchant.MerchantId,
                 MerchantRefId = requestMerchant.MerchantRefId,

@@ -27,7 +27,10 @@ namespace Framework.Core.BackgroundJobs
                 seconds < 60 ? string.Format("*/{0} * * * * *", seconds) : Cron.MinuteInterval(seconds / 60));
         }
 
-        /// <summary>Transfers each merchant's shares held at the OVA, with no debt to settle (MomoPayShared.CheckIfBalanceIncrease).</summary>
+        /// <summary>
+        /// Transfers each merchant's shares held at the OVA (MomoPayShared.CheckIfBalanceIncrease), less its debts, the
+        /// refunds of shares already transferred (MomoPayShared.CheckMerchantBalance).
+        /// </summary>
         public static void TransferBalancesToMerchants()
         {
             var heldShares = MomoPayTransferAfterDeliveryStatusDbHelper.GetMomoPayTransferAfterDeliveryStatusInitialNonSettledRequests();
@@ -37,7 +40,14 @@ namespace Framework.Core.BackgroundJobs
                 {
                     var merchant = MerchantDBHelper.GetMerchant(merchantShares.Key);
                     var terminal = TerminalDBHelper.GetOneDefaultTerminalByMerchantRefId(merchantShares.Key);
-                    MomoPayShared.CheckIfBalanceIncrease((int)merchantShares.Key, terminal.NodeId, merchantShares.Max(s => s.TransactionId), merchant.BankId);
+                    if (MomoPayHoldRefundRequestDbHelper.GetByMerchantRefIdAndStatus(merchantShares.Key, RefundRequestStatus.Created).Any())
+                    {
+                        MomoPayShared.CheckMerchantBalance((int)merchantShares.Key, terminal.NodeId, merchantShares.Max(s => s.TransactionId), merchant.BankId);
+                    }
+                    else
+                    {
+                        MomoPayShared.CheckIfBalanceIncrease((int)merchantShares.Key, terminal.NodeId, merchantShares.Max(s => s.TransactionId), merchant.BankId);
+                    }
                 }
                 catch (Exception ex)
                 {

@@ -26,7 +26,7 @@ namespace Portal.Controllers
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.RalterixBank)
                 {
-                    return RedirectToAction("Index", "Bank");
+                    return RedirectToAction("Index", "Merchant");
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.RalterixAdmin)
                 {
@@ -34,27 +34,27 @@ namespace Portal.Controllers
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.BankAdmin)
                 {
-                    return RedirectToAction("Index", "BankAdmin");
+                    return RedirectToAction("Index", "Merchants", new { area = "MerchantManagement" });
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.Cashier)
                 {
-                    return RedirectToAction("Index", "Cashier");
+                    return RedirectToAction("Index", "Merchant");
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.BranchManager)
                 {
-                    return RedirectToAction("Index", "BranchManager");
+                    return RedirectToAction("Index", "Merchant");
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.BankUsersAdmin)
                 {
-                    return RedirectToAction("Index", "BankUsersAdmin");
+                    return RedirectToAction("Index", "Merchant");
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.BankMerchantsAdmin)
                 {
-                    return RedirectToAction("Index", "BankMerchantsAdmin");
+                    return RedirectToAction("Index", "Merchant");
                 }
                 else if ((new SystemUserModel(User).UserType == SystemUserType.RALTERIXMaker) || (new SystemUserModel(User).UserType == SystemUserType.RALTERIXMaker2))
                 {
-                    return RedirectToAction("Index", "ApprovalPipeline", new { ReturnUrl = "ApprovalPipelineManagement" });
+                    return RedirectToAction("Index", "ApprovalPipeline", new { area = "ApprovalPipelineManagement" });
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.BankReporting)
                 {
@@ -74,7 +74,7 @@ namespace Portal.Controllers
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.BankFinancialUser)
                 {
-                    return RedirectToAction("Index", "BankFinancial");
+                    return RedirectToAction("Index", "Merchant");
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.RALTERIXMerchantlsAdmin)
                 {

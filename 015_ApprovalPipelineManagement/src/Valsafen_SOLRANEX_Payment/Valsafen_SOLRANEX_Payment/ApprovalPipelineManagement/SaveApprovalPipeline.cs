@@ -43,6 +43,15 @@ namespace SOLRANEX.ApprovalPipelineManagement
         #endregion
 
         #region Method
+        // A request without its pipeline is not valid.
+        protected override void ValidateRequest(T requestParameter)
+        {
+            if (requestParameter.Pipeline == null)
+            {
+                throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
+            }
+        }
+
         protected override void BeforeExecute(T requestParameter,
             R responseParameter)
         {

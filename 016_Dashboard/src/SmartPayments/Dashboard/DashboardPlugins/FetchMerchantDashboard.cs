@@ -18,6 +18,15 @@ namespace DashboardModule
         where T : FetchMerchantDashboardReq, new()
         where R : FetchMerchantDashboardRes, new()
     {
+        // A dashboard is of a merchant or of a bank: a request naming neither is not valid.
+        protected override void ValidateRequest(T requestParameter)
+        {
+            if (requestParameter.MerchantRefId <= 0 && !requestParameter.BankId.HasValue)
+            {
+                throw new SOLRANEXSystemException(MwServerConstants.InvalidRequest);
+            }
+        }
+
         protected override void Execute(T requestParameter, R responseParameter)
         {
             string MerchantTypeStr = string.Empty;

@@ -118,9 +118,22 @@ namespace Framework.Core
                                 momoPayTransferAfterDeliveryStatus.RefundDeliveryAmount = requestParameter.TransactionDeliveryAmount.GetValueOrDefault();
                                 momoPayTransferAfterDeliveryStatus.RefundedCommissionAmount = requestParameter.TransactionCommissionAmount.GetValueOrDefault();
                                 MomoPayTransferAfterDeliveryStatusDbHelper.SaveMomoPayTransfetAfterDeliveryStatus(momoPayTransferAfterDeliveryStatus);
+                                if (momoPayTransferAfterDeliveryStatus.IsSettled || momoPayTransferAfterDeliveryStatus.HoldReason != null)
+                                {
+                                    // already transferred to the merchant: its debt, settled at its next transfer
+                                    MomoPayHoldRefundRequestDbHelper.SaveMomoPayHoldRefundRequest(new MomoPayHoldRefundRequest
+                                    {
+                                        MerchantRefID = requestParameter.MerchantRefId,
+                                        TerminalNodeId = requestParameter.TerminalNodeId,
+                                        MasterTransactionId = requestParameter.MasterTransactionId,
+                                        RefundTransactionAmount = requestParameter.TransactionAmount,
+                                        TransactionID = requestParameter.TransactionId,
+                                        Status = RefundRequestStatus.Created
+                                    });
+                                }
                             }
                             var subMerchants = MomoPaySettelmentAfterDeliveryDbHelper.GetAllMasterTransactionSubMerchantsData(requestParameter.MasterTransactionId.GetValueOrDefault());
-                            if (subMerchants?.Any() == true)
+                            if (subMerchants?.Any() == true && requestParameter.TransactionId != requestParameter.MasterTransactionId) // a master merchant's own share is the master, refunded above
                             {
                                 var deliverySubMerchants = subMerchants.Where(x => x.DeliveryOriginalId != null).ToList();
                                 var originalSubMerchants = subMerchants.Where(x => x.OriginalId != null).ToList();

@@ -306,7 +306,7 @@ namespace Framework.Manager.CUBE
                             }
                         }
                         #endregion
-                        return log.Id;
+                        if (matchingRecordIndex >= 0) return log.Id;
                     }
                     #endregion
                     #endregion
