@@ -24,15 +24,21 @@ namespace SOLRANEX.Tests
                 + ") ON CONFLICT (MerchantRefId) DO UPDATE SET CurrentBalance = ShadowBalance.CurrentBalance + " + amount);
         }
 
+        /// <summary>A new bank (its code) with an aggregator and the aggregator's two merchants.</summary>
+        private static (int Admin, string Code, long BankId, int Aggregator, int First, int Second) NewAggregator(string prefix)
+        {
+            var admin = CubeServerTests.AdminUserId();
+            var code = prefix + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
+            var bankId = ApprovalPipelineTests.NewBank(admin, code);
+            var aggregator = ApprovalPipelineTests.NewMerchant(admin, bankId, "Aggregator " + code, isAggregator: true);
+            return (admin, code, bankId, aggregator, ApprovalPipelineTests.NewMerchant(admin, bankId, "First " + code, aggregatorId: aggregator),
+                ApprovalPipelineTests.NewMerchant(admin, bankId, "Second " + code, aggregatorId: aggregator));
+        }
+
         [Fact]
         public void An_aggregator_withdraws_its_merchants_balance_within_it_and_is_refused_above_it()
         {
-            var admin = CubeServerTests.AdminUserId();
-            var code = "A" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
-            var bankId = ApprovalPipelineTests.NewBank(admin, code);
-            var aggregator = ApprovalPipelineTests.NewMerchant(admin, bankId, "Aggregator " + code, isAggregator: true);
-            int first = ApprovalPipelineTests.NewMerchant(admin, bankId, "First " + code, aggregatorId: aggregator),
-                second = ApprovalPipelineTests.NewMerchant(admin, bankId, "Second " + code, aggregatorId: aggregator);
+            var (admin, _, bankId, aggregator, first, second) = NewAggregator("A");
             Movement(first, 3000);
             Movement(first, 2000);
             Movement(second, 4500);
@@ -64,12 +70,7 @@ namespace SOLRANEX.Tests
         [Fact]
         public void Ticking_one_merchant_on_the_aggregators_page_selects_that_merchants_amount_only()
         {
-            var admin = CubeServerTests.AdminUserId();
-            var code = "T" + Guid.NewGuid().ToString("N").Substring(0, 7).ToUpperInvariant();
-            var bankId = ApprovalPipelineTests.NewBank(admin, code);
-            var aggregator = ApprovalPipelineTests.NewMerchant(admin, bankId, "Aggregator " + code, isAggregator: true);
-            int first = ApprovalPipelineTests.NewMerchant(admin, bankId, "First " + code, aggregatorId: aggregator),
-                second = ApprovalPipelineTests.NewMerchant(admin, bankId, "Second " + code, aggregatorId: aggregator);
+            var (admin, code, bankId, aggregator, first, second) = NewAggregator("T");
             Movement(first, 400);
             Movement(second, 250);
             var user = "agg_" + code.ToLowerInvariant();
