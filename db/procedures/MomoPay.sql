@@ -128,11 +128,17 @@ RETURNS SETOF MomoPayTransferAfterDeliveryStatus AS $$
     SELECT * FROM MomoPayTransferAfterDeliveryStatus s WHERE s.Id = solranex_MomoPayTransferAfterDeliveryStatusGetById.id
 $$ LANGUAGE sql;
 
--- The shares still held for merchants: created, not settled, not yet in a transfer (no hold reason) and not refunded.
+-- The shares still held for merchants: created, not settled, not yet in a transfer (no hold reason) and not refunded in
+-- full. A share refunded in part is held for what is left of it: its NetAmount less its RefundAmount, with nothing more
+-- to take off (RefundAmount 0), so that the share saved back (held for a transfer, released) is not reduced twice.
 CREATE OR REPLACE FUNCTION solranex_MomoPayTransferAfterDeliveryStatusInitialNonSettledRequests()
 RETURNS SETOF MomoPayTransferAfterDeliveryStatus AS $$
-    SELECT * FROM MomoPayTransferAfterDeliveryStatus s
-    WHERE s.Status = 1 AND NOT s.IsSettled AND s.HoldReason IS NULL AND s.RefundAmount = 0 ORDER BY s.Id
+    SELECT s.Id, s.TransactionId, s.TransferDateTime, s.Status, s.CallBackRequestURL, s.CurrencyId, s.MerchantRefId, s.BankId,
+        s.IsSettled, s.NetAmount - s.RefundAmount, 0::bigint, s.RefundDeliveryAmount, s.SettelmentDateTime, s.HoldReason,
+        s.SettlementTransactionId, s.HoldRequestRefId, s.RefundedLogisticFees, s.RetryId, s.Source, s.RefundedCommissionAmount,
+        s.RefundedDiscountAmount
+    FROM MomoPayTransferAfterDeliveryStatus s
+    WHERE s.Status = 1 AND NOT s.IsSettled AND s.HoldReason IS NULL AND s.RefundAmount < s.NetAmount ORDER BY s.Id
 $$ LANGUAGE sql;
 
 CREATE OR REPLACE FUNCTION solranex_MomoPayGetMerchantInitialNotSettleTransactions(merchantrefid bigint DEFAULT NULL)
@@ -141,12 +147,14 @@ RETURNS SETOF MomoPayTransferAfterDeliveryStatus AS $$
     WHERE s.MerchantRefId = solranex_MomoPayGetMerchantInitialNotSettleTransactions.merchantrefid
 $$ LANGUAGE sql;
 
+-- A merchant's transfer requests still to settle (issettled NULL: not settled), of a hold reference and reason when given:
+-- those that the transfer or the merchant's request to pay that ended settles.
 CREATE OR REPLACE FUNCTION solranex_MomoPayGetTransferRequets(merchantrefid bigint DEFAULT NULL, issettled boolean DEFAULT NULL,
     holdrequestrefid uuid DEFAULT NULL, holdreason int DEFAULT NULL)
 RETURNS SETOF MomoPayTransferAfterDeliveryStatus AS $$
     SELECT * FROM MomoPayTransferAfterDeliveryStatus s
     WHERE s.MerchantRefId = solranex_MomoPayGetTransferRequets.merchantrefid
-      AND (solranex_MomoPayGetTransferRequets.issettled IS NULL OR s.IsSettled = solranex_MomoPayGetTransferRequets.issettled)
+      AND s.IsSettled = coalesce(solranex_MomoPayGetTransferRequets.issettled, false)
       AND (solranex_MomoPayGetTransferRequets.holdrequestrefid IS NULL
            OR s.HoldRequestRefId = solranex_MomoPayGetTransferRequets.holdrequestrefid)
       AND (solranex_MomoPayGetTransferRequets.holdreason IS NULL OR s.HoldReason = solranex_MomoPayGetTransferRequets.holdreason)

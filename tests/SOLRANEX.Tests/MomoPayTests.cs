@@ -19,7 +19,8 @@ namespace SOLRANEX.Tests
     /// wallets of the stand-in's wallets.json. A request to pay from an unknown wallet ends failed with MoMo's message; a
     /// paid one is one transaction, stored in minor units, and the recurring job transfers the merchant's share from the
     /// OVA to its wallet and the commission to the commission merchant's; a share refunded before its transfer is not
-    /// transferred, and one refunded after it is taken back at the merchant's next transfer.
+    /// transferred, one refunded in part is transferred less its refund, and one refunded after it is taken back at the
+    /// merchant's next transfer, or, beyond it, requested from the merchant's wallet.
     /// </summary>
     public class MomoPayTests
     {
@@ -101,6 +102,11 @@ namespace SOLRANEX.Tests
                 status => (bool)status["Success"] || status["Message"].Type == JTokenType.String, 30);
         }
 
+        /// <summary>The sub-merchants' data of a request to pay of which 100.00 is the merchant's share, 2.50 its commission.</summary>
+        private string OwnShare => "{\"SubMerchantsData\":[{\"MerchantId\":\"" + merchantId + "\",\"Amount\":100,\"CommissionAmount\":2.5}]}";
+
+        private string Transfers => "MerchantRefId = " + merchantRefId + " AND CallBackType = " + (int)MOMOPayCallBackType.TransactionRefundFromMerchantToMOMO;
+
         private static long CallBackStatus(string where) =>
             Convert.ToInt64(Scalar("SELECT coalesce(max(CallBackStatus), 0) FROM MomoPayCallBackRequest WHERE " + where));
 
@@ -158,9 +164,9 @@ namespace SOLRANEX.Tests
             Assert.False((bool)unknownWallet["Success"]);
             Assert.Equal("The payer's wallet does not exist", (string)unknownWallet["Message"]);
 
-            var paid = Paid(RequestToPay("233240000201", "{\"SubMerchantsData\":[{\"MerchantId\":\"" + merchantId + "\",\"Amount\":100,\"CommissionAmount\":2.5}]}"));
+            var paid = Paid(RequestToPay("233240000201", OwnShare));
             Assert.Equal(9750L, Convert.ToInt64(Scalar("SELECT NetAmount FROM MomoPayTransferAfterDeliveryStatus WHERE TransactionId = " + paid)));
-            string transfers = "MerchantRefId = " + merchantRefId + " AND CallBackType = " + (int)MOMOPayCallBackType.TransactionRefundFromMerchantToMOMO;
+            string transfers = Transfers;
             WaitFor(() => CallBackStatus(transfers), s => s > 0, 90); // the recurring job has just run: the next is at least 15 s away
             Refund(Paid(RequestToPay("233240000201", null, "42.75")), 4275, 0);
             Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() => CallBackStatus(transfers), s => s > 1, 60));
@@ -171,6 +177,41 @@ namespace SOLRANEX.Tests
             Assert.Equal("9750 250", Scalar("SELECT string_agg(TransactionAmount::text, ' ' ORDER BY Id) FROM MomoPayCallBackRequest WHERE " + transfers));
             Assert.Equal((long)MomoPayCallBackStatus.RanSuccessfully, WaitFor(() => CallBackStatus("MerchantRefId = " + commissionMerchantRefId
                 + " AND CallBackType = " + (int)MomoPayCallBackType.TransferCommission), s => s > (long)MomoPayCallBackStatus.Processing, 60));
+        }
+
+        [Fact]
+        public void A_share_refunded_in_part_before_its_transfer_is_transferred_less_its_refund()
+        {
+            Paid(RequestToPay("233240000201", OwnShare));
+            WaitFor(() => CallBackStatus(Transfers), s => s > 0, 90); // the recurring job has just run: the next is at least 15 s away
+            var paid = Paid(RequestToPay("233240000201", OwnShare));
+            Refund(paid, 3000, 0);
+            Assert.Equal(true, WaitFor(() => Scalar("SELECT IsSettled FROM MomoPayTransferAfterDeliveryStatus WHERE TransactionId = " + paid), s => true.Equals(s), 90));
+            Assert.Equal("9750 6750", Scalar("SELECT string_agg(TransactionAmount::text, ' ' ORDER BY Id) FROM MomoPayCallBackRequest WHERE " + Transfers));
+        }
+
+        [Fact]
+        public void A_refund_after_the_transfer_beyond_the_next_share_is_paid_back_by_a_request_to_pay_from_the_merchants_wallet()
+        {
+            var paid = Paid(RequestToPay("233240000201", OwnShare));
+            Assert.Equal(true, WaitFor(() => Scalar("SELECT IsSettled FROM MomoPayTransferAfterDeliveryStatus WHERE TransactionId = " + paid), s => true.Equals(s), 90));
+            Refund(paid, 9750, 250);
+            var next = Paid(RequestToPay("233240000201", null, "42.75"));
+
+            string debt = "MerchantRefId = " + merchantRefId + " AND CallBackType = " + (int)MomoPayCallBackType.R2PMerchantToOVA;
+            var reference = WaitFor(() => Scalar("SELECT IdGuid::text FROM MomoPayCallBackRequest WHERE " + debt), r => r != null, 90);
+            Thread.Sleep(4000); // MoMo ends it 2 s after taking it (wallets.json); the poller would check it 5 minutes later
+            Post("/Cube/MTNR2PMerchantToOVAStatusService", new
+            {
+                Id = reference, MerchantRefId = merchantRefId, TransactionId = Scalar("SELECT TransactionId FROM MomoPayCallBackRequest WHERE " + debt),
+                TerminalNodeId = Scalar("SELECT TerminalNodeId FROM MomoPayCallBackRequest WHERE " + debt), MerchantDebt = 9750,
+                HostId = Scalar("SELECT HostId FROM Host WHERE HostRefId = " + suffix)
+            });
+            var paidBack = JObject.Parse((string)Scalar("SELECT ResponseStr FROM MomoPayCallBackRequest WHERE " + debt));
+            Assert.Equal("SUCCESSFUL 54.75 233240000101", paidBack["status"] + " " + paidBack["amount"] + " " + paidBack["payer"]["partyId"]);
+            Assert.Equal(next + " true", Scalar("SELECT string_agg(TransactionId || ' ' || IsSettled, ' ') FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = "
+                + merchantRefId + " AND HoldReason = " + (int)MomoPayTransferAfterDeliveryHoldReason.R2POVAResponse)); // it settles the share it held, no other
+            Assert.Equal("9750", Scalar("SELECT string_agg(TransactionAmount::text, ' ') FROM MomoPayCallBackRequest WHERE " + Transfers));
         }
     }
 }

@@ -107,6 +107,24 @@ namespace SOLRANEX.Tests
         }
 
         [Fact]
+        public void A_merchant_user_lands_on_his_merchants_transactions_and_their_receipts_only()
+        {
+            var (terminal, ids) = Sales();
+            var other = PosTransactionsTests.NewTerminal();
+            PosTransactionsTests.SignIn(other);
+            var otherSale = (long)PosTransactionsTests.Transaction(other, Card, "000000", 300, 1, new { PinBlock })["SystemReference"];
+
+            var browser = SignIn(NewUser(SystemUserType.MerchantUser, terminal.Merchant.MerchantRefId));
+            var landing = browser.GetAsync(PortalTests.Portal + "/").Result;
+            Assert.Equal("/Transactions", landing.RequestMessage.RequestUri.AbsolutePath);
+            Assert.Contains("ShowDetails?tid=" + ids[1] + "\"", landing.Content.ReadAsStringAsync().Result);
+            Assert.DoesNotContain("ShowDetails?tid=" + otherSale + "\"",
+                browser.GetStringAsync(PortalTests.Portal + "/Transactions/Index?MerchantRefID=" + other.Merchant.MerchantRefId).Result);
+            Assert.Contains("EGP 2.00", browser.GetStringAsync(PortalTests.Portal + "/Transactions/ShowReceipt?tid=" + ids[1]).Result);
+            Assert.Contains("Account/Login", browser.GetAsync(PortalTests.Portal + "/Transactions/MerchantSettlement").Result.RequestMessage.RequestUri.ToString());
+        }
+
+        [Fact]
         public void A_bank_user_refunds_part_of_a_sale_then_is_refused_more_than_is_left_and_voids_another_sale()
         {
             var (_, ids) = Sales();

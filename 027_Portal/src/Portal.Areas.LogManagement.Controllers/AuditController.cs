@@ -37,7 +37,8 @@ namespace Portal.Areas.LogManagement.Controllers
         /// </summary>
         /// <param name="model"></param>
         /// <returns></returns>
-        [AuthorizeRoles(new[] { "Admin", "BankAuditor" })]
+        [OverrideAuthorization] // the auditors HomeController lands here too (AuditLog only)
+        [AuthorizeRoles(new[] { "Admin", "BankAuditor", "Auditor" })]
         public ActionResult AuditLog(AuditLogsViewModel model)
         {
             if (!string.IsNullOrWhiteSpace(model.UserName))

@@ -102,7 +102,7 @@ namespace Framework.Core.BackgroundJobs
 
                 MOMOPayConfigurations momoPayConfigurations = new MOMOPayConfigurations()
                 {
-                    TransactionType = MOMOPayConstants.MOMOPayTransactionType.Transfer,
+                    TransactionType = MOMOPayConstants.MOMOPayTransactionType.Sale,
                     RequestReferenceId = requestReferenceId.ToString(),
                 };
 

@@ -62,7 +62,7 @@ namespace Portal.Controllers
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.Auditor)
                 {
-                    return RedirectToAction("AuditLog", "Audit", new { ReturnUrl = "LogManagement" });
+                    return RedirectToAction("AuditLog", "Audit", new { area = "LogManagement" });
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.MerchantManager)
                 {
@@ -78,15 +78,15 @@ namespace Portal.Controllers
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.RALTERIXMerchantlsAdmin)
                 {
-                    return RedirectToAction("Index", "Merchants", new { ReturnUrl = "MerchantManagement" });
+                    return RedirectToAction("Index", "Merchants", new { area = "MerchantManagement" });
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.RALTERIXUsersAdmin)
                 {
-                    return RedirectToAction("ViewUsers", "User", new { ReturnUrl = "UserManagement" });
+                    return RedirectToAction("ViewUsers", "User", new { area = "UserManagement" });
                 }
                 else if (new SystemUserModel(User).UserType == SystemUserType.ReconChecker)
                 {
-                    return RedirectToAction("Index", "ApprovalBatch", new { ReturnUrl = "ApprovalPipelineManagement" });
+                    return RedirectToAction("Index", "ApprovalBatch", new { area = "ApprovalPipelineManagement" });
                 }
             }
             else

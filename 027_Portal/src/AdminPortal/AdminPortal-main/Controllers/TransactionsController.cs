@@ -32,6 +32,9 @@ namespace Portal.Controllers
 
 
         [AdvancedAuditing.Models.Audit(AuditingLevel = AdvancedAuditing.Enums.AuditingLevel.Info, OperationType = AdvancedAuditing.Enums.OperationType.None)]
+        [OverrideAuthorization] // the class's users and those HomeController lands here (Index only)
+        [AuthorizeRoles("Merchant", "AggregatorMerchantAdmin", "AggregatorAccountAdmin", "Bank", "Terminal", "MerchantBranch", "MerchantSupervisor", "BankHelpDesk",
+                        "BankAuditor", "AccountingAdmin", "BankFinancial", "Admin", "BankReporting", "MerchantManager", "MerchantUser")]
         public ActionResult Index(TransactionGridModel model)
         {
             DefaultTimeZone();

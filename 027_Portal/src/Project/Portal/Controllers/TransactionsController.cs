@@ -238,7 +238,8 @@ namespace Portal.Controllers
 
     #region Transaction Receipt
 
-    [AuthorizeRoles(UserAccount.LOCALMERCHANTROLENAME,
+    [OverrideAuthorization] // also the users HomeController lands on the transactions page, whose receipts it loads
+    [AuthorizeRoles(UserAccount.LOCALMERCHANTROLENAME, "BankReporting", "MerchantManager", "MerchantUser",
         UserAccount.AGGREGATORMERCHANTROLENAME,
         UserAccount.AGGREGATORACCOUNTROLENAME,
         UserAccount.BANKROLENAME,

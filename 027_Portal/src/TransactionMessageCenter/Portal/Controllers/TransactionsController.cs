@@ -35,6 +35,8 @@ namespace Portal.Controllers
         public ActionResult GetTransactionReport(TransactionGridModel model)
         {
             long currentbank = CurrentUser.Profile.BankId.GetValueOrDefault();
+            // a merchant's users (MerchantUser, MerchantManager) see the transactions as the merchant does: their merchant's
+            bool asMerchant = CurrentUser.UserType == SystemUserType.Merchant || CurrentUser.UserType == SystemUserType.MerchantUser || CurrentUser.UserType == SystemUserType.MerchantManager;
 
             #region fill DDLs
 
@@ -138,11 +140,11 @@ namespace Portal.Controllers
                     model.UsersCanRefundList.optionLabel = "Users";
                 }
             }
-            else if (CurrentUser.UserType == SystemUserType.Merchant ||
+            else if (asMerchant ||
                      CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin || CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin ||
                      CurrentUser.UserType == SystemUserType.MerchantSupervisor || CurrentUser.UserType == SystemUserType.BankHelpDesk)
             {
-                if ((CurrentUser.UserType == SystemUserType.Merchant || CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin || CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin) && (CurrentUser.IsParent || CurrentUser.IsAggregator))
+                if ((asMerchant || CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin || CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin) && (CurrentUser.IsParent || CurrentUser.IsAggregator))
                 {
                     if (model.SubMerchantRefId > 0)
                     {
@@ -189,7 +191,7 @@ namespace Portal.Controllers
                             Value = x.Value.ToString()
                         });
                 }
-                else if (CurrentUser.UserType == SystemUserType.Merchant || CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin ||
+                else if (asMerchant || CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin ||
                           CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin || CurrentUser.UserType == SystemUserType.BankHelpDesk)
                 {
                     model.MerchantRefID = CurrentUser.Profile.MerchantRefId.GetValueOrDefault();
@@ -267,16 +269,16 @@ namespace Portal.Controllers
             var settlmentID = model.SettlmentID;
             if (settlmentID > 0)
                 searchTranasCommand.SettlmentID = model.SettlmentID;
-            if ((CurrentUser.UserType == SystemUserType.Merchant ||
+            if ((asMerchant ||
                     CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin || CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin ||
                     CurrentUser.UserType == SystemUserType.BankHelpDesk) && CurrentUser.IsAggregator)
                 searchTranasCommand.AggregatorId = CurrentUser.MerchantRefID;
-            if ((CurrentUser.UserType == SystemUserType.Merchant
+            if ((asMerchant
                 || CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin || CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin ||
                              CurrentUser.UserType == SystemUserType.BankHelpDesk) && CurrentUser.IsParent)
                 searchTranasCommand.ParentId = CurrentUser.MerchantRefID;
 
-            if ((CurrentUser.UserType == SystemUserType.Merchant || CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin || CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin ||
+            if ((asMerchant || CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin || CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin ||
                              CurrentUser.UserType == SystemUserType.BankHelpDesk) && CurrentUser.Profile.MerchantRefId.HasValue)
             {
                 if (model.SubMerchantRefId.HasValue && model.SubMerchantRefId > 0)

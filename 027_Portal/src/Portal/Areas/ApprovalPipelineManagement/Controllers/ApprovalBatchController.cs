@@ -29,7 +29,8 @@ namespace Portal.Areas.ApprovalPipelineManagement.Controllers
     {
 
         //// GET: ApprovalPipelineManagement/ApprovalBatch
-        [AuthorizeRoles(PortalRoles.SuperAdminFinancial, PortalRoles.AggregatorMerchantAdmin)]
+        [OverrideAuthorization] // the checkers HomeController lands here too (Index only)
+        [AuthorizeRoles(PortalRoles.SuperAdminFinancial, PortalRoles.AggregatorMerchantAdmin, nameof(SystemUserType.ReconChecker))]
         public ActionResult Index(SearchApprovalBatchViewModel model)
         {
             if (TempData["SearchValues"] != null)

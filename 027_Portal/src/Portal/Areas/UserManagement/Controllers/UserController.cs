@@ -38,9 +38,10 @@ namespace Portal.Areas.UserManagement.Controllers
     {
         private static readonly RandomNumberGenerator secureRandom = RandomNumberGenerator.Create();
 
+        [OverrideAuthorization] // the users' administrators HomeController lands here too (ViewUsers only)
         [AuthorizeRoles(new string[] { "Admin", "BankAdmin", "BankUsersAdministrator","MerchantSupervisor",
             "BankMerchantsAdministrator","BankHelpDesk", "AggregatorMerchantAdmin", "AggregatorAccountAdmin"
-            , "AggregatorCallCenter" })]
+            , "AggregatorCallCenter", "RALTERIXUsersAdmin" })]
         [Audit(AuditingLevel = AuditingLevel.ViewLevel,
             OperationType = AuditingOperationTypes.View)]
         public ActionResult ViewUsers(SearchUserViewModel model)
@@ -2222,7 +2223,7 @@ namespace Portal.Areas.UserManagement.Controllers
                                                                 .Where(s => s.ToString() != SystemUserType.BankMerchant.ToString())
                                                                 .Select(s => s.ToString()).ToArray());
             }
-            else if (CurrentUser.UserType == SystemUserType.Admin)
+            else if (CurrentUser.UserType == SystemUserType.Admin || CurrentUser.UserType == SystemUserType.RALTERIXUsersAdmin) // the latter on the users' list only
             {
                 if (Resources.PortalResource.Environment.ToUpper() == EnvironmentName.LiveEnvironment.ToString().ToUpper())
                 {

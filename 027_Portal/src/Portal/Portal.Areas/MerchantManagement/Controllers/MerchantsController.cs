@@ -28,7 +28,8 @@ namespace Portal.Areas.MerchantManagement.Controllers
     {
         #region Fetch Functions
         [Audit(AuditingLevel = AuditingLevel.Advanced, OperationType = AuditOperationType.Search)]
-        [AuthorizeRoles(nameof(SystemUserType.Admin), nameof(SystemUserType.BankAdmin), nameof(SystemUserType.BankMerchantsAdministrator), nameof(SystemUserType.AccountingAdmin), nameof(SystemUserType.AggregatorAccountAdmin), nameof(SystemUserType.AggregatorMerchantAdmin), nameof(SystemUserType.BankMerchantReviewer), nameof(SystemUserType.Bank))]
+        [OverrideAuthorization] // the merchants' administrators HomeController lands here too (Index and the details it loads)
+        [AuthorizeRoles(nameof(SystemUserType.Admin), nameof(SystemUserType.BankAdmin), nameof(SystemUserType.BankMerchantsAdministrator), nameof(SystemUserType.AccountingAdmin), nameof(SystemUserType.AggregatorAccountAdmin), nameof(SystemUserType.AggregatorMerchantAdmin), nameof(SystemUserType.BankMerchantReviewer), nameof(SystemUserType.Bank), nameof(SystemUserType.RALTERIXMerchantlsAdmin))]
 
         public ActionResult Index(SearchMerchantsViewModel model)
         {

@@ -114,7 +114,8 @@ namespace Portal.Areas.MerchantManagement.Controllers
         /// <param name="editID"> Merchant Id</param>
         /// <returns></returns>
         [Audit(AuditingLevel = AuditingLevel.Transaction, OperationType = OperationType.Read)]
-        [AuthorizeRoles(UserType.Admin, UserType.BankAdmin, UserType.BankMerchantsAdministrator,
+        [OverrideAuthorization] // also the merchants' administrators HomeController lands on the merchants page, which loads it
+        [AuthorizeRoles(UserType.Admin, UserType.BankAdmin, UserType.BankMerchantsAdministrator, "RALTERIXMerchantlsAdmin",
             UserType.BankMerchantReviewer, UserType.Bank, UserType.AccountingAdmin, UserType.AggregatorMerchantAdmin, UserType.AggregatorAccountAdmin)]
         public ActionResult DetailsRecord(int editID)
         {
