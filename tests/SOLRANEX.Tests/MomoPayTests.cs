@@ -166,15 +166,14 @@ namespace SOLRANEX.Tests
 
             var paid = Paid(RequestToPay("233240000201", OwnShare));
             Assert.Equal(9750L, Convert.ToInt64(Scalar("SELECT NetAmount FROM MomoPayTransferAfterDeliveryStatus WHERE TransactionId = " + paid)));
-            string transfers = Transfers;
-            WaitFor(() => CallBackStatus(transfers), s => s > 0, 90); // the recurring job has just run: the next is at least 15 s away
+            WaitFor(() => CallBackStatus(Transfers), s => s > 0, 90); // the recurring job has just run: the next is at least 15 s away
             Refund(Paid(RequestToPay("233240000201", null, "42.75")), 4275, 0);
-            Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() => CallBackStatus(transfers), s => s > 1, 60));
+            Assert.Equal((long)MomoPayCallBackStatus.Successful, WaitFor(() => CallBackStatus(Transfers), s => s > 1, 60));
             Refund(paid, 9750, 250);
 
             var next = Paid(RequestToPay("233240000201", null));
             Assert.Equal(true, WaitFor(() => Scalar("SELECT IsSettled FROM MomoPayTransferAfterDeliveryStatus WHERE TransactionId = " + next), s => true.Equals(s), 90));
-            Assert.Equal("9750 250", Scalar("SELECT string_agg(TransactionAmount::text, ' ' ORDER BY Id) FROM MomoPayCallBackRequest WHERE " + transfers));
+            Assert.Equal("9750 250", Scalar("SELECT string_agg(TransactionAmount::text, ' ' ORDER BY Id) FROM MomoPayCallBackRequest WHERE " + Transfers));
             Assert.Equal((long)MomoPayCallBackStatus.RanSuccessfully, WaitFor(() => CallBackStatus("MerchantRefId = " + commissionMerchantRefId
                 + " AND CallBackType = " + (int)MomoPayCallBackType.TransferCommission), s => s > (long)MomoPayCallBackStatus.Processing, 60));
         }

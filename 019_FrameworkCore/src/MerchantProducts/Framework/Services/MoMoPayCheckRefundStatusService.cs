@@ -120,7 +120,7 @@ namespace Framework.Core
                                 MomoPayTransferAfterDeliveryStatusDbHelper.SaveMomoPayTransfetAfterDeliveryStatus(momoPayTransferAfterDeliveryStatus);
                                 if (momoPayTransferAfterDeliveryStatus.IsSettled || momoPayTransferAfterDeliveryStatus.HoldReason != null)
                                 {
-                                    // already transferred to the merchant: its debt, settled at its next transfer
+                                    // already transferred to the merchant: its debt, taken from its next transfer (the rest from its wallet)
                                     MomoPayHoldRefundRequestDbHelper.SaveMomoPayHoldRefundRequest(new MomoPayHoldRefundRequest
                                     {
                                         MerchantRefID = requestParameter.MerchantRefId,
