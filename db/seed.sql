@@ -202,6 +202,9 @@ INSERT INTO TransactionRoute (BankId, HostRefId, Bin) SELECT Id, 17001, '476173'
 UNION ALL SELECT Id, 17002, '512345' FROM Bank WHERE Code = 'DEMO';
 INSERT INTO Merchant (MerchantId, MerchantName, BankId, AcquirerId, IsTerminalsActive, IsMPGS, IsAuthCaptureMPGS)
 SELECT 1700001, 'Demo Shop', Id, '1700001', true, true, true FROM Bank WHERE Code = 'DEMO';
+-- its settlement account in the bank's currency, as SaveMerchant gives each merchant (the dashboard reads its currency)
+INSERT INTO MerchantSettlement (MerchantRefId, SettCurrency) SELECT MerchantRefId, '818' FROM Merchant WHERE MerchantId = 1700001;
+UPDATE Merchant m SET SettlementId = s.Id FROM MerchantSettlement s WHERE s.MerchantRefId = m.MerchantRefId AND m.MerchantId = 1700001;
 -- its MPGS account (names and password RC4-encrypted; no URL: the host record's address is used)
 INSERT INTO MPGSAccount (UserName, Password, URL, MerchantName, MerchantRefId, BankHostId)
 SELECT '3GGMqi43A+C01cCPkchjTFs=', '9WGTpmUbHfPpoA==', '', '9UGzhhUeIsQ=', m.MerchantRefId, bh.Id
