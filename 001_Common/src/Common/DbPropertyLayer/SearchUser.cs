@@ -2,6 +2,7 @@ using System.Runtime.Serialization;
 
 namespace Common.DbPropertyLayer
 {
+    [DataContract]
     public class SearchUser : UserProfile
     {
 
