@@ -10,14 +10,14 @@ namespace SOLRANEX.Security
     /// </summary>
     public static class RC4DataEncryption
     {
-        private const string DefaultKey = "SOLRANEX-RC4-DataKey";
-
         private static byte[] Key
         {
             get
             {
                 string key = ConfigurationManager.AppSettings["RC4EncryptionKey"];
-                return Encoding.UTF8.GetBytes(string.IsNullOrEmpty(key) ? DefaultKey : key);
+                if (string.IsNullOrEmpty(key))
+                    throw new ConfigurationErrorsException("The appSettings value \"RC4EncryptionKey\" is not configured.");
+                return Encoding.UTF8.GetBytes(key);
             }
         }
 
