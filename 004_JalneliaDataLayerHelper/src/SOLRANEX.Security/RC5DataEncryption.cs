@@ -12,7 +12,6 @@ namespace SOLRANEX.Security
     /// </summary>
     public static class RC5DataEncryption
     {
-        private const string DefaultKey = "SOLRANEX-RC5-Key";
         private const int Rounds = 12;
         private const int BlockSize = 8;
         private const uint P32 = 0xB7E15163;
@@ -73,8 +72,10 @@ namespace SOLRANEX.Security
         private static uint[] ExpandKey()
         {
             string keyText = ConfigurationManager.AppSettings["RC5EncryptionKey"];
+            if (string.IsNullOrEmpty(keyText))
+                throw new ConfigurationErrorsException("The RC5EncryptionKey app setting is required.");
             var key = new byte[16];
-            byte[] keyBytes = Encoding.UTF8.GetBytes(string.IsNullOrEmpty(keyText) ? DefaultKey : keyText);
+            byte[] keyBytes = Encoding.UTF8.GetBytes(keyText);
             Buffer.BlockCopy(keyBytes, 0, key, 0, Math.Min(keyBytes.Length, key.Length));
 
             var l = new uint[key.Length / 4];
