@@ -13,6 +13,7 @@ namespace Common.Constants
         public const string CodeTagQRHeight = "CodeTagQRHeight";
         public const string CodeTagQRWidth = "CodeTagQRWidth";
         public const string CutoverNPSEnvVar = "CutoverNPSEnvVar";
+        public const string CutoverDRAVOLINEnvVar = "CutoverDRAVOLINEnvVar";
         public const string CutoverSYRINEXEnvVar = "CutoverSYRINEXEnvVar";
         public const string DailyLimitEditMerchant = "DailyLimitEditMerchant";
         public const string DefaultAddedHourToTimezoneUTC = "DefaultAddedHourToTimezoneUTC";

@@ -94,7 +94,7 @@ namespace Framework.Manager.CUBE
 
             if (AllConfParameters != null)
             {
-                conf = AllConfParameters.FirstOrDefault(s => s.IsSystem && s.ParamKey == ConfParameterConstants.CutoverNPSEnvVar && !s.BankId.HasValue);
+                conf = AllConfParameters.FirstOrDefault(s => s.IsSystem && s.ParamKey == ConfParameterConstants.CutoverDRAVOLINEnvVar && !s.BankId.HasValue);
             }
             return conf;
         }
