@@ -10,6 +10,11 @@ namespace Framework.Manager
     public static class TransactionManager
     {
         #region IsEnableRefund
+        private static bool IsTrue(string value)
+        {
+            bool result;
+            return bool.TryParse(value, out result) && result;
+        }
         public static bool IsEnableConvFeeRefund(int? transactionTypeId, long? bankId)
         {
             if (SysConfigurationManager.GetConfParameterValue("EnableRefundWithConvFees", bankId).ToUpper().Equals("TRUE"))
@@ -17,26 +22,26 @@ namespace Framework.Manager
                 var TrxnChannel = CacheManager.Instance.TransactionTypesList.Where(x => x.TransactionTypeId == transactionTypeId).FirstOrDefault().TransactionChannel;
                 if (transactionTypeId == (int)Enums.TransactionTypeEnum.Refund &&
                     TrxnChannel == (int)Enums.TransactionChannelEnum.VisaMaster &&
-                    Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithVisaOrMasterCardRefund", bankId)))
+                    IsTrue(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithVisaOrMasterCardRefund", bankId)))
                 {
                     return true;
                 }
 
                 else if (transactionTypeId == (int)Enums.TransactionTypeEnum.ReverseRefund &&
                         TrxnChannel == (int)Enums.TransactionChannelEnum.VisaMasterOrAMEX &&
-                        Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithVisaOrMasterCardRefund", bankId)))
+                        IsTrue(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithVisaOrMasterCardRefund", bankId)))
                 {
                     return true;
                 }
-                else if (TrxnChannel == (int)Enums.TransactionChannelEnum.Tahweel && Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithTahweelRefund", bankId)))
+                else if (TrxnChannel == (int)Enums.TransactionChannelEnum.Tahweel && IsTrue(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithTahweelRefund", bankId)))
                 {
                     return true;
                 }
-                else if (TrxnChannel == (int)Enums.TransactionChannelEnum.mVisa && Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithmVisaRefund", bankId)))
+                else if (TrxnChannel == (int)Enums.TransactionChannelEnum.mVisa && IsTrue(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithmVisaRefund", bankId)))
                 {
                     return true;
                 }
-                else if (transactionTypeId == (int)Enums.TransactionTypeEnum.NPSRefund && TrxnChannel == (int)Enums.TransactionChannelEnum.VisaMaster && Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithNPSRefund", bankId)))
+                else if (transactionTypeId == (int)Enums.TransactionTypeEnum.NPSRefund && TrxnChannel == (int)Enums.TransactionChannelEnum.VisaMaster && IsTrue(SysConfigurationManager.GetConfParameterValue("EnableRefundConvFeesWithNPSRefund", bankId)))
                 {
                     return true;
                 }
@@ -50,20 +55,20 @@ namespace Framework.Manager
                 var TrxnChannel = CacheManager.Instance.TransactionTypesList.Where(x => x.TransactionTypeId == transactionTypeId).FirstOrDefault().TransactionChannel;
                 if (TrxnChannel == (int)Enums.TransactionChannelEnum.VisaMaster || TrxnChannel == (int)Enums.TransactionChannelEnum.VisaMasterOrAMEX)
                 {
-                    if (Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.ReturnMDRWithVisaOrMasterCardRefund, bankId)))
+                    if (IsTrue(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.ReturnMDRWithVisaOrMasterCardRefund, bankId)))
                     {
                         return true;
                     }
                 }
-                if (TrxnChannel == (int)Enums.TransactionChannelEnum.Tahweel && Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.ReturnMDRWithTahweelRefund, bankId)))
+                if (TrxnChannel == (int)Enums.TransactionChannelEnum.Tahweel && IsTrue(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.ReturnMDRWithTahweelRefund, bankId)))
                 {
                     return true;
                 }
-                else if (TrxnChannel == (int)Enums.TransactionChannelEnum.mVisa && Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.ReturnMDRWithmVisaRefund, bankId)))
+                else if (TrxnChannel == (int)Enums.TransactionChannelEnum.mVisa && IsTrue(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.ReturnMDRWithmVisaRefund, bankId)))
                 {
                     return true;
                 }
-                else if (transactionTypeId == (int)Enums.TransactionTypeEnum.NPSRefund && TrxnChannel == (int)Enums.TransactionChannelEnum.VisaMaster && Convert.ToBoolean(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.ReturnMDRWithNPSRefund, bankId)))
+                else if (transactionTypeId == (int)Enums.TransactionTypeEnum.NPSRefund && TrxnChannel == (int)Enums.TransactionChannelEnum.VisaMaster && IsTrue(SysConfigurationManager.GetConfParameterValue(ConfParameterConstants.ReturnMDRWithNPSRefund, bankId)))
                 {
                     return true;
                 }
