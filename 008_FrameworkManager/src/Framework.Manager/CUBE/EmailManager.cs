@@ -54,7 +54,7 @@ namespace Framework.Manager.CUBE
                 }
                 catch (Exception exception)
                 {
-                    SendMessage(massageBody, path, logType, massageQueueType);
+                    System.Diagnostics.Trace.TraceError(exception.ToString());
                 }
 
             });
