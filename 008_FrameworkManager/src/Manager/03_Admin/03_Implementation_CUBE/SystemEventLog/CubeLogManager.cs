@@ -34,6 +34,16 @@ namespace Framework.Manager.CUBE
         #region Methods
         public static readonly object logLock = new object();
         public static readonly object exceptionLock = new object();
+        private static readonly object communicationLogLock = new object();
+
+        private static string StripListBrackets(string data)
+        {
+            if (data != null && data.Length >= 2 && data.StartsWith("[") && data.EndsWith("]"))
+            {
+                return data.Substring(1, data.Length - 2);
+            }
+            return data;
+        }
 
         public void LogMessage(string eventData, int eventType, int eventSubType, DateTime? dateTime = null, bool enableMSMQ = false)
         {
@@ -234,6 +244,8 @@ namespace Framework.Manager.CUBE
                     };
 
                     #region save in files
+                    lock (communicationLogLock)
+                    {
                     var filesInDir = Directory.GetFiles(Path);
 
                     for (int currFileIndex = 0; currFileIndex < filesInDir.Length; currFileIndex++)
@@ -276,7 +288,7 @@ namespace Framework.Manager.CUBE
                             communicationLogOuterFileDataList[matchingRecordIndex].ExternalReq = string.IsNullOrEmpty(communicationLogOuterFileData.ExternalReq) ? communicationLogOuterFileDataList[matchingRecordIndex].ExternalReq : communicationLogOuterFileData.ExternalReq;
                             communicationLogOuterFileDataList[matchingRecordIndex].ExternalRes = string.IsNullOrEmpty(communicationLogOuterFileData.ExternalRes) ? communicationLogOuterFileDataList[matchingRecordIndex].ExternalRes : communicationLogOuterFileData.ExternalRes;
                             string data = JsonConvert.SerializeObject(communicationLogOuterFileDataList);
-                            data = data.Replace("[", "").Replace("]", "");
+                            data = StripListBrackets(data);
                             if (enableMSMQ)
                             {
                                 MessageQueueLogs.SendMessage(data, filePath, Shared.LogType.writing, Shared.MassageQueueType.LogCommunicationMessage);
@@ -307,6 +319,7 @@ namespace Framework.Manager.CUBE
                         }
                         #endregion
                         if (matchingRecordIndex >= 0) return log.Id;
+                    }
                     }
                     #endregion
                     #endregion
@@ -378,7 +391,10 @@ namespace Framework.Manager.CUBE
                         EnableMSMQ = enableMSMQ,
                         massageQueueType = Shared.MassageQueueType.LogCommunicationMessage
                     };
-                    SaveDataInFile(saveData);
+                    lock (communicationLogLock)
+                    {
+                        SaveDataInFile(saveData);
+                    }
 
                     #endregion
 
@@ -593,7 +609,7 @@ namespace Framework.Manager.CUBE
                     {
                         if (!saveData.EnableTask)
                         {
-                            saveData.Data = saveData.Data.Replace("[", "").Replace("]", "");
+                            saveData.Data = StripListBrackets(saveData.Data);
                         }
                         if (saveData.EnableMSMQ)
                         {
@@ -643,7 +659,7 @@ namespace Framework.Manager.CUBE
 
                         if (!saveData.EnableTask)
                         {
-                            saveData.Data = saveData.Data.Replace("[", "").Replace("]", ""); // this replace is in both, required
+                            saveData.Data = StripListBrackets(saveData.Data); // this replace is in both, required
                         }
                         if (saveData.EnableMSMQ)
                         {
@@ -673,7 +689,7 @@ namespace Framework.Manager.CUBE
             {
                 if (!saveData.EnableTask)
                 {
-                    saveData.Data = "," + saveData.Data.Replace("[", "").Replace("]", "");
+                    saveData.Data = "," + StripListBrackets(saveData.Data);
                 }
                 if (saveData.EnableMSMQ)
                 {
