@@ -68,6 +68,9 @@ namespace SOLRANEX.Tests
             Assert.Equal(key, fetch.ConfParam.ParamKey);
             Assert.True(fetch.ConfParam.IsEncrypted);
             Assert.Equal(MaskData.DefaultMask, fetch.ConfParam.ParamValue);
+            var byKey = new FetchConfParam { CurrentUserProfile = Admin }.ExecuteOperation(new FetchConfParamReq { ParamKey = key });
+            Assert.Equal(save.Id, byKey.ConfParam.Id);
+            Assert.Equal(MaskData.DefaultMask, byKey.ConfParam.ParamValue);
             Assert.NotEqual("sftp-P@ss 1", ConfParamDBHelper.GetConfParameter(save.Id).ParamValue);
             Assert.Equal("sftp-P@ss 1", SysConfigurationManager.GetConfParameterValue(key));
         }

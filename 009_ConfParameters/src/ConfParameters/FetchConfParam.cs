@@ -37,7 +37,11 @@ namespace SOLRANEX.ConfParamaterManagement
             }
             else if (!string.IsNullOrWhiteSpace(requestParameter.ParamKey))
             {
-                responseParameter.ConfParam = ConfParamDBHelper.GetConfParameterByParamKey(0, ConfParameterConstants.MerchantTerminalGroups);
+                responseParameter.ConfParam = ConfParamDBHelper.GetConfParameterByParamKey(0, requestParameter.ParamKey);
+                if (responseParameter.ConfParam != null && responseParameter.ConfParam.IsEncrypted)
+                {
+                    responseParameter.ConfParam.ParamValue = MaskData.DefaultMask;
+                }
                 responseParameter.Success = SuccessEnum.Successful;
             }
         }
