@@ -34,7 +34,7 @@ namespace SOLRANEX.TerminalManagement
             var values = ConfigurationProfileParamtersDBHelper.GetAllConfigurationProfileParamters(profileId);
             var fileParameters = parameters.Where(p => p.Type == "file").ToList();
             var fileValues = values.Where(v => fileParameters.Any(p => p.RefrenceId == v.ParameterId)).ToList();
-            var files = fileValues.Select(v => TerminalFilesDBHelper.GetTerminalFile(int.Parse(v.ParamterValue))).Where(f => f != null).ToList();
+            var files = fileValues.Where(v => !string.IsNullOrWhiteSpace(v.ParamterValue)).Select(v => TerminalFilesDBHelper.GetTerminalFile(int.Parse(v.ParamterValue))).Where(f => f != null).ToList();
             files.ForEach(f => f.FileContent = null);
             responseParameter.TabParameterList = new List<ConfTabModel>
             {

@@ -114,7 +114,7 @@ namespace SOLRANEX.DBHelper
                     {
                         if (paramTemplate.Type == "file")
                         {
-                            var confFileAssociation = configProfileParams.Where(p => p.ParameterId == paramTemplate.RefrenceId).ToList();
+                            var confFileAssociation = configProfileParams.Where(p => p.ParameterId == paramTemplate.RefrenceId && !string.IsNullOrWhiteSpace(p.ParamterValue)).ToList();
                             tmsrParamsTableElement.SetAttribute("TID", paramTemplate.ParamterId.ToString());
                             tmsrParamsTableElement.SetAttribute("NAME", "FILES");
                             tmsrParamsTableElement.SetAttribute("COL", "2");
