@@ -37,13 +37,14 @@ namespace SOLRANEX.BankManagement
             Common.Message.BankMessages.FetchBankRes fetchBankRes = (Common.Message.BankMessages.FetchBankRes)responseParameter;
 
             System.String SmsParamKey = (requestParameter.TransactionType.ToEnum<Common.Constants.TransactionTypeEnum>() == Common.Constants.TransactionTypeEnum.Sale) ? Common.Constants.ConfParameterConstants.TransactionSMSTemplate : Common.Constants.ConfParameterConstants.TransactionSMSTemplateVoid;
-            Common.DbPropertyLayer.ConfParameter SMSTemplate = SOLRANEX.DBHelper.ConfParamDBHelper.GetConfParameterByParamKey(requestParameter.BankId, SmsParamKey);
+            var smsBankId = (responseParameter.Bank != null && responseParameter.Bank.Id > 0L) ? responseParameter.Bank.Id : requestParameter.BankId;
+            Common.DbPropertyLayer.ConfParameter SMSTemplate = SOLRANEX.DBHelper.ConfParamDBHelper.GetConfParameterByParamKey(smsBankId, SmsParamKey);
             if (SMSTemplate == null)
             {
                 SMSTemplate = new Common.DbPropertyLayer.ConfParameter();
-                SMSTemplate.BankId = requestParameter.BankId;
+                SMSTemplate.BankId = smsBankId;
                 SMSTemplate.ParamKey = Common.Constants.ConfParameterConstants.TransactionSMSTemplate;
-                SMSTemplate.ParamValue = Framework.Manager.SysConfigurationManager.GetConfParameterValue(Common.Constants.ConfParameterConstants.TransactionSMSTemplate, requestParameter.BankId);
+                SMSTemplate.ParamValue = Framework.Manager.SysConfigurationManager.GetConfParameterValue(Common.Constants.ConfParameterConstants.TransactionSMSTemplate, smsBankId);
             }
             fetchBankRes.SMSTemplate = SMSTemplate;
 
