@@ -46,7 +46,7 @@ namespace SOLRANEX.CubeManagement
             return new Common.DbPropertyLayer.CommunicationLog()
             {
                 RequestDateTime = request.DateTimeLocalTrxn,
-                BatchId = int.Parse(request.BatchID),
+                BatchId = int.TryParse(request.BatchID, out var batchId) ? batchId : 0,
                 MerchantRefId = currentMerchant?.MerchantRefId,
                 TerminalNodeId = currentTerminal?.NodeId,                
             };
