@@ -1,4 +1,6 @@
 using System;
+using System.Net;
+using System.Net.Sockets;
 using System.Xml;
 using Newtonsoft.Json;
 
@@ -33,6 +35,20 @@ namespace SOLRANEX.CubeManagement
                 {
                     isValidUrl = false;
                 }
+                else if (string.IsNullOrEmpty(Common.Constants.TerminalConfStaticParams.TMSCONF) || !uri.AbsoluteUri.StartsWith(Common.Constants.TerminalConfStaticParams.TMSCONF, StringComparison.OrdinalIgnoreCase))
+                {
+                    try
+                    {
+                        if (uri.IsLoopback || Array.Exists(Dns.GetHostAddresses(uri.DnsSafeHost), IsInternalAddress))
+                        {
+                            isValidUrl = false;
+                        }
+                    }
+                    catch (SocketException)
+                    {
+                        isValidUrl = false;
+                    }
+                }
             }
 
             if (!isValidUrl)
@@ -42,6 +58,16 @@ namespace SOLRANEX.CubeManagement
 
                 throw new Common.Exceptions.SOLRANEXSystemException(Common.Constants.MwServerConstants.InvalidRequest);
             }
+        }
+
+        private static bool IsInternalAddress(IPAddress address)
+        {
+            if (address.IsIPv4MappedToIPv6) address = address.MapToIPv4();
+            if (IPAddress.IsLoopback(address) || address.Equals(IPAddress.Any) || address.Equals(IPAddress.IPv6Any)) return true;
+            var b = address.GetAddressBytes();
+            if (address.AddressFamily == AddressFamily.InterNetworkV6)
+                return address.IsIPv6LinkLocal || address.IsIPv6SiteLocal || (b[0] & 0xFE) == 0xFC;
+            return b[0] == 10 || b[0] == 127 || b[0] == 0 || (b[0] == 172 && b[1] >= 16 && b[1] <= 31) || (b[0] == 192 && b[1] == 168) || (b[0] == 169 && b[1] == 254);
         }
 
         protected override void Execute(T requestParameter, R responseParameter)
