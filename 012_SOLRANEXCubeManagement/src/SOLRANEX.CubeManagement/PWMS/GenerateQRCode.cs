@@ -59,7 +59,7 @@ namespace SOLRANEX.CubeManagement.PWMS
 
                 {
 
-                    if (!requestBankConfiguration.DigQR_IsTahweel || !requestBankConfiguration.DigQR_IsmVisa)
+                    if (!requestBankConfiguration.DigQR_IsTahweel && !requestBankConfiguration.DigQR_IsmVisa)
 
                     {
 
