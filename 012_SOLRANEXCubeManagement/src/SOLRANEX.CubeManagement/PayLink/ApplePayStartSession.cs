@@ -26,7 +26,7 @@ namespace SOLRANEX.CubeManagement
             var bank = requestMerchant.BankId.HasValue ? BankConfigurationDBHelper.GetBankConfigurationByBankId(requestMerchant.BankId.Value) : null;
             string domain = bank == null || bank.DomainNames == null ? null
                 : bank.DomainNames.Split(new[] { ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries).FirstOrDefault();
-            if (account == null || string.IsNullOrWhiteSpace(account.InternalMerchantIdentifier) || !bank.IsApplePay
+            if (account == null || string.IsNullOrWhiteSpace(account.InternalMerchantIdentifier) || bank == null || !bank.IsApplePay
                 || string.IsNullOrWhiteSpace(bank.EncryptTo) || domain == null)
             {
                 throw new SOLRANEXBusinessException(MwServerConstants.InvalidPaymentMethod);
