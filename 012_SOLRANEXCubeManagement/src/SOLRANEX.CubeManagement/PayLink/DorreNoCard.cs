@@ -274,7 +274,7 @@ namespace SOLRANEX.CubeManagement
             {
                 ConfirmOrder(payment, result.SystemReference);
             }
-            if (responseParameter.Success && payment.IsLocalInvoice)
+            if (responseParameter.Success && payment.IsLocalInvoice && !payWithPoints)
             {
                 PayLocalInvoice(payment, result);
             }
@@ -380,6 +380,10 @@ namespace SOLRANEX.CubeManagement
             responseParameter.MerchantReference = payment.MerchantReference;
             responseParameter.Message = redemption.Message;
             ConfirmOrder(payment, pointsTransaction);
+            if (payment.IsLocalInvoice)
+            {
+                PayLocalInvoice(payment, new ExecuteTransactionRes { SystemReference = pointsTransaction, RetrievalRefNr = redemption.ApprovalCode });
+            }
         }
 
         private void ConfirmOrder(DorreNoCardReq payment, long systemReference)
