@@ -87,19 +87,25 @@ namespace SOLRANEX.Tests
 
         private JObject RequestToPay(string mobileNumber, string subMerchants, string amount = "100.00")
         {
+            var requested = AskToPay(mobileNumber, subMerchants, amount);
+            Assert.True((bool)requested["Success"], (string)requested["Message"]);
+            return WaitFor(() => Post("/Cube/MomoPayCheckStatus", new { ReferenceId = (string)requested["MoMoPayR2PRef"] }),
+                status => (bool)status["Success"] || status["Message"].Type == JTokenType.String, 30);
+        }
+
+        /// <summary>The Cube's answer to a request to pay (of the stored transaction txnId, if given).</summary>
+        private JObject AskToPay(string mobileNumber, string subMerchants, string amount, long txnId = 0)
+        {
             string time = DateTime.Now.ToString("yyyyMMddHHmmssfffffff");
             var hash = SecureHash.GenerateSecureHash(string.Join("&", new SortedDictionary<string, string>(StringComparer.Ordinal)
             {
                 { "DateTimeLocalTrxn", time }, { "MerchantId", merchantId }, { "TerminalId", terminalId }
             }.Select(p => p.Key + "=" + p.Value)), MwServerConstants.TerminalSecretKey);
-            var requested = Post("/Cube/RequestToPay", new
+            return Post("/Cube/RequestToPay", new
             {
                 MerchantId = merchantId, TerminalId = terminalId, DateTimeLocalTrxn = time, SecureHash = hash, MobileNumber = mobileNumber,
-                Amount = amount, Currency = "818", MerchantReference = "ORD-" + time, MomoPaySubMerchantsDataStr = subMerchants
+                Amount = amount, Currency = "818", MerchantReference = "ORD-" + time, MomoPaySubMerchantsDataStr = subMerchants, TxnId = txnId
             });
-            Assert.True((bool)requested["Success"], (string)requested["Message"]);
-            return WaitFor(() => Post("/Cube/MomoPayCheckStatus", new { ReferenceId = (string)requested["MoMoPayR2PRef"] }),
-                status => (bool)status["Success"] || status["Message"].Type == JTokenType.String, 30);
         }
 
         /// <summary>The sub-merchants' data of a request to pay of which 100.00 is the merchant's share, 2.50 its commission.</summary>
@@ -147,6 +153,10 @@ namespace SOLRANEX.Tests
             })["Success"]);
             var sms = JArray.Parse(Client.GetStringAsync("http://127.0.0.1:" + SmsPort + "/messages").Result).Last(m => ((string)m["Text"]).Contains(merchantId));
             Assert.Contains("42.75 EGP", (string)sms["Text"]);
+
+            // a request to pay of a stored order of 42.75 that asks another amount is refused
+            var order = Convert.ToInt64(Scalar("INSERT INTO Transactions (Date, Amount, CurrencyId, MerchantRefId, TxnTypeId) VALUES (now(), 4275, 818, " + merchantRefId + ", 1) RETURNING ID"));
+            Assert.False((bool)AskToPay("233240000201", null, "1.00", order)["Success"]);
         }
 
         [Fact]

@@ -67,7 +67,8 @@ namespace SOLRANEX.CubeManagement
                 TxnTypeId = (int)TransactionType.Sale,
                 URN = requestParameter.MerchantReference
             };
-            if (transaction == null || transaction.MerchantRefId != requestMerchant.MerchantRefId || transaction.ResponseCode == (int)ResponseCode.Done)
+            if (transaction == null || transaction.MerchantRefId != requestMerchant.MerchantRefId || transaction.ResponseCode == (int)ResponseCode.Done
+                || transaction.Amount != AmountConverter.ConvertToPiaster(amount, currency.DecimalPlace) || transaction.CurrencyId != currencyId)
             {
                 throw new SOLRANEXBusinessException(MwServerConstants.TransactionNotFound);
             }
