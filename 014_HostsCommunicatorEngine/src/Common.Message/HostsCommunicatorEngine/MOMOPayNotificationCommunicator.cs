@@ -72,6 +72,9 @@ namespace SOLRANEX.HostsCommunicatorEngine
                     response = RequestToMOMOPayNotification(JsonConvert.SerializeObject(Message), URL, momoPayNotificationCofiguration);
                 }
 
+                if (response == null)
+                    return null;
+
                 var result = response.Content.ReadAsStringAsync().Result;
 
                 LogManager.LogMessage("Response Code " + result, SeverityLevel.Info, LogCategory.HostCommunication);
@@ -82,7 +85,7 @@ namespace SOLRANEX.HostsCommunicatorEngine
             return null;
         }
 
-        private async void SetAccessToken()
+        private void SetAccessToken()
         {
             string URL = ServerIP?.Trim('/');
 
@@ -99,7 +102,7 @@ namespace SOLRANEX.HostsCommunicatorEngine
                 throw new Common.Exceptions.SOLRANEXException(MwServerConstants.AuthorizationError);
             else
             {
-                string str_result = await response.Content.ReadAsStringAsync();
+                string str_result = response.Content.ReadAsStringAsync().Result;
                 if (str_result == null)
                     throw new Common.Exceptions.SOLRANEXException(MwServerConstants.AuthorizationError);
 
@@ -126,7 +129,7 @@ namespace SOLRANEX.HostsCommunicatorEngine
                             {
                                 RequestUri = new Uri(url),
                                 Method = HttpMethod.Post,
-                                Content = new StringContent(req, Encoding.UTF8, "application/json")
+                                Content = req == null ? null : new StringContent(req, Encoding.UTF8, "application/json")
                             };
                             httpRequestMessage.Headers.Add("x-api-key", APIUserId);
                             httpRequestMessage.Headers.Add("transactionId", System.Guid.NewGuid().ToString());
@@ -151,7 +154,7 @@ namespace SOLRANEX.HostsCommunicatorEngine
                     var msisdn = System.Web.HttpUtility.UrlEncode(notificationModel.to, Encoding.UTF8);
                     var text = System.Web.HttpUtility.UrlEncode(notificationModel.body, Encoding.UTF8);
 
-                    string smsUrl = url + "api?action=sendmessage&username=" + APIUserId + "&password=" + APIUserPassword + "&recipient=" + msisdn + "&messagetype=" + actionName + "&messagedata=" + text;
+                    string smsUrl = url + "api?action=sendmessage&username=" + System.Web.HttpUtility.UrlEncode(APIUserId, Encoding.UTF8) + "&password=" + System.Web.HttpUtility.UrlEncode(APIUserPassword, Encoding.UTF8) + "&recipient=" + msisdn + "&messagetype=" + actionName + "&messagedata=" + text;
 
                     HttpClient client = new HttpClient(new HttpClientHandler());
                     try
