@@ -82,8 +82,8 @@ namespace SOLRANEX.ApprovalPipelineManagement
                 CreationDate = !(string.IsNullOrEmpty((b.CreateDate).ToString())) ? "\"" + ((DateTime)b.CreateDate).ToString("dddd, MMMM d,yyyy h:mm:ss tt") + "\"" : string.Empty,
                 CheckingDate = b.UpdateDate.HasValue ? "\"" + ((DateTime)b.UpdateDate).ToString("dddd, MMMM d,yyyy h:mm:ss tt") + "\"" : string.Empty,
                 Status = b.Status == (int)CommonConstants.ApprovalBatchStatus.Approved ? "Approved" : b.Status == (int)CommonConstants.ApprovalBatchStatus.Rejected ? "Rejected" : b.Status == (int)CommonConstants.ApprovalBatchStatus.Waiting ? "Waiting" : b.Status == (int)CommonConstants.ApprovalBatchStatus.NotValid ? "Not Valid" : string.Empty,
-                RejectReason = b.Status == (int)CommonConstants.ApprovalBatchStatus.Rejected && !string.IsNullOrWhiteSpace(b.RejectReason) ? b.RejectReason : string.Empty,
-                ErrorMessage = !string.IsNullOrWhiteSpace(b.MessageError) ? b.MessageError : string.Empty,
+                RejectReason = b.Status == (int)CommonConstants.ApprovalBatchStatus.Rejected && !string.IsNullOrWhiteSpace(b.RejectReason) ? b.RejectReason.UnicodeSpecialCharacters() : string.Empty,
+                ErrorMessage = !string.IsNullOrWhiteSpace(b.MessageError) ? b.MessageError.UnicodeSpecialCharacters() : string.Empty,
             });
             var csvExport = new StringBuilder();
             csvExport.AppendLine("Pipline ID,Batch No,Action,Maker,Checker User,Creation_Date,CheckingDate,Status,Reject_Reason,Errors");
