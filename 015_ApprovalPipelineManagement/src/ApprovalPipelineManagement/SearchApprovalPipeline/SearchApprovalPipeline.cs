@@ -84,9 +84,9 @@ namespace SOLRANEX.ApprovalPipelineManagement
                 CheckingDate = b.CheckingDate.HasValue ? "\"" + ((DateTime)b.CheckingDate).ToString("dddd, MMMM d,yyyy h:mm:ss tt") + "\"" : string.Empty,
                 Status = b.Status == (int)CommonConstants.ApprovalPipelineStatus.Approved? "Approved" : b.Status == (int)CommonConstants.ApprovalPipelineStatus.Rejected ? "Rejected" : b.Status == (int)CommonConstants.ApprovalPipelineStatus.Waiting ? "Waiting" : string.Empty,
                 OperationType = b.OperationType == (int)CommonConstants.FunctionOrOperationTypes.Merchant_Management ? "Merchant Management" : b.OperationType == (int)CommonConstants.FunctionOrOperationTypes.User_Management ? "User Management" : string.Empty,
-                DestinationName = !string.IsNullOrWhiteSpace(b.DestinationName) ? b.DestinationName : string.Empty,
-                RejectReason = b.Status == (int)CommonConstants.ApprovalPipelineStatus.Rejected && !string.IsNullOrWhiteSpace(b.RejectReason) ? b.RejectReason : string.Empty,
-                ErrorMessage = !string.IsNullOrWhiteSpace(b.MessageError) ? b.MessageError : string.Empty,
+                DestinationName = !string.IsNullOrWhiteSpace(b.DestinationName) ? b.DestinationName.UnicodeSpecialCharacters() : string.Empty,
+                RejectReason = b.Status == (int)CommonConstants.ApprovalPipelineStatus.Rejected && !string.IsNullOrWhiteSpace(b.RejectReason) ? b.RejectReason.UnicodeSpecialCharacters() : string.Empty,
+                ErrorMessage = !string.IsNullOrWhiteSpace(b.MessageError) ? b.MessageError.UnicodeSpecialCharacters() : string.Empty,
             });
             var csvExport = new StringBuilder();
             csvExport.AppendLine("Pipline ID,Maker,Checker User,Creation_Date,CheckingDate,Status,Operation_Type,Destination_Name,Reject_Reason,Errors");
