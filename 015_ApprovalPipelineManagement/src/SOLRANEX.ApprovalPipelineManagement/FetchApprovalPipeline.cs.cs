@@ -39,7 +39,7 @@ namespace SOLRANEX.ApprovalPipelineManagement
           if (profile != null && profile.UserId != approvalPipeline.MakerId)
           {
             if (profile.UserType == UserTypes.BankAggregatorApprover.ToString() && makerProfile.UserType != UserTypes.Merchant.ToString() && makerProfile.UserType != UserTypes.AggregatorMerchantAdmin.ToString() && makerProfile.UserType != UserTypes.Merchant.ToString() && makerProfile.UserType != UserTypes.AggregatorAccountAdmin.ToString() ||
-                profile.UserType != UserTypes.BankAggregatorApprover.ToString() && makerProfile.UserType == UserTypes.Merchant.ToString() && makerProfile.UserType == UserTypes.AggregatorMerchantAdmin.ToString() && makerProfile.UserType == UserTypes.Merchant.ToString() && makerProfile.UserType == UserTypes.AggregatorAccountAdmin.ToString())
+                profile.UserType != UserTypes.BankAggregatorApprover.ToString() && (makerProfile.UserType == UserTypes.Merchant.ToString() || makerProfile.UserType == UserTypes.AggregatorMerchantAdmin.ToString() || makerProfile.UserType == UserTypes.Merchant.ToString() || makerProfile.UserType == UserTypes.AggregatorAccountAdmin.ToString()))
             {
               throw new SOLRANEXNotAuthorizedException("Not Authorized Approval Module Access");
             }
