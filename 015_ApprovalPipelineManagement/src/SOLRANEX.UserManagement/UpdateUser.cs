@@ -50,7 +50,7 @@ namespace SOLRANEX.UserManagement
             AddChange(changes, "FullName", old.FullName, requestParameter.FullName);
             AddChange(changes, "Email", old.Email, requestParameter.Email);
             AddChange(changes, "Phone", old.Phone, requestParameter.Phone);
-            AddChange(changes, "UserRole", old.UserType, requestParameter.UserRole);
+            AddChange(changes, "UserRole", old.UserType, string.IsNullOrWhiteSpace(requestParameter.UserRole) ? old.UserType : requestParameter.UserRole);
             AddChange(changes, "BankId", old.BankId, requestParameter.BankId);
             AddChange(changes, "TerminalNodeId", old.TerminalNodeId, requestParameter.TerminalNodeId);
             AddChange(changes, "MerchantBranchId", old.MerchantBranchId, requestParameter.MerchantBranchId);
