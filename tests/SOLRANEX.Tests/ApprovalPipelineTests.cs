@@ -99,7 +99,7 @@ namespace SOLRANEX.Tests
             var bankId = NewBank(admin, code);
             var merchant = NewMerchant(admin, bankId, "Shop " + code);
             var pipeline = Credit(NewUser(admin, bankId, "mk" + code, "RALTERIXMaker"), bankId, merchant, 2500);
-            NewUser(admin, bankId, "ck" + code, "Approver", 6);
+            var checkerId = NewUser(admin, bankId, "ck" + code, "Approver", 6);
             HttpClient maker = PortalTests.NewBrowser(), checker = PortalTests.NewBrowser();
             Assert.Contains($"<td>{pipeline}</td>", PortalTests.SignIn(maker, "Pipe#Pass1", "mk" + code)); // his landing page
             PortalTests.SignIn(checker, "Pipe#Pass1", "ck" + code);
@@ -114,6 +114,12 @@ namespace SOLRANEX.Tests
             Assert.Contains("Not Authorized Approval Module Access", approve(maker));
             Assert.Equal(0, Convert.ToInt32(Scalar("SELECT count(*) FROM AMSTransactions WHERE MerchantRefID = " + merchant)));
             Assert.Contains($"Request {pipeline} approved.", approve(checker));
+            Assert.Equal(1, Convert.ToInt32(Scalar("SELECT count(*) FROM AMSTransactions WHERE MerchantRefID = " + merchant)));
+
+            // approving it again is refused each time and credits nothing more
+            for (var again = 0; again < 2; again++)
+                Assert.Equal("This pipeline is already Approved", (string)CubeServerTests.Post("/ApprovalPipeline/Save",
+                    new { CurrentUserId = checkerId, Pipeline = new { Id = pipeline, BankId = bankId, Status = 1 } })["Errors"][0]);
             Assert.Equal(1, Convert.ToInt32(Scalar("SELECT count(*) FROM AMSTransactions WHERE MerchantRefID = " + merchant)));
         }
     }

@@ -124,8 +124,6 @@ namespace SOLRANEX.ApprovalPipelineManagement
 
                     if (oldApprovalPipeline.Status != (int)PipelineStatus.UnChecked && oldApprovalPipeline.Status != (int)PipelineStatus.Error)
                     {
-                        requestParameter.Pipeline.Status = (int)PipelineStatus.UnChecked;
-                        ApprovalPipelineDBHelper.SaveApprovalPipeline(requestParameter.Pipeline);
                         throw new SOLRANEXBusinessException(string.Format("This pipeline is already {0}", ((PipelineStatus)oldApprovalPipeline.Status).ToString()));
                     }
                     if (requestParameter.Pipeline.Status == (int)PipelineStatus.Approved || requestParameter.Pipeline.Status == (int)PipelineStatus.Rejected)
@@ -212,9 +210,9 @@ namespace SOLRANEX.ApprovalPipelineManagement
                                 }
                             }
                         }
-                        else if (requestParameter.Pipeline.OperationType == (int)PipelineOperations.RegisterUser)
+                        else if (oldApprovalPipeline.OperationType == (int)PipelineOperations.RegisterUser)
                         {
-                            if (requestParameter.Pipeline.ActionType == (int)PipelineActions.Add)
+                            if (oldApprovalPipeline.ActionType == (int)PipelineActions.Add)
                             {
                                 RegisterUserReq registerUserReq = null;
                                 try
@@ -257,7 +255,7 @@ namespace SOLRANEX.ApprovalPipelineManagement
                                     }
                                 }
                             }
-                            else if (requestParameter.Pipeline.ActionType == (int)PipelineActions.Edit)
+                            else if (oldApprovalPipeline.ActionType == (int)PipelineActions.Edit)
                             {
                                 UpdateUserReq updateUserReq = null;
                                 try
@@ -300,7 +298,7 @@ namespace SOLRANEX.ApprovalPipelineManagement
                                     }
                                 }
                             }
-                            else if (requestParameter.Pipeline.ActionType == (int)PipelineActions.Delete)
+                            else if (oldApprovalPipeline.ActionType == (int)PipelineActions.Delete)
                             {
                                 SaveUserReq saveUserReq = null;
                                 try
@@ -407,8 +405,8 @@ namespace SOLRANEX.ApprovalPipelineManagement
                         #endregion
 
                         #region Save Unchecked Status
-                        requestParameter.Pipeline.Status = (int)PipelineStatus.UnChecked;
-                        ApprovalPipelineDBHelper.SaveApprovalPipeline(requestParameter.Pipeline);
+                        oldApprovalPipeline.Status = (int)PipelineStatus.UnChecked;
+                        ApprovalPipelineDBHelper.SaveApprovalPipeline(oldApprovalPipeline);
                         #endregion
                         throw new SOLRANEXBusinessException(errors);
                     }
