@@ -105,7 +105,8 @@ namespace SOLRANEX.Adapters
             if (temp != null)
             {
                 internalResponse.ActionCode = temp.ToString();
-                var resCode = CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == int.Parse(internalResponse.ActionCode));
+                int parsedCode;
+                var resCode = int.TryParse(internalResponse.ActionCode, out parsedCode) ? CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == parsedCode) : null;
                 if(resCode != null && internalResponse.ActionCode == MiGSConstants.SuccessActionCode)
                 {
                     internalResponse.Message = resCode.Description;
@@ -273,7 +274,7 @@ namespace SOLRANEX.Adapters
                         if (!string.IsNullOrWhiteSpace(transaction.Track2Data))
                         {
                             
-                            MessageFactory.Instance.SetMessageFieldValue(isoMessage, ISOFields.PAN, transaction.Track2Data.Split('=')[0]);
+                            MessageFactory.Instance.SetMessageFieldValue(isoMessage, ISOFields.PAN, transaction.Track2Data.Split('=')[0].TrimStart(new char[] { ';' }));
                             MessageFactory.Instance.SetMessageFieldValue(isoMessage, ISOFields.Track2Data, transaction.Track2Data);
                         }
 
