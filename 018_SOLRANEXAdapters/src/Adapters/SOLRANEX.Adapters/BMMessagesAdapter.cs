@@ -376,6 +376,8 @@ namespace SOLRANEX.Adapters
         {
             var host = Host;
             host.Connect();
+            try
+            {
 
             int stan = int.Parse(batchData.STAN);
             string[] messages = batchData.DATA.TrimEnd('?').Split('?');
@@ -415,8 +417,12 @@ namespace SOLRANEX.Adapters
                     return new BatchResponseModel { ResponseCode = int.Parse(resp.GetField((int)ISOFields.ResponseCode).Value.ToString()), LastStan = stan };
                 }
             }
-            host.Disconnect();
             return new BatchResponseModel { ResponseCode = 0, LastStan = stan };
+            }
+            finally
+            {
+                host.Disconnect();
+            }
         }
 
         public override IsoMessage SendBatch(ExecuteTransactionReq transaction, MessageFormat format)
