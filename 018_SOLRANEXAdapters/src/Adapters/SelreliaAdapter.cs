@@ -149,6 +149,7 @@ namespace SOLRANEX.Adapters
                 if (emvWrapper.OnlinePinBlock != null && emvWrapper.OnlinePinBlock != "" && transaction.PINKey != null && transaction.PINKey != "")
                 {
                     string test = EncryptPIN(transaction, emvWrapper).ToUpper();
+                    MessageFactory.Instance.SetMessageFieldValue(message, 52, test, false);
                 }
                 break;
             case 2:// magnetic stripe
@@ -709,7 +710,7 @@ namespace SOLRANEX.Adapters
                 //host-specific time format
                 if (res.MessageFormat == MessageFormat.Selrelia8583)
                 {
-                    internalResponse.DateTimeLocalTrxn = "160924";
+                    internalResponse.DateTimeLocalTrxn = DateTime.Now.ToString("yyMMdd");
                     internalResponse.DateTimeLocalTrxn += res.GetObjectValue(ISOFields.TimeLocalTrxn).ToString();
                 }
                 else
@@ -755,6 +756,8 @@ namespace SOLRANEX.Adapters
         {
             HostsCommunicator hostCommunicator = Host;
             hostCommunicator.Connect();
+            try
+            {
             int batchSTAN = int.Parse(batchData.STAN);
             string[] transactionToUpload = batchData.DATA.TrimEnd('?').Split('?');
             for (int i = 0; i < transactionToUpload.Length; i++)
@@ -791,8 +794,12 @@ namespace SOLRANEX.Adapters
                     return new Common.Message.CubeMessages.BatchResponseModel() { ResponseCode = int.Parse(response.GetField(39).Value.ToString()), LastStan = batchSTAN };
                 }
             }
-            hostCommunicator.Disconnect();
             return new Common.Message.CubeMessages.BatchResponseModel() { ResponseCode = 0, LastStan = batchSTAN };
+            }
+            finally
+            {
+                hostCommunicator.Disconnect();
+            }
         }
 
         public override IsoMessage SendBatch(ExecuteTransactionReq transaction, MessageFormat format)
@@ -893,6 +900,7 @@ namespace SOLRANEX.Adapters
             {
                 tcpclnt.Close();
             }
+            tcpclnt.Close();
 
         }
 
