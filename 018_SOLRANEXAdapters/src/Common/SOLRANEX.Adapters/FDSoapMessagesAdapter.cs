@@ -31,7 +31,8 @@ namespace SOLRANEX.Adapters
 
                     if(!string.IsNullOrWhiteSpace(ipgResponse.ProcessorResponseCode))
                     {
-                        TransactionResponseCode responseCode = CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == int.Parse(ipgResponse.ProcessorResponseCode));
+                        int parsedCode;
+                        TransactionResponseCode responseCode = int.TryParse(ipgResponse.ProcessorResponseCode, out parsedCode) ? CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == parsedCode) : null;
 
                         if(responseCode != null)
                             internalResponse.Message = responseCode.Code == 0 ? responseCode.Description : "Response code " + responseCode.Description;
