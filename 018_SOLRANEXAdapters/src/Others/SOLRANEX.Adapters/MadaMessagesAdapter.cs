@@ -258,7 +258,7 @@ namespace SOLRANEX.Adapters
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.AmountTxnFee, transaction.AmountTrxn.PadLeft(12, '0'));
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateTime, currentDateTime.ToString("MMddHHmmss"));
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.SystemTraceNr, transaction.SystemTraceNr);
-            SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateTimeLocalTrxn, currentDateTime.ToString("yyMMddhhmmss"));
+            SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateTimeLocalTrxn, currentDateTime.ToString("yyMMddHHmmss"));
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateExpiration, transaction.DateExpiration);
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.CaptureDate, currentDateTime.ToString("MMdd"));
 
@@ -352,7 +352,7 @@ namespace SOLRANEX.Adapters
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.AmountTxnFee, transaction.AmountTrxn.PadLeft(12, '0'));
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateTime, currentDateTime.ToString("MMddHHmmss"));
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.SystemTraceNr, transaction.SystemTraceNr);
-            SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateTimeLocalTrxn, currentDateTime.ToString("yyMMddhhmmss"));
+            SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateTimeLocalTrxn, currentDateTime.ToString("yyMMddHHmmss"));
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateExpiration, transaction.DateExpiration);
             SOLRANEX.ISOEngine.MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.CaptureDate, currentDateTime.ToString("MMdd"));
 
