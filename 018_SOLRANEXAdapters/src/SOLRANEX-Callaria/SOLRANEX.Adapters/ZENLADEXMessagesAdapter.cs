@@ -620,6 +620,8 @@ namespace SOLRANEX.Adapters
 
             var hostController = Host;
             hostController.Connect();
+            try
+            {
 
             string[] PANs = transaction.B60.TrimEnd('|').Split('|');
             foreach (var pan in PANs)
@@ -641,6 +643,8 @@ namespace SOLRANEX.Adapters
                 req.B62 = content[12].PadLeft(6, '0');
                 if (content.Length == 14)
                     req.B63 = "1610" + content[13];
+                else
+                    req.B63 = null;
 
                 IsoMessage isoMessage = BatchUpload(req, format);
 
@@ -655,7 +659,11 @@ namespace SOLRANEX.Adapters
                     isoResponse = isoSentResponse;
             }
 
-            hostController.Disconnect();
+            }
+            finally
+            {
+                hostController.Disconnect();
+            }
             return isoResponse;
         }
 
