@@ -392,6 +392,17 @@ namespace SOLRANEX.Adapters
             switch (posEntryMod)
             {
                 case "01":
+                    if (transaction.PAN != null && transaction.PAN != "")
+                    {
+                        byte[] panData = null;
+                        panData = new byte[(transaction.PAN.Length / 2) + (transaction.PAN.Length % 2)];
+                        IsoValue.ToBcd(transaction.PAN, panData);
+                        MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.PrimaryAccountNumber, panData);
+                    }
+                    if (!string.IsNullOrEmpty(transaction.DateExpiration))
+                    {
+                        MessageFactory.Instance.SetMessageFieldValue(message, ISOFields.DateExpiration, transaction.DateExpiration);
+                    }
                     break;
                 case "02":
                 case "80":
@@ -738,6 +749,8 @@ namespace SOLRANEX.Adapters
             IsoMessage lastMessage = new IsoMessage();
             var connection = Host;
             connection.Connect();
+            try
+            {
             string[] batchRecords = transaction.B60.TrimEnd('|').Split('|');
             for (int i = 0; i < batchRecords.Length; i++)
             {
@@ -762,6 +775,10 @@ namespace SOLRANEX.Adapters
                 {
                     request.B63 = "1610" + inBatchRecord[13];
                 }
+                else
+                {
+                    request.B63 = null;
+                }
 
                 IsoMessage message = BatchUpload(request, format);
                 IsoMessage retResponse = (IsoMessage)connection.SendMessageOnConnected(new IsoMessageReq()
@@ -776,8 +793,12 @@ namespace SOLRANEX.Adapters
                 lastMessage = retResponse;
 
             }
-            connection.Disconnect();
             return lastMessage;
+            }
+            finally
+            {
+                connection.Disconnect();
+            }
         }
 
         private string EncryptPIN(ExecuteTransactionReq transaction, EMVInfoWrapper swipeEmvData)
