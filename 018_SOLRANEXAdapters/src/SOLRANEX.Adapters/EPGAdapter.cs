@@ -258,7 +258,7 @@ namespace SOLRANEX.Adapters
             }
             var currentDateTime = DateTime.UtcNow;
 
-            internalRequest.RetrievalRefNr = currentDateTime.ToString("yyMMddHHss") + currentDateTime.DayOfYear.ToString("000") + new Random().Next(0, 999).ToString("D3");
+            internalRequest.RetrievalRefNr = currentDateTime.ToString("yyMMddHHmmss") + currentDateTime.DayOfYear.ToString("000") + NextRefNrSuffix().ToString("D3");
             string channel = internalRequest.IsWebRequest ? "Web" : "POS";
             string orderName = "Pay";
 
@@ -471,6 +471,16 @@ namespace SOLRANEX.Adapters
                 req.Authorization.AccountNumber = internalRequest.Track2Data.Split('=')[0].TrimStart(';');
             }
             return req;
+        }
+
+        private static int NextRefNrSuffix()
+        {
+            using (var rng = RandomNumberGenerator.Create())
+            {
+                byte[] bytes = new byte[4];
+                rng.GetBytes(bytes);
+                return (int)(BitConverter.ToUInt32(bytes, 0) % 999);
+            }
         }
 
         private string GetTagFromEMVInfo(EMVInfoWrapper emvInfo, string tagStr)
