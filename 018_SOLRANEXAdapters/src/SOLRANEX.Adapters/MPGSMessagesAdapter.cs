@@ -73,6 +73,8 @@ namespace SOLRANEX.Adapters
                     if (request.ICCardSystemRelatedData == null)
                         throw new SOLRANEXSystemException("IC Card System Related Data Is empty");
 
+                    ewrapperResult.LoadData(request.ICCardSystemRelatedData);
+
                     request.CardHolderName = ewrapperResult.CardHolderName;
                     request.ApplicationID = ewrapperResult.ApplicationID;
                     request.ApplicationName = ewrapperResult.ApplicationName;
@@ -598,7 +600,7 @@ namespace SOLRANEX.Adapters
                     _request.authentication._3ds1 = new MPGS3DSecure1()
                     {
                         veResEnrolled = request.vpc_3DSenrolled,
-                        paResStatus = request.vpc_3DSenrolled
+                        paResStatus = request.vpc_3DSstatus
                     };
                 }
                 if (!string.IsNullOrWhiteSpace(request.vpc_specificationVersion))
@@ -697,7 +699,7 @@ namespace SOLRANEX.Adapters
                     _3ds1 = new MPGS3DSecure1()
                     {
                         veResEnrolled = request.vpc_3DSenrolled,
-                        paResStatus = request.vpc_3DSenrolled
+                        paResStatus = request.vpc_3DSstatus
                     },
                     _3ds2 = new MPGS3DSecure2()
                     {
