@@ -621,6 +621,8 @@ namespace SOLRANEX.Adapters
 
             string[] trxns = transaction.B60.TrimEnd('|').Split('|');
 
+            try
+            {
             for (int i = 0; i < trxns.Length; i++)
             {
                 Common.Message.CubeMessages.ExecuteTransactionReq curTrxn = transaction;
@@ -643,6 +645,10 @@ namespace SOLRANEX.Adapters
                 {
                     curTrxn.B63 = "1610" + trxnData[13];
                 }
+                else
+                {
+                    curTrxn.B63 = null;
+                }
                 IsoMessage uploadedReq = BatchUpload(curTrxn, format);
                 Common.Message.IntegrationMessages.IsoMessageReq request = new Common.Message.IntegrationMessages.IsoMessageReq();
                 request.ISO = uploadedReq.ToString();
@@ -657,8 +663,12 @@ namespace SOLRANEX.Adapters
                     res = uploadedRes;
                 }
             }
-            connection.Disconnect();
             return res;
+            }
+            finally
+            {
+                connection.Disconnect();
+            }
         }
 
 
