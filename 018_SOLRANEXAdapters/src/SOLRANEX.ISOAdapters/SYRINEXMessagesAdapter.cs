@@ -199,6 +199,7 @@ namespace SOLRANEX.Adapters
                     {
                         throw new SOLRANEXSystemException("ICCardSystemRelatedData Is empty");
                     }
+                    emvSwipeCreditData.LoadData(transaction.ICCardSystemRelatedData);
 
                     transaction.CardHolderName = emvSwipeCreditData.CardHolderName;
                     transaction.ApplicationID = emvSwipeCreditData.ApplicationID;
@@ -346,6 +347,10 @@ namespace SOLRANEX.Adapters
                 try
                 {
                     var newRes = this.MapResponceCode(internalResponse.ActionCode);
+                    if (string.IsNullOrEmpty(newRes))
+                    {
+                        newRes = internalResponse.ActionCode;
+                    }
                     internalResponse.ActionCode = newRes;
                     internalResponse.TxnResponseCode = internalResponse.ActionCode;
                     var responce = CacheManager.Instance.TransactionResponseList.FirstOrDefault(t => t.Code == Int32.Parse(newRes));
