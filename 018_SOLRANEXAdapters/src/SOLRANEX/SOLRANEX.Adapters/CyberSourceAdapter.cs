@@ -524,7 +524,7 @@ namespace SOLRANEX.Adapters
                 code = FillClientReferenceCode(internalRequest)
             };
             bool isPOS = (string.IsNullOrWhiteSpace(internalRequest.POSEntryMode) || internalRequest.IsWebRequest) ? (TransactionTerminal.TerminalTypeId == (int)TerminalTypeId.Pc || TransactionTerminal.TerminalTypeId == (int)TerminalTypeId.Kiosk) : true;
-            var POSSpecialCase = isPOS && internalRequest.POSEntryMode.Substring(0, 2) == "01";
+            var POSSpecialCase = isPOS && internalRequest.POSEntryMode?.StartsWith("01", StringComparison.Ordinal) == true;
 
 
             if (isPOS)
@@ -1082,7 +1082,7 @@ namespace SOLRANEX.Adapters
             GetMerchantData(internalRequest, out currencyTxn);
             var POSEntryMode = internalRequest?.POSEntryMode?.PadLeft(3, '0');
             bool isPOS = (string.IsNullOrWhiteSpace(internalRequest.POSEntryMode) || internalRequest.IsWebRequest) ? (TransactionTerminal.TerminalTypeId == (int)TerminalTypeId.Pc || TransactionTerminal.TerminalTypeId == (int)TerminalTypeId.Kiosk) : true;
-            var POSSpecialCase = isPOS && POSEntryMode.Substring(0, 2) == "01";
+            var POSSpecialCase = isPOS && POSEntryMode?.StartsWith("01", StringComparison.Ordinal) == true;
 
             if (isPOS)
             {
