@@ -43,6 +43,17 @@ namespace Framework.Core
                 var commissionMerchant = MerchantDBHelper.GetBankCommissionMerchant(requestParameter.BankId);
                 foreach (var subMerchantData in subMerchants)
                 {
+                    Merchant checkedMerchant = MerchantDBHelper.GetMerchantByMerchantId(decimal.Parse(subMerchantData.MerchantId), false);
+                    Terminal checkedTerminal = checkedMerchant == null ? null : string.IsNullOrWhiteSpace(subMerchantData.TerminalId)
+                        ? TerminalDBHelper.GetOneDefaultTerminalByMerchantRefId(checkedMerchant.MerchantRefId)
+                        : TerminalDBHelper.GetTerminalByTerminalId(decimal.Parse(subMerchantData.TerminalId));
+                    if (checkedMerchant == null || checkedTerminal == null)
+                    {
+                        throw new SOLRANEXBusinessException(checkedMerchant == null ? MwServerConstants.InvalidMerchant : MwServerConstants.InvalidTerminal);
+                    }
+                }
+                foreach (var subMerchantData in subMerchants)
+                {
                     Merchant subMerchant = MerchantDBHelper.GetMerchantByMerchantId(decimal.Parse(subMerchantData.MerchantId), false);
                     Terminal subTerminal = subMerchant == null ? null : string.IsNullOrWhiteSpace(subMerchantData.TerminalId)
                         ? TerminalDBHelper.GetOneDefaultTerminalByMerchantRefId(subMerchant.MerchantRefId)
