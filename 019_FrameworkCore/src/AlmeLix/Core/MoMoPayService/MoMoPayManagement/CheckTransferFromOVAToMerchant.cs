@@ -124,7 +124,7 @@ namespace Framework.Core
                             var merchantTranfersAfterDelivery = MomoPayTransferAfterDeliveryStatusDbHelper.solranex_GetTransferRequests(callBackRequest.MerchantRefId.GetValueOrDefault(), null, requestParameter.ReferenceId);
                             foreach (var item in merchantTranfersAfterDelivery)
                             {
-                                var OVATxn = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(requestParameter.TransactionId);
+                                var OVATxn = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(item.TransactionId);
                                 OVATxn.IsSettled = true;
                                 AMSTransactionsDBHelper.SaveAMSTransaction(OVATxn);
                                 var OVASettlementTxn = new AMSTransactions
@@ -162,8 +162,11 @@ namespace Framework.Core
                                 if (settelmentAfterDelivery.DeliveryAmount == 0)
                                 {
                                     var original = MomoPaySettelmentAfterDeliveryDbHelper.GetById(settelmentAfterDelivery.DeliveryOriginalId.GetValueOrDefault());
-                                    original.IsSettled = true;
-                                    MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(original);
+                                    if (original != null)
+                                    {
+                                        original.IsSettled = true;
+                                        MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(original);
+                                    }
                                 }
 
                                 if (settelmentAfterDelivery.DeliveryOriginalId != null && settelmentAfterDelivery.DeliveryAmount > 0)
