@@ -97,8 +97,11 @@ namespace Framework.core
 
                         var momoAutoSettelment = MomoPayAutoSettelmentTransactionsDbHelper.GetDueDateTransactions(DateTime.Now, requestParameter.TransactionId).FirstOrDefault();
 
-                        momoAutoSettelment.IsSettled = true;
-                        MomoPayAutoSettelmentTransactionsDbHelper.SaveAutoSettelmentTransactions(momoAutoSettelment);
+                        if (momoAutoSettelment != null)
+                        {
+                            momoAutoSettelment.IsSettled = true;
+                            MomoPayAutoSettelmentTransactionsDbHelper.SaveAutoSettelmentTransactions(momoAutoSettelment);
+                        }
 
                         var amsTransaction = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(requestParameter.TransactionId);
                         amsTransaction.IsSettled = true;
