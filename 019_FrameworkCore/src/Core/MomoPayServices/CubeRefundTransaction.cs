@@ -95,7 +95,7 @@ namespace Framework.Core
                 {
                     PAN = transactionMaster.CardNo,
                     AmountTrxn = (requestParameter.TransactionAmount + (requestParameter.TransactionDeliveryAmount ?? 0) + (requestParameter.TransactionLogisticFees ?? 0) + (requestParameter.TransactionDiscountAmount ?? 0)).ToString(),
-                    DateTimeLocalTrxn = DateTime.Now.ToString("yyMMddhhmmss"),
+                    DateTimeLocalTrxn = DateTime.Now.ToString("yyMMddHHmmss"),
                     CardAcceptorTerminalID = (transactionMaster.TerminalId).ToString("0"),
                     CardAcceptorIDcode = (transactionMaster.MerchantId).GetValueOrDefault().ToString("0"),
                     SystemTraceNr = new Random().Next(0, 9999).ToString("D4"),
@@ -222,7 +222,7 @@ namespace Framework.Core
                             });
 
                             // in case of refund of all transactions, we should store the amount of the master transaction same as the original to be able reverse the amount for the merchant
-                            Transaction transactionReversal = StoreTransaction(merchantReversal, terminalReversal, long.Parse(transactionMaster.Amount.GetValueOrDefault().ToString()), transactionMaster.CurrencyId.GetValueOrDefault(), transactionMaster.URN, host.HostRefId);
+                            Transaction transactionReversal = StoreTransaction(merchantReversal, terminalReversal, decimal.ToInt64(transactionMaster.Amount.GetValueOrDefault()), transactionMaster.CurrencyId.GetValueOrDefault(), transactionMaster.URN, host.HostRefId);
                             StoreAMSTransaction(merchantReversal, terminalReversal, transactionReversal, long.Parse(transactionReversal.Amount.GetValueOrDefault().ToString()), transactionMaster.Amount.GetValueOrDefault());
                         }
                     }
