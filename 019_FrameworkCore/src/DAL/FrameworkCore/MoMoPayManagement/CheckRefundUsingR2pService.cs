@@ -59,7 +59,8 @@ namespace Framework.Core
                     callBackRequest.IsProcessing = false;
                     if (res is not null && (res.ResponseCode == System.Net.HttpStatusCode.InternalServerError
                         || (res.ResponseCode == System.Net.HttpStatusCode.BadRequest
-                        || res.ResponseCode == System.Net.HttpStatusCode.NotFound)))
+                        || res.ResponseCode == System.Net.HttpStatusCode.NotFound)
+                        || (res.ResponseCode == System.Net.HttpStatusCode.OK && data is not null && (data.status == "FAILED" || data.status == "REJECTED"))))
                     {
                         callBackRequest.CallBackStatus = (int)Common.Constants.MomoPayCallBackStatus.Failed;
                         // save in db as failed
