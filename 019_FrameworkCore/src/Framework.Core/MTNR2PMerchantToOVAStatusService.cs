@@ -51,7 +51,7 @@ namespace Framework.Core
                     if (host != null)
                     {
                         MOMOPayConfigurations MOMOPayConfigurations = new MOMOPayConfigurations { TransactionType = MOMOPayConstants.MOMOPayTransactionType.GetR2PStatus, RequestReferenceId = requestParameter.Id.ToString(), MomoPayApiUser = requestParameter.MomoPayApiUser, MomoPayApiPassword = requestParameter.MomoPayApiPassword };
-                        ExternalRequest = Newtonsoft.Json.JsonConvert.SerializeObject(MOMOPayConfigurations);
+                        ExternalRequest = Newtonsoft.Json.JsonConvert.SerializeObject(new { MOMOPayConfigurations.TransactionType, MOMOPayConfigurations.RequestReferenceId, MOMOPayConfigurations.MomoPayApiUser });
                         ExternalResponseBase externalResponse = host.SendMessage(null, MOMOPayConfigurations);
                         ExternalResponse = Newtonsoft.Json.JsonConvert.SerializeObject(externalResponse);
                         MOMOPayExternalRes momoPayExternalRes = null;
@@ -203,7 +203,7 @@ namespace Framework.Core
                             momoPaySettlement.IsSettled = true;
                             MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(momoPaySettlement);
 
-                            if (momoPaySettlement.DeliveryAmount == 0)
+                            if (momoPaySettlement.DeliveryAmount == 0 && momoPaySettlement.DeliveryOriginalId.HasValue)
                             {
                                 MomoPaySettelmentAfterDelivery deliveryRow = MomoPaySettelmentAfterDeliveryDbHelper.GetById(momoPaySettlement.DeliveryOriginalId.GetValueOrDefault());
                                 deliveryRow.IsSettled = true;
