@@ -13,7 +13,9 @@ namespace Framework.Core
 {
     class SmartSMSGatewayManager : ISms
     {
-        private static long? BankId { get; set; }
+        [ThreadStatic]
+        private static long? _bankId;
+        private static long? BankId { get { return _bankId; } set { _bankId = value; } }
         private static string ServiceUrl
         {
             get
@@ -68,7 +70,7 @@ namespace Framework.Core
                 smsLogId = LogManager.LogSMS(SMSAPIType.VodafoneSMS, toMobileNumber, logMessage, null, 0, bankId);
                 var serviceUrl = ServiceUrl.Trim('?');
                 string format = MwServerConstants.SmartSMSGateWayTemplate;
-                object[] args = { Username, Password, SenderId, toMobileNumber, smsMessage, DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")};
+                object[] args = { Uri.EscapeDataString(Username), Uri.EscapeDataString(Password), Uri.EscapeDataString(SenderId), Uri.EscapeDataString(toMobileNumber), Uri.EscapeDataString(smsMessage), Uri.EscapeDataString(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"))};
                 string response = string.Format(format, args);
 
                 var clientSMS = new RestClient($"{serviceUrl}{response}");
