@@ -16,7 +16,14 @@ namespace Framework.Core
     /// </summary>
     class VodafoneSMSManager : ISms
     {
-        private static long? BankId { get; set; }
+        [ThreadStatic]
+        private static long? threadBankId;
+
+        private static long? BankId
+        {
+            get { return threadBankId; }
+            set { threadBankId = value; }
+        }
 
         private static string AccountId
         {

@@ -84,7 +84,9 @@ namespace Framework.Core
 
     class TwilioSmsManager : ISms
     {
-        private static long? BankId { get; set; }
+        [ThreadStatic]
+        private static long? _bankId;
+        private static long? BankId { get { return _bankId; } set { _bankId = value; } }
         private static string TwilioAccountSID
         {
             get
