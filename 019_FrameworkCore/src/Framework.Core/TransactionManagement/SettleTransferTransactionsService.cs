@@ -67,7 +67,7 @@ namespace Framework.Core
                 AMSTransactionsDBHelper.SaveAMSTransaction(trnReverse);
                 try
                 {
-                    if (momoPaySettelmentAfterDelivery.DeliveryAmount == 0)
+                    if (momoPaySettelmentAfterDelivery.DeliveryOriginalId != null && momoPaySettelmentAfterDelivery.DeliveryAmount == 0)
                     {
                         MomoPaySettelmentAfterDelivery deliveryIn = MomoPaySettelmentAfterDeliveryDbHelper.GetById(momoPaySettelmentAfterDelivery.DeliveryOriginalId ?? 0);
                         deliveryIn.IsSettled = true;
