@@ -63,8 +63,8 @@ namespace Framework.Core
                             deliveryRecord.IsSettled = true;
                             MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(deliveryRecord);
                             var trx = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(deliveryRecord.TransactionId.GetValueOrDefault());
-                            if (trx.IsSettled)
-                                return res;
+                            if (!trx.IsSettled)
+                            {
                             trx.IsSettled = true;
                             AMSTransactionsDBHelper.SaveAMSTransaction(trx);
                             AMSTransactionsDBHelper.SaveAMSTransaction(new AMSTransactions()
@@ -87,6 +87,7 @@ namespace Framework.Core
                                 IsSuspect = false,
                                 ExternalReferenceId = statusRes?.financialTransactionId
                             });
+                            }
                             var remainingSettelmentRecords = MomoPaySettelmentAfterDeliveryDbHelper.GetAllMasterTransactionSubMerchantsData(deliveryRecord.MasterTransactionId).Where(x => !x.IsRefund);
                             var momoPaySettelmentAfterDeliveryMasterTxn = remainingSettelmentRecords.FirstOrDefault(x => x.CommissionOriginalId != null && x.MasterTransactionId == deliveryRecord.MasterTransactionId);
                             //bank commission debit on main trx should be excluded 

@@ -104,7 +104,14 @@ namespace Framework.Core
                         //Set transaction isSettled flag to true
                         AMSTransactions discountTransaction = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(discountRecord.TransactionId.GetValueOrDefault());
                         if (discountTransaction.IsSettled == true)
+                        {
+                            callBackRequest.IsProcessing = false;
+                            callBackRequest.CallBackStatus = (int)CallBackStatusType.CallBackSuccess;
+                            callBackRequest.ResponseStr = externalResponse.ResponseStr;
+                            MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
+                            MoMoPayCallBackManager.PendingRequests.TryRemove(requestParameter.ReferenceId, out _);
                             return response;    // dublicated transaction
+                        }
 
                         discountTransaction.IsSettled = true;
                         AMSTransactionsDBHelper.SaveAMSTransaction(discountTransaction);

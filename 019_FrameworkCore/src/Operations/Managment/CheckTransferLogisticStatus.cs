@@ -111,7 +111,14 @@ namespace Framework.Core
                         //Set transaction isSettled flag to true
                         AMSTransactions logisticTransaction = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(logisticRecord.TransactionId.GetValueOrDefault());
                         if (logisticTransaction.IsSettled == true)
+                        {
+                            callBackRequest.IsProcessing = false;
+                            callBackRequest.CallBackStatus = (int)CallBackStatusType.CallBackSuccess;
+                            callBackRequest.ResponseStr = externalResponse.ResponseStr;
+                            MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
+                            MoMoPayCallBackManager.PendingRequests.TryRemove(requestParameter.ReferenceId, out _);
                             return response;    // dublicated transaction
+                        }
 
                         logisticTransaction.IsSettled = true;
                         AMSTransactionsDBHelper.SaveAMSTransaction(logisticTransaction);
