@@ -127,7 +127,8 @@ namespace Framework.Core
 
                                 // Mark momoPayCallBackRequest.CallBackStatus = (short)RecordCallBackStatus.Failed;
                                 // Store as MOMOPayRefundRequestStatus.Rejected
-                                if (responseMessage is not null && responseMessage.ResponseCode is HttpStatusCode.InternalServerError or HttpStatusCode.BadRequest or HttpStatusCode.NotFound)
+                                if ((responseMessage is not null && responseMessage.ResponseCode is HttpStatusCode.InternalServerError or HttpStatusCode.BadRequest or HttpStatusCode.NotFound)
+                                    || (responseMessage is not null && responseMessage.ResponseCode == HttpStatusCode.OK && momoPayResponse != null && momoPayResponse.status is "FAILED" or "REJECTED"))
                                 {
                                     callBackRequest.CallBackStatus = (short)RecordCallBackStatus.Failed;
                                     MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
@@ -165,12 +166,12 @@ namespace Framework.Core
                         {
                             var subMerchantRecords = momoPaySettelmentAfterDeliveries.Where(x => x.DeliveryOriginalId.HasValue).ToList();
                             var masterMerchantRecord = momoPaySettelmentAfterDeliveries.Where(x => x.OriginalId.HasValue).ToList();
-                            if (subMerchantRecords.Sum(x=>x.Amount) == masterMerchantRecord.Sum(x=>x.Amount))
+                            if (host != null && subMerchantRecords.Sum(x=>x.Amount) == masterMerchantRecord.Sum(x=>x.Amount))
                             {
                                 var masterTransaction = TransactionDBHelper.GetTransaction(callBackRequest.MasterTransactionId.GetValueOrDefault());
                                 var merchant = MerchantDBHelper.GetMerchant(masterTransaction.MerchantRefId.GetValueOrDefault());
                                 var terminal = TerminalDBHelper.GetTerminal(masterTransaction.TerminalNodeId.GetValueOrDefault());
-                                var refundTransaction = StoreTransaction(merchant, terminal, long.Parse(masterTransaction.Amount.GetValueOrDefault().ToString()), masterTransaction.CurrencyId.GetValueOrDefault(), masterTransaction.URN, host);
+                                var refundTransaction = StoreTransaction(merchant, terminal, decimal.ToInt64(masterTransaction.Amount.GetValueOrDefault()), masterTransaction.CurrencyId.GetValueOrDefault(), masterTransaction.URN, host);
                                 StoreAMSTransaction(merchant, terminal, refundTransaction, Convert.ToInt64(refundTransaction.Amount.GetValueOrDefault()), masterTransaction.Amount.GetValueOrDefault());
                             }
                         }
