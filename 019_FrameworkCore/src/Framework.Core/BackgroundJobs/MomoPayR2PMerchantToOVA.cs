@@ -30,6 +30,7 @@ namespace Framework.Core.BackgroundJobs
         }
 
         #region Req-Res
+        [ThreadStatic]
         private static string _InternalRequest;
         protected static string InternalRequest
         {
@@ -41,6 +42,7 @@ namespace Framework.Core.BackgroundJobs
             }
         }
 
+        [ThreadStatic]
         private static string _InternalResponse;
         protected static string InternalResponse
         {
@@ -52,6 +54,7 @@ namespace Framework.Core.BackgroundJobs
             }
         }
 
+        [ThreadStatic]
         private static string _ExternalRequest;
         protected static string ExternalRequest
         {
@@ -63,6 +66,7 @@ namespace Framework.Core.BackgroundJobs
             }
         }
 
+        [ThreadStatic]
         private static string _ExternalResponse;
         protected static string ExternalResponse
         {

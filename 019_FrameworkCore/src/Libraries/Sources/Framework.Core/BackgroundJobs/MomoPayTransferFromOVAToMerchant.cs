@@ -30,9 +30,13 @@ namespace Framework.Core.BackgroundJobs
     /// </summary>
     public static class MomoPayTransferFromOVAToMerchant
     {
+        [ThreadStatic]
         private static string _InternalRequest;
+        [ThreadStatic]
         private static string _InternalResponse;
+        [ThreadStatic]
         private static string _ExternalRequest;
+        [ThreadStatic]
         private static string _ExternalResponse;
         private static string InternalRequest
         {
