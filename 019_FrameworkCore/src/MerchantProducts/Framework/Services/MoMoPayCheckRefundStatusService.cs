@@ -143,7 +143,7 @@ namespace Framework.Core
                                     var masterAMSTransaction = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(requestParameter.MasterTransactionId.GetValueOrDefault());
                                     var masterAMSMerchant = MerchantDBHelper.GetMerchant(masterTransaction.MerchantRefId.GetValueOrDefault(), false);
                                     var masterAMSTerminal = TerminalDBHelper.GetTerminal(masterTransaction.TerminalNodeId.GetValueOrDefault());
-                                    var masterAMSNewTransaction = TransactionDBHelper.GetTransaction(StoreTransaction(masterAMSMerchant, masterAMSTerminal, masterTransaction.Amount.GetValueOrDefault(), originalAMSTransaction));
+                                    var masterAMSNewTransaction = TransactionDBHelper.GetTransaction(StoreTransaction(masterAMSMerchant, masterAMSTerminal, masterTransaction.Amount.GetValueOrDefault(), masterTransaction));
                                     StoreAMSTransaction(masterAMSMerchant, masterAMSTerminal, masterAMSNewTransaction, masterTransaction.Amount.GetValueOrDefault(), masterAMSTransaction.NetAmount);
                                 }
                             }
