@@ -25,12 +25,16 @@ namespace Framework.Core
 {
     public static class MomoPayShared
     {
+        [ThreadStatic]
         static string _InternalRequest = null;
 
+        [ThreadStatic]
         static string _InternalResponse = null;
 
+        [ThreadStatic]
         static string _ExternalRequest = null;
 
+        [ThreadStatic]
         static string _ExternalResponse = null;
 
         static string InternalRequestLogDateTime { get; set; }
@@ -190,8 +194,16 @@ namespace Framework.Core
             }
 
             var masterTransactionSubMerchantData = MomoPaySettelmentAfterDeliveryDbHelper.GetAllMasterTransactionSubMerchantsData(merchantReq.MasterTransactionId).Where(x => !x.IsRefund);
+            var commissionRecord = masterTransactionSubMerchantData.FirstOrDefault(x => x.CommissionOriginalId != null);
+            //bank commission debit on main trx should be excluded
+            if (commissionRecord != null)
+            {
+                var commissionMerchant = MerchantDBHelper.GetBankCommissionMerchant(MerchantDBHelper.GetMerchant(merchantReq.MerchantRefId)?.BankId ?? 0);
+                if (MomoPayAccountDbHelper.GetMomoPayAccount(commissionMerchant?.MomoPayAccountId ?? 0)?.AllowTransferCommissionAmount != true)
+                    masterTransactionSubMerchantData = masterTransactionSubMerchantData.Where(x => x.Id != commissionRecord.CommissionOriginalId);
+            }
 
-            if (masterTransactionSubMerchantData.Any(x => x.IsSettled))
+            if (masterTransactionSubMerchantData.All(x => x.IsSettled))
             {
                 var masterTransaction = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(merchantReq.MasterTransactionId);
                 masterTransaction.IsSettled = true;
