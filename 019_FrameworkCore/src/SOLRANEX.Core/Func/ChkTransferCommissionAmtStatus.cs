@@ -63,7 +63,17 @@ namespace Framework.Core
                             MomoPaySettelmentAfterDeliveryDbHelper.SaveMomoPaySettelmentAfterDelivery(commissionReq);
                             var trx2 = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(commissionReq.TransactionId.GetValueOrDefault());
                             if (trx2.IsSettled)
+                            {
+                                callBackRequest.IsProcessing = false;
+                                callBackRequest.CallBackStatus = (int)MomoPayCallBackStatus.RanSuccessfully;
+                                callBackRequest.ResponseStr = extRes2.ResponseStr;
+                                callBackRequest.TransactionId = requestParameter.TransactionId;
+                                MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
+                                MoMoPayCallBackManager.PendingRequests.TryRemove(requestParameter.ReferenceId, out _);
+                                this.InternalResponse = JsonConvert.SerializeObject(res);
+                                this.SaveCommunicationLogsAndExceptionLogs(FillCommunicationLogObj(requestParameter), out currCommunicationLogId);
                                 return res;
+                            }
                             trx2.IsSettled = true;
                             AMSTransactionsDBHelper.SaveAMSTransaction(trx2);
                             AMSTransactionsDBHelper.SaveAMSTransaction(new AMSTransactions()
