@@ -66,11 +66,11 @@ namespace Framework.Core
                 {
                     TransactionType = MOMOPayTransactionType.CheckTransferStatus,
                     RequestReferenceId = requestParameter.ReferenceId.ToString(),
-                    MomoPayApiUser = Host.APIUserId,
-                    MomoPayApiPassword = Host.APIUserPassword
+                    MomoPayApiUser = Host.APIUserId
                 };
 
                 ExternalRequest = JsonConvert.SerializeObject(momoPayConfigurations);
+                momoPayConfigurations.MomoPayApiPassword = Host.APIUserPassword;
 
                 var ExternalRes = Host.SendMessage(null, momoPayConfigurations) as MOMOPayExternalRes;
 
@@ -197,6 +197,10 @@ namespace Framework.Core
         {
             var childMerchantReq = MomoPaySettelmentAfterDeliveryDbHelper.GetByTxnIdAndMerchantRefId(
                 callBackRequest.TransactionId ?? 0, callBackRequest.MerchantRefId == null ? null : (long?)callBackRequest.MerchantRefId);
+            if (childMerchantReq == null)
+            {
+                return;
+            }
             try
             {
                 BackgroundJob.Enqueue(() => TransferDeliveryAmount(childMerchantReq, host, callBackRequest.TransactionDeliveryAmount.GetValueOrDefault()));
@@ -680,7 +684,7 @@ namespace Framework.Core
                                     MobileNumber = WalletMOMOAccount.MomoPayMobileNumber,
                                     TransactionId = momoPaySettelmentAfterDelivery.TransactionId,//the delivery transaction ID on the bank as we can, 
                                     HostRefId = host.HostRefId,
-                                    TransactionAmount = long.Parse(subDelivaryAmount.ToString())//hand noted here
+                                    TransactionAmount = Utilities.AmountConverter.ConvertToLongPiaster(delivaryAmount, curFrac)//hand noted here
                                 };
 
                                 MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
@@ -696,7 +700,7 @@ namespace Framework.Core
                                         TransactionId = commissionTransaction.ID,
                                         TerminalNodeId = commissionTransaction.TerminalNodeId,
                                         MerchantRefId = momoPaySettelmentAfterDelivery.MerchantRefId,
-                                        TransactionAmount = long.Parse(subDelivaryAmount.ToString())//hand noted here
+                                        TransactionAmount = Utilities.AmountConverter.ConvertToLongPiaster(delivaryAmount, curFrac)//hand noted here
                                     });
                             }
 
