@@ -13,7 +13,9 @@ namespace Framework.Core
 {
     class IvasSmsManager : ISms
     {
-        private static long? BankId { get; set; }
+        [ThreadStatic]
+        private static long? _bankId;
+        private static long? BankId { get { return _bankId; } set { _bankId = value; } }
         private static string Email
         {
             get
