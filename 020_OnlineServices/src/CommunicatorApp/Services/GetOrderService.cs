@@ -21,7 +21,7 @@ namespace INVCHost.Services
 
             if (order == null)
             {
-                response.Success = true;
+                response.Success = false;
                 response.Message = ErrorMessages.NoOrders;
                 return;
             }
