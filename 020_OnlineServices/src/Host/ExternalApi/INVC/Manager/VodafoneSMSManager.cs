@@ -85,12 +85,12 @@ namespace INVCHost.Manager
 
 
                 var messaageTemplate = string.Format(global::Common.Constants.AppCofigurationsConstants.VodafoneMessaageTemplate,
-                    sendSmsRequest.AccountId,
-                    sendSmsRequest.Password,
-                    sendSmsRequest.SecureHash,
-                    sendSmsRequest.SenderName,
-                    toMobileNumber,
-                    sendSmsRequest.SMSText
+                    global::System.Security.SecurityElement.Escape(sendSmsRequest.AccountId),
+                    global::System.Security.SecurityElement.Escape(sendSmsRequest.Password),
+                    global::System.Security.SecurityElement.Escape(sendSmsRequest.SecureHash),
+                    global::System.Security.SecurityElement.Escape(sendSmsRequest.SenderName),
+                    global::System.Security.SecurityElement.Escape(toMobileNumber),
+                    global::System.Security.SecurityElement.Escape(sendSmsRequest.SMSText)
                     );
                 request.AddParameter(INVConstants.ApplicationXml, messaageTemplate, ParameterType.RequestBody);
                 IRestResponse<SubmitSMSResponse> response = client.Execute<SubmitSMSResponse>(request);
