@@ -69,6 +69,7 @@ namespace INVCHost.Services
 
             #region [ Create Payment ]
             originalPayment.Invoice.AmountPaid -= originalPayment.Amount;
+            originalPayment.IsDeleted = true;
             originalPayment.Invoice.Status = originalPayment.Invoice.AmountPaid == 0 ? (int)InvoiceStatusEnum.Unpaid : (int)InvoiceStatusEnum.PartiallyPaid;
             var newpayment = CreateVoidPayment(request, context, selectedBiller, originalPayment.Invoice, originalPayment);
 
