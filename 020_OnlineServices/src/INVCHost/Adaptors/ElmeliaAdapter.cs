@@ -278,6 +278,9 @@ namespace INVCHost.Adaptors
                 }
             }
 
+            if (!bills.Any())
+                throw new InvoiceCloudException(ErrorMessagesEnum.InvoicePaid);
+
             string accountName = bills.First().policyOwnerName;
 
             Account account = DbContext.Accounts.FirstOrDefault(f => f.ReferenceNumber1 == refNumber1 &&
@@ -483,6 +486,8 @@ namespace INVCHost.Adaptors
                 billExResponse.policyList = billExResponse.policyList.Where(p => p.policyNumber == billExRequest.policyNumber).ToList();
             }
             var policy = billExResponse.policyList.OrderBy(p => !string.IsNullOrWhiteSpace(p.premiumDueDate) ? DateTime.ParseExact(p.premiumDueDate, "dd/MM/yyyy", null) : DateTime.Now).FirstOrDefault();
+            if (policy == null)
+                throw new InvoiceCloudException(ErrorMessagesEnum.InvoicePaid);
 
             if (!policy.currency.Equals(INVConstants.DefaultCurrency, StringComparison.InvariantCultureIgnoreCase))
             {
