@@ -54,17 +54,18 @@ namespace SOLRANEX.Tests
 
         public void Dispose()
         {
+            Execute("DELETE FROM OrderPayments WHERE InvoiceOrderId IN (SELECT Id FROM InvoiceOrders WHERE MerchantId = " + merchantId + ")");
             Execute("DELETE FROM InvoiceOrders WHERE MerchantId = " + merchantId);
             HttpContext.Current = null;
         }
 
-        private static void Execute(string sql)
+        private static object Execute(string sql)
         {
             using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["InvoiceCloudEntities"].ConnectionString))
             using (var command = new SqlCommand(sql, connection))
             {
                 connection.Open();
-                command.ExecuteNonQuery();
+                return command.ExecuteScalar();
             }
         }
 
@@ -126,6 +127,26 @@ namespace SOLRANEX.Tests
             var atLimit = new InitiateOrderService().ExecuteOperation(SignedOrder("Corner Shop", 0));
             Assert.False(atLimit.Success);
             Assert.Equal(MessageOf(ErrorMessagesEnum.maximumPOIDLimit), atLimit.Message);
+        }
+
+        [Fact]
+        public void A_payment_reverted_from_a_paid_order_of_two_payments_leaves_it_partly_paid_and_payable_again()
+        {
+            var orderId = Convert.ToInt64(Execute("INSERT INTO InvoiceOrders (TerminalId, MerchantId, Amount, Currency, PaymentMethod, NotificationMethod, OrderStatus, "
+                + "NumberOfPayment, MaxNumberOfPayment) VALUES (10000001, " + merchantId + ", 50, 818, 1, 0, 1, 2, 2) RETURNING Id"));
+            Func<string, ConfirmPaymentOrderReq> signed = reference =>
+            {
+                var request = new ConfirmPaymentOrderReq { TxnDateTime = "240305150409", OrderRefId = orderId, PaymentRefNumber = reference, BraroNiaTxnSource = "QPAY" };
+                request.hmac = SecureHash.GenerateSecureHash(new Dictionary<string, string> { { INVConstants.TxnDateTime, request.TxnDateTime } }.ComposeData(),
+                    ConfigurationManager.AppSettings["INVSecretKey"]);
+                return request;
+            };
+
+            var reverted = new RevertPaymentOrderService().ExecuteOperation(signed("R2"));
+            Assert.True(reverted.Success, reverted.Message);
+            Assert.Equal(2, Convert.ToInt32(Execute("SELECT OrderStatus FROM InvoiceOrders WHERE Id = " + orderId)));
+            var paidAgain = new ConfirmPaymentOrderService().ExecuteOperation(signed("R3"));
+            Assert.True(paidAgain.Success, paidAgain.Message);
         }
     }
 }

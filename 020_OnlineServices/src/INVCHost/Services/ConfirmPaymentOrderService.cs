@@ -65,6 +65,10 @@ namespace INVCHost.Services
             {
                 result.OrderStatus = (int)OrderPaymentStatus.Unpaid;
             }
+            else if (result.OrderStatus == (int)OrderPaymentStatus.Paid)
+            {
+                result.OrderStatus = (int)OrderPaymentStatus.PArtialPaid;
+            }
 
             result.PaymentRefNumber = null;
             result.BraroNiaTxnSource = null;
