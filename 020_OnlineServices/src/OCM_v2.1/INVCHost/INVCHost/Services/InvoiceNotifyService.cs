@@ -337,7 +337,7 @@ namespace INVCHost.Services
                 {
                     var accNumber = GetFieldValue(service.Id, service.Fileds, FieldsEnum.ReferenceNumber1, _context);
                     var accName = GetFieldValue(service.Id, service.Fileds, FieldsEnum.AccountName, _context);
-                    var reqAccount = requestAccounts.FirstOrDefault(a => a.Reference == accNumber);
+                    var reqAccount = requestAccounts.FirstOrDefault(a => a.Reference == accNumber && (!string.IsNullOrWhiteSpace(accNumber) || a.AccountName == accName));
                     if (reqAccount != null)
                     {
                         reqAccount.Services.Add(service);
