@@ -418,7 +418,7 @@ namespace PayInterface.Controllers
             if (!string.IsNullOrWhiteSpace(model.InvoiceNo) || !string.IsNullOrWhiteSpace(model.InvoiceServicesStr))
             {
                 // Check Fee
-                if (model.FeeAmount == null || model.FeeAmount.GetValueOrDefault() <= 0 || model.FeeAmount.GetValueOrDefault() != System.Math.Round(ConvertFromPiaster(model.Amount * 3, decimalPlace), 2) + 2)
+                if (model.FeeAmount == null || model.FeeAmount.GetValueOrDefault() <= 0 || model.FeeAmount.GetValueOrDefault() != System.Math.Round(ConvertFromPiaster(model.Amount * 3, 2), 2) + 2)
                 {
                     ModelState.AddModelError("", Resources.LightBox.InvalidBillsData);
                     if (PayInterface.Resources.Portal.Environment.ToLower() == "IXNETRO".ToLower())
@@ -2179,6 +2179,8 @@ namespace PayInterface.Controllers
                 };
                 FillCardLookups(invoiceDetails.CardModel);
             }
+            else
+                invoiceDetails.CardModel = new CardPaymentModel();
 
 
             string secureHash = GenerateCubeRequestSecureHash(model.mid, model.tid);
