@@ -42,6 +42,7 @@ namespace PayInterface.Controllers
 
             if (fetch3DTransactionRes.ThreeDSTrxn.Is3ds2)
             {
+                fetch3DTransactionRes.CardNumber = fetch3DTransactionRes.CVV = fetch3DTransactionRes.ExpDate = null;
                 ViewBag.ThreeDSTxn = JsonConvert.SerializeObject(fetch3DTransactionRes);
 
                 var dorreNoCardRequest = new DorreNoCardRequest();
