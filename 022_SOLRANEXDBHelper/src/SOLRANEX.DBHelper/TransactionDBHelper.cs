@@ -56,7 +56,8 @@ namespace SOLRANEX.DBHelper
             parameters.Add(NodeId, nodeId);
             parameters.Add(BatchNo, batchId);
             parameters.Add(TerminalTypeId, terminalTypeId);
-            return Convert.ToString(DataAccessDapper.ExecuteScalar(false, Procedures.solranex_TransactionSelectLastStan.ToString(), parameters));
+            var stan = DataAccessDapper.ExecuteScalar(false, Procedures.solranex_TransactionSelectLastStan.ToString(), parameters);
+            return stan == null || stan is DBNull ? null : Convert.ToString(stan);
         }
 
         /// <summary>A transaction by its retrieval reference number (optionally of one terminal and merchant).</summary>
