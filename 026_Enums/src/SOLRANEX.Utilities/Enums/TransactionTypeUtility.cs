@@ -842,7 +842,7 @@ namespace SOLRANEX.Utilities
         public static bool IsRefundTranaction(int transactionTypeId, int? processingCode)
         {
             bool isRefund = false;
-            if (processingCode == null)
+            if (processingCode == null && transactionTypeId != MT610)
             {
                 return isRefund;
             }
