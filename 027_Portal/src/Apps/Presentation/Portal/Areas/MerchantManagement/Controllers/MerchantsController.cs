@@ -493,7 +493,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                         isBank = true;
                         vposEnabled = PortalResource.Environment.ToUpper() == EnvironmentName.Production.ToString().ToUpper() && vposEnabled && aggregatorRes.Merchant.VPOSEnabled;
                         isR2PBulk = aggregatorRes.Merchant.IsR2PBulk;
-                        epg = (aggregatorRes.Merchant.IsCyberSource && bankRes.BankConfiguration.IsEcommerce_ICS && bankRes.BankConfiguration.Ecommerce_ICS_IsMiGS) || (bankRes.BankConfiguration.IsPos_ICS && bankRes.BankConfiguration.Pos_ICS_IsMiGS);
+                        epg = bankRes.BankConfiguration != null && ((aggregatorRes.Merchant.IsCyberSource && bankRes.BankConfiguration.IsEcommerce_ICS && bankRes.BankConfiguration.Ecommerce_ICS_IsMiGS) || (bankRes.BankConfiguration.IsPos_ICS && bankRes.BankConfiguration.Pos_ICS_IsMiGS));
                         touchPoint = touchPoint && aggregatorRes.Merchant.IsTouchPoint && aggregatorRes.Merchant.TouchPointAccountId != null;
                         presentment = aggregatorRes.Merchant.IsEPG;
                         isMeeza = isMeeza && aggregatorRes.Merchant.IsMeeza;
