@@ -191,7 +191,7 @@ namespace Portal.Areas.ConfParamManagement.Controllers
             value = 0;
             decimalValue = 0;
 
-            if (paramValue.Contains(MaskData.DefaultMask))
+            if (paramValue != null && paramValue.Contains(MaskData.DefaultMask))
             {
                 massage = "Param Value is masked";
                 returnValue = false;
