@@ -461,6 +461,52 @@ namespace Portal.Areas.MerchantManagement.Controllers
             return bankList;
         }
 
+        private void SetCountryAndCityLists(MerchantBranchViewModel model)
+        {
+            var countriesList = new List<Lookup>();
+            var response = SecureExecute(LookupManagementHelper.Instance.GetLookup, new FetchLookupReq() { Entity = LookupEntities.Countries });
+            if (response.Lookup != null)
+            {
+                countriesList = response.Lookup.OrderBy(l => l.DisplayName).ToList();
+            }
+            if (!(model.CountryId > 0))
+            {
+                var countryLookup = Resources.PortalResource.IsLibya.ToLower() == "true" ? countriesList.FirstOrDefault(w => w.DisplayName == PortalConstants.LibyaDefaultCountry) : countriesList.FirstOrDefault(w => w.DisplayName == PortalConstants.DefaultCountry);
+                if (countryLookup != null)
+                {
+                    model.CountryId = Convert.ToInt32(countryLookup.Value);
+                }
+            }
+            model.CountryList = new ComboBoxModel
+            {
+                ControlId = ControlPropertyConstants.MerchantCountryId,
+                Label = ControlPropertyConstants.MerchantCountryLabel,
+                PlaceHolder = ControlPropertyConstants.MerchantCountry,
+                ControlName = ControlPropertyConstants.MerchantCountry,
+                IsRequired = true,
+                Items = new SelectList(countriesList, "Value", "DisplayName", model.CountryId).ToList<SelectListItem>()
+            };
+
+            var cityList = new List<Lookup>();
+            if (model.CountryId.HasValue)
+            {
+                var citiesRes = SecureExecute(LookupManagementHelper.Instance.GetLookup, new FetchLookupReq() { Entity = LookupEntities.Cities, CountryId = model.CountryId.Value });
+                if (citiesRes.Lookup != null)
+                {
+                    cityList = citiesRes.Lookup.OrderBy(l => l.DisplayName).ToList();
+                }
+            }
+            model.CityList = new ComboBoxModel
+            {
+                ControlId = ControlPropertyConstants.MerchantCityId,
+                Label = ControlPropertyConstants.MerchantCityLabel,
+                PlaceHolder = ControlPropertyConstants.MerchantBranchCity,
+                ControlName = ControlPropertyConstants.MerchantBranchCity,
+                IsRequired = false,
+                Items = new SelectList(cityList, "Value", "DisplayName", model.MerchantBranch.StateCityId).ToList<SelectListItem>()
+            };
+        }
+
         #region Create
 
         [HttpPost]
@@ -596,9 +642,12 @@ namespace Portal.Areas.MerchantManagement.Controllers
                     if (model.MerchantId > 0)
                     {
                         model.MerchantBranch.MerchantRefId = model.MerchantId.Value;
+                    }
+                    if (model.MerchantBranch.MerchantRefId > 0)
+                    {
                         var fetchMerchantReq = new FetchMerchantReq()
                         {
-                            MerchantRefId = model.MerchantId.Value
+                            MerchantRefId = model.MerchantBranch.MerchantRefId
                         };
                         var fetchResult = SecureExecute(MerchantManagementHelper.Instance.GetMerchant, fetchMerchantReq);
                         CheckDataAuth(fetchResult.Merchant.BankId, fetchResult.Merchant.MerchantRefId);
@@ -670,6 +719,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                         }
                         #endregion
                         model.MerchantList = GetMerchantList(bankId);
+                        SetCountryAndCityLists(model);
                         if (res.Errors != null && res.Errors.Any())
                         {
                             foreach (string error in res.Errors)
@@ -857,6 +907,10 @@ namespace Portal.Areas.MerchantManagement.Controllers
         {
             var merchants = new List<SelectListItem>();
             var lookup = new List<Lookup>();
+            if (CurrentUser.Profile.BankId.HasValue)
+            {
+                bankId = (int)CurrentUser.Profile.BankId.GetValueOrDefault();
+            }
             if (merchantRefId.HasValue)
             {
                 lookup = LookupManagementHelper.Instance.GetLookupWithSerach(LookupEntitiesWithSearch.Merchants, null, true, false, "Select...", null, null, null, SupportChannel.All, merchantRefId);
