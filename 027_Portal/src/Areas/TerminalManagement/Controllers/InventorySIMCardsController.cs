@@ -68,7 +68,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
 
             SearchInventorySimCardRes res = SecureExecute(TerminalManagementHelper.Instance.SearchInventorySimCard, req);
 
-            model.InventorySimCards = res.InventorySimCards != null ? res.InventorySimCards.OrderByDescending(a => a.Id).ToList() : null;
+            model.InventorySimCards = res.InventorySimCards != null ? res.InventorySimCards.ToList() : null;
             model.ItemsCount = res.TotalCount;
             model.CurrentPage = model.grid_page;
 
