@@ -193,7 +193,7 @@ namespace Portal.Controllers
                 model.ReceiverMobileNumber = model.ReceiverMobileNumber.Replace("+2", string.Empty);
             }
 
-            if (model.Amount < minimumAmount)
+            if (!model.Amount.HasValue || model.Amount < minimumAmount)
             {
                 ViewBag.Error = "Invalid Amount";
                 return View(model);
