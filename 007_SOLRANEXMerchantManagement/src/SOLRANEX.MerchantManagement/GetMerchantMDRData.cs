@@ -33,6 +33,7 @@ namespace SOLRANEX.MerchantManagement
                 MerchantRefId = requestParameter.MerchantRefId,
                 MerchantId = requestParameter.MerchantId,
                 Name = requestParameter.Name,
+                AcquirerId = requestParameter.AcquirerId,
                 CategoryCodeId = requestParameter.CategoryCodeId,
                 IsActive = requestParameter.IsActive,
                 IsDeleted = requestParameter.MerchantStatus == (int)Common.Constants.MerchantStatusEnum.Deleted ? true : (bool?)null,

@@ -8,6 +8,9 @@ namespace Common.Message.MerchantMessages
     public class GetMerchantExceptionalReq : TransformRequestBase
     {
         [DataMember]
+        public string AcquirerId { get; set; }
+
+        [DataMember]
         public long? AggregatorId { get; set; }
 
         [DataMember]

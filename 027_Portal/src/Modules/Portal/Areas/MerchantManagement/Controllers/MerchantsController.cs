@@ -278,7 +278,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
             }
             if (!string.IsNullOrWhiteSpace(model.AcquirerId))
             {
-                request.AcquirerId = model.AcquirerId;
+                req.AcquirerId = model.AcquirerId;
             }
             if (model.CategoryCodeId != null && model.CategoryCodeId > 0)
             {
