@@ -92,6 +92,7 @@ namespace Portal.Controllers
 
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         [AuthorizeRoles(RoleConstants.BANK_FINANCIAL)]
         public ActionResult DisputeTransaction(DisputeTransactionViewModel model)
         {
@@ -276,6 +277,10 @@ namespace Portal.Controllers
             var approvalBatchReq = new SaveApprovalBatchReq { IsSettle = isSettle, TxnList = txnList };
 
             var approvalBatchRes = SecureExecute((req => ApprovalPipelineManagementHelper.Instance.SaveApprovalBatch(req)), approvalBatchReq);
+            if (approvalBatchRes == null || approvalBatchRes.Success != SuccessEnum.Success)
+            {
+                return Json((string)ViewBag.Error ?? "The batch was not created.");
+            }
 
             return Json(String.Format("Your request have been submitted for approval, Batch ID {0},  Batch # {1}", approvalBatchRes.TicketId, approvalBatchRes.BatchNo));
         }
