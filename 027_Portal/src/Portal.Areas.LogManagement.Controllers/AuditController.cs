@@ -108,7 +108,7 @@ namespace Portal.Areas.LogManagement.Controllers
 
             if (response != null)
             {
-                model.AuditLogs = response.AuditLogs.OrderByDescending(a => a.MinActionDate).ToList();
+                model.AuditLogs = response.AuditLogs.ToList();
                 model.ItemsCount = response.TotalCount;
                 model.CurrentPage = model.grid_page;
             }
@@ -221,7 +221,7 @@ namespace Portal.Areas.LogManagement.Controllers
 
             if (response != null)
             {
-                model.AuditDetailsLogs = response.AuditDetailsLog.OrderByDescending(a => a.ActionDate).ToList();
+                model.AuditDetailsLogs = response.AuditDetailsLog.ToList();
                 model.ItemsCount = response.TotalCount;
                 model.CurrentPage = model.grid_page;
             }
@@ -467,9 +467,9 @@ namespace Portal.Areas.LogManagement.Controllers
                             row.AuditLogId,
                             row.SessionAuditId,
                             row.ActionDate,
-                            row.ActionName,
-                            row.ActionDetails,
-                            row.Details
+                            row.ActionName.UnicodeSpecialCharacters(),
+                            row.ActionDetails.UnicodeSpecialCharacters(),
+                            row.Details.UnicodeSpecialCharacters()
                             ));
                     }
                 }
@@ -547,7 +547,7 @@ namespace Portal.Areas.LogManagement.Controllers
                 datacsv.AppendLine(string.Format("{0},{1},{2},{3},{4},{5}",
                             model.AuditLogId.ToString(),
                             model.AuditId.ToString(),
-                            model.ActionValue,
+                            model.ActionValue.UnicodeSpecialCharacters(),
                             ((PipelineOperations)model.OperationType.Value).ToString(),
                             ((PipelineActions)model.ActionType.Value).ToString(),
                             lstResultString.First().Replace(',', '-')
