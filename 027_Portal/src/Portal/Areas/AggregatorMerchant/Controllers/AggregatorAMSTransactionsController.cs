@@ -133,6 +133,8 @@ namespace Portal.Areas.AggregatorMerchant.Controllers
         }
 
         [AuthorizeRolesAttribute("Merchant", "AggregatorMerchantAdmin", "AggregatorAccountAdmin")]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         public ActionResult AMSMerchantWithdrawal()
         {
 
