@@ -220,7 +220,7 @@ namespace Portal.Areas.AppVersionManagement.Controllers
                     LookUpTemplateTypes(obj);
                     return PartialView("_Update", obj);
                 }
-                var raw = attachments.FileName.Replace(" ", string.Empty);
+                var raw = Path.GetFileName(attachments.FileName).Replace(" ", string.Empty);
 
                 if (raw.ToLower() == "upgrader.asc")
                 {
