@@ -315,6 +315,10 @@ namespace Portal.Areas.ApprovalPipelineManagement.Controllers
                 ParentId = batchId
             };
             var response = SecureExecute(ApprovalPipelineManagementHelper.Instance.SaveApprovalBatch, request);
+            if (response == null || response.Success != SuccessEnum.Success)
+            {
+                return Json((string)ViewBag.Error ?? "The batch was not created.");
+            }
             return Json($"Your request have been submitted for approval, Batch ID {response.TicketId},  Batch # {response.BatchNo}");
         }
 
