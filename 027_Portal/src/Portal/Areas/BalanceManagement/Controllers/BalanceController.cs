@@ -110,7 +110,7 @@ namespace Portal.Areas.BalanceManagement.Controllers
                 searchBalanceManagementReq.DisplayStart = 0;
             }
 
-            searchBalanceManagementReq.TotalCount = searchBalanceManagementReq.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"].ToString());
+            searchBalanceManagementReq.TotalCount = searchBalanceManagementReq.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"]);
             searchBalanceManagementReq.IsForExport = model.IsForExport;
 
             if (model.MethodId.HasValue)
