@@ -394,7 +394,7 @@ namespace Portal.Areas.BankManagement.Controllers
                 amountData.Remove(currentBankMDRExp);
             }
 
-            else
+            else if (currentBankMDRExp != null)
             {
                 amountData.Remove(currentBankMDRExp);
                 currentBankMDRExp.IsDeleted = true;
@@ -414,7 +414,7 @@ namespace Portal.Areas.BankManagement.Controllers
             model.Add(mDRTemplate);
 
            var amountModel = (BankMDRExceptionalModel)TempData["AmountData"];
-            var amountRule = amountModel.AmountMDRExceptionalList.FirstOrDefault(x => x.AmountFrom == currentBankMDRExp.AmountFrom &&  x.AmountTo == currentBankMDRExp.AmountTo);
+            var amountRule = amountModel.AmountMDRExceptionalList.FirstOrDefault(x => x.AmountFrom == amountFrom &&  x.AmountTo == amountTo);
            amountModel.AmountMDRExceptionalList.Remove(amountRule);
 
             TempData[ApplicationConstants.BankMDRExceptionalTmp] = amountData;
@@ -904,7 +904,7 @@ namespace Portal.Areas.BankManagement.Controllers
             {
                 data.Remove(currentBankMDRExp);
             }
-            else
+            else if (currentBankMDRExp != null)
             {
                 data.Remove(currentBankMDRExp);
                 currentBankMDRExp.IsDeleted = true;
@@ -922,7 +922,7 @@ namespace Portal.Areas.BankManagement.Controllers
             }
             model.Add(mDRTemplate);
             var binData = (BankMDRExceptionalModel)TempData["TahweelData"];
-            var tahweel = binData.BinMDRExceptionalList.FirstOrDefault(x => !string.IsNullOrWhiteSpace(currentBankMDRExp.TahweelScheme) && x.TahweelScheme.Equals(currentBankMDRExp.TahweelScheme));
+            var tahweel = binData.BinMDRExceptionalList.FirstOrDefault(x => currentBankMDRExp != null && !string.IsNullOrWhiteSpace(currentBankMDRExp.TahweelScheme) && x.TahweelScheme.Equals(currentBankMDRExp.TahweelScheme));
             binData.BinMDRExceptionalList.Remove(tahweel);
             TempData[ApplicationConstants.BankMDRExceptionalTmp] = data;
             TempData[ApplicationConstants.MDRTemplateTmp] = model;
@@ -946,7 +946,7 @@ namespace Portal.Areas.BankManagement.Controllers
             {
                 data.Remove(currentBankMDRExp);
             }
-            else
+            else if (currentBankMDRExp != null)
             {
                 data.Remove(currentBankMDRExp);
                 currentBankMDRExp.IsDeleted = true;
@@ -965,7 +965,7 @@ namespace Portal.Areas.BankManagement.Controllers
             }
             model.Add(mDRTemplate);
             var binData = (BankMDRExceptionalModel)TempData["BinData"];
-            var bin = binData.BinMDRExceptionalList.FirstOrDefault(x => x.BinFrom == currentBankMDRExp.BinFrom && x.BinTo == currentBankMDRExp.BinTo);
+            var bin = binData.BinMDRExceptionalList.FirstOrDefault(x => x.BinFrom == binFrom && x.BinTo == binTo);
             binData.BinMDRExceptionalList.Remove(bin);
             TempData[ApplicationConstants.BankMDRExceptionalTmp] = data;
             TempData[ApplicationConstants.MDRTemplateTmp] = model;
@@ -986,7 +986,7 @@ namespace Portal.Areas.BankManagement.Controllers
             {
                 data.Remove(currentBankMDRExp);
             }
-            else
+            else if (currentBankMDRExp != null)
             {
                 data.Remove(currentBankMDRExp);
                 currentBankMDRExp.IsDeleted = true;
@@ -1005,7 +1005,7 @@ namespace Portal.Areas.BankManagement.Controllers
             }
             model.Add(mDRTemplate);
             var binData = (BankMDRExceptionalModel)TempData["InstallmentData"];
-            var bin = binData.InstallmentMDRExceptionalList.FirstOrDefault(x => x.InstallmentMonths == currentBankMDRExp.InstallmentMonths);
+            var bin = binData.InstallmentMDRExceptionalList.FirstOrDefault(x => currentBankMDRExp != null && x.InstallmentMonths == currentBankMDRExp.InstallmentMonths);
             binData.InstallmentMDRExceptionalList.Remove(bin);
             TempData[ApplicationConstants.BankMDRExceptionalTmp] = data;
             TempData[ApplicationConstants.MDRTemplateTmp] = model;
