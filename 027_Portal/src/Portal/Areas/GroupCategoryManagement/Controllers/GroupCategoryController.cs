@@ -158,7 +158,7 @@ namespace Portal.Areas.GroupCategoryManagement.Controllers
                     ModelState.AddModelError("*", error);
                 }
 
-                return View("CreateGroupAccounts", groupId);
+                return View("CreateGroupAccounts", viewModel);
 
             }
             if (res != null)
