@@ -175,7 +175,7 @@ namespace Portal.Areas.HostManagement.Controllers
                     if (bank != null)
                     {
                         string POSHostOrder = (res.BankConfiguration != null) ? res.BankConfiguration.POS_HostOrder : string.Empty;
-                        if (POSHostOrder != null)
+                        if (POSHostOrder != null && res.BankConfiguration != null)
                         {
                             POSHostOrder = POSHostOrder.Trim('|');
                             POSHostOrder = POSHostOrder + "|" + hostObj.Host.HostId.ToString();
@@ -240,7 +240,7 @@ namespace Portal.Areas.HostManagement.Controllers
                     FetchBankReq req = new FetchBankReq() { BankId = bankId };
                     FetchBankRes res = SecureExecute<FetchBankReq, FetchBankRes>(BankManagementHelper.Instance.GetBank, req);
                     Common.DbPropertyLayer.Bank bank = res.Bank;
-                    if (bank != null)
+                    if (bank != null && res.BankConfiguration != null)
                     {
                         string POSHostOrder = (res.BankConfiguration != null) ? !string.IsNullOrWhiteSpace(res.BankConfiguration.POS_HostOrder) ? res.BankConfiguration.POS_HostOrder : string.Empty : string.Empty;
                         POSHostOrder = POSHostOrder.Trim('|');
