@@ -192,7 +192,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
             issuancePlaceOfficeComboBoxModel.PlaceHolder = ControlPropertyConstants.WalletAccountIssuancePlaceOffice;
             issuancePlaceOfficeComboBoxModel.ControlName = ControlPropertyConstants.WalletAccountIssuancePlaceOffice;
             issuancePlaceOfficeComboBoxModel.IsRequired = true;
-            var issuancePlaceOfficeList = new SelectList(cityLookups, "Value", "DisplayName", model.Merchant.StateId);
+            var issuancePlaceOfficeList = new SelectList(cityLookups, "Value", "DisplayName", model.WalletAccount != null ? (object)model.WalletAccount.IssuancePlaceOfficeId : null);
             issuancePlaceOfficeComboBoxModel.Items = issuancePlaceOfficeList.ToList();
             model.IssuancePlaceOfficeList = issuancePlaceOfficeComboBoxModel;
 
@@ -274,8 +274,12 @@ namespace Portal.Areas.MerchantManagement.Controllers
                     var response = this.SecureExecute(ConfParamaterManagementHelper.Instance.SearchConfParamater, request);
                     if (response != null)
                     {
-                        var currenyCTMS = response.ConfParams.FirstOrDefault().ParamValue;
-                        selectListItem = model.Currencies.FirstOrDefault(x => x.Value == currenyCTMS);
+                        var confParamCTMS = response.ConfParams.FirstOrDefault();
+                        if (confParamCTMS != null)
+                        {
+                            var currenyCTMS = confParamCTMS.ParamValue;
+                            selectListItem = model.Currencies.FirstOrDefault(x => x.Value == currenyCTMS);
+                        }
                     }
                 }
                 if (selectListItem != null)
