@@ -65,7 +65,7 @@ namespace Portal.Controllers
                     input.DisplayStart = 0;
                 }
                 int pageIndex = 0;
-                if (model.CurrentPageIndex.HasValue)
+                if (model.CurrentPageIndex.HasValue && !model.IsForExport)
                 {
                     input.DisplayStart = (PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault()) - PortalConstants.GridDisplayLength;
                     pageIndex = model.CurrentPageIndex.GetValueOrDefault();
@@ -149,7 +149,7 @@ namespace Portal.Controllers
                 }
 
                 int pageIndex = 0;
-                if (model.CurrentPageIndex.HasValue)
+                if (model.CurrentPageIndex.HasValue && !model.IsForExport)
                 {
                     input.DisplayStart = (PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault()) - PortalConstants.GridDisplayLength;
                     pageIndex = model.CurrentPageIndex.GetValueOrDefault();

@@ -269,7 +269,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                 int currentPageNo = 0;
 
-                if (model.CurrentPageIndex != null)
+                if (model.CurrentPageIndex != null && !model.IsForExport)
                 {
 
                     searchRequest.DisplayStart = PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault() - PortalConstants.GridDisplayLength;

@@ -190,7 +190,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                     request.DisplayStart = 0;
                 }
                 var currentIndex = 0;
-                if (model.CurrentPageIndex != null)
+                if (model.CurrentPageIndex != null && !model.IsForExport)
                 {
                     request.DisplayStart = (PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault()) - PortalConstants.GridDisplayLength;
                     currentIndex = model.CurrentPageIndex.GetValueOrDefault();
@@ -265,7 +265,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                 }
                 var currentIndex = 0;
 
-                if (model.CurrentPageIndex != null)
+                if (model.CurrentPageIndex != null && !model.IsForExport)
                 {
                     request.DisplayStart = (PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault()) - PortalConstants.GridDisplayLength;
                     currentIndex = model.CurrentPageIndex.GetValueOrDefault();
@@ -326,7 +326,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                 var currentIndex = 0;
 
-                if (model.CurrentPageIndex != null)
+                if (model.CurrentPageIndex != null && !model.IsForExport)
                 {
                     request.DisplayStart = (PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault()) - PortalConstants.GridDisplayLength;
                     currentIndex = model.CurrentPageIndex.GetValueOrDefault();

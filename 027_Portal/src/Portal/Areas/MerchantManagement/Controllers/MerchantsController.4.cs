@@ -57,7 +57,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                 int currentPageIndex = 0;
 
-                if (model.CurrentPageIndex != null)
+                if (model.CurrentPageIndex != null && !model.IsForExport)
                 {
                     fetchReq.DisplayStart = PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault() - PortalConstants.GridDisplayLength;
                     currentPageIndex = model.CurrentPageIndex.GetValueOrDefault();
