@@ -165,7 +165,7 @@ namespace Portal.Areas.CodeTagManagement.Controllers
                 WithChild = !(model.MerchantRefId > 0),
                 TypeId = model.TypeId,
             };
-            if (model.NodeId > 0)
+            if (model.NodeId > 0 && !nodeId.HasValue)
             {
                 req.NodeId = model.NodeId;
             }
@@ -265,6 +265,8 @@ namespace Portal.Areas.CodeTagManagement.Controllers
             long? bankId = CurrentUser.Profile?.BankId;
             int? nodeId = null;
             bool withChild = false;
+            if (CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin && CurrentUser.Profile != null)
+                nodeId = CurrentUser.Profile.TerminalNodeId.GetValueOrDefault();
 
             if (CurrentUser.UserType == SystemUserType.MerchantBranch && merchantBranchId.GetValueOrDefault() == 0)
             {
@@ -301,7 +303,7 @@ namespace Portal.Areas.CodeTagManagement.Controllers
                 IsForZIPExport=true,
             };
 
-            if(NodeId > 0)
+            if(NodeId > 0 && !nodeId.HasValue)
                 req.NodeId = NodeId;
 
             var response = SecureExecute<Common.Message.MerchantMessages.GetParentChildWalletReq, Common.Message.MerchantMessages.GetAllBraroNiaCodeRes>
@@ -506,6 +508,10 @@ namespace Portal.Areas.CodeTagManagement.Controllers
             {
                 merchantRefId = systemUserModel.MerchantRefID.GetValueOrDefault();
             }
+            else if (merchantRefId.HasValue && systemUserModel.UserType != SystemUserType.MerchantBranch)
+            {
+                this.CheckDataAuth(CurrentUser.Profile.BankId, merchantRefId.Value);
+            }
 
             var lookupCodeTag = LookupManagementHelper.Instance.GetLookupWithSerach(LookupEntitiesWithSearch.TerminalsWithoutBranch, null, true, false, "Select...", merchantRefId: merchantRefId, searchTxt:searchTxt,merchantBranchId:branchId);
             var terminalList = lookupCodeTag.Select(x => new SelectListItem { Text = x.DisplayName, Value = x.Value.ToString() }).ToList();
@@ -535,6 +541,10 @@ namespace Portal.Areas.CodeTagManagement.Controllers
             {
                 merchantRefId = systemUserModel.MerchantRefID.GetValueOrDefault();
             }
+            else if (merchantRefId.HasValue && systemUserModel.UserType != SystemUserType.MerchantBranch)
+            {
+                this.CheckDataAuth(CurrentUser.Profile.BankId, merchantRefId.Value);
+            }
             var lookupCodeTag = LookupManagementHelper.Instance.GetLookupWithSerach(LookupEntitiesWithSearch.TerminalsWithoutBranch, null, true, false, "Select...", merchantRefId: merchantRefId);
             var terminalList = lookupCodeTag.Select(x => new SelectListItem { Text = x.DisplayName, Value = x.Value.ToString() }).ToList();
             var result = new { isValid = true, Items = terminalList };
@@ -562,6 +572,10 @@ namespace Portal.Areas.CodeTagManagement.Controllers
                 systemUserModel.UserType == SystemUserType.AggregatorAdmin || systemUserModel.UserType == SystemUserType.Terminal))
             {
                 merchantRefId = systemUserModel.MerchantRefID.GetValueOrDefault();
+            }
+            else if (merchantRefId.HasValue && systemUserModel.UserType != SystemUserType.MerchantBranch)
+            {
+                this.CheckDataAuth(CurrentUser.Profile.BankId, merchantRefId.Value);
             }
             var lookupCodeTag = LookupManagementHelper.Instance.GetLookupWithSerach(LookupEntitiesWithSearch.TerminalsWithoutBranch, null, true, false, "Select...", merchantRefId: merchantRefId, merchantBranchId: branchId);
             var terminalList = lookupCodeTag.Select(x => new SelectListItem { Text = x.DisplayName, Value = x.Value.ToString() }).ToList();
