@@ -128,7 +128,7 @@ namespace Portal.Areas.SupportTicketManagement.Controllers
                 request.TicketNumber = model.TicketNumber;
             }
 
-            if (model.CreatorId > 0)
+            if (model.CreatorId > 0 && (bool?)ViewBag.IsMerchant != true)
             {
                 request.MerchantRefId = model.CreatorId;
             }
@@ -138,7 +138,7 @@ namespace Portal.Areas.SupportTicketManagement.Controllers
                 request.TerminalNodeId = model.TerminalNodeId;
             }
 
-            if (model.MerchantRefId > 0)
+            if (model.MerchantRefId > 0 && (bool?)ViewBag.IsMerchant != true)
             {
                 request.MerchantRefId = model.MerchantRefId;
             }
@@ -162,7 +162,7 @@ namespace Portal.Areas.SupportTicketManagement.Controllers
             request.DisplayStart = (request.DisplayLength * model.grid_page) - request.DisplayLength;
             request.SortCol = model.grid_column;
             request.SortDir = model.grid_dir.ToString();
-            request.IsAll = true;
+            request.IsAll = isAll;
             request.RequestFromUserType = user.UserType.ToString();
 
             if (model.IsForExport)
@@ -327,7 +327,10 @@ namespace Portal.Areas.SupportTicketManagement.Controllers
         [ValidateAntiForgeryToken]
         public ActionResult GetTerminalByMerchantRefId(int merchantRefId)
         {
-            var req = new FetchLookupReq { Entity = LookupEntities.Terminal, BankId = CurrentUser.Profile.BankId.Value, MerchantRefId = merchantRefId };
+            CheckDataAuth(CurrentUser.Profile.BankId, merchantRefId, CurrentUser.Profile.MerchantBranchId);
+            var req = new FetchLookupReq { Entity = LookupEntities.Terminal, MerchantRefId = merchantRefId };
+            if (CurrentUser.Profile.BankId.HasValue)
+                req.BankId = CurrentUser.Profile.BankId.Value;
             var res = this.SecureExecute(CommunicationHelper.LookupManagementHelper.Instance.GetLookup, req);
 
             var values = new List<SelectListItem>();
