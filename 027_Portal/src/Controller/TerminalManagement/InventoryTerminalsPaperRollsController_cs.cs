@@ -22,6 +22,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
     using Portal.Areas.TerminalManagement.ViewModels;
     using Base;
     using Portal.Models;
+    using SOLRANEX.Utilities;
 
     using AdvancedAuditing.Models;
 
@@ -290,7 +291,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                             rowCount += 1;
 
 
-                            builder.AppendLine(string.Format("{0},{1},{2},{3},{4},{5}", history.ActionDate, history.FullName, history.Location, history.Qty, history.TrxType, history.Reason));
+                            builder.AppendLine(string.Format("{0},{1},{2},{3},{4},{5}", history.ActionDate, history.FullName.UnicodeSpecialCharacters(), history.Location, history.Qty, history.TrxType, history.Reason.UnicodeSpecialCharacters()));
 
                         }
                     }

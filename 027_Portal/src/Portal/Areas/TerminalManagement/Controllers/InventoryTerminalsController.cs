@@ -481,7 +481,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                     foreach (var item in InventoryTerminalHistoryDetails)
                     {
                         i++;
-                        csv.AppendLine(String.Format("{0},{1},{2},{3},{4}", item.Action, item.ActionDate, item.Status, item.UserName,item.Notes));
+                        csv.AppendLine(String.Format("{0},{1},{2},{3},{4}", item.Action, item.ActionDate, item.Status, item.UserName.UnicodeSpecialCharacters(), item.Notes.UnicodeSpecialCharacters()));
 
                     }
                 }
