@@ -781,6 +781,12 @@ namespace Portal.Areas.UserManagement.Controllers
         , "BankMerchantsAdministrator","AggregatorMerchantAdmin" })]
         public ActionResult GetAllAggregatorMerchant(long bankId, string searchTxt)
         {
+            if (CurrentUser.UserType == SystemUserType.BankAdmin ||
+                CurrentUser.UserType == SystemUserType.BankUsersAdministrator ||
+                CurrentUser.UserType == SystemUserType.BankMerchantsAdministrator)
+            {
+                bankId = CurrentUser.Profile.BankId.GetValueOrDefault();
+            }
             List<SelectListItem> banks = new List<SelectListItem>();
             bool status = false;
 
@@ -1045,6 +1051,12 @@ namespace Portal.Areas.UserManagement.Controllers
         , "BankMerchantsAdministrator" })]
         public ActionResult GetMerchantBranches(long merchantRefId)
         {
+            FetchMerchantRes merchantAuthRes = SecureExecute<FetchMerchantReq, FetchMerchantRes>(MerchantManagementHelper.Instance.GetMerchant,
+                               new FetchMerchantReq() { MerchantRefId = (int)merchantRefId });
+            if (merchantAuthRes != null && merchantAuthRes.Merchant != null)
+            {
+                CheckDataAuth(merchantAuthRes.Merchant.BankId, merchantAuthRes.Merchant.MerchantRefId);
+            }
             List<SelectListItem> banks = new List<SelectListItem>();
             bool status = false;
             FetchLookupReq banksReq = new FetchLookupReq()
