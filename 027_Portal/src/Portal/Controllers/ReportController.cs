@@ -91,7 +91,7 @@ namespace Portal.Controllers
 				array2[1] = date.ToString("yyyMMdd");
 				viewBag2.ReportTitle = string.Concat(array2);
 			}
-			if (model.ByDate.Month <= DateTime.Now.Month || model.ByDate.Year <= DateTime.Now.Year)
+			if (model.ByDate.Year < DateTime.Now.Year || (model.ByDate.Year == DateTime.Now.Year && model.ByDate.Month <= DateTime.Now.Month))
 			{
 				if (base.Request.IsAjaxRequest() && model.ByDate.Day > 1)
 				{
