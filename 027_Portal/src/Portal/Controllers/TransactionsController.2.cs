@@ -85,7 +85,7 @@ namespace Portal.Controllers
                 }
                 if (model.SettlementType == Convert.ToInt32(CTMS.Constants.SettlementType.BillingSubscription) || model.SettlementType == Convert.ToInt32(CTMS.Constants.SettlementType.BillingTransaction))
                 {
-                    if (fromDate.Value.Day > 1)
+                    if (!fromDate.HasValue || fromDate.Value.Day > 1)
                     {
                         ViewBag.Error = "Request by date must be first of month.";
                         FillMerchantSettlementLookups(model);
@@ -270,7 +270,8 @@ namespace Portal.Controllers
                 }
                 if (CurrentUser.UserType == Common.Constants.SystemUserType.Terminal || CurrentUser.UserType == Common.Constants.SystemUserType.MerchantBranch ||
                     CurrentUser.UserType == Common.Constants.SystemUserType.MerchantSupervisor || CurrentUser.UserType == Common.Constants.SystemUserType.BankHelpDesk ||
-                    CurrentUser.UserType == Common.Constants.SystemUserType.BankAuditor)
+                    CurrentUser.UserType == Common.Constants.SystemUserType.BankAuditor || CurrentUser.UserType == Common.Constants.SystemUserType.Bank ||
+                    CurrentUser.UserType == Common.Constants.SystemUserType.BankFinancial)
                 {
                     bankId = CurrentUser.Profile.BankId.GetValueOrDefault();
                 }
