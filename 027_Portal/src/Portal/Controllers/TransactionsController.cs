@@ -147,7 +147,7 @@ namespace Portal.Controllers
                 transactionSearchReq.DisplayStart = 0;
             }
 
-            transactionSearchReq.TotalCountParam = transactionSearchReq.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"].ToString());
+            transactionSearchReq.TotalCountParam = transactionSearchReq.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"]);
             transactionSearchReq.IsForExport = model.IsForExport;
             transactionSearchReq.IsForPDFExport = model.IsForPDFExport;
 
@@ -191,9 +191,9 @@ namespace Portal.Controllers
             model.ItemsCount = transactionSearchRes.TotalCount;
             model.DecimalFraction = transactionSearchRes.DecimalFraction;
             model.CurrentPage = model.grid_page;
-            model.TotalCount = transactionSearchReq.DisplayStart == 0 ? transactionSearchRes.TotalCount : Convert.ToInt32(TempData["TotalCount"].ToString());
-            model.TotalAmount = transactionSearchReq.DisplayStart == 0 ? transactionSearchRes.TotalAmount : Convert.ToDecimal(TempData["TotalAmount"].ToString());
-            model.TotalNetAmount = transactionSearchReq.DisplayStart == 0 ? transactionSearchRes.TotalNetAmount : Convert.ToDecimal(TempData["TotalNetAmount"].ToString());
+            model.TotalCount = transactionSearchReq.DisplayStart == 0 || TempData["TotalCount"] == null ? transactionSearchRes.TotalCount : Convert.ToInt32(TempData["TotalCount"].ToString());
+            model.TotalAmount = transactionSearchReq.DisplayStart == 0 || TempData["TotalAmount"] == null ? transactionSearchRes.TotalAmount : Convert.ToDecimal(TempData["TotalAmount"].ToString());
+            model.TotalNetAmount = transactionSearchReq.DisplayStart == 0 || TempData["TotalNetAmount"] == null ? transactionSearchRes.TotalNetAmount : Convert.ToDecimal(TempData["TotalNetAmount"].ToString());
             model.MerchantBalance = merchantBal;
             model.MerchantAllBalance = merchantAllBal;
             TempData["TotalCount"] = model.TotalCount;
