@@ -72,7 +72,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                 int pageNo = 0;
 
-                if (model.CurrentPageIndex != null)
+                if (model.CurrentPageIndex != null && !model.IsForExport)
                 {
                     objSub.DisplayStart = (CTMS.Constants.PortalConstants.GridDisplayLength * (int)model.CurrentPageIndex) -
                  CTMS.Constants.PortalConstants.GridDisplayLength;
@@ -147,7 +147,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
             }
 
 
-            if (objSubResponse.TotalCount == 0)
+            if (objSubResponse == null || objSubResponse.TotalCount == 0)
             {
                 throw new SOLRANEXNotAuthorizedException("Not Authorized");
             }
@@ -173,7 +173,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
                 {
                     foreach (var v in validationMessageAndRowNumList)
                     {
-                        csv.AppendLine(string.Format("{0},{1},{2}", v.RowNum, v.MerchantName, v.Message));
+                        csv.AppendLine(string.Format("{0},{1},{2}", v.RowNum, Convert.ToString(v.MerchantName).UnicodeSpecialCharacters(), v.Message.UnicodeSpecialCharacters()));
                     }
                 }
             }
@@ -356,7 +356,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                     var serviceResponse = SecureExecute(MerchantManagementHelper.Instance.ValidateBulkR2P, bulkR2PRequest);
 
-                    if (serviceResponse.Success == SuccessEnum.Success)
+                    if (serviceResponse != null && serviceResponse.Success == SuccessEnum.Success)
                     {
                         return RedirectToAction("BulkR2PMasterSearch");
                     }
