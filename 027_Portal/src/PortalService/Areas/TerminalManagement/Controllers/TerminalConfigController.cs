@@ -177,6 +177,10 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 isTerminal = true;
                 var resAgent = new FetchTerminalReq() { IncludeAllowedMerchants = true, NodeId = TerminalId };
                 var terminalRes = this.SecureExecute<FetchTerminalReq, FetchTerminalRes>(TerminalManagementHelper.Instance.FetchTerminal, resAgent);
+                if (terminalRes.Terminal == null || terminalRes.Terminal.ConfigurationProfile_Id != ConfigurationProfileId)
+                {
+                    throw new DataAuthException();
+                }
                 if (CurrentUser.UserType == SystemUserType.BankUser || CurrentUser.UserType == SystemUserType.MerchantUser || CurrentUser.UserType == SystemUserType.AggregatorUser)
                 {
                     CheckDataAuth(terminalRes.BankId, CurrentUser.Profile.MerchantRefId);
@@ -184,7 +188,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 }
                 else
                 {
-                    CheckDataAuth(terminalRes.BankId);
+                    CheckTerminalAuth(terminalRes);
                 }
             }
             else
@@ -200,6 +204,10 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 else
                 {
                     CheckDataAuth(tempRes.Template.BankId);
+                }
+                if (tempRes.Template.ConfigurationProfile_Id != ConfigurationProfileId)
+                {
+                    throw new DataAuthException();
                 }
             }
 
@@ -277,7 +285,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 }
                 else
                 {
-                    CheckDataAuth(terminalRes.BankId);
+                    CheckTerminalAuth(terminalRes);
                 }
             }
             else
@@ -405,7 +413,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 // check node ownership correcct.
                 var resAgent = new FetchTerminalReq() { IncludeAllowedMerchants = true, NodeId = model.NodeId };
                 var terminalRes = this.SecureExecute<FetchTerminalReq, FetchTerminalRes>(TerminalManagementHelper.Instance.FetchTerminal, resAgent);
-                CheckDataAuth(terminalRes.BankId);
+                CheckTerminalAuth(terminalRes);
 
             }
             else
@@ -448,7 +456,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 // check node ownership correcct.
                 var resAgent = new FetchTerminalReq() { IncludeAllowedMerchants = true, NodeId = model.NodeId };
                 var terminalRes = this.SecureExecute<FetchTerminalReq, FetchTerminalRes>(TerminalManagementHelper.Instance.FetchTerminal, resAgent);
-                CheckDataAuth(terminalRes.BankId);
+                CheckTerminalAuth(terminalRes);
 
             }
             else
@@ -540,12 +548,20 @@ namespace Portal.Areas.TerminalManagement.Controllers
             {
                 var templateReq = new FetchTerminalTemplateReq() { TemplateId = model.TemplateId };
                 var templateRes = this.SecureExecute<FetchTerminalTemplateReq, FetchTerminalTemplateRes>(TerminalManagementHelper.Instance.FetchTerminalTemplate, templateReq);
+                if (templateRes.Template == null || templateRes.Template.ConfigurationProfile_Id != model.ConfigId)
+                {
+                    throw new DataAuthException();
+                }
                 if (templateRes.Template != null)
                 {
                     CheckDataAuth(templateRes.Template.BankId);
                     ViewBag.itemName = PortalConstants.TerminalTemplate + templateRes.Template.TemplateName.ToString();
 
                 }
+            }
+            else if (!CurrentUser.IsSystemAdmin)
+            {
+                throw new DataAuthException();
             }
 
             var req = new SearchConfigHistoryReq();
@@ -611,6 +627,16 @@ namespace Portal.Areas.TerminalManagement.Controllers
         }
         static readonly RandomNumberGenerator random = RandomNumberGenerator.Create();
         #region Member
+
+        /// <summary>A merchant's user (not an aggregator or parent) may only reach a terminal of his merchant.</summary>
+        private void CheckTerminalAuth(FetchTerminalRes terminalRes)
+        {
+            CheckDataAuth(terminalRes.BankId);
+            var merchantRefId = CurrentUser.Profile.MerchantRefId;
+            if (merchantRefId > 0 && !CurrentUser.IsAggregator && !CurrentUser.IsParent
+                && (terminalRes.TerminalMerchants == null || !terminalRes.TerminalMerchants.Any(m => m.MerchantRefId == merchantRefId)))
+                throw new DataAuthException();
+        }
 
         private void CheckAggregatorAuth()
         {
