@@ -73,7 +73,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                 int currentPageIndex = 0;
 
-                if (model.CurrentPageIndex.HasValue)
+                if (model.CurrentPageIndex.HasValue && !model.IsForExport)
                 {
                     request.DisplayStart = (PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault()) - PortalConstants.GridDisplayLength;
                     currentPageIndex = model.CurrentPageIndex.GetValueOrDefault();
@@ -157,7 +157,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                 int currentPageIndex = 0;
 
-                if (model.CurrentPageIndex.HasValue)
+                if (model.CurrentPageIndex.HasValue && !model.IsForExport)
                 {
                     request.DisplayStart = (PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault()) - PortalConstants.GridDisplayLength;
                     currentPageIndex = model.CurrentPageIndex.GetValueOrDefault();
@@ -337,9 +337,11 @@ namespace Portal.Areas.MerchantManagement.Controllers
         }
 
         [HttpPost]
+        [ValidateAntiForgeryToken]
         [AuthorizeRoles("Merchant", "AggregatorMerchantAdmin", "AggregatorAccountAdmin")]
         public ActionResult SendR2P(SendR2PViewModel model)
         {
+            CheckR2PAuth();
             FillR2PLookups(model);
             var request = new SendR2PReq();
             request.MerchantRefId = CurrentUser.Profile.MerchantRefId;
