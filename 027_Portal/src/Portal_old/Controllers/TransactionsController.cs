@@ -270,7 +270,7 @@ namespace Portal.Controllers
             return View(model);
         }
 
-        [HttpPost]
+        [HttpPost, ValidateAntiForgeryToken]
         [AuthorizeRolesAttribute(UserType.AccountingAdmin, UserType.BankFinancial)]
         public ActionResult MerchantWithdrawal(MerchantWithdrawalViewModel model)
         {
