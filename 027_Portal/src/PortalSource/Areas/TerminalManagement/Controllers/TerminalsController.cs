@@ -62,7 +62,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 }
 
                 var currentPage = 0;
-                if (model.CurrentPageIndex.HasValue)
+                if (model.CurrentPageIndex.HasValue && !model.IsForExport)
                 {
                     message.DisplayStart = PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault() - PortalConstants.GridDisplayLength;
                     currentPage = model.CurrentPageIndex.GetValueOrDefault();
@@ -145,7 +145,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 {
                     foreach (var item in res)
                     {
-                        vStr.AppendLine(string.Format("{0},{1},{2}", item.RowNum, item.TerminalName, item.Message));
+                        vStr.AppendLine(string.Format("{0},{1},{2}", item.RowNum, item.TerminalName.UnicodeSpecialCharacters(), item.Message.UnicodeSpecialCharacters()));
                     }
                 }
             }

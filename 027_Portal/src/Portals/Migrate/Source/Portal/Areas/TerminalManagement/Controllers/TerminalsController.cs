@@ -246,7 +246,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 int page = 0;
                 if (model.CurrentPageIndex.HasValue)
                 {
-                    reqBulkTerminals.DisplayStart = PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault() - PortalConstants.GridDisplayLength;
+                    reqBulkTerminals.DisplayStart = model.IsForExport ? 0 : PortalConstants.GridDisplayLength * model.CurrentPageIndex.GetValueOrDefault() - PortalConstants.GridDisplayLength;
                     page = model.CurrentPageIndex.GetValueOrDefault();
                     model.grid_page = page;
                 }
