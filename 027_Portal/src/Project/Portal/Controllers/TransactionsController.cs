@@ -46,7 +46,7 @@ namespace Portal.Controllers
             if (fetchMerchantRes != null && fetchMerchantRes.Merchant != null)
             {
                 sb.AppendLine(string.Format("{0},{1}", Resources.PortalResource.MerchantName,
-                    fetchMerchantRes.Merchant.MerchantName));
+                    fetchMerchantRes.Merchant.MerchantName.UnicodeSpecialCharacters()));
                 sb.AppendLine(string.Format("{0},{1}", Resources.PortalResource.MerchantID,
                     Convert.ToString(fetchMerchantRes.Merchant.MerchantId)));
             }
@@ -119,7 +119,7 @@ namespace Portal.Controllers
                 Date = t.TrxnDate.HasValue
                     ? "\"" + t.TrxnDate.Value.ToString("dddd, MMMM d,yyyy h:mm:ss tt") + "\""
                     : string.Empty,
-                Merchant = string.Format("{0}-{1}", t.MerchantID, t.MerchantName),
+                Merchant = string.Format("{0}-{1}", t.MerchantID, t.MerchantName).UnicodeSpecialCharacters(),
                 Type = t.TransactionType.UnicodeSpecialCharacters(),
                 CR_DR = t.CRDRType == 0 ? "DR" : "CR",
                 Amount = "\"" + string.Format("{0:N2}", ((decimal?) t.Amount).ConvertFromPiaster(model.DecimalFraction)) + "\"",
@@ -174,7 +174,7 @@ namespace Portal.Controllers
                 Date = t.TrxnDate.HasValue
                     ? "\"" + t.TrxnDate.Value.ToString("dddd, MMMM d,yyyy h:mm:ss tt") + "\""
                     : string.Empty,
-                Merchant = string.Format("{0}-{1}", t.MerchantID, t.MerchantName),
+                Merchant = string.Format("{0}-{1}", t.MerchantID, t.MerchantName).UnicodeSpecialCharacters(),
                 Type = !t.TransactionTypeID.HasValue
                     ? Common.Constants.TransactionType.Withdrawal.GetName()
                     : t.TransactionType.UnicodeSpecialCharacters(),
