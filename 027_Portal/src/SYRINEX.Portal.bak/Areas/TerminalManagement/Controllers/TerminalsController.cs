@@ -198,8 +198,12 @@ namespace Portal.Areas.TerminalManagement.Controllers
                 if ((!string.IsNullOrWhiteSpace(model.TerminalmVisaAccount.AccountId)))
                 {
                     string value = model.TerminalmVisaAccount.AccountId.Trim();
-                    mVisaRange = Int32.Parse(value.Substring(8, 2));
-                    mVisaSerialNumber = int.Parse(value.Substring(10, 5));
+                    if (value.Length < 15 || !Int32.TryParse(value.Substring(8, 2), out mVisaRange) || !int.TryParse(value.Substring(10, 5), out mVisaSerialNumber))
+                    {
+                        ViewBag.Error = "mVisa Account ID is not valid";
+                        FillEditLookups(model, model.Terminal.BankId);
+                        return View(model);
+                    }
                 }
                 mVisaAccount mVisaAccount = new mVisaAccount
                 {

@@ -113,8 +113,15 @@ namespace Portal.Areas.TerminalManagement.Controllers
                     string accountId = model.TerminalmVisaAccount.AccountId;
                     if (!string.IsNullOrEmpty(accountId))
                     {
-                    int mvisaRangeval = int.Parse(accountId.Substring(8, 2));
-                    int mvisaSequenceval = int.Parse(accountId.Substring(10, 5));
+                    int mvisaRangeval, mvisaSequenceval;
+                    if (accountId.Length < 15
+                        || !int.TryParse(accountId.Substring(8, 2), out mvisaRangeval)
+                        || !int.TryParse(accountId.Substring(10, 5), out mvisaSequenceval))
+                    {
+                        ViewBag.Error = "mVisa Account ID is not valid";
+                        FillLookups(model, model.Terminal.BankId, false, false, false, CurrentUser.Profile.MerchantRefId);
+                        return View(model);
+                    }
                     mVisaAccount = new mVisaAccount()
                     {
                         Id = 0,
