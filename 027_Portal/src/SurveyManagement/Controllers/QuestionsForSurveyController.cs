@@ -59,7 +59,7 @@ namespace Portal.Areas.SurveyManagement.Controllers
                 {
                     model.Surveys = new List<SearchQuestionsForSurvey>() { };
                 }
-                model.ItemsCount = request.DisplayStart == 0 ? responseResult.TotalCount
+                model.ItemsCount = request.DisplayStart == 0 || TempData["TotalCount"] == null ? (responseResult != null ? responseResult.TotalCount : 0)
                     : Convert.ToInt32(TempData["TotalCount"].ToString());
 
                 model.CurrentPage = model.grid_page;
