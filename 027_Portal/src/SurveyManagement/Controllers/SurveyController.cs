@@ -51,7 +51,7 @@ namespace Portal.Areas.SurveyManagement.Controllers
                 request.DisplayStart = 0;
             }
 
-            request.TotalCountParam = request.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"].ToString());
+            request.TotalCountParam = request.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"]);
 
 
             request.IsForExport = model.IsForExport;
@@ -79,8 +79,8 @@ namespace Portal.Areas.SurveyManagement.Controllers
                 {
                     model.Surveys = new List<SearchSurvey>() { };
                 }
-                model.ItemsCount = request.DisplayStart == 0 ? responseResult.TotalCount
-                    : Convert.ToInt32(TempData["TotalCount"].ToString());
+                model.ItemsCount = request.DisplayStart == 0 || TempData["TotalCount"] == null ? (responseResult != null ? responseResult.TotalCount : 0)
+                    : Convert.ToInt32(TempData["TotalCount"]);
 
                 model.CurrentPage = model.grid_page;
                 model.grid_column = "Id";

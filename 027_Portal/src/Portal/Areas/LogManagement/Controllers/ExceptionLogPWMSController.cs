@@ -60,7 +60,7 @@ namespace Portal.Areas.LogManagement.Controllers
             }
 
             // Set count parameters
-            request.TotalCountParam = request.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"].ToString());
+            request.TotalCountParam = request.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"]);
 
             request.IsForExport = model.IsForExport;
 
@@ -91,7 +91,7 @@ namespace Portal.Areas.LogManagement.Controllers
             {
                 model.ExceptionLogs = new List<ExceptionLog>();
             }
-            model.ItemsCount = request.DisplayStart == 0 ? (response != null ? response.TotalCount : 0) : Convert.ToInt32(TempData["TotalCount"].ToString());
+            model.ItemsCount = request.DisplayStart == 0 || TempData["TotalCount"] == null ? (response != null ? response.TotalCount : 0) : Convert.ToInt32(TempData["TotalCount"].ToString());
 
             model.CurrentPage = model.grid_page;
             model.grid_column = "Id";
