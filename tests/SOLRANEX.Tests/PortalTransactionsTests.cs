@@ -88,6 +88,8 @@ namespace SOLRANEX.Tests
             var (terminal, ids) = Sales();
             var browser = SignIn(NewUser(SystemUserType.Bank));
             var period = "&startDate=" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-ddTHH:mm") + "&endDate=" + DateTime.Today.AddDays(1).AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm");
+            // a later page asked before any first page (no totals kept from it yet) still opens
+            Assert.Equal(System.Net.HttpStatusCode.OK, browser.GetAsync(PortalTests.Portal + "/Transactions/Index?grid_page=2&ResponseCode=-1" + period).Result.StatusCode);
             var found = browser.GetStringAsync(PortalTests.Portal + "/Transactions/Index?ResponseCode=-1&MerchantRefID=" + terminal.Merchant.MerchantRefId + "&TerminalID=" + terminal.TerminalId + period).Result;
             foreach (var id in ids)
                 Assert.Contains("ShowDetails?tid=" + id + "\"", found);
@@ -120,6 +122,8 @@ namespace SOLRANEX.Tests
             Assert.Contains("ShowDetails?tid=" + ids[1] + "\"", landing.Content.ReadAsStringAsync().Result);
             Assert.DoesNotContain("ShowDetails?tid=" + otherSale + "\"",
                 browser.GetStringAsync(PortalTests.Portal + "/Transactions/Index?MerchantRefID=" + other.Merchant.MerchantRefId).Result);
+            Assert.DoesNotContain("ShowDetails?tid=" + otherSale + "\"",
+                browser.GetStringAsync(PortalTests.Portal + "/Transactions/Index?SubMerchantRefId=" + other.Merchant.MerchantRefId).Result);
             Assert.Contains("EGP 2.00", browser.GetStringAsync(PortalTests.Portal + "/Transactions/ShowReceipt?tid=" + ids[1]).Result);
             Assert.Contains("Account/Login", browser.GetAsync(PortalTests.Portal + "/Transactions/MerchantSettlement").Result.RequestMessage.RequestUri.ToString());
         }

@@ -37,6 +37,7 @@ namespace Portal.Controllers
             long currentbank = CurrentUser.Profile.BankId.GetValueOrDefault();
             // a merchant's users (MerchantUser, MerchantManager) see the transactions as the merchant does: their merchant's
             bool asMerchant = CurrentUser.UserType == SystemUserType.Merchant || CurrentUser.UserType == SystemUserType.MerchantUser || CurrentUser.UserType == SystemUserType.MerchantManager;
+            bool subMerchantVerified = false;
 
             #region fill DDLs
 
@@ -158,10 +159,12 @@ namespace Portal.Controllers
                             )
                             {
                                 model.MerchantRefID = model.SubMerchantRefId;
+                                subMerchantVerified = true;
                             }
                             else if (res.Merchant.AggregatorId == CurrentUser.MerchantRefID)
                             {
                                 model.MerchantRefID = model.SubMerchantRefId;
+                                subMerchantVerified = true;
                             }
 
                         }
@@ -281,7 +284,7 @@ namespace Portal.Controllers
             if ((asMerchant || CurrentUser.UserType == SystemUserType.AggregatorMerchantAdmin || CurrentUser.UserType == SystemUserType.AggregatorAccountAdmin ||
                              CurrentUser.UserType == SystemUserType.BankHelpDesk) && CurrentUser.Profile.MerchantRefId.HasValue)
             {
-                if (model.SubMerchantRefId.HasValue && model.SubMerchantRefId > 0)
+                if (subMerchantVerified && model.SubMerchantRefId.HasValue && model.SubMerchantRefId > 0)
                 {
                     searchTranasCommand.MerchantRefID = model.SubMerchantRefId;
                     searchTranasCommand.ParentId = 0;
@@ -400,7 +403,7 @@ namespace Portal.Controllers
                 }
             }
 
-            searchTranasCommand.TotalCountParam = searchTranasCommand.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"].ToString());
+            searchTranasCommand.TotalCountParam = searchTranasCommand.DisplayStart == 0 ? 0 : Convert.ToInt32(TempData["TotalCount"]);
             #endregion
 
             searchTranasCommand.IsForExport = model.IsForExport;
@@ -437,10 +440,10 @@ namespace Portal.Controllers
                 model.ItemsCount = response.TotalCount;
 
                 model.CurrentPage = model.grid_page;
-                model.TotalCount = searchTranasCommand.DisplayStart == 0 ? response.TotalCount : Convert.ToInt32(TempData["TotalCount"].ToString());
+                model.TotalCount = searchTranasCommand.DisplayStart == 0 || TempData["TotalCount"] == null ? response.TotalCount : Convert.ToInt32(TempData["TotalCount"]);
                 model.DecimalFraction = response.DecimalFraction;
 
-                model.TotalAmount = searchTranasCommand.DisplayStart == 0 ? response.TotalAmount : Convert.ToDecimal(TempData["TotalAmount"].ToString());
+                model.TotalAmount = searchTranasCommand.DisplayStart == 0 || TempData["TotalAmount"] == null ? response.TotalAmount : Convert.ToDecimal(TempData["TotalAmount"]);
 
                 TempData["TotalCount"] = model.TotalCount;
                 TempData["TotalAmount"] = model.TotalAmount;
