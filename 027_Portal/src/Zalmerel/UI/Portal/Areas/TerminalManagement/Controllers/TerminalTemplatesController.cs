@@ -205,6 +205,10 @@ namespace Portal.Areas.TerminalManagement.Controllers
             {
                 model.Template.BankId = CurrentUser.Profile.BankId;
             }
+            else
+            {
+                this.CheckDataAuth(model.Template.BankId);
+            }
 
             if (model.Template != null && model.TerminalTypeId > 0)
             {
