@@ -167,7 +167,7 @@ namespace Portal.Areas.MerchantManagement.Controllers
         private MerchantDocuments SaveMerchantDocument(decimal merchantId, HttpPostedFileBase file)
         {
             var fileName = Path.GetFileName(file.FileName);
-            var virtualPath = string.Format("{0}/{1:0}/{2}", MerchantDocumentsFolder, merchantId, fileName);
+            var virtualPath = string.Format("{0}/{1:0}/{2:N}_{3}", MerchantDocumentsFolder, merchantId, Guid.NewGuid(), fileName);
             Directory.CreateDirectory(Path.GetDirectoryName(Server.MapPath(virtualPath)));
             file.SaveAs(Server.MapPath(virtualPath));
             return new MerchantDocuments { FilePath = virtualPath, FileName = fileName, CreationDate = DateTime.Now };
