@@ -5,15 +5,15 @@ namespace PayInterface.Common
 {
     public static class RequestHelpers
     {
-        /// <summary>The payer's IP address: the first X-Forwarded-For address set by the front server, else the connection's.</summary>
+        /// <summary>The payer's IP address: the last X-Forwarded-For address, appended by the front server, else the connection's.</summary>
         public static string GetClientIpAddress(HttpRequestBase request)
         {
             var forwarded = request.Headers["X-Forwarded-For"];
             if (!string.IsNullOrWhiteSpace(forwarded))
             {
-                var first = forwarded.Split(',').Select(a => a.Trim()).FirstOrDefault(a => a.Length > 0);
-                if (first != null)
-                    return first;
+                var last = forwarded.Split(',').Select(a => a.Trim()).LastOrDefault(a => a.Length > 0);
+                if (last != null)
+                    return last;
             }
             return request.UserHostAddress;
         }
