@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 namespace INVCHost
 {
     /// <summary>
-    /// One endpoint per service of 020 (a ServiceBase&lt;T, R&gt;): POST /{path} with the JSON request runs the service
+    /// One endpoint per service (a ServiceBase&lt;T, R&gt;): POST /{path} with the JSON request runs the service
     /// whose class name is the path's last segment, with or without its "Service" ending (FetchBiller: FetchBillerService,
     /// SendOrderReminder: SendOrderReminder), and answers its JSON response. The service itself checks the request's
     /// hmac (ServiceBase refuses one that does not match the secret shared with the Cube).

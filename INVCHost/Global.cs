@@ -5,7 +5,7 @@ using System.Web;
 namespace INVCHost
 {
     /// <summary>
-    /// Starts the invoice host. The resource classes of 020 (Resources.ErrorMessages, Resources.Currency) load their
+    /// Starts the invoice host. The resource classes (Resources.ErrorMessages, Resources.Currency) load their
     /// strings from the assembly "App_GlobalResources"; here the .resx files are embedded in this assembly under
     /// the same names, so that name resolves to it.
     /// </summary>

@@ -10,7 +10,7 @@ using System.Web.Security;
 namespace Portal
 {
     /// <summary>
-    /// Starts the portal: the areas of 027, the default route, the error filter, the form binding that takes markup where
+    /// Starts the portal: its areas, the default route, the error filter, the form binding that takes markup where
     /// a view model allows it (UnvalidatedFormValueProviderFactory); on each request rebuilds the
     /// signed-in user (the claims of CTMSCliamTypes kept in the forms cookie) so that controllers' User carries them.
     /// </summary>

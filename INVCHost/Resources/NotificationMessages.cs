@@ -6,7 +6,7 @@ namespace Resources
 {
     /// <summary>
     /// The notification templates and display names (NotificationMessages.resx, embedded in this assembly), beside
-    /// ErrorMessages and Currency of 020; EnvironmentName is the deployment's environment (appSettings).
+    /// ErrorMessages and Currency; EnvironmentName is the deployment's environment (appSettings).
     /// </summary>
     internal static class NotificationMessages
     {

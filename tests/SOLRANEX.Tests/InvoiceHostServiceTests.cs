@@ -18,7 +18,7 @@ using Xunit;
 namespace SOLRANEX.Tests
 {
     /// <summary>
-    /// The invoice host's services (020, INVCHost): ServiceBase checks the caller's hmac with the client secret
+    /// The invoice host's services (INVCHost): ServiceBase checks the caller's hmac with the client secret
     /// (App.config INVSecretKey) and InitiateOrderService keeps a merchant under its order limit
     /// (MerchantInvoiceOrdersLimit, 2 here; InvoiceOrders on the SQL Server stand-in).
     /// </summary>
@@ -44,7 +44,7 @@ namespace SOLRANEX.Tests
             {
                 if (!hostStarted)
                 {
-                    // the host's start-up (resolves the resources 020 loads from "App_GlobalResources")
+                    // the host's start-up (resolves the resources the services load from "App_GlobalResources")
                     typeof(Global).GetMethod("Application_Start", BindingFlags.NonPublic | BindingFlags.Instance)
                         .Invoke(new Global(), new object[] { null, EventArgs.Empty });
                     hostStarted = true;

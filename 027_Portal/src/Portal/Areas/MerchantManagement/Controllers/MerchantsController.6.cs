@@ -1,8 +1,0 @@
-using Portal.Base;
-
-namespace Portal.Areas.MerchantManagement.Controllers
-{
-    public partial class MerchantsController : BaseController
-    {
-    }
-}
