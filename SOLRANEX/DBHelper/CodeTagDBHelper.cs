@@ -7,7 +7,7 @@ using SOLRANEX.Data;
 
 namespace SOLRANEX.DBHelper
 {
-    /// <summary>The terminals whose code tags merchants print, with their wallet and mVisa accounts (issue 25).</summary>
+    /// <summary>The terminals whose code tags merchants print, with their wallet and mVisa accounts.</summary>
     public class CodeTagDBHelper
     {
         public static List<ParentChildWallet> GetParentChildWallet(GetParentChildWalletReq request, long? walletAccountId = null, long? mVisaAccountId = null)

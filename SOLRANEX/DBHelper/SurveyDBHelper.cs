@@ -8,7 +8,7 @@ using SOLRANEX.Data;
 
 namespace SOLRANEX.DBHelper
 {
-    /// <summary>The surveys (issue 25): search by creation dates or number, fetch, insert or update.</summary>
+    /// <summary>The surveys: search by creation dates or number, fetch, insert or update.</summary>
     public class SurveyDBHelper
     {
         static string Id = "@Id";
