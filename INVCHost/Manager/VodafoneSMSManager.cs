@@ -4,6 +4,7 @@ using RestSharp;
 
 using System;
 using System.Net;
+using System.Security;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
@@ -85,12 +86,12 @@ namespace INVCHost.Manager
 
 
                 var messaageTemplate = string.Format(global::Common.Constants.AppCofigurationsConstants.VodafoneMessaageTemplate,
-                    global::System.Security.SecurityElement.Escape(sendSmsRequest.AccountId),
-                    global::System.Security.SecurityElement.Escape(sendSmsRequest.Password),
-                    global::System.Security.SecurityElement.Escape(sendSmsRequest.SecureHash),
-                    global::System.Security.SecurityElement.Escape(sendSmsRequest.SenderName),
-                    global::System.Security.SecurityElement.Escape(toMobileNumber),
-                    global::System.Security.SecurityElement.Escape(sendSmsRequest.SMSText)
+                    SecurityElement.Escape(sendSmsRequest.AccountId),
+                    SecurityElement.Escape(sendSmsRequest.Password),
+                    SecurityElement.Escape(sendSmsRequest.SecureHash),
+                    SecurityElement.Escape(sendSmsRequest.SenderName),
+                    SecurityElement.Escape(toMobileNumber),
+                    SecurityElement.Escape(sendSmsRequest.SMSText)
                     );
                 request.AddParameter(INVConstants.ApplicationXml, messaageTemplate, ParameterType.RequestBody);
                 IRestResponse<SubmitSMSResponse> response = client.Execute<SubmitSMSResponse>(request);

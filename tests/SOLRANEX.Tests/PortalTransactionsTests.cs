@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -89,7 +90,7 @@ namespace SOLRANEX.Tests
             var browser = SignIn(NewUser(SystemUserType.Bank));
             var period = "&startDate=" + DateTime.Today.AddDays(-1).ToString("yyyy-MM-ddTHH:mm") + "&endDate=" + DateTime.Today.AddDays(1).AddMinutes(-1).ToString("yyyy-MM-ddTHH:mm");
             // a later page asked before any first page (no totals kept from it yet) still opens
-            Assert.Equal(System.Net.HttpStatusCode.OK, browser.GetAsync(PortalTests.Portal + "/Transactions/Index?grid_page=2&ResponseCode=-1" + period).Result.StatusCode);
+            Assert.Equal(HttpStatusCode.OK, browser.GetAsync(PortalTests.Portal + "/Transactions/Index?grid_page=2&ResponseCode=-1" + period).Result.StatusCode);
             var found = browser.GetStringAsync(PortalTests.Portal + "/Transactions/Index?ResponseCode=-1&MerchantRefID=" + terminal.Merchant.MerchantRefId + "&TerminalID=" + terminal.TerminalId + period).Result;
             foreach (var id in ids)
                 Assert.Contains("ShowDetails?tid=" + id + "\"", found);

@@ -103,18 +103,11 @@ namespace Framework.Core
 
                         //Set transaction isSettled flag to true
                         AMSTransactions discountTransaction = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(discountRecord.TransactionId.GetValueOrDefault());
-                        if (discountTransaction.IsSettled == true)
+                        if (discountTransaction.IsSettled != true)    // a dublicated transaction is settled already
                         {
-                            callBackRequest.IsProcessing = false;
-                            callBackRequest.CallBackStatus = (int)CallBackStatusType.CallBackSuccess;
-                            callBackRequest.ResponseStr = externalResponse.ResponseStr;
-                            MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
-                            MoMoPayCallBackManager.PendingRequests.TryRemove(requestParameter.ReferenceId, out _);
-                            return response;    // dublicated transaction
+                            discountTransaction.IsSettled = true;
+                            AMSTransactionsDBHelper.SaveAMSTransaction(discountTransaction);
                         }
-
-                        discountTransaction.IsSettled = true;
-                        AMSTransactionsDBHelper.SaveAMSTransaction(discountTransaction);
 
                         callBackRequest.IsProcessing = false;
                         callBackRequest.CallBackStatus = (int)CallBackStatusType.CallBackSuccess;

@@ -110,18 +110,11 @@ namespace Framework.Core
 
                         //Set transaction isSettled flag to true
                         AMSTransactions logisticTransaction = AMSTransactionsDBHelper.GetAMSTransactionByTxnId(logisticRecord.TransactionId.GetValueOrDefault());
-                        if (logisticTransaction.IsSettled == true)
+                        if (logisticTransaction.IsSettled != true)    // a dublicated transaction is settled already
                         {
-                            callBackRequest.IsProcessing = false;
-                            callBackRequest.CallBackStatus = (int)CallBackStatusType.CallBackSuccess;
-                            callBackRequest.ResponseStr = externalResponse.ResponseStr;
-                            MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
-                            MoMoPayCallBackManager.PendingRequests.TryRemove(requestParameter.ReferenceId, out _);
-                            return response;    // dublicated transaction
+                            logisticTransaction.IsSettled = true;
+                            AMSTransactionsDBHelper.SaveAMSTransaction(logisticTransaction);
                         }
-
-                        logisticTransaction.IsSettled = true;
-                        AMSTransactionsDBHelper.SaveAMSTransaction(logisticTransaction);
 
                         // Add logistic withdrawal to master ams account
                         AMSTransactions withdrawalAmsTransaction = new AMSTransactions()

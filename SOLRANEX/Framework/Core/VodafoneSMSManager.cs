@@ -17,13 +17,8 @@ namespace Framework.Core
     class VodafoneSMSManager : ISms
     {
         [ThreadStatic]
-        private static long? threadBankId;
-
-        private static long? BankId
-        {
-            get { return threadBankId; }
-            set { threadBankId = value; }
-        }
+        private static long? _bankId;
+        private static long? BankId { get { return _bankId; } set { _bankId = value; } }
 
         private static string AccountId
         {
