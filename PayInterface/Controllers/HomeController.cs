@@ -583,6 +583,17 @@ namespace PayInterface.Controllers
                     }
                     return PartialView("_CardPayment", model);
                 }
+                else if (!IsSignedOutcome(VPCData, model.MerchantId, model.TerminalId))
+                {
+                    ClearCardModel(model);
+
+                    ModelState.AddModelError("", Resources.LightBox.AnErrorOccurredWhileProcessingPaymentOrder);
+                    if (PayInterface.Resources.Portal.Environment.ToLower() == "IXNETRO".ToLower())
+                    {
+                        return PartialView("_MTNpaymentFailure", model);
+                    }
+                    return PartialView("_CardPayment", model);
+                }
                 else
                 {
                     response.NetworkReference = VPCData["NetworkReference"];
@@ -867,6 +878,25 @@ namespace PayInterface.Controllers
                 return PartialView("_CardPayment", model);
             }
             #endregion
+        }
+
+        /// <summary>Whether the 3-D Secure outcome carries the Cube's SecureHash over its other values with the merchant's secure key.</summary>
+        private bool IsSignedOutcome(SortedList<string, string> outcome, string merchantId, string terminalId)
+        {
+            string secureHash;
+            if (!outcome.TryGetValue("SecureHash", out secureHash))
+                return false;
+            var merchant = CubeCommunicator.Instance.FetchMerchantDetails(new FetchMerchantDetailsRequest()
+            {
+                MerchantId = Convert.ToDecimal(merchantId),
+                TerminalId = Convert.ToInt64(terminalId),
+                SecureHash = GenerateCubeRequestSecureHash(Convert.ToDecimal(merchantId), Convert.ToInt64(terminalId))
+            });
+            if (merchant == null)
+                return false;
+            var values = outcome.Where(v => v.Key != "SecureHash").ToDictionary(v => v.Key, v => v.Value);
+            return SecureHash.GenerateSecureHash(SecureHash.ComposeData(values), SOLRANEX.Security.RC4DataEncryption.DecryptData(merchant.MerchantSecureKey))
+                .Equals(secureHash, StringComparison.OrdinalIgnoreCase);
         }
 
         public string GetSecureKeyForCallBack(ReceiptModel model, string merchantId, string terminalId)
@@ -1335,8 +1365,7 @@ namespace PayInterface.Controllers
                 int defaultCurrencyDecimalPlace = GetDecimalPlace((int)defaultCurrency.Id, MID, TID);
 
 
-                if (!IsMatchedURL(Request.Url, Request.UrlReferrer) &&
-                    (response.IsAnonymousSecureHash || response.IsAnonymousSecureHashVersionTwo))
+                if (response.IsAnonymousSecureHash || response.IsAnonymousSecureHashVersionTwo)
                 {
                     var validateSecureHashReq = new LBAnonymousSecureHashRequest()
                     {
@@ -2036,8 +2065,8 @@ namespace PayInterface.Controllers
             var SecureHash = Request.QueryString["SecureHash"];
 
             if (!string.IsNullOrWhiteSpace(url))
-                ViewBag.Message = url + "&SystemReference=" + SystemReference + "&NetworkReference=" + NetworkReference + "&success=" + success + "&TxnDate=" + TxnDate + "&MerchantReference=" + MerchantReference + "&Amount=" + Amount
-                   + "&Currency=" + Currency + "&PaidThrough=" + PaidThrough + "&PayerAccount=" + PayerAccount + "&PayerName=" + PayerName + "&ProviderSchemeName=" + ProviderSchemeName + "&SecureHash=" + SecureHash;
+                ViewBag.Message = url + "&SystemReference=" + HttpUtility.UrlEncode(SystemReference) + "&NetworkReference=" + HttpUtility.UrlEncode(NetworkReference) + "&success=" + HttpUtility.UrlEncode(success) + "&TxnDate=" + HttpUtility.UrlEncode(TxnDate) + "&MerchantReference=" + HttpUtility.UrlEncode(MerchantReference) + "&Amount=" + HttpUtility.UrlEncode(Amount)
+                   + "&Currency=" + HttpUtility.UrlEncode(Currency) + "&PaidThrough=" + HttpUtility.UrlEncode(PaidThrough) + "&PayerAccount=" + HttpUtility.UrlEncode(PayerAccount) + "&PayerName=" + HttpUtility.UrlEncode(PayerName) + "&ProviderSchemeName=" + HttpUtility.UrlEncode(ProviderSchemeName) + "&SecureHash=" + HttpUtility.UrlEncode(SecureHash);
             return View();
         }
 

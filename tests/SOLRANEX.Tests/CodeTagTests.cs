@@ -50,6 +50,19 @@ namespace SOLRANEX.Tests
                 using (var pdf = new StreamReader(archive.Entries[0].Open()))
                     Assert.StartsWith("%PDF", pdf.ReadLine());
             }
+
+            // the user of one terminal (its node) exports its code tag, and not another terminal's
+            var nodes = terminals.Select(t => TerminalDBHelper.GetTerminalByTerminalId(t).NodeId).ToArray();
+            SurveyTests.Cube("/User/Register", new
+            {
+                CurrentUserId = 1, UserName = "node" + suffix, FullName = "Terminal user", Password = "Node#Pass1", UserRole = "AggregatorAccountAdmin",
+                BankId = bankId, MerchantRefId = merchant.MerchantRefId, TerminalNodeId = nodes[0]
+            });
+            var nodeUser = SurveyTests.SignIn("node" + suffix, "Node#Pass1");
+            file = (string)JObject.Parse(nodeUser.GetStringAsync(PortalTests.Portal + "/CodeTagManagement/CodeTag/GetAllCodeTag?isUnThemedEnabled=true&currentNodeId=" + nodes[0]).Result)["Data"];
+            using (var archive = new ZipArchive(nodeUser.GetStreamAsync(PortalTests.Portal + file).Result))
+                Assert.Equal(new[] { merchant.MerchantId + "_" + terminals[0] + ".pdf" }, archive.Entries.Select(e => e.FullName));
+            Assert.False(nodeUser.GetAsync(PortalTests.Portal + "/CodeTagManagement/CodeTag/GetAllCodeTag?isUnThemedEnabled=true&currentNodeId=" + nodes[1]).Result.IsSuccessStatusCode);
         }
     }
 }

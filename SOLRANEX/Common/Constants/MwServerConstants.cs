@@ -109,8 +109,17 @@ namespace Common.Constants
         public const string TerminalNotFound = "Terminal not found";
         public const string TerminalNotMerchant = "Terminal not merchant";
         public const string TerminalNotSignedIn = "The terminal has not signed in for the merchant (no open batch)";
-        // hex, as NotifyInvoice reads it (HexConverter): the bytes of "SOLRANEXTerminalSecretKey"
-        public const string TerminalSecretKey = "534F4C52414E45585465726D696E616C5365637265744B6579";
+        // hex, as NotifyInvoice reads it (HexConverter): the terminals' secret key of appSettings "TerminalSecretKey"
+        public static string TerminalSecretKey
+        {
+            get
+            {
+                string key = System.Configuration.ConfigurationManager.AppSettings["TerminalSecretKey"];
+                if (string.IsNullOrEmpty(key))
+                    throw new System.Configuration.ConfigurationErrorsException("The appSettings value \"TerminalSecretKey\" is not configured.");
+                return key;
+            }
+        }
         public const string TID = "TID";
         public const string TransactionAlreadyRefunded = "Transaction already refunded";
         public const string TransactionAlreadySetteled = "Transaction already setteled";

@@ -350,7 +350,7 @@ namespace Portal.Areas.CodeTagManagement.Controllers
         [AuthorizeRolesAttribute(new string[] { "BankMerchantsAdministrator", "AggregatorMerchantAdmin", "AggregatorAccountAdmin" })]
         public ActionResult GetAllCodeTag(int? merchRefId, int? currentNodeId, DateTime? merchantCreationDateFrom, DateTime? merchantCreationDateTo, long? merchantBranchId, bool isUnThemedEnabled, string selectedMerchant)
         {
-            int nodeId = 0;
+            int? nodeId = currentNodeId;
             int tmp = 0;
 
             if (merchRefId > 0)

@@ -262,7 +262,8 @@ namespace Portal.Areas.MerchantManagement.Controllers
 
                     var type = "data:" + MimeMapping.GetMimeMapping(data);
 
-                    if (System.IO.File.Exists(Server.MapPath(data)))
+                    var merchantFolder = Path.GetFullPath(Server.MapPath(MerchantDocumentsFolder + "/" + urlSplitted[urlSplitted.Length - 2]));
+                    if (Path.GetDirectoryName(Path.GetFullPath(Server.MapPath(data))) == merchantFolder && System.IO.File.Exists(Server.MapPath(data)))
                     {
                         return File(Server.MapPath(data), type, fileName);
                     }
