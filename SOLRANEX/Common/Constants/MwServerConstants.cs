@@ -1,3 +1,5 @@
+using System.Configuration;
+
 namespace Common.Constants
 {
     /// <summary>
@@ -114,9 +116,9 @@ namespace Common.Constants
         {
             get
             {
-                string key = System.Configuration.ConfigurationManager.AppSettings["TerminalSecretKey"];
+                string key = ConfigurationManager.AppSettings["TerminalSecretKey"];
                 if (string.IsNullOrEmpty(key))
-                    throw new System.Configuration.ConfigurationErrorsException("The appSettings value \"TerminalSecretKey\" is not configured.");
+                    throw new ConfigurationErrorsException("The appSettings value \"TerminalSecretKey\" is not configured.");
                 return key;
             }
         }
