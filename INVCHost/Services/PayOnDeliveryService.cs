@@ -22,7 +22,8 @@ namespace INVCHost.Services
                 }
                 var orderId = int.Parse(request.OrderId);
                 var invoiceOrder = db.InvoiceOrders.FirstOrDefault(x => x.Id == orderId);
-                if (invoiceOrder == null)
+                if (invoiceOrder == null || (invoiceOrder.OrderStatus != (int)InvoiceOrderStatus.Pending && invoiceOrder.OrderStatus != (int)InvoiceOrderStatus.Pending2
+                    && invoiceOrder.OrderStatus != (int)InvoiceOrderStatus.PendingDelivery))
                 {
                     throw new InvoiceCloudException(ErrorMessagesEnum.InvalidOrderStatus);
                 }

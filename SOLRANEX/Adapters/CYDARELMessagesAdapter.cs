@@ -91,7 +91,7 @@ namespace SOLRANEX.Adapters
             internalResponse.ReceiptNumber = externalResponse.ReceiptNumber;
             internalResponse.RefNumber = externalResponse.RefNumber;
             internalResponse.RoutingResult = externalResponse.RoutingResult;
-            internalResponse.ThreeDSecureId = externalResponse.ThreeDSUrl;
+            internalResponse.ThreeDSecureId = externalResponse.ThreeDSTxnId;
             internalResponse.ChallengeRequired = externalResponse.ChallengeRequired;
             internalResponse.ThreeDSUrl = externalResponse.ThreeDSUrl;
             internalResponse.CardinalChallengeComplete = externalResponse.CardinalChallengeComplete;
@@ -213,38 +213,38 @@ namespace SOLRANEX.Adapters
 
         public override void ConvertFromExternalResponse(ExecuteCYDARELTransactionRes externalResponse, CYDARELRes internalResponse)
         {
-            externalResponse.IsmVisaQR = internalResponse.IsmVisaQR;
-            externalResponse.ISOQR = internalResponse.ISOQR;
-            externalResponse.IsTahweelQR = internalResponse.IsTahweelQR;
-            externalResponse.MerchantReference = internalResponse.MerchantReference;
-            externalResponse.Message = internalResponse.Message;
-            externalResponse.MName = internalResponse.MName;
-            externalResponse.ReceiverCountryId = internalResponse.ReceiverCountryId;
-            externalResponse.ResCode = internalResponse.ResCode;
-            externalResponse.RoutingResult = internalResponse.RoutingResult;
-            externalResponse.Success = internalResponse.Success;
-            externalResponse.SystemReference = internalResponse.SystemReference;
-            externalResponse.TxnDate = internalResponse.TxnDate;
-            externalResponse.TxnId = internalResponse.TxnId;
-            externalResponse.Validity = internalResponse.Validity;
+            internalResponse.IsmVisaQR = externalResponse.IsmVisaQR;
+            internalResponse.ISOQR = externalResponse.ISOQR;
+            internalResponse.IsTahweelQR = externalResponse.IsTahweelQR;
+            internalResponse.MerchantReference = externalResponse.MerchantReference;
+            internalResponse.Message = externalResponse.Message;
+            internalResponse.MName = externalResponse.MName;
+            internalResponse.ReceiverCountryId = externalResponse.ReceiverCountryId;
+            internalResponse.ResCode = externalResponse.ResCode;
+            internalResponse.RoutingResult = externalResponse.RoutingResult;
+            internalResponse.Success = externalResponse.Success;
+            internalResponse.SystemReference = externalResponse.SystemReference;
+            internalResponse.TxnDate = externalResponse.TxnDate;
+            internalResponse.TxnId = externalResponse.TxnId;
+            internalResponse.Validity = externalResponse.Validity;
 
-            externalResponse.ActionCode = internalResponse.ActionCode;
-            externalResponse.AuthCode = internalResponse.AuthCode;
-            externalResponse.ExternalTxnId = internalResponse.ExternalTxnId;
-            externalResponse.IsEnableRefund = internalResponse.IsEnableRefund;
-            externalResponse.MerchantReference = internalResponse.MerchantReference;
-            externalResponse.Message = internalResponse.Message;
-            externalResponse.NetworkReference = internalResponse.NetworkReference;
-            externalResponse.ReceiptNumber = internalResponse.ReceiptNumber;
-            externalResponse.ReceiverAccountNumber = internalResponse.ReceiverAccountNumber;
-            externalResponse.ReceiverName = internalResponse.ReceiverName;
-            externalResponse.ReceiverScheme = internalResponse.ReceiverScheme;
-            externalResponse.RefNumber = internalResponse.RefNumber;
-            externalResponse.RoutingResult = internalResponse.RoutingResult;
-            externalResponse.SystemReference = internalResponse.SystemReference;
-            externalResponse.SystemTxnId = internalResponse.SystemTxnId.ToString();
-            externalResponse.TxnDate = internalResponse.TxnDate;
-            externalResponse.ThreeDSTrxn = internalResponse.ThreeDSTrxn;
+            internalResponse.ActionCode = externalResponse.ActionCode;
+            internalResponse.AuthCode = externalResponse.AuthCode;
+            internalResponse.ExternalTxnId = externalResponse.ExternalTxnId;
+            internalResponse.IsEnableRefund = externalResponse.IsEnableRefund;
+            internalResponse.MerchantReference = externalResponse.MerchantReference;
+            internalResponse.Message = externalResponse.Message;
+            internalResponse.NetworkReference = externalResponse.NetworkReference;
+            internalResponse.ReceiptNumber = externalResponse.ReceiptNumber;
+            internalResponse.ReceiverAccountNumber = externalResponse.ReceiverAccountNumber;
+            internalResponse.ReceiverName = externalResponse.ReceiverName;
+            internalResponse.ReceiverScheme = externalResponse.ReceiverScheme;
+            internalResponse.RefNumber = externalResponse.RefNumber;
+            internalResponse.RoutingResult = externalResponse.RoutingResult;
+            internalResponse.SystemReference = externalResponse.SystemReference;
+            internalResponse.SystemTxnId = string.IsNullOrWhiteSpace(externalResponse.SystemTxnId) ? (long?)null : Convert.ToInt64(externalResponse.SystemTxnId);
+            internalResponse.TxnDate = externalResponse.TxnDate;
+            internalResponse.ThreeDSTrxn = externalResponse.ThreeDSTrxn;
         }
 
         public static byte[] HexStringToByteArray(string hex)

@@ -754,7 +754,7 @@ namespace SOLRANEX.Adapters
             string[] batchRecords = transaction.B60.TrimEnd('|').Split('|');
             for (int i = 0; i < batchRecords.Length; i++)
             {
-                ExecuteTransactionReq request = transaction;
+                ExecuteTransactionReq request = Newtonsoft.Json.JsonConvert.DeserializeObject<ExecuteTransactionReq>(Newtonsoft.Json.JsonConvert.SerializeObject(transaction));
                 string[] inBatchRecord = batchRecords[i].TrimEnd(',').Split(',');
                 request.PAN = inBatchRecord[1];
                 request.ProcessingCode = inBatchRecord[2];

@@ -32,7 +32,7 @@ namespace SOLRANEX.Adapters
                 var decreeStr = transaction.B60.TrimEnd('|').Split('|');
                 for (int i = 0; i < decreeStr.Length; i++)
                 {
-                    var messagePiece = transaction;
+                    var messagePiece = Newtonsoft.Json.JsonConvert.DeserializeObject<ExecuteTransactionReq>(Newtonsoft.Json.JsonConvert.SerializeObject(transaction));
                     var arrOfValues = decreeStr[i].TrimEnd(',').Split(',');
                     messagePiece.PAN = arrOfValues[1];
                     messagePiece.ProcessingCode = arrOfValues[2];

@@ -651,7 +651,7 @@ namespace SOLRANEX.Adapters
                                 year = request.DateExpiration.Substring(0, 2),
                             },
                             number = request.PAN,
-                            sequenceNumber = Convert.ToString(request.cvv2)
+                            securityCode = Convert.ToString(request.cvv2)
                         }
                     },
                     type = "CARD"
@@ -1219,6 +1219,10 @@ namespace SOLRANEX.Adapters
                         break;
                     case "052":
                         PanEntryMode = MPGSConstants.PanEnteryCHIP;
+                        break;
+                    case "071":
+                    case "072":
+                        PanEntryMode = MPGSConstants.PanEnteryCONTACTLESS;
                         break;
                     default:
                         throw new SOLRANEXSystemException("POS Entery Mode is not found");

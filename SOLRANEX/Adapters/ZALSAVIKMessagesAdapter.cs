@@ -625,7 +625,7 @@ namespace SOLRANEX.Adapters
             {
             for (int i = 0; i < trxns.Length; i++)
             {
-                Common.Message.CubeMessages.ExecuteTransactionReq curTrxn = transaction;
+                Common.Message.CubeMessages.ExecuteTransactionReq curTrxn = Newtonsoft.Json.JsonConvert.DeserializeObject<Common.Message.CubeMessages.ExecuteTransactionReq>(Newtonsoft.Json.JsonConvert.SerializeObject(transaction));
                 string[] trxnData = trxns[i].TrimEnd(',').Split(',');
                 curTrxn.PAN = trxnData[1];
                 curTrxn.ProcessingCode = trxnData[2];

@@ -43,8 +43,8 @@ namespace SOLRANEX.BankManagement
             {
                 SMSTemplate = new Common.DbPropertyLayer.ConfParameter();
                 SMSTemplate.BankId = smsBankId;
-                SMSTemplate.ParamKey = Common.Constants.ConfParameterConstants.TransactionSMSTemplate;
-                SMSTemplate.ParamValue = Framework.Manager.SysConfigurationManager.GetConfParameterValue(Common.Constants.ConfParameterConstants.TransactionSMSTemplate, smsBankId);
+                SMSTemplate.ParamKey = SmsParamKey;
+                SMSTemplate.ParamValue = Framework.Manager.SysConfigurationManager.GetConfParameterValue(SmsParamKey, smsBankId);
             }
             fetchBankRes.SMSTemplate = SMSTemplate;
 

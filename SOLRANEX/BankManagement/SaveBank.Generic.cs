@@ -130,10 +130,7 @@ namespace SOLRANEX.BankManagement
                     // check that bin is not empty
                     !string.IsNullOrWhiteSpace(requestParameter.BankConfiguration.mVisaBin)
 
-                    // check that updating existing bank
-                    && !string.IsNullOrWhiteSpace(oldmVisaBin)
-
-                    // Check if bin is changed
+                    // Check if bin is changed (or set for the first time)
                     && oldmVisaBin != requestParameter.BankConfiguration.mVisaBin
 
                     // bin should be checked to be unique

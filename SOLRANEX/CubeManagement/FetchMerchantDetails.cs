@@ -41,6 +41,10 @@ namespace SOLRANEX.CubeManagement
                 {
                     throw new SOLRANEXBusinessException(MwServerConstants.TerminalNotExistsError);
                 }
+                if (TerminalMerchantDBHelper.GetTerminalMerchantByNodeId(terminal.NodeId, merchant.MerchantRefId) == null)
+                {
+                    throw new SOLRANEXBusinessException(MwServerConstants.TerminalNotMerchant);
+                }
                 Fill(responseParameter, merchant, terminal);
                 responseParameter.Status = StatusSuccess;
                 responseParameter.Success = true;

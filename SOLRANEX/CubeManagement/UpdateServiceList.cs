@@ -144,12 +144,12 @@ namespace SOLRANEX.CubeManagement
 
 
                 ExternalResponse = JsonConvert.SerializeObject(beeServiceListRes);
+                response.status = beeServiceListRes.status;
+                response.statusText = beeServiceListRes.statusText;
                 if (beeServiceListRes.status == "0")
 
                 {
                     response.ListVersion = beeServiceListRes.ListVersion;
-                    response.status = beeServiceListRes.status;
-                    response.statusText = beeServiceListRes.statusText;
 
 
                 }

@@ -76,7 +76,7 @@ namespace SOLRANEX.LogManagement
                                 dir_file = this.files[index_file];
                                 if (System.IO.File.Exists(dir_file))
                                 {
-                                    responseParameter.SystemLogs = new List<SearchSystemLog>();
+                                    responseParameter.SystemLogs = responseParameter.SystemLogs ?? new List<SearchSystemLog>();
                                     string EventDetails = string.Empty;
                                     bool readSuccess = false;
                                     int iterationCount = 0;

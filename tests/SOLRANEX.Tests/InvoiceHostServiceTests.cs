@@ -148,5 +148,17 @@ namespace SOLRANEX.Tests
             var paidAgain = new ConfirmPaymentOrderService().ExecuteOperation(signed("R3"));
             Assert.True(paidAgain.Success, paidAgain.Message);
         }
+
+        [Fact]
+        public void A_paid_order_is_not_taken_back_to_pay_on_delivery()
+        {
+            var orderId = Convert.ToInt64(Execute("INSERT INTO InvoiceOrders (TerminalId, MerchantId, Amount, Currency, PaymentMethod, NotificationMethod, OrderStatus) "
+                + "VALUES (10000001, " + merchantId + ", 50, 818, 1, 0, 1) RETURNING Id"));
+            var request = new PayOnDeliveryRequest { TxnDateTime = "240305150409", OrderId = orderId.ToString(), NotificationValue = "201000000001" };
+            request.hmac = SecureHash.GenerateSecureHash(new Dictionary<string, string> { { INVConstants.TxnDateTime, request.TxnDateTime } }.ComposeData(),
+                ConfigurationManager.AppSettings["INVSecretKey"]);
+            Assert.Equal(MessageOf(ErrorMessagesEnum.InvalidOrderStatus), new PayOnDeliveryService().ExecuteOperation(request).Message);
+            Assert.Equal(1, Convert.ToInt32(Execute("SELECT OrderStatus FROM InvoiceOrders WHERE Id = " + orderId)));
+        }
     }
 }

@@ -218,6 +218,7 @@ namespace SOLRANEX.Tests
             });
             var paidBack = JObject.Parse((string)Scalar("SELECT ResponseStr FROM MomoPayCallBackRequest WHERE " + debt));
             Assert.Equal("SUCCESSFUL 54.75 233240000101", paidBack["status"] + " " + paidBack["amount"] + " " + paidBack["payer"]["partyId"]);
+            Assert.Equal((long)MomoPayCallBackStatus.Successful, CallBackStatus(debt));
             Assert.Equal(next + " true", Scalar("SELECT string_agg(TransactionId || ' ' || IsSettled, ' ') FROM MomoPayTransferAfterDeliveryStatus WHERE MerchantRefId = "
                 + merchantRefId + " AND HoldReason = " + (int)MomoPayTransferAfterDeliveryHoldReason.R2POVAResponse)); // it settles the share it held, no other
             Assert.Equal("9750", Scalar("SELECT string_agg(TransactionAmount::text, ' ') FROM MomoPayCallBackRequest WHERE " + Transfers));

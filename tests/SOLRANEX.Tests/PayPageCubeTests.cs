@@ -15,7 +15,7 @@ namespace SOLRANEX.Tests
     /// <summary>
     /// The Cube operations the pay page (PayInterface Home/Index) opens with, through the started CubeServer over HTTP with
     /// SecureHashEnabled: CheckPaymentMethod (a pay-link request signed over DateTimeLocalTrxn, MerchantId and TerminalId) and
-    /// FetchMerchantDetails (signed over CardAcceptorIDcode and CardAcceptorTerminalID) for a merchant and terminal of the
+    /// FetchMerchantDetails (signed over CardAcceptorIDcode and CardAcceptorTerminalID) for a merchant and its terminal of the
     /// database; a wrong secure hash is refused.
     /// </summary>
     public class PayPageCubeTests : IDisposable
@@ -40,6 +40,7 @@ namespace SOLRANEX.Tests
 
         public void Dispose()
         {
+            Scalar("DELETE FROM TerminalMerchant WHERE NodeId IN (SELECT NodeId FROM Terminal WHERE TerminalId = " + terminalId + ") RETURNING Id");
             Scalar("DELETE FROM Terminal WHERE TerminalId = " + terminalId + " RETURNING NodeId");
             Scalar("DELETE FROM Merchant WHERE MerchantId = " + merchantId + " RETURNING MerchantRefId");
             Scalar(previousSecureHashEnabled == null
@@ -99,6 +100,10 @@ namespace SOLRANEX.Tests
             Assert.True((bool)channels["IsmVisa"]);
             Assert.False((bool)channels["IsMerchantOrTerminalInactive"]);
 
+            var notHis = Post("/Cube/FetchMerchantDetails", new { MerchantId = merchantId, TerminalId = terminalId, SecureHash = MerchantDetailsHash() });
+            Assert.Null((string)notHis["MerchantName"]); // a terminal not (yet) the merchant's
+            Scalar("INSERT INTO TerminalMerchant (MerchantRefId, NodeId) SELECT m.MerchantRefId, t.NodeId FROM Merchant m, Terminal t WHERE m.MerchantId = "
+                + merchantId + " AND t.TerminalId = " + terminalId + " RETURNING Id");
             var merchant = Post("/Cube/FetchMerchantDetails", new { MerchantId = merchantId, TerminalId = terminalId, SecureHash = MerchantDetailsHash() });
             Assert.True((bool)merchant["Success"], (string)merchant["Message"]);
             Assert.Equal(0, (int)merchant["Status"]);

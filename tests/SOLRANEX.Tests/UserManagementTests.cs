@@ -15,7 +15,7 @@ namespace SOLRANEX.Tests
 {
     /// <summary>
     /// The started Portal's users (UserManagement/User) and audit log (LogManagement/Audit), with the banks the test
-    /// stores in the database.
+    /// stores in the database; the Cube's clock-event search over the day files of PathToSaveLogs.
     /// </summary>
     public class UserManagementTests
     {
@@ -99,6 +99,23 @@ namespace SOLRANEX.Tests
             Assert.Equal(new[] { "UpdateUser", "RegisterUser" }, actions.Select(a => (string)a["ActionName"]));
             var page = admin.GetStringAsync(Portal + "/LogManagement/Audit/AuditDetailsLog?AuditLogId=" + actions[0]["AuditLogId"]).Result;
             Assert.Contains("FullName changed from &#39;Audited One&#39; to &#39;Audited Two&#39;", page);
+        }
+
+        [Fact]
+        public void A_clock_event_search_over_two_days_answers_each_days_file_as_its_page()
+        {
+            var folder = System.IO.Path.Combine(Framework.Manager.SysConfigurationManager.GetConfParameterValue("PathToSaveLogs"), "ClockedOutLOG");
+            foreach (var day in new[] { "20010203", "20010204" })
+            {
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(folder, day));
+                System.IO.File.WriteAllText(System.IO.Path.Combine(folder, day, "1_ClockedOutLOG.txt"),
+                    "{\"EventDateTime\":\"" + DateTime.ParseExact(day, "yyyyMMdd", null).ToString("s") + "\",\"EventData\":\"out on " + day + "\"}");
+            }
+            Func<int, string> page = start => (string)Cube("/Cube/SearchSystemEventLog", new
+            {
+                CurrentUserId = 1, EventType = 3, DateTimeFrom = "2001-02-03T00:00:00", DateTimeTo = "2001-02-05T00:00:00", DisplayStart = start, DisplayLength = 10
+            })["SystemLogs"][0]["EventData"];
+            Assert.Equal(new[] { "out on 20010203", "out on 20010204" }, new[] { page(0), page(10) });
         }
     }
 }

@@ -37,6 +37,7 @@ namespace Common.Constants
         public const string PanEnterySWIPE = "SWIPE";
         public const string PanEnteryCHIP = "CHIP";
         public const string PanEnteryCHIPFALLBACK = "CHIP_FALLBACK";
+        public const string PanEnteryCONTACTLESS = "CONTACTLESS";
 
         public const string posTerminalLocationON = "MERCHANT_TERMINAL_ON_PREMISES";
         public const string posTerminalLane = "1";

@@ -169,7 +169,7 @@ namespace Framework.Core
                         ExecuteTransactionRes response = new ExecuteTransactionRes();
                         messagesAdapter.ConvertFromExternalResponse(externalResponse, response);
                         callBackRequest.IsProcessing = false;
-                        callBackRequest.CallBackStatus = (int)MoMoPayCallBackConstants.MomoPayCallBackStatus.Failed;
+                        callBackRequest.CallBackStatus = (int)MomoPayCallBackStatus.Successful;
                         callBackRequest.ResponseStr = momoPayExternalRes?.ResponseStr;
                         MomoPayCallBackRequestDBHelper.SaveMomoPayCallBackRequest(callBackRequest);
 

@@ -28,7 +28,7 @@ namespace Portal.Areas.TerminalManagement.Controllers
             List<Lookup> lkTerminalTypes = new List<Lookup>();
             if (bankId != null)
             {
-             lkTerminalTypes = LookupManagementHelper.Instance.GetLookup(LookupEntities.TermianlTypes, bankId);
+             lkTerminalTypes = LookupManagementHelper.Instance.GetLookup(LookupEntities.ApplicationVersions, bankId);
            }
             if (model.TerminalmVisaAccount == null)
             {

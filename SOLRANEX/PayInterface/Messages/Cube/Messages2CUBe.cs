@@ -195,7 +195,7 @@ namespace PayInterface.Messages.Cube
         [DataMember]
         public string CardHolderName { get; set; }
         [DataMember]
-        public int CVV { get; set; }
+        public string CVV { get; set; }
         [DataMember]
         public string ExpDate { get; set; }
         [DataMember]

@@ -36,6 +36,7 @@ namespace Common.Message.IntegrationMessages.MPGS
     {
         public string number { get; set; }
         public string sequenceNumber { get; set; }
+        public string securityCode { get; set; }
         public mAuthExpiry expiry { get; set; }
         public SourceOfFundsProvidedCardPin pin { get; set; }
     }
