@@ -8,6 +8,7 @@ using Common.Message.CubeMessages;
 using Common.Message.IntegrationMessages;
 using Common.Message.IntegrationMessages.CYDAREL;
 using Framework.Manager;
+using Newtonsoft.Json;
 using SOLRANEX.DBHelper;
 using SOLRANEX.DUKPKey;
 using SOLRANEX.HostsCommunicatorEngine;
@@ -754,7 +755,7 @@ namespace SOLRANEX.Adapters
             string[] batchRecords = transaction.B60.TrimEnd('|').Split('|');
             for (int i = 0; i < batchRecords.Length; i++)
             {
-                ExecuteTransactionReq request = Newtonsoft.Json.JsonConvert.DeserializeObject<ExecuteTransactionReq>(Newtonsoft.Json.JsonConvert.SerializeObject(transaction));
+                ExecuteTransactionReq request = JsonConvert.DeserializeObject<ExecuteTransactionReq>(JsonConvert.SerializeObject(transaction));
                 string[] inBatchRecord = batchRecords[i].TrimEnd(',').Split(',');
                 request.PAN = inBatchRecord[1];
                 request.ProcessingCode = inBatchRecord[2];

@@ -9,6 +9,7 @@ using Common.Message.CubeMessages;
 using Common.Message.IntegrationMessages;
 using Common.Message.IntegrationMessages.CYDAREL;
 using Framework.Manager;
+using Newtonsoft.Json;
 using SOLRANEX.Adapters;
 using SOLRANEX.DUKPKey;
 using SOLRANEX.ISOEngine;
@@ -32,7 +33,7 @@ namespace SOLRANEX.Adapters
                 var decreeStr = transaction.B60.TrimEnd('|').Split('|');
                 for (int i = 0; i < decreeStr.Length; i++)
                 {
-                    var messagePiece = Newtonsoft.Json.JsonConvert.DeserializeObject<ExecuteTransactionReq>(Newtonsoft.Json.JsonConvert.SerializeObject(transaction));
+                    var messagePiece = JsonConvert.DeserializeObject<ExecuteTransactionReq>(JsonConvert.SerializeObject(transaction));
                     var arrOfValues = decreeStr[i].TrimEnd(',').Split(',');
                     messagePiece.PAN = arrOfValues[1];
                     messagePiece.ProcessingCode = arrOfValues[2];
