@@ -11,7 +11,7 @@ namespace SOLRANEX.LogManagement
 {
     /// <summary>
     /// The sessions of the audit log (Log/SearchSystemAudit): who acted from when to when, of a bank or user (the
-    /// portal sends the user name encrypted).
+    /// portal sends the user name encrypted); a bank's user sees the sessions on his bank only.
     /// </summary>
     public class SearchSystemAudit : SearchSystemAudit<SearchAuditLogReq, SearchAuditLogRes>
     {
@@ -25,6 +25,10 @@ namespace SOLRANEX.LogManagement
 
         protected override void Execute(T requestParameter, R responseParameter)
         {
+            if (profile.BankId.HasValue)
+            {
+                requestParameter.BankId = profile.BankId;
+            }
             if (!string.IsNullOrWhiteSpace(requestParameter.UserName))
             {
                 requestParameter.UserName = RC5DataEncryption.DecryptData(requestParameter.UserName);

@@ -99,6 +99,12 @@ namespace SOLRANEX.Tests
             Assert.Equal(new[] { "UpdateUser", "RegisterUser" }, actions.Select(a => (string)a["ActionName"]));
             var page = admin.GetStringAsync(Portal + "/LogManagement/Audit/AuditDetailsLog?AuditLogId=" + actions[0]["AuditLogId"]).Result;
             Assert.Contains("FullName changed from &#39;Audited One&#39; to &#39;Audited Two&#39;", page);
+
+            // A bank's user asking for another bank's sessions is answered his own bank's.
+            Func<long, long, string[]> sessions = (user, bankId) => ((JArray)Cube("/Log/SearchSystemAudit", new { CurrentUserId = user, BankId = bankId, DisplayLength = 100 })["AuditLogs"])
+                .Select(s => (string)s["SessionId"]).ToArray();
+            Assert.NotEmpty(sessions(1, bank));
+            Assert.Equal(sessions(1, bank), sessions(userId, 1));
         }
 
         [Fact]
